@@ -1,0 +1,31 @@
+using UnityEngine;
+using ProceduralToolkit;
+using _WildCity.Map;
+using _WildCity.Procedual;
+using _WildCity.Procedual.Sections.Gameplay;
+
+public class BlockerSectionFirst : Section
+{
+    public override int Length
+    {
+        get { return 1; }
+    }
+
+    protected internal override void OnCreateSection()
+    {
+    }
+
+    [SerializeField]
+    private BlockerPrefab _blockerPrefab;
+
+
+    protected override void FillGameplayLayout()
+    {
+        base.FillGameplayLayout();
+
+        var freePath = GetFreePlayerPath();
+        var firstCoin = freePath[0];
+        var element = new MapElementBlocker(CurrentCurve.Biome.BiomeType, IsLocalXPositionSidewalk(firstCoin.X), true, _blockerPrefab);
+        AddGameplayElement(firstCoin, element, true, true);
+    }
+}

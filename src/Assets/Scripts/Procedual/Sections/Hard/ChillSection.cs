@@ -1,0 +1,17 @@
+using AdvancedInspector;
+using UnityEngine;
+using ProceduralToolkit;
+using _WildCity.Map;
+using _WildCity.Procedual.GameplayModules;
+using _WildCity.Procedual.GraphicsSections;
+using _WildCity.Procedual.Sections.GraphicsObjects;
+using _WildCity.Utils;
+
+namespace _WildCity.Procedual.Sections
+{
+	[CodeOnly]
+	public class ChillSection : RandomLengthSection
+	{
+
+	}
+}

@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using AdvancedInspector;
+using UnityEngine;
+using ProceduralToolkit;
+using _WildCity.Map;
+using _WildCity.Procedual.Sections.GraphicsObjects;
+using _WildCity.Procedual.Sections.GraphicsObjets;
+using _WildCity.Utils;
+using _WildCity.Procedual.Sections.Gameplay;
+
+namespace _WildCity.Procedual.Sections
+{
+	public class MovingPlatformSectionBase : WaterSectionBase
+	{
+		[SerializeField]
+		private GMMovingPlatforms _movingPlatforms;
+
+		[SerializeField]
+		protected int _additionalWaterWidth = 2;
+
+
+		public override int CustomStreetWidth
+		{
+			get { return _streetWidth + _additionalWaterWidth*2; }
+		}
+
+		protected override void CreateSpecialVisuals()
+		{
+			SpecialVisuals.SpawnRiver(Point.Zero, this, Length);
+		}
+
+		public override List<StreetTileInformation> GetStreetTiles()
+		{
+			return new List<StreetTileInformation>(0);
+		}
+		public override List<IGameplayModule> GetUsedModules()
+		{
+			return GameplayModulesToList(_movingPlatforms);
+		}
+
+		protected override void FillGameplayLayout()
+		{
+
+			var streetWidth = CustomStreetWidth / 2;
+			for (int i = 0; i < Length; i++)
+			{
+				for (int j = -streetWidth - 1; j < streetWidth + 1; j++)
+				{
+					var position = new Point(j, i);
+					if (j == -streetWidth - 1 || j == streetWidth)
+					{
+						AddGameplayElement(position, new MapElementWalkable(), true, true);
+
+						var killCollisionObject = new PlayerKillCollisionObject(KillReason.WaterOutOfMap);
+						killCollisionObject.DeathAnim = DeathAnims.Drowning;
+						AddCollisionObject(position, killCollisionObject);
+					}
+					else
+					{
+						var water = new MapElementWater();
+			            AddGameplayElement(position, water, true, true);
+						AddCollisionObject(position, water);
+					}
+                }
+            }
+        }
+
+
+	}
+}

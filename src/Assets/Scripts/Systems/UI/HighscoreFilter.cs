@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class HighscoreFilter : MonoBehaviour
+{
+    public Button FriendFilterButton;
+    public Button GlobalFilterButton;
+
+    private Color _interactableColor;
+    private Color _nonInteractableColor;
+
+    public void Awake()
+    {
+        _interactableColor = GlobalFilterButton.GetComponent<Image>().color;
+        _nonInteractableColor = FriendFilterButton.GetComponent<Image>().color;
+    }
+
+    public void UserActionActivateFriendFilter()
+    {
+        FriendFilterButton.interactable = false;
+        FriendFilterButton.GetComponent<Image>().color = _nonInteractableColor;
+        GlobalFilterButton.interactable = true;
+        GlobalFilterButton.GetComponent<Image>().color = _interactableColor;
+        MiveRix.Singleton<FacebookHandler>.Instance.Filter = FacebookHandler.LeaderboardFilter.Friends;
+        MiveRix.Singleton<FacebookHandler>.Instance.UpdateLeaderboardUI();
+    }
+
+    public void UserActionActivateGlobalFilter()
+    {
+        FriendFilterButton.interactable = true;
+        FriendFilterButton.GetComponent<Image>().color = _interactableColor;
+        GlobalFilterButton.interactable = false;
+        GlobalFilterButton.GetComponent<Image>().color = _nonInteractableColor;
+        MiveRix.Singleton<FacebookHandler>.Instance.Filter = FacebookHandler.LeaderboardFilter.Global;
+        MiveRix.Singleton<FacebookHandler>.Instance.UpdateLeaderboardUI();
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace _WildCity.UI {
+    public class AppleTvInput : MonoBehaviour {
+
+    }
+}

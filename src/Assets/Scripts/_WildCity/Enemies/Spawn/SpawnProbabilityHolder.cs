@@ -1,0 +1,27 @@
+namespace _WildCity.Enemies.Spawn
+{
+    using Monsters;
+    using AdvancedInspector;
+    using System;
+    using UnityEngine;
+
+    [Serializable]
+    public class SpawnProbabilityHolder
+    {
+        public MonoBehaviour EnemyPrefab;
+
+        [TooltipAttribute("This prevents the same Enemy spawning two times right behind each other")]
+        public bool NoDoubleSpawn;
+
+        [RangeValueAttribute(0, 1000)]
+        public float Probability = 500;
+
+        public override string ToString()
+        {
+            return string.Format("{0} - {1}{2}",
+                                 EnemyPrefab == null ? "EMPTY" : (EnemyPrefab.name),
+                                 Probability,
+                                 NoDoubleSpawn ? " - No Double Spawn" : string.Empty);
+        }
+    }
+}

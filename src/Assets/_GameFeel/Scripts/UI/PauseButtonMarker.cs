@@ -1,0 +1,8 @@
+using MiveRix;
+
+namespace _WildCity.UI
+{
+    public class PauseButtonMarker : Singleton<PauseButtonMarker>
+    {
+    }
+}

@@ -1,0 +1,4 @@
+public static class CurrentBundleVersion
+{
+    public static readonly string version = "0.9.0.12";
+}

@@ -1,0 +1,5 @@
+using _WildCity.Enemies.Spawn;
+using UnityEngine;
+
+public class MovingSpawnGroup : SpawnGroup {
+}

@@ -1,0 +1,15 @@
+using _WildCity.Map;
+using MiveRix;
+using UnityEngine;
+
+public class IngameParticleManager : Singleton<IngameParticleManager>
+{
+    [SerializeField]
+    private ParticleSystem _diamondCollectParticle;
+
+    public void SpawnDiamondParticle(Point worldPosition)
+    {
+        _diamondCollectParticle.transform.position = (Vector3)worldPosition;
+        _diamondCollectParticle.Play();
+    }
+}
