@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using _WildCity.Data;
-using JetBrains.Annotations;
 using MiveRix;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using _WildCity.Data;
 using _WildCity.Map;
-using _WildCity.Map.Power_Ups;
 using AdvancedInspector;
 using PathologicalGames;
 using MiveRix;

@@ -1,6 +1,5 @@
 using System;
 using _WildCity.Data;
-using _WildCity.Map.Power_Ups;
 using AdvancedInspector;
 using PathologicalGames;
 using MiveRix;

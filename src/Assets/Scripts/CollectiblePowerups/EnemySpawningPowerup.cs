@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using _WildCity.Data;
 using _WildCity.Enemies;
-using _WildCity.Enemies.MovingEnemiesPatterns;
 using _WildCity.Enemies.Spawn;
 using _WildCity.Map;
 using _WildCity.Procedual;

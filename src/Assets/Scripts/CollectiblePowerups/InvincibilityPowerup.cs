@@ -1,5 +1,4 @@
 using System.Collections;
-using _WildCity.Animals.Scripts;
 using _WildCity.Data;
 using _WildCity.Enemies;
 using AdvancedInspector;

@@ -110,7 +110,7 @@ namespace _WildCity.Rewards
             TrackingHandler.TrackEvent("box", "open", "" + box.BoxType);
         }
 
-        public void OpenBox(RewardBox box, bool forceOpen, int slotId = -1, Action onFinishedOpening = null)
+        public void OpenBox(RewardBox box, bool forceOpen = true, int slotId = -1, Action onFinishedOpening = null)
         {
             if (box.TimeRemaining > 0 && !forceOpen)
             {

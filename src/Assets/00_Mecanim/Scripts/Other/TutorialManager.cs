@@ -97,7 +97,7 @@ public class TutorialManager : Singleton<TutorialManager>
     [SerializeField] private GameObject _slotmachineParent;
 
     [SerializeField] [Group("Powerup Tutorial")] [Inspect("IsMenu", Condition = false)]
-    private DaldeMex _powerupButton;
+    private PowerupButton _powerupButton;
 
     [SerializeField] [Group("Powerup Tutorial")] [Inspect("IsMenu", Condition = false)]
     private GameObject _powerupButtonMask;

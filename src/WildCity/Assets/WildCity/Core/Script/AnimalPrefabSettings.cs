@@ -2,7 +2,7 @@ using System;
 using AdvancedInspector;
 using UnityEngine;
 using _WildCity.Data;
-using _WildCity.PlayerFootsteps;
+using static _WildCity.PlayerFootsteps;
 
 public class AnimalPrefabSettings : THUtils.ScriptableSingleton<AnimalPrefabSettings>, ISerializationCallbackReceiver {
 

@@ -1,0 +1,101 @@
+using System;
+using CloudOnce;
+using MiveRix;
+
+/// <summary>
+/// The score and the collectables of the current run. ScoreLevel is the distance reached in this level, ScoreTotal
+/// adds the lengths of the levels before it (the scale of the highscore and the friends' scores).
+/// </summary>
+public class ScoreManager : Singleton<ScoreManager>
+{
+    public event Action ScoreChanged;
+    public event Action CoinCollected;
+
+    private bool _levelFinished;
+
+    public int ScoreLevel { get; private set; }
+
+    public int ScoreTotal
+    {
+        get { return LevelStartScore + ScoreLevel; }
+    }
+
+    public int CoinCount { get; private set; }
+
+    public int DiamondCount { get; private set; }
+
+    public int MaxCoins { get; private set; }
+
+    public bool NewHighscore { get; private set; }
+
+    private static int LevelStartScore
+    {
+        get
+        {
+            int levelNumber = Singleton<_WildCity.Map.MapManager>.Instance.Parameters.LevelNumber;
+            int score = 0;
+            for (int i = 0; i < levelNumber; i++)
+            {
+                score += DifficultyManager.GetLevelLengthForLevel(i);
+            }
+            return score;
+        }
+    }
+
+    public void AddScore(int score)
+    {
+        if (_levelFinished)
+        {
+            return;
+        }
+
+        ScoreLevel += score;
+        OnScoreChanged();
+    }
+
+    public void FinishedLevel(int levelLength)
+    {
+        ScoreLevel = levelLength;
+        _levelFinished = true;
+        OnScoreChanged();
+    }
+
+    public void OnCoinCollected()
+    {
+        CoinCount++;
+        if (CoinCollected != null)
+        {
+            CoinCollected();
+        }
+    }
+
+    public void DiamondCollected()
+    {
+        DiamondCount++;
+    }
+
+    public void SetMaxCoins(int coins)
+    {
+        MaxCoins = coins;
+    }
+
+    public void AddMaxCoins(int coins)
+    {
+        MaxCoins += coins;
+    }
+
+    private void OnScoreChanged()
+    {
+        int scoreTotal = ScoreTotal;
+        if (scoreTotal > CloudVariables.Highscore)
+        {
+            CloudVariables.Highscore = (uint) scoreTotal;
+            NewHighscore = true;
+        }
+
+        if (ScoreChanged != null)
+        {
+            ScoreChanged();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace _WildCity.Procedual.GraphicsSections
+{
+    public enum BiomeType
+    {
+        City,
+        Park,
+        Zoo,
+        Skyscrapers
+    }
+
+    // One bit per BiomeType: 1 << (int)biomeType.
+    [Flags]
+    public enum BiomeTypeFlags
+    {
+        None = 0,
+        City = 1 << (int)BiomeType.City,
+        Park = 1 << (int)BiomeType.Park,
+        Zoo = 1 << (int)BiomeType.Zoo,
+        Skyscrapers = 1 << (int)BiomeType.Skyscrapers
+    }
+}

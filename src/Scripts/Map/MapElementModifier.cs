@@ -1,0 +1,7 @@
+namespace _WildCity.Map
+{
+    public enum MapElementModifier
+    {
+        BlockDirection
+    }
+}

@@ -1,0 +1,8 @@
+namespace _WildCity
+{
+    public enum InvincibilityType
+    {
+        Powerup,
+        Respawn
+    }
+}

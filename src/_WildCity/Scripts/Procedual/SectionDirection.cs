@@ -1,0 +1,9 @@
+namespace _WildCity.Procedual
+{
+    public enum SectionDirection
+    {
+        Left,
+        Right,
+        Horizontal
+    }
+}
