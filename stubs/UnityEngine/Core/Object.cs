@@ -21,6 +21,7 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
+            if (ReferenceEquals(this, other)) return true;
             var o = other as Object;
             return other == null ? IsNull(this) : o != null && this == o;
         }
