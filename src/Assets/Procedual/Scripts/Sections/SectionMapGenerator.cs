@@ -37,7 +37,7 @@ namespace _WildCity.Procedual
             if (powerupTutorialSection != null && parameters.LevelNumber > 0)
             {
                 continuous.LogicalPosition -= (start.Length - 1);
-                continuous.WorldPosition = CurveMap.Instance.Curves[0].GetWorldPosition(continuous.LogicalPosition);
+                continuous.WorldPosition = (Map.Point)CurveMap.Instance.Curves[0].GetWorldPosition(continuous.LogicalPosition);
             }
             
             map.AddSection(start);

@@ -96,7 +96,7 @@ namespace _WildCity.Map
 			return element;
 		}
 
-		public bool IsWalkable(Point point, bool ignoreNonWalkables, Point? fromPoint = null)
+		public bool IsWalkable(Point point, bool ignoreNonWalkables = false, Point? fromPoint = null)
 		{
 			if (!_map.ContainsKey(point))
 				return false;

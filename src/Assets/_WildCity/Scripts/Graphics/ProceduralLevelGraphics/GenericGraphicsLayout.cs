@@ -8,7 +8,7 @@ namespace _WildCity.Procedual
 	{
 		public Dictionary<int, List<GraphicsPlacementHolder>> _map = new Dictionary<int, List<GraphicsPlacementHolder>>();
 
-		public void AddMesh(Point point, Curve curve, Mesh mesh, Point size, Vector3 scale, Vector3 placementOffset, int rotation, bool castShadow)
+		public void AddMesh(Point point, Curve curve, Mesh mesh, Point size, Vector3 scale, Vector3 placementOffset, int rotation = 0, bool castShadow = true)
 		{
 			if (mesh == null)
 				return;

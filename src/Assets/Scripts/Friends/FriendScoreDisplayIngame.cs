@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The sign at a friend's best distance in the level (MapElementFriendScore): the friend's picture and score.
+/// </summary>
+public class FriendScoreDisplayIngame : MonoBehaviour
+{
+    [SerializeField]
+    private Image _avatar;
+
+    [SerializeField]
+    private Text _score;
+
+    public void SetInfo(Sprite avatar, int score)
+    {
+        if (avatar != null)
+        {
+            _avatar.sprite = avatar;
+        }
+
+        _score.text = score.ToString();
+    }
+}

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using THUtils;
+using UnityEngine;
+
+namespace _WildCity
+{
+    /// <summary>
+    /// The shared environment materials: the colour atlas their vertex colours come from, the slow motion
+    /// desaturation and the menu's lighting.
+    /// </summary>
+    public class MaterialSettings : ScriptableSingleton<MaterialSettings>
+    {
+        [SerializeField]
+        private Texture2D _masterTexture;
+
+        [SerializeField]
+        private List<Material> _environmentMaterials = new List<Material>();
+
+        [SerializeField]
+        private string _saturationProperty = "_Saturation";
+
+        [SerializeField]
+        private string _lightIntensityProperty = "_LightIntensity";
+
+        [SerializeField]
+        private float _menuLightIntensity = 1f;
+
+        public Texture2D MasterTexture
+        {
+            get { return _masterTexture; }
+        }
+
+        public void SetupMenuLighting()
+        {
+            SetFloat(_lightIntensityProperty, _menuLightIntensity);
+            SetSlowmotionEffect(1f);
+        }
+
+        /// <summary>
+        /// saturation: 1 = normal colours, less = greyer.
+        /// </summary>
+        public void SetSlowmotionEffect(float saturation)
+        {
+            SetFloat(_saturationProperty, saturation);
+        }
+
+        private void SetFloat(string property, float value)
+        {
+            for (int i = 0; i < _environmentMaterials.Count; i++)
+            {
+                if (_environmentMaterials[i] != null)
+                {
+                    _environmentMaterials[i].SetFloat(property, value);
+                }
+            }
+        }
+    }
+}
