@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using _WildCity;
 using _WildCity.Map;
-using _WildCity.Map.Pickups;
-using _WildCity.Map.SpriteMaps;
 using _WildCity.Procedual.GraphicsSections;
 using AdvancedInspector;
 using THUtils;

@@ -24,9 +24,9 @@ namespace _WildCity.Procedual {
 			_layout = layout;
 		}
 
-		public static void SpawnCrossingStreet(Point position, ISectionPlacement sectionPlacement, int length) {
+		public static void SpawnCrossingStreet(Point position, ISectionPlacement sectionPlacement, int length = 1) {
 			for (int i = 0; i < length; i++) {
-				bool isEnteringCrossing = lastYPosition == position.Y - 1;
+				bool isEnteringCrossing = lastYPosition == position.Y + i - 1;
 					
 				for (int x = Section.SurroundingWidth.min; x <= Section.SurroundingWidth.max; x++) {
 					Point particularTile = new Point(x, position.Y + i);
@@ -36,7 +36,7 @@ namespace _WildCity.Procedual {
 				}
 				sectionPlacement.AddGraphicsElement(new Point(Section.SurroundingWidth.min, i + position.Y), THUtils.ScriptableSingleton<StreetGraphicsManager>.Instance.CarTrailsMesh.GetMesh(20), Direction.D180);
 				sectionPlacement.MarkHorizontalStreetPosition(position.Y);
-				lastYPosition = position.Y;
+				lastYPosition = position.Y + i;
 				SectionMapGenerator.RegisterHorizontalLane(position.Y + i + sectionPlacement.SectionStartPosition, true);
 			}
 			PlaceLevelFillingTile(position.Y + sectionPlacement.SectionStartPosition, sectionPlacement.CurrentCurve, length, sectionPlacement.CurrentCurve.Biome.StreetMesh);

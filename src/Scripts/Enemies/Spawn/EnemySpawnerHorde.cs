@@ -40,7 +40,7 @@ namespace _WildCity.Enemies.Spawn {
 			
 			float offset = this._lanes / 2f;
 			
-			Vector3 postSpawnOffset = new Vector3(offset, 0f,0f);
+			Vector3 postSpawnOffset = Vector3.zero;
 
 			if (this._sectionDirection == SectionDirection.Horizontal) {
 				postSpawnOffset.x = offset;

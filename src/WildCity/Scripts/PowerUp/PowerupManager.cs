@@ -204,7 +204,7 @@ namespace _WildCity.PowerUp
 		/// <param name="pos">Position.</param>
 		/// <param name="powerupType">Powerup type.</param>
 		/// <param name="placeInstantly">If set to <c>true</c> place instantly.</param>
-		public void SpawnPowerup(Point pos, PowerupType powerupType, bool placeInstantly)
+		public void SpawnPowerup(Point pos, PowerupType powerupType, bool placeInstantly = false)
 		{
 			MapElement element = MapManager.Instance.GameplayLayout.GetElementAt(pos);
 			MapElementPowerup powerup = new MapElementPowerup(powerupType);
@@ -224,7 +224,7 @@ namespace _WildCity.PowerUp
 		/// <param name="point">Point.</param>
 		/// <param name="nextPowerup">Next powerup.</param>
 		/// <param name="placeCompatibleSectionAfter">If set to <c>true</c> place compatible section after.</param>
-		public void RegisterPowerupSpawn(Point point, PowerupType nextPowerup, bool placeCompatibleSectionAfter)
+		public void RegisterPowerupSpawn(Point point, PowerupType nextPowerup, bool placeCompatibleSectionAfter = false)
 		{
 			PowerupBase powerup = GetPowerupFromEnum(nextPowerup);
 

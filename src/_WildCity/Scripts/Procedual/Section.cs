@@ -6,7 +6,6 @@ using _WildCity.Procedual.Sections;
 using AdvancedInspector;
 using ProceduralToolkit;
 using MiveRix;
-using MiveRix.TweenExtensions;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
@@ -141,11 +140,11 @@ namespace _WildCity.Procedual
         {
             get
             {
-                GetFreePlayerPath();
+                var freePlayerPath = GetFreePlayerPath();
 
-                if (_freePlayerPath.Count > 0)
+                if (freePlayerPath.Count > 0)
                 {
-                    return _freePlayerPath[_freePlayerPath.Count - 1];
+                    return freePlayerPath[freePlayerPath.Count - 1];
                 }
                 return default(Point);
             }
@@ -272,7 +271,7 @@ namespace _WildCity.Procedual
 
         public virtual int LogicalStartPosition { get; private set; }
 
-        public SectionDirection SectionDirection { get; private set; }
+        public virtual SectionDirection SectionDirection { get; private set; }
 
         public virtual Point StartPosition { get; private set; }
 
@@ -367,7 +366,7 @@ namespace _WildCity.Procedual
             // create new curve if necessary
             if (!(this is CurveSection) && !(this is BiomeTransitionSection))
             {
-                var curveAtLogicalPosition = CurveMap.Instance.GetCurveForLogicalPosition(LogicalStartPosition);
+                var curveAtLogicalPosition = CurveMap.Instance.GetCurveForLogicalPosition(LogicalStartPosition, false);
                 if (curveAtLogicalPosition.Width != StreetWidth)
                 {
                     var curve = new Curve(
@@ -413,6 +412,8 @@ namespace _WildCity.Procedual
         private void RegisterNextSection(Section nextSection)
         {
             NextSection = nextSection;
+            var group = this as GroupSection;
+            if (group != null && group.SelectedSection != null) group.SelectedSection.RegisterNextSection(nextSection);
         }
 
         public List<int> GetSidewalkXCoords()

@@ -77,7 +77,7 @@ namespace _WildCity.Procedual
                 //spawn potential queued sections
                 SpawnQueuedSections(map);
 
-                SpawnBlockerFillSection(map, section, true);
+                SpawnBlockerFillSection(map, section, false);
                 if (CurveManager.CheckCurve(parameters, map) == false)
                 {
                     //only spawn these sections if we didn't already spawn a curve

@@ -4,7 +4,6 @@ using AdvancedInspector;
 using System.Linq;
 using UnityEngine;
 using ProceduralToolkit;
-using _WildCity.Utils;
 using _WildCity.Map;
 
 namespace _WildCity.Procedual.Sections
@@ -54,6 +53,11 @@ namespace _WildCity.Procedual.Sections
 		public override Point StartPosition
 		{
 			get { return SelectedSection.StartPosition; }
+		}
+
+		public override SectionDirection SectionDirection
+		{
+			get { return SelectedSection.SectionDirection; }
 		}
 
 		public override bool IsCompatible(ContinuousParameters parameters)

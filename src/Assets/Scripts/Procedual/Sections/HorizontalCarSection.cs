@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using AdvancedInspector;
 using UnityEngine;
 using ProceduralToolkit;
-using _WildCity.Procedual.Sections.GraphicsObjects;
 using _WildCity.Procedual.Sections.Gameplay;
 
 namespace _WildCity.Procedual.Sections

@@ -4,8 +4,6 @@ using UnityEngine;
 using ProceduralToolkit;
 using _WildCity.Map;
 using _WildCity.Procedual.GraphicsSections;
-using _WildCity.Procedual.Sections.GraphicsObjects;
-using _WildCity.Utils;
 using _WildCity.Procedual.Sections.Gameplay;
 
 namespace _WildCity.Procedual.Sections
@@ -89,7 +87,7 @@ namespace _WildCity.Procedual.Sections
 			}
 			else
 			{
-				Sections.GraphicsObjects.SpecialVisuals.PlaceLevelFillingTile(-15 + LogicalStartPosition, CurrentCurve, 15, CurrentCurve.Biome.DefaultGroundMesh);
+				Procedual.SpecialVisuals.PlaceLevelFillingTile(-15 + LogicalStartPosition, CurrentCurve, 15, CurrentCurve.Biome.DefaultGroundMesh);
 			}
 
 		}
@@ -102,7 +100,7 @@ namespace _WildCity.Procedual.Sections
 
             for (int i = -_streetWidth / 2; i < _streetWidth / 2; i++)
 		    {
-                var position = new Point(i, -1 + LogicalStartPosition);
+                var position = new Point(i, -1);
                 AddGameplayElement(position, new MapElementWalkable(), true, true);
             }
 

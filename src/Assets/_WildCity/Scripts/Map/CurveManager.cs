@@ -143,7 +143,7 @@ namespace _WildCity.Procedual
 		public Curve GetNextCurve(Curve curve, bool onlyChangingDirection = false)
 		{
 			int curveIndex = Curves.IndexOf(curve);
-			for (int i = curveIndex + 1; i < Curves.Count - 1; i++)
+			for (int i = curveIndex + 1; i < Curves.Count; i++)
 			{
 				if (onlyChangingDirection && !Curves[i].IsChangingDirection)
 					continue;

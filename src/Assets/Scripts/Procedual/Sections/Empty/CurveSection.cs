@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameCore.GameActions;
 using UnityEngine;
 using ProceduralToolkit;
 using THUtils;
@@ -36,11 +35,11 @@ namespace _WildCity.Procedual.Sections
 			var continuousParameters = SectionMap.ContinuousParameters;
 			if (continuousParameters.Direction == SectionDirection.Left)
 			{
-				continuousParameters.Direction = SectionDirection.Left;
+				continuousParameters.Direction = SectionDirection.Right;
 			}
 			else
 			{
-				continuousParameters.Direction = SectionDirection.Right;
+				continuousParameters.Direction = SectionDirection.Left;
 			}
 			_direction = continuousParameters.Direction;
 

@@ -1,9 +1,7 @@
 using ProceduralToolkit;
 using UnityEngine;
+using _WildCity.Map;
 using _WildCity.Procedual.GraphicsSections;
-using _WildCity.Procedual.Sections.GraphicsObjects;
-using _WildCity.Procedual.Sections.GraphicsObjets;
-using _WildCity.Utils;
 
 namespace _WildCity.Procedual.Sections
 {

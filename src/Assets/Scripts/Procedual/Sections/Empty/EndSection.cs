@@ -1,7 +1,6 @@
 using ProceduralToolkit;
 using UnityEngine;
 using _WildCity.Map;
-using _WildCity.Procedual.Sections.GraphicsObjects;
 
 namespace _WildCity.Procedual.Sections
 {

@@ -4,8 +4,6 @@ using ProceduralToolkit;
 using _WildCity.Map;
 using _WildCity.Procedual.GameplayModules;
 using _WildCity.Procedual.GraphicsSections;
-using _WildCity.Procedual.Sections.GraphicsObjects;
-using _WildCity.Utils;
 
 namespace _WildCity.Procedual.Sections
 {

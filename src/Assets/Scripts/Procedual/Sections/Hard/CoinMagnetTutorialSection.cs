@@ -7,8 +7,6 @@ using _WildCity.Map;
 using _WildCity.Procedual;
 using _WildCity.Procedual.GameplayModules;
 using _WildCity.Procedual.GraphicsSections;
-using _WildCity.Procedual.Sections.GraphicsObjects;
-using _WildCity.Utils;
 
 public class CoinMagnetTutorialSection : Section
 {

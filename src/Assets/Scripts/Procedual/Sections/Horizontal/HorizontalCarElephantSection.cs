@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using AdvancedInspector;
 using UnityEngine;
 using ProceduralToolkit;
+using _WildCity.Procedual;
 using _WildCity.Procedual.Sections;
-using _WildCity.Procedual.Sections.GraphicsObjects;
 using _WildCity.Procedual.Sections.Gameplay;
 
 public class HorizontalCarElephantSection : HorizontalCarSection

@@ -1,7 +1,6 @@
 using AdvancedInspector;
 using System.Collections.Generic;
 using UnityEngine;
-using _WildCity.Procedual.Sections.GraphicsObjects;
 using _WildCity.Procedual.Sections.Gameplay;
 
 namespace _WildCity.Procedual.Sections

@@ -5,8 +5,6 @@ using UnityEngine;
 using _WildCity.Map;
 using _WildCity.Procedual.GameplayModules;
 using _WildCity.Procedual.GraphicsSections;
-using _WildCity.Procedual.Progress;
-using _WildCity.Procedual.Sections.GraphicsObjects;
 using _WildCity.Procedual.Sections.Gameplay;
 
 namespace _WildCity.Procedual.Sections
@@ -75,7 +73,7 @@ namespace _WildCity.Procedual.Sections
 
 		protected override void CreateSpecialVisuals()
 		{
-			EnviormentGraphicsPlacer.PlaceGraphics(_graphicsSection, LogicalStartPosition, CurrentCurve, true, _genericGraphicsLayout);
+			EnviormentGraphicsPlacer.PlaceGraphics(_graphicsSection.GraphicsSection, LogicalStartPosition, CurrentCurve, true, _genericGraphicsLayout);
 			SpecialVisuals.SpawnRiver(Point.Zero, this, Length);
 		}
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using ProceduralToolkit;
 using _WildCity.Procedual.GameplayModules;
 using _WildCity.Procedual.GraphicsSections;
-using _WildCity.Procedual.Sections.GraphicsObjects;
 using _WildCity.Procedual.Sections.Gameplay;
 
 namespace _WildCity.Procedual.Sections

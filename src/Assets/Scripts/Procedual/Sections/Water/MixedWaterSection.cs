@@ -5,9 +5,6 @@ using ProceduralToolkit;
 using _WildCity.Map;
 using _WildCity.Procedual.GameplayModules;
 using _WildCity.Procedual.GraphicsSections;
-using _WildCity.Procedual.Sections.GraphicsObjects;
-using _WildCity.Procedual.Sections.GraphicsObjets;
-using _WildCity.Utils;
 using _WildCity.Procedual.Sections.Gameplay;
 
 namespace _WildCity.Procedual.Sections

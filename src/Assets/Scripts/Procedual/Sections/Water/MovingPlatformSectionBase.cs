@@ -3,9 +3,6 @@ using AdvancedInspector;
 using UnityEngine;
 using ProceduralToolkit;
 using _WildCity.Map;
-using _WildCity.Procedual.Sections.GraphicsObjects;
-using _WildCity.Procedual.Sections.GraphicsObjets;
-using _WildCity.Utils;
 using _WildCity.Procedual.Sections.Gameplay;
 
 namespace _WildCity.Procedual.Sections
@@ -21,7 +18,7 @@ namespace _WildCity.Procedual.Sections
 
 		public override int CustomStreetWidth
 		{
-			get { return _streetWidth + _additionalWaterWidth*2; }
+			get { return CurrentCurve != null ? CurrentCurve.Width : _streetWidth + _additionalWaterWidth*2; }
 		}
 
 		protected override void CreateSpecialVisuals()

@@ -4,13 +4,10 @@ namespace _WildCity.Procedual.Sections.Gameplay
 	using _WildCity.Enemies;
 	using _WildCity.Map;
 	using _WildCity.Procedual.GraphicsSections;
-	using PelsaLor.Resources.Common.Behaviors;
-	using ModestTree;
 	using AdvancedInspector;
 	using ProceduralToolkit;
 	using THUtils;
 	using UnityEngine;
-	using Zenject;
 	using Random = UnityEngine.Random;
 
 	[System.Serializable]

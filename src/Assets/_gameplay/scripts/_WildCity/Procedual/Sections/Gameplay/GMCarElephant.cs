@@ -5,7 +5,6 @@ using _WildCity.Procedual.Sections.Gameplay;
 using AdvancedInspector;
 using THUtils;
 using UnityEngine;
-using CarSpawn = _WildCity.Enemies.Spawn.CarSpawn;
 
 [System.Serializable]
 public class GMCarElephant : GameplayModule<GMHorizontalEnemies.ParametersHorizontalEnemies>
@@ -62,11 +61,11 @@ public class GMCarElephant : GameplayModule<GMHorizontalEnemies.ParametersHorizo
 
 			if (Random.Range(0, 100) < appearPercentage)
 			{
-				point.Y *= -1;
+				point.X *= -1;
 
 				float dir = 0;
 				
-				if (point.Y < 0)
+				if (point.X < 0)
 				{
 					dir = 180;
 				}

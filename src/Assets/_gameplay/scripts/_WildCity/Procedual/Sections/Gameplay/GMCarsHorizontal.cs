@@ -8,7 +8,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 	using ProceduralToolkit;
 	using THUtils;
 	using UnityEngine;
-	using CarSpawn = _WildCity.Enemies.Spawn.CarSpawn;
 	using Random = UnityEngine.Random;
 
 	[System.Serializable]

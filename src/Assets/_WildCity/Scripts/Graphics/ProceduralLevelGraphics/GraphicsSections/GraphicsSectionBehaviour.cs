@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace _WildCity.Procedual.GraphicsSections
+{
+	// The prefab a graphics section is authored on.
+	public class GraphicsSectionBehaviour : MonoBehaviour
+	{
+		[SerializeField]
+		private GraphicsSection _graphicsSection = new GraphicsSection();
+
+		public GraphicsSection GraphicsSection { get { return _graphicsSection; } }
+	}
+}
