@@ -71,7 +71,32 @@ namespace UnityEngine
         {
             if (t.IsValueType) return Activator.CreateInstance(t);
             var ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            return ctor != null ? ctor.Invoke(null) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            var o = ctor != null ? ctor.Invoke(null) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            if (o is Object) FillNulls(o, new List<Type> { t });
+            return o;
+        }
+
+        // Unity's serializer leaves no serialized field of a script null: strings, lists, arrays and nested
+        // serializable classes get empty values (a class that contains itself stops the nesting).
+        static void FillNulls(object o, List<Type> chain)
+        {
+            foreach (var f in Fields(o.GetType()))
+            {
+                var ft = f.FieldType;
+                if (f.GetValue(o) != null || typeof(Object).IsAssignableFrom(ft) || ft.IsValueType) continue;
+                if (ft == typeof(string)) f.SetValue(o, "");
+                else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (IsList(ft)) f.SetValue(o, Activator.CreateInstance(ft));
+                else if (!chain.Contains(ft))
+                {
+                    var ctor = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                    var value = ctor != null ? ctor.Invoke(null) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft);
+                    chain.Add(ft);
+                    FillNulls(value, chain);
+                    chain.Remove(ft);
+                    f.SetValue(o, value);
+                }
+            }
         }
 
         // Copies the serialized state of source into target (same type), cloning nested data; Object references

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace _WildCity.Procedual.Sections.Gameplay
 {
-    [UnityEngine.Serializable]
+    [System.Serializable]
     public class GMVerticalSidewalkEnemiesAfterCurve : GMVerticalEnemiesAfterCurve
     {
         protected override List<int> GetPossibleXPositions(ISectionPlacement sectionPlacement)
