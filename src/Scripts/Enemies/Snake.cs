@@ -3,11 +3,9 @@ using System.Linq;
 using AdvancedInspector;
 using _WildCity.Map;
 using MiveRix;
-using MiveRix.Attributes;
 using UnityEngine;
 using UnityEngine.Serialization;
 using DG.Tweening;
-using _WildCity.Managers;
 using Debug = UnityEngine.Debug;
 
 namespace _WildCity.Enemies {

@@ -1,7 +1,7 @@
 using _WildCity;
 using _WildCity.Enemies;
 using _WildCity.Enemies.Crab;
-using _WildCity.Enemies.Snake;
+using static _WildCity.Enemies.Snake;
 using _WildCity.Map;
 using PathologicalGames;
 using MiveRix;

@@ -5,7 +5,6 @@ using System.Linq;
 using AdvancedInspector;
 using DG.Tweening;
 using PathologicalGames;
-using Stores;
 using MiveRix;
 using UnityEngine;
 using _WildCity.Procedual;

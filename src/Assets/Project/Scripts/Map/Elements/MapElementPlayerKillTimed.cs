@@ -147,7 +147,7 @@ namespace _WildCity.Map
                 _shakeObject.transform.position = _worldPosition.AsVector3;
                 if (_dangerous && _playerOnMe)
                 {
-                    Player.Instance.Die(KillReason.Other, DeathAnims.Generic);
+                    Player.Instance.Die(_killReason, DeathAnims.Generic);
                 }
             }
 

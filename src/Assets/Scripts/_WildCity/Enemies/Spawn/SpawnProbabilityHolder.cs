@@ -1,6 +1,5 @@
 namespace _WildCity.Enemies.Spawn
 {
-    using Monsters;
     using AdvancedInspector;
     using System;
     using UnityEngine;
