@@ -8,7 +8,6 @@ using THUtils;
 using ProceduralToolkit;
 using System.Collections.Generic;
 using System.Linq;
-using Stores;
 using UnityEngine;
 using Facebook.Unity;
 using _WildCity.Data;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
  using System.Linq;
 using Google2u;
-using TH.Core;
 using THUtils;
 using UnityEngine;
 using AnimalType = _WildCity.Data.AnimalType;
