@@ -169,7 +169,7 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 		_facebookInviteBg.raycastTarget = false;
 	}
 
-	public void Login(Boolean showInfo)
+	public void Login(Boolean showInfo = false)
 	{
 		if(showInfo && !CloudOnce.CloudVariables.FacebookConnectDone)
 		{
@@ -618,7 +618,7 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 		leaderboard.id = CloudOnce.Leaderboards.Highscore_International.ID;
 		leaderboard.userScope = UserScope.Global;
 		leaderboard.timeScope = TimeScope.AllTime;
-		leaderboard.range = new Range(minScore, entryCount);
+		leaderboard.range = new UnityEngine.SocialPlatforms.Range(minScore, entryCount);
 		return leaderboard;
 	}
 	#endregion // Global Leaderboard Filters
@@ -629,7 +629,7 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 		leaderboard.id = CloudOnce.Leaderboards.Highscore_International.ID;
 		leaderboard.userScope = UserScope.FriendsOnly;
 		leaderboard.timeScope = TimeScope.AllTime;
-		leaderboard.range = new Range(1, 100);
+		leaderboard.range = new UnityEngine.SocialPlatforms.Range(1, 100);
 
 		return leaderboard;
 	}
@@ -1171,7 +1171,7 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 		if(!result.Cancelled && result.Error == null)
 		{
 			// Determine number of invites
-			IDictionary<String, Object> Response = result.ResultDictionary; 
+			IDictionary<String, System.Object> Response = result.ResultDictionary; 
 			Int32 FriendsInvited = Mathf.Clamp(Response.Count, 0, 50);
 
 			Debug.Log("Friends invited:" +FriendsInvited);

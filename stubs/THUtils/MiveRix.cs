@@ -37,6 +37,7 @@ namespace MiveRix
         public static Vector3 Map(Vector3 value, float fromMin, float fromMax, float toMin, float toMax) { return THUtils.UnityUtils.Map(value, fromMin, fromMax, toMin, toMax); }
         public static int RandomBetween(this AdvancedInspector.RangeInt range, bool maxInclusive = false) { return THUtils.UnityUtils.RandomBetween(range, maxInclusive); }
         public static float RandomBetween(this AdvancedInspector.RangeFloat range) { return THUtils.UnityUtils.RandomBetween(range); }
+        public static void SetLayer(GameObject gameObject, string layer, bool recursive) { THUtils.UnityUtils.SetLayer(gameObject, layer, recursive); }
         public static void ForceScrollTo(UnityEngine.UI.ScrollRect scroll, Transform target, float offset, float duration = 0f) { THUtils.UnityUtils.ForceScrollTo(scroll, target, offset, duration); }
         public static void SetLayer(GameObject gameObject, string layer, bool recursive) { THUtils.UnityUtils.SetLayer(gameObject, layer, recursive); }
     }

@@ -7,6 +7,7 @@ public class AppStartManager : Singleton<AppStartManager> {
     public static float LoadingProgress { get; set; }
 
     public static void Load() {
+        if (PlayerPrefs.HasKey("lang")) SmartLocalization.LanguageManager.Instance.ChangeLanguage(PlayerPrefs.GetString("lang"));
         Debug.Log("AppStartManager.Load, progress: " + LoadingProgress);
         LoadingProgress = 0.1f;
         PlayerInventory.Load();
@@ -16,6 +17,7 @@ public class AppStartManager : Singleton<AppStartManager> {
             SceneManager.LoadSceneAsync("PerformanceTest");
         }
         else {
+            _WildCity.QualityManager.CurrentQualityLevel = _WildCity.QualityManager.CurrentQualityLevel;
             LoadingProgress = 0.4f;
             Debug.Log("AppStartManager.Load, progress: " + LoadingProgress);
             switch (SceneManager.GetActiveScene().name) {

@@ -8,7 +8,6 @@ using MiveRix;
 using _WildCity;
 using _WildCity.Data;
 using _WildCity.PowerUp;
-using _WildCity.Questing;
 using _WildCity.Rewards;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -159,7 +159,7 @@ public class CloudManager : Singleton<CloudManager>
 
         CloudOnce.Cloud.OnCloudLoadComplete -= CloudOnOnCloudLoadComplete;
         CloudOnce.Cloud.OnSignedInChanged -= CloudOnSignedIn;
-        CloudOnce.Cloud.OnSignedInChanged += CloudOnSignedInChanged;
+        CloudOnce.Cloud.OnSignedInChanged -= CloudOnSignedInChanged;
         CloudOnce.Cloud.OnSignInFailed -= CloudOnOnSignInFailed;
         CloudOnce.Cloud.OnInitializeComplete -= CloudOnOnInitializeComplete;
     }
@@ -201,6 +201,8 @@ public class CloudManager : Singleton<CloudManager>
     {
         if (CloudOnce.CloudVariables.LevelReached >= 0)
         {
+            CloudOnce.CloudVariables.Coins = DBManager.GetFunds("coins");
+            CloudOnce.CloudVariables.Lifes = DBManager.GetFunds("lifes");
             if (_saveReqDelay <= 0.0f && _saveBlockTime <= 0.0f)
             {
                 _saveReqDelay = 1f;

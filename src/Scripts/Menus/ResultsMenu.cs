@@ -14,6 +14,7 @@ using CloudOnce;
 using _WildCity.Rewards;
 using System;
 using AdvancedInspector;
+using THUtils;
 
 public class ResultsMenu : _WildCity.Menu.MenuBase<ResultsMenu>
 {
@@ -127,7 +128,7 @@ public class ResultsMenu : _WildCity.Menu.MenuBase<ResultsMenu>
 		PlayerInventory.MenuCountCoins+=coinCount;
 		PlayerInventory.AddCoins(coinCount,"ingame","collected");
 		_coinLoot = coinCount;
-		CloudVariables.TotalPlayerDistance += distaceLastTime;
+		CloudVariables.TotalPlayerDistance += dist;
 
 
 		int stars = 1;
@@ -221,7 +222,7 @@ public class ResultsMenu : _WildCity.Menu.MenuBase<ResultsMenu>
 
 		}
 
-		GameAnalytics.NewProgressionEvent(GAProgressionStatus.Fail, "Level." + MapManager.Instance.Parameters.LevelNumber, 
+		if (!_wonTextHolder.activeSelf) GameAnalytics.NewProgressionEvent(GAProgressionStatus.Fail, "Level." + MapManager.Instance.Parameters.LevelNumber, 
 			"Distance." + ScoreManager.Instance.ScoreLevel,ScoreManager.Instance.ScoreTotal);
 	}
 

@@ -231,7 +231,7 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 				}
 				if (_buttons.Last.Value.anchoredPosition.y + HalfBackgroundChunkHeight < num)
 				{
-					((Component)_buttons.First.Value).GetComponent<LevelSelectionButton>().Footsteps = null;
+					((Component)_buttons.Last.Value).GetComponent<LevelSelectionButton>().Footsteps = null;
 					_spawnPool.Despawn(_buttons.Last.Value);
 					_buttons.RemoveLast();
 					_spawnPool.Despawn(_backgroundChunks.Last.Value);

@@ -1,5 +1,9 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using CloudOnce;
+using Google2u;
+using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 using _WildCity;
@@ -9,7 +13,7 @@ using _WildCity.Rewards;
 /// <summary>
 /// UI for the diamond box button
 /// </summary>
-public class DiamondBoxUI : MonoBehaviour
+public class PowerupBoxUI : Singleton<PowerupBoxUI>
 {
 	[SerializeField] private Text _diamondCountText;
 	[SerializeField] private Button _button;
@@ -18,6 +22,28 @@ public class DiamondBoxUI : MonoBehaviour
 	[SerializeField] private GameObject _openTextGameobject;
 		
 	private bool _init;
+
+	/// <summary>
+	/// The powerup box can be opened: it is unlocked, its wait is over and enough powerups were used since.
+	/// </summary>
+	public bool PowerupBoxAvaiable
+	{
+		get
+		{
+			return TutorialManager.Instance.IsDone(TutorialManager.TutorialType.DiamondChestUnlocked) &&
+			       DateTime.Now >= CloudVariables.PowerupBoxAvailable &&
+			       CloudVariables.PowerupsUsed >= PowerupsRequired;
+		}
+	}
+
+	private static int PowerupsRequired
+	{
+		get
+		{
+			List<int> required = GSPowerupSystemConfig.Instance.GetRow(GSPowerupSystemConfig.rowIds.PowerupBoxRequires)._PerLevel;
+			return required[Mathf.Clamp(CloudVariables.LevelReached, 0, required.Count - 1)];
+		}
+	}
 		
 	private void Start()
 	{
@@ -33,6 +59,8 @@ public class DiamondBoxUI : MonoBehaviour
 	{
 		RewardBoxesInventory.Instance.OpenBox(RewardBoxFactory.CreateGenericRewardBox("Diamond"), true);
 		_button.interactable = false;
+		CloudVariables.PowerupsUsed = 0;
+		CloudVariables.PowerupBoxAvailable = DateTime.Now.AddMinutes(GSTimingConfig.Instance.GetRow(GSTimingConfig.rowIds.PowerupBoxTime)._TimeInMinutes);
         CloudManager.Instance.Save();
     }
 
@@ -40,7 +68,23 @@ public class DiamondBoxUI : MonoBehaviour
     {
         while (true)
         {
+            UpdateDisplay();
             yield return new WaitForSeconds(1);
+        }
+    }
+
+    private void UpdateDisplay()
+    {
+        bool waiting = DateTime.Now < CloudVariables.PowerupBoxAvailable;
+        bool available = PowerupBoxAvaiable;
+        _button.interactable = available;
+        _openTextGameobject.SetActive(available);
+        _diamondCountParent.SetActive(!waiting && !available);
+        _diamondCountText.text = Mathf.Min(CloudVariables.PowerupsUsed, PowerupsRequired) + "/" + PowerupsRequired;
+        _CountdownText.gameObject.SetActive(waiting);
+        if (waiting)
+        {
+            _CountdownText.text = CloudVariables.PowerupBoxAvailable.Subtract(DateTime.Now).ToReadable(true, true);
         }
     }
 

@@ -63,7 +63,7 @@ public class FreeLifeButton : MonoBehaviour
 
 	public void OnButtonClick()
 	{
-		if (TutorialManager.Instance.IsDone(TutorialManager.TutorialType.Lives))
+		if (!TutorialManager.Instance.IsDone(TutorialManager.TutorialType.Lives))
 			TutorialManager.Instance.SetDone(TutorialManager.TutorialType.Lives, true);
 		AdManager.Instance.SetAdData(GetLifes, Failed, LanguageManager.Instance.GetTextValue("Ad.FreeLifes"), "FreeLifes");
 		AdManager.Instance.ShowAd ();

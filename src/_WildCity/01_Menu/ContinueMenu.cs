@@ -198,6 +198,7 @@ public class ContinueMenu : MenuBase<ContinueMenu> {
         _waitingForCoins = false;
         _waitingForLifes = false;
         StopAllCoroutines();
+        _continued = true;
         ResultsMenu.Instance.Show(false, coinCount, diamondCount, false);
         ChangeCanvasState(false);
     }

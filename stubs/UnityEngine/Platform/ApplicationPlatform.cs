@@ -1,4 +1,4 @@
-// Stand-in for the platform part of UnityEngine.Application, RuntimePlatform and NetworkReachability (Unity cannot be had here): an Android player whose network state and quit request the host and the tests see and set.
+// Stand-in for the platform part of UnityEngine.Application, RuntimePlatform and NetworkReachability (Unity cannot be had here): an Android player whose network state and quit request the host and the tests see and set; OpenURL only logs the address (no browser or store here).
 namespace UnityEngine
 {
     // Unity's numbers, since a RuntimePlatform may be serialized in an asset.
@@ -23,6 +23,8 @@ namespace UnityEngine
         public static bool QuitRequested { get; set; }
 
         public static void Quit() { QuitRequested = true; }
+
+        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
         // For the host and the tests.
         public static void SetInternetReachability(NetworkReachability value) { _internetReachability = value; }

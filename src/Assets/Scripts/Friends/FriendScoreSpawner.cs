@@ -40,7 +40,7 @@ public class FriendScoreSpawner : THUtils.Singleton<FriendScoreSpawner>
             friendToUse = new List<Friend>();
             foreach (var score in _debugFriendPositions)
             {
-                friendToUse.Add(new Friend(null, "DebugFriend", (uint)(score + logicalLevelStartPosition), Friend.Type.UNDEFINED));
+                friendToUse.Add(new Friend((string)null, "DebugFriend", (uint)(score + logicalLevelStartPosition), Friend.Type.UNDEFINED));
             }
         }
         else

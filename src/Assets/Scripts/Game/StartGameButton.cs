@@ -4,7 +4,6 @@ using GameAnalyticsSDK;
 using SmartLocalization;
 using MiveRix;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using _WildCity;
@@ -153,7 +152,7 @@ public class StartGameButton : Singleton<StartGameButton>
             }
         }
 
-        MapManager.StartupParameters = new Procedual.ProcedualLevelParametersOverride { LevelNumber = LevelSelectionMenu.LevelNumber };
+        MapManager.StartupParameters = new _WildCity.Procedual.ProcedualLevelParametersOverride { LevelNumber = LevelSelectionMenu.LevelNumber };
         MapManager.LoadGameLevel(true);
 
         GameAnalytics.NewDesignEvent("startlevel:" + PlayerInventory.SelectedAnimalType, 1);

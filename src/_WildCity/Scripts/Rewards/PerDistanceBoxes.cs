@@ -93,7 +93,7 @@ namespace _WildCity.Rewards
 
 		public static int DistanceToNextBox()
 		{
-			if (CloudVariables.TutorialBoxIndex < GSTutorialBoxConfig.Instance.Rows.Count)
+			if (CloudVariables.TutorialBoxIndex < GSTutorialBoxConfig.Instance.Rows.Count(r => r._UnlockAfterLevel >= 0))
 			{
 				return int.MaxValue;
 			}

@@ -379,6 +379,7 @@ public class MainMenuController : Singleton<MainMenuController>
 				_WildCity.TrackingHandler.TrackEvent("ui", "open", "shop");
 				break;
             case MENU_TAB_COLLECTION:
+                TutorialManager.Instance.OnOpenCollection();
                 GameAnalyticsSDK.GameAnalytics.NewDesignEvent("ui:open:inventory", 1f);
 				_WildCity.TrackingHandler.TrackEvent("ui", "open", "inventory");
 				break;

@@ -1,0 +1,92 @@
+using System;
+using THUtils;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Says how many coins are missing and leads to the coins in the shop; once enough coins are bought, what the player
+/// wanted to do is done.
+/// </summary>
+public class NoFundsPopup : Singleton<NoFundsPopup>
+{
+    [SerializeField] private GameObject _panel;
+    [SerializeField] private Graphic _bg;
+    [SerializeField] private Text _missingCoinsText;
+    [SerializeField] private Button _shopButton;
+    [SerializeField] private Button _closeButton;
+
+    private int _coinsNeeded;
+    private Action _onPurchased;
+
+    protected override void Awake()
+    {
+        base.Awake();
+
+        _shopButton.onClick.AddListener(GoToShop);
+        _closeButton.onClick.AddListener(Hide);
+        PlayerInventory.CoinsAmountChanged += OnCoinsAmountChanged;
+    }
+
+    protected override void OnDestroy()
+    {
+        PlayerInventory.CoinsAmountChanged -= OnCoinsAmountChanged;
+        base.OnDestroy();
+    }
+
+    public bool IsShown()
+    {
+        return _panel.activeInHierarchy;
+    }
+
+    /// <param name="coinsNeeded">the price that could not be paid</param>
+    /// <param name="onPurchased">done again once the player has that many coins</param>
+    public void Show(int coinsNeeded, Action onPurchased)
+    {
+        _coinsNeeded = coinsNeeded;
+        _onPurchased = onPurchased;
+        _missingCoinsText.text = Mathf.Max(coinsNeeded - PlayerInventory.Coins, 0).ToStringWithThousandSeperator();
+
+        _panel.SetActive(true);
+        _bg.raycastTarget = true;
+        var anim = _panel.GetComponentInChildren<Animator>(true);
+        if (anim != null)
+        {
+            anim.SetTrigger("show");
+        }
+    }
+
+    /// <summary>
+    /// Closes the popup and gives up what was to be paid.
+    /// </summary>
+    public void Hide()
+    {
+        Close();
+        _onPurchased = null;
+    }
+
+    private void Close()
+    {
+        _panel.SetActive(false);
+        _bg.raycastTarget = false;
+    }
+
+    private void GoToShop()
+    {
+        Close();
+        Singleton<MainMenuController>.Instance.GoToTab(MainMenuController.MENU_TAB_SHOP);
+        Singleton<ShopScroller>.Instance.ScrollToGold();
+    }
+
+    private void OnCoinsAmountChanged()
+    {
+        if (_onPurchased == null || PlayerInventory.Coins < _coinsNeeded)
+        {
+            return;
+        }
+
+        Action onPurchased = _onPurchased;
+        _onPurchased = null;
+        Close();
+        onPurchased();
+    }
+}

@@ -1,0 +1,46 @@
+using THUtils;
+using UnityEngine;
+
+/// <summary>
+/// Turns the animal on the run tab while the player swipes over it; let go, it turns back to face the player.
+/// </summary>
+public class MenuRotateAnimal : Singleton<MenuRotateAnimal>
+{
+    [SerializeField]
+    private Transform _target;
+    [SerializeField]
+    private float _degreesPerPixel = 0.5f;
+    [SerializeField]
+    private float _returnSpeed = 4f;
+
+    private Quaternion _restRotation;
+    private bool _rotating;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        _restRotation = _target.localRotation;
+    }
+
+    public void CustomRotate(float deltaX)
+    {
+        _rotating = true;
+        _target.Rotate(0f, deltaX * _degreesPerPixel, 0f);
+    }
+
+    public void CustomRotateEnd(float deltaX)
+    {
+        _target.Rotate(0f, deltaX * _degreesPerPixel, 0f);
+        _rotating = false;
+    }
+
+    private void Update()
+    {
+        if (_rotating)
+        {
+            return;
+        }
+
+        _target.localRotation = Quaternion.Slerp(_target.localRotation, _restRotation, _returnSpeed * Time.unscaledDeltaTime);
+    }
+}

@@ -1,0 +1,24 @@
+using THUtils;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The results' part for a lost run: how many steps were missing to the end of the level.
+/// </summary>
+public class DeathMenu : Singleton<DeathMenu>
+{
+    [SerializeField] private Text _stepsLeftText;
+
+    public void Show()
+    {
+        gameObject.SetActive(true);
+        int stepsLeft = Mathf.Max(DifficultyManager.LevelLength - ScoreManager.Instance.ScoreLevel, 0);
+        _stepsLeftText.text = stepsLeft.ToStringWithThousandSeperator();
+
+        var anim = GetComponentInChildren<Animator>(true);
+        if (anim != null)
+        {
+            anim.SetTrigger("show");
+        }
+    }
+}
