@@ -39,7 +39,6 @@ namespace MiveRix
         public static float RandomBetween(this AdvancedInspector.RangeFloat range) { return THUtils.UnityUtils.RandomBetween(range); }
         public static void SetLayer(GameObject gameObject, string layer, bool recursive) { THUtils.UnityUtils.SetLayer(gameObject, layer, recursive); }
         public static void ForceScrollTo(UnityEngine.UI.ScrollRect scroll, Transform target, float offset, float duration = 0f) { THUtils.UnityUtils.ForceScrollTo(scroll, target, offset, duration); }
-        public static void SetLayer(GameObject gameObject, string layer, bool recursive) { THUtils.UnityUtils.SetLayer(gameObject, layer, recursive); }
     }
 
     public static class Extensions

@@ -4,11 +4,9 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using _WildCity.Data;
-using _WildCity.LevelGeneration;
 using _WildCity.Map;
 using _WildCity.Procedual;
 using DG.Tweening;
-using Procedural;
 using _WildCity;
 
 public class ProgressBar : MonoBehaviour
