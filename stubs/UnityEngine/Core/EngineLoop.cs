@@ -85,6 +85,14 @@ namespace UnityEngine
             if (ended != null) ended();
         }
 
+        // The app goes to the background (true) or comes back (false): as Unity does, the live scripts get
+        // OnApplicationPause(paused).
+        public static void SendApplicationPause(bool paused)
+        {
+            foreach (var b in Live())
+                if (!b._destroyed && b.isActiveAndEnabled) Messages.Invoke(b, "OnApplicationPause", paused);
+        }
+
         static List<Behaviour> Live()
         {
             return _behaviours.Where(b => !b._destroyed && b.isActiveAndEnabled && b.gameObject._live).ToList();

@@ -1,0 +1,69 @@
+using System;
+using System.Linq;
+using _WildCity.Data;
+using _WildCity.Rewards;
+using CloudOnce;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UTNotifications;
+using WildCity.Tests.Support;
+using Xunit;
+
+namespace WildCity.Tests
+{
+    public class NotificationTests : StartScenes
+    {
+        static int[] Scheduled()
+        {
+            return Manager.Instance.ScheduledNotifications.Select(n => n.Id).OrderBy(i => i).ToArray();
+        }
+
+        [Fact]
+        public void GoingToTheBackgroundSchedulesAReminderUnlessNotificationsAreOff()
+        {
+            CloudVariables.LevelReached = 4;
+            StartApp();
+            MenuReady();
+            SettingsPopup().Show();
+            Assert.True(EventSystem.Click("notificationsToggle"));
+
+            EngineLoop.SendApplicationPause(true);
+            var reminder = Manager.Instance.ScheduledNotifications.Single();
+            Assert.Equal(7, reminder.Id);
+            Assert.Equal("Wild City Rush", reminder.Title);
+            Assert.Equal("Only 2 more levels to the next area chest!", reminder.Text);
+            Assert.InRange((reminder.TriggerAt - DateTime.Now).TotalHours, 23.9, 24);
+
+            EngineLoop.SendApplicationPause(false);
+            Assert.True(EventSystem.Click("notificationsToggle"));
+            Assert.Empty(Manager.Instance.ScheduledNotifications);
+            EngineLoop.SendApplicationPause(true);
+            Assert.Empty(Manager.Instance.ScheduledNotifications);
+        }
+
+        [Fact]
+        public void EachPauseSchedulesWhatTheInventoryCallsForAndCancelsTheRest()
+        {
+            CloudVariables.LevelReached = 4;
+            StartApp();
+            GameSettings.Instance.AllowNotifications = true;
+            PlayerInventory.AddAnimal(AnimalType.Tiger, 4); // five cards: enough for level 2
+            PlayerInventory.AddCoins(500, "Test");
+            PlayerInventory.SelectedAnimalInfo.StaminaCooldownFinishTime = DateTime.Now.AddMinutes(30); // tired
+            RewardBoxesInventory.Instance.AddBoxToInventory(RewardBoxFactory.CreateGenericRewardBox("Normal"));
+
+            EngineLoop.SendApplicationPause(true);
+            Assert.Equal(new[] { 2, 5, 6, 7 }, Scheduled());
+            var byId = Manager.Instance.ScheduledNotifications.ToDictionary(n => n.Id);
+            Assert.InRange((byId[2].TriggerAt - DateTime.Now).TotalMinutes, 14.9, 15);
+            Assert.Equal(PlayerInventory.SelectedAnimalInfo.StaminaCooldownFinishTime, byId[5].TriggerAt);
+            Assert.InRange((byId[6].TriggerAt - DateTime.Now).TotalMinutes, 179.9, 180);
+
+            EngineLoop.SendApplicationPause(false);
+            Assert.True(PlayerInventory.UseCoins(500, null)); // too few coins for the upgrade now
+            PlayerInventory.SelectedAnimalInfo.StaminaCooldownFinishTime = DateTime.MinValue; // woken (AnimalSleepingPopup)
+            EngineLoop.SendApplicationPause(true);
+            Assert.Equal(new[] { 2, 7 }, Scheduled());
+        }
+    }
+}

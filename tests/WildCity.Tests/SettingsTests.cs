@@ -1,0 +1,104 @@
+using System.Linq;
+using SmartLocalization;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using WildCity.Tests.Support;
+using Xunit;
+
+namespace WildCity.Tests
+{
+    public class SettingsTests : StartScenes
+    {
+        static float Mixer(string name)
+        {
+            float value;
+            Assert.True(((AudioMixer)Get(GameSettings.Instance, "_mixer")).GetFloat(name, out value));
+            return value;
+        }
+
+        static bool[] Toggles()
+        {
+            return new[] { "soundToggle", "musicToggle", "notificationsToggle", "shadowsToggle" }
+                .Select(n => GameObject.Find(n).GetComponent<Toggle>().isOn).ToArray();
+        }
+
+        [Fact]
+        public void TheSettingsPopupSwitchesSoundMusicNotificationsShadowsAndVolumeForGood()
+        {
+            StartApp();
+            MenuReady();
+            SettingsPopup().Show();
+            Assert.Equal(new[] { true, true, false, true }, Toggles());
+            Assert.Equal(0f, Mixer("VolumeSFX"));
+            Assert.Equal(0f, Mixer("VolumeMusic"));
+
+            Assert.True(EventSystem.Click("soundToggle"));
+            Assert.True(EventSystem.Click("musicToggle"));
+            Assert.True(EventSystem.Click("notificationsToggle"));
+            Assert.True(EventSystem.Click("shadowsToggle"));
+            EventSystem.Click("VolumeSlider"); // a tap in the middle of the slider (a press: no click)
+            Assert.Equal(-80f, Mixer("VolumeSFX"));
+            Assert.Equal(-80f, Mixer("VolumeMusic"));
+            Assert.True(UTNotifications.Manager.Instance.NotificationsEnabled());
+            Assert.Equal(0.5f, AudioListener.volume, 3);
+
+            StartApp();
+            Assert.Equal(-80f, Mixer("VolumeSFX"));
+            Assert.Equal(-80f, Mixer("VolumeMusic"));
+            Assert.Equal(0.5f, AudioListener.volume, 3);
+            MenuReady();
+            SettingsPopup().Show();
+            Assert.Equal(new[] { false, false, true, false }, Toggles());
+            Assert.Equal(0.5f, GameObject.Find("VolumeSlider").GetComponent<Slider>().value, 3);
+            Assert.True(EventSystem.Click("CloseButton"));
+            Assert.False(SettingsPopupscript.Instance.IsShown());
+        }
+
+        [Fact]
+        public void TheLanguageChosenInTheSettingsIsUsedFromTheNextStartOn()
+        {
+            StartApp();
+            MenuReady();
+            SettingsPopup().Show();
+            Assert.True(EventSystem.Click("LanguageButton"));
+            var choices = Object.FindObjectOfType<LanguageSelectionMenu>().GetComponentsInChildren<Toggle>()
+                .ToDictionary(t => t.GetComponentInChildren<Text>().text);
+            Assert.Equal(new[] { "Deutsch", "English" }, choices.Keys.OrderBy(k => k));
+            Assert.True(choices["English"].isOn);
+            Assert.False(choices["Deutsch"].isOn);
+
+            choices["Deutsch"].isOn = true; // the player taps it
+            Assert.Equal("Leben", LanguageManager.Instance.GetTextValue("Menu.Label.Lifes"));
+            Assert.False(GameObject.Find("LanguagePanel") != null);
+            Assert.True(SettingsPopupscript.Instance.IsShown());
+
+            StartApp();
+            Assert.Equal("de", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+        }
+
+        [Fact]
+        public void AudioManagerPlaysEachClipInItsMixerGroupAtItsVolume()
+        {
+            StartApp();
+            var jump = AudioClipSettings.Instance.Settings.Keys.Single(c => c.name == "Jump");
+            var source = AudioManager.Instance.PlayEffect(jump, 1.5f);
+            Assert.True(source.isPlaying);
+            Assert.Equal(0.5f, source.volume);
+            Assert.Equal(1.5f, source.pitch);
+            Assert.Equal("SFX", source.outputAudioMixerGroup.name);
+            var loop = AudioManager.Instance.PlayEffect(jump, loop: true);
+            Assert.Equal(1f, loop.pitch);
+            EngineLoop.RunFor(1.2f); // the clip's length and a little: the one-shot source is removed
+            Assert.True(source == null);
+            Assert.True(loop != null && loop.isPlaying);
+
+            var unlisted = AudioManager.Instance.PlayEffect(new AudioClip { name = "Unlisted" });
+            Assert.Equal(1f, unlisted.volume);
+            Assert.Null(unlisted.outputAudioMixerGroup);
+            Assert.Contains(Log, l => l.StartsWith("Playing sound that has no Mixer!"));
+            Assert.Null(AudioManager.Instance.PlayEffect(null));
+        }
+    }
+}
