@@ -415,9 +415,9 @@ public static class PlayerInventory
 
 	public static void AddAnimal(AnimalType type, int count = 1, bool doSave = true)
 	{
-		if (!_items.Animals.ContainsKey(type))
+		if (GetAnimalInfo(type).Level == 0)
 		{
-			_items.Animals.Add(type, new AnimalLevelInfo(type));
+			_items.Animals[type] = GetAnimalInfo(type);
 
 			OnNewItemAquired();
 			GameAnalyticsSDK.GameAnalytics.NewDesignEvent("inventory:itemunlocked:" + type.ToString(), 1);
@@ -449,9 +449,9 @@ public static class PlayerInventory
 
 	public static void AddPowerup(PowerupType type, int count = 1)
 	{
-		if (!_items.Powerups.ContainsKey(type))
+		if (GetPowerupInfo(type).Level == 0)
 		{
-			_items.Powerups.Add(type, new ItemLevelInfo());
+			_items.Powerups[type] = GetPowerupInfo(type);
 
 			OnNewItemAquired();
 			GameAnalyticsSDK.GameAnalytics.NewDesignEvent("inventory:itemunlocked:" + type.ToString(), 1);

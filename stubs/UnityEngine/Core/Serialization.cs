@@ -72,7 +72,7 @@ namespace UnityEngine
             if (t.IsValueType) return Activator.CreateInstance(t);
             var ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             var o = ctor != null ? ctor.Invoke(null) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
-            if (o is Object) FillNulls(o, new List<Type> { t });
+            if (o is Object || IsSerializable(t)) FillNulls(o, new List<Type> { t });
             return o;
         }
 

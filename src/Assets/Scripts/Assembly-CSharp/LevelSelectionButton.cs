@@ -250,7 +250,7 @@ public class LevelSelectionButton : MonoBehaviour
 			GSAreaBoxConfigRow row = GSAreaBoxConfig.Instance.Rows[i];
 			if (row._UnlockAfterLevel == num)
 			{
-				this._chest.GetComponentInChildren<Image>().sprite = THUtils.ScriptableSingleton<RewardBoxSettings>.Instance.GetRewardBoxSprite((GSBoxConfig.rowIds)Enum.Parse(typeof(GSBoxConfig.rowIds), row._BoxType));
+				this._chest.GetComponentInChildren<Image>(true).sprite = THUtils.ScriptableSingleton<RewardBoxSettings>.Instance.GetRewardBoxSprite((GSBoxConfig.rowIds)Enum.Parse(typeof(GSBoxConfig.rowIds), row._BoxType));
 				this._chest.SetActive(true);
 				this._chest.GetComponent<Button>().onClick.RemoveAllListeners();
 				this._chest.GetComponent<Button>().onClick.AddListener(delegate()

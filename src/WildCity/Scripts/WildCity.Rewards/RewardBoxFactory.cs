@@ -522,7 +522,7 @@ namespace _WildCity.Rewards
 
             protected bool Equals(ItemHolder other)
             {
-                return Animal == other.Animal && Powerup == other.Powerup;
+                return IsAnimal == other.IsAnimal && Animal == other.Animal && Powerup == other.Powerup;
             }
 
             private static readonly IEqualityComparer<ItemHolder> AnimalPowerupComparerInstance = new AnimalPowerupEqualityComparer();
@@ -544,7 +544,7 @@ namespace _WildCity.Rewards
                     if (ReferenceEquals(x, null)) return false;
                     if (ReferenceEquals(y, null)) return false;
                     if (x.GetType() != y.GetType()) return false;
-                    return x.Animal == y.Animal && x.Powerup == y.Powerup;
+                    return x.IsAnimal == y.IsAnimal && x.Animal == y.Animal && x.Powerup == y.Powerup;
                 }
 
                 /// <summary>
