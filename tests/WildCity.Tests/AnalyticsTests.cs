@@ -29,8 +29,9 @@ namespace WildCity.Tests
             MenuReady();
 
             Assert.Equal(CloudVariables.UniqueID, GameAnalytics.CustomId);
-            Assert.Equal(new[] { "service:playgames:connected=1", "service:success:cloud=", "qualitySettings:High=",
-                "settings:quality:High=" }, Events("design"));
+            Assert.Equal(new[] { "inventory:itemunlocked:Tiger=1", "animal:unlocked:Tiger=", // the first animal
+                "service:playgames:connected=1", "service:success:cloud=", "qualitySettings:High=", "settings:quality:High=" },
+                Events("design"));
             Assert.Equal(new[] { "svcld1", "mnrch1" }, AdjustTokens()); // signed in to the cloud, menu reached
 
             StartApp();
