@@ -551,7 +551,7 @@ namespace _WildCity
         {
             CameraController.Instance.Turn(curve);
 
-            int dir = curve.Direction == Procedual.SectionDirection.Left ? 90 : 0;
+            int dir = curve.Direction == Procedual.SectionDirection.Right ? 90 : 0;
 
             if (curve.OnBecomesActive != null)
             {

@@ -289,7 +289,7 @@ public class CoinSpawner : THUtils.Singleton<CoinSpawner>
         int loopProtection = 0;
         int lastLogicPos = int.MinValue;
 
-        while (spawnedCount < amount && loopProtection < 100)
+        while (spawnedCount < amount && loopProtection < 100 && availableSections.Count > 0)
         {
             Section section = availableSections.GetRandom();
             if (section is EndSection)

@@ -229,7 +229,7 @@ namespace _WildCity.PowerUp
 
 			if (powerup.SectionsAfterPowerup.Count == 0)
 			{
-				return;
+				placeCompatibleSectionAfter = false;
 			} 
 			
 			if (placeCompatibleSectionAfter)

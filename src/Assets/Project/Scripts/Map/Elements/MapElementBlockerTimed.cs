@@ -118,6 +118,9 @@ namespace _WildCity.Map
 
             UnityUpdateHelper.Instance.OnUpdate += Update;
             _updating = true;
+
+            // the update helper outlives the scene: a level left for another stops updating its timed blockers
+            MapManager.Instance.Destroyed += () => UnityUpdateHelper.Instance.OnUpdate -= Update;
         }
 
         void DespawnObjects()

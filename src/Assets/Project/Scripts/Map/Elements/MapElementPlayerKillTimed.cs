@@ -125,6 +125,7 @@ namespace _WildCity.Map
             _dangerousObject.SetActive(false);
             _safeObject.SetActive(true);
             UnityUpdateHelper.Instance.OnUpdate += Update;
+            MapManager.Instance.Destroyed += Deactivate;
         }
 
         void Update()
