@@ -34,13 +34,6 @@ namespace WildCity.Tests.Support
             EngineLoop.Run(3);
         }
 
-        public override void Dispose()
-        {
-            PlayerInventory.DebugStartWithoutMenu = false;
-            MapManager.StartupParameters = null;
-            base.Dispose();
-        }
-
         protected static GameScene Scene { get { return GameScene.Current; } }
 
         protected static Player Player { get { return GameScene.Current.Player; } }

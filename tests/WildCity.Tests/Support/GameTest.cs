@@ -29,7 +29,25 @@ namespace WildCity.Tests.Support
             com.adjust.sdk.Adjust.ResetForTest();
             UTNotifications.Manager.ResetForTest();
             Galbezo.HapticFeedback.HapticFeedbackPlugin.ResetForTest();
+            ForgetGameState();
+        }
+
+        // The static state a new process starts with: the engine's settings and what the game keeps in statics.
+        protected static void ForgetGameState()
+        {
+            EngineLoop.FrameTime = 1f / 30f;
             Time.timeScale = 1f;
+            QualitySettings.SetQualityLevel(QualitySettings.names.Length - 1);
+            AudioListener.volume = 1f;
+            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en");
+            PlayerInventory.DebugClearAnimals();
+            PlayerInventory.DebugClearPowerups();
+            typeof(_WildCity.Rewards.RewardBoxesInventory).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            PlayerInventory.ClearEvents();
+            PlayerInventory.DebugStartWithoutMenu = false;
+            LevelSelectionMenu.WonLastLevel = false;
+            _WildCity.Map.MapManager.StartupParameters = null;
+            _WildCity.Map.MapManager.LastPlayedLevel = -1;
         }
 
         void OnLog(string message, string stackTrace, LogType type)

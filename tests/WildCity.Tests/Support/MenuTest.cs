@@ -26,13 +26,6 @@ namespace WildCity.Tests.Support
 
         protected MenuTest()
         {
-            // static state the previous test's scenes left behind
-            PlayerInventory.ClearEvents();
-            LevelSelectionMenu.WonLastLevel = false;
-            MapManager.StartupParameters = null;
-            MapManager.LastPlayedLevel = -1;
-            typeof(RewardBoxesInventory).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-
             QualityManager.CurrentQualityLevel = QualityManager.QualityLevel.High;
             MenuScene.Register();
             EngineLoop.RegisterScene("Game", () => GameLoads.Add(MapManager.StartupParameters));

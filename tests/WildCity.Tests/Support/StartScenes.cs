@@ -16,8 +16,6 @@ namespace WildCity.Tests.Support
     // settings popup of the menu. Tests of the start derive from this class.
     public abstract class StartScenes : GameTest
     {
-        readonly float _frameTime = EngineLoop.FrameTime;
-
         // How many times the scenes were loaded (the stand-in Menu, the performance test).
         protected int MenuLoads, PerformanceTestLoads;
 
@@ -30,8 +28,7 @@ namespace WildCity.Tests.Support
 
         public override void Dispose()
         {
-            EngineLoop.FrameTime = _frameTime;
-            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en");
+            ForgetGameState();
             base.Dispose();
         }
 
@@ -48,13 +45,7 @@ namespace WildCity.Tests.Support
         protected void StartApp(Func<float> frameTime = null)
         {
             EngineLoop.Reset();
-            QualitySettings.SetQualityLevel(QualitySettings.names.Length - 1);
-            AudioListener.volume = 1f;
-            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en");
-            PlayerInventory.DebugClearAnimals();
-            PlayerInventory.DebugClearPowerups();
-            typeof(RewardBoxesInventory).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(PlayerInventory).GetField("Loaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ForgetGameState();
             int loads = MenuLoads;
             SceneManager.LoadScene("LoadingInitial");
             bool reached = EngineLoop.RunUntil(() =>
