@@ -79,6 +79,7 @@ namespace WildCity.Tests.Support
             BuildMenu();
             BuildPopups();
             BuildManagers();
+            BuildSocial();
             MainMenu = Wire(_main.AddComponent<MainMenuController>(), "_menuTabs", Tabs.ToList(), "_menuTabButton", TabButtons.ToList(),
                 "_startButton", StartButton.gameObject, "_childTransform", _nav.transform, "_tabHolder", _main.transform.GetChild(0),
                 "_normalIconColor", new Color(1f, 1f, 1f, 1f), "_activeIconColor", Color.yellow,
@@ -447,6 +448,56 @@ namespace WildCity.Tests.Support
         {
             for (int i = 0; i < pairs.Length; i += 2) Field(target, (string)pairs[i]).SetValue(target, pairs[i + 1]);
             return target;
+        }
+
+        // --- social parts: Facebook login and leaderboard, friend rewards, Google Play Games popup, achievements ---
+        public Button FacebookLoginButton, FacebookInviteButton, GooglePlayGamesButton;
+        public HighscoreFilter LeaderboardFilter;
+        public FriendRewardsAvailableDisplay FriendRewardsBadge;
+        public Toggle FacebookToggle;
+        public GooglePlayGamesFeaturesPopup GooglePlayGames;
+
+        void BuildSocial()
+        {
+            var tab = Tabs[4].transform;
+            _leaderboard.AddComponent<VerticalLayoutGroup>().spacing = 10f;
+            FacebookLoginButton = Btn(tab, "FacebookLogin", -300, 780);
+            FacebookLoginButton.onClick.AddListener(() => Facebook.Login(true));
+            FacebookInviteButton = Btn(tab, "FacebookInvite", -300, 780);
+            FacebookInviteButton.onClick.AddListener(Facebook.ShowInviteDialog);
+            FacebookInviteButton.gameObject.SetActive(false);
+            Wire(Facebook, "_facebookLoginButtons", new[] { FacebookLoginButton.gameObject }, "_facebookInviteButtons", new[] { FacebookInviteButton.gameObject });
+            var filter = Node("Filter", tab, 200, 780, 500, 150, false);
+            LeaderboardFilter = filter.AddComponent<HighscoreFilter>();
+            LeaderboardFilter.FriendFilterButton = Btn(filter.transform, "FriendsFilter", -130, 0);
+            LeaderboardFilter.FriendFilterButton.interactable = false;
+            LeaderboardFilter.FriendFilterButton.GetComponent<Image>().color = new Color(0.5f, 0.5f, 0.5f, 1f);
+            LeaderboardFilter.GlobalFilterButton = Btn(filter.transform, "GlobalFilter", 130, 0);
+            LeaderboardFilter.FriendFilterButton.onClick.AddListener(LeaderboardFilter.UserActionActivateFriendFilter);
+            LeaderboardFilter.GlobalFilterButton.onClick.AddListener(LeaderboardFilter.UserActionActivateGlobalFilter);
+            filter.SetActive(true);
+            var badge = Node("FriendRewards", TabButtons[4].transform, 70, 70, 60, 60).transform;
+            FriendRewardsBadge = Wire(Add<FriendRewardsAvailableDisplay>("FriendRewardsDisplay", TabButtons[4].transform), "_panel", badge, "_text", Label(badge, "Count"));
+
+            // the leaderboard entry's collect button calls its FBUsers (wired on the prefab)
+            var user = Resources.Load<GameObject>("Menu/FBUser");
+            var collect = user.transform.Find("Collect").GetComponent<Button>();
+            collect.onClick.RemoveListener(user.GetComponent<FBUsers>().CollectReward);
+            collect.onClick.AddListener(user.GetComponent<FBUsers>().CollectReward);
+
+            GooglePlayGames = Popups.GetComponentInChildren<GooglePlayGamesFeaturesPopup>(true);
+            GooglePlayGamesButton = Btn(tab, "GooglePlayGamesButton", 430, 600);
+            GooglePlayGamesButton.onClick.AddListener(GooglePlayGames.Show);
+            Btn(GooglePlayGames.Panel, "Achievements", 0, 200).onClick.AddListener(GooglePlayGames.OpenAchievementsUI);
+            Btn(GooglePlayGames.Panel, "Leaderboards", 0, 0).onClick.AddListener(GooglePlayGames.OpenLeaderboardsUI);
+            Btn(GooglePlayGames.Panel, "SignOut", 0, -200).onClick.AddListener(GooglePlayGames.SignOutAndClose);
+
+            FacebookToggle = Btn<Toggle>(((GameObject)Get(Settings, "_panel")).transform, "FacebookToggle", 300, -300);
+            Label(FacebookToggle.transform, "Label");
+            FacebookToggle.gameObject.AddComponent<FacebookSettingsToggle>();
+
+            Add<_WildCity.PowerUp.AchievementsManager>("AchievementsManager", Managers.transform);
+            Wire(Tutorial, "_showBenefitsAfterLevel", 5);
         }
     }
 }

@@ -1,0 +1,258 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using Amazon.DynamoDBv2.DataModel;
+using CloudOnce;
+using CloudOnce.Internal.Utils;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+using WildCity.Tests.Support;
+using Xunit;
+using Achievement = CloudOnce.Achievements;
+
+namespace WildCity.Tests
+{
+    // The leaderboard tab: Facebook login, the leaderboard of friends, NPCs and the global board, friend rewards,
+    // the Google Play Games popup, and the achievements.
+    public class SocialTests : MenuTest
+    {
+        const string Board = "Highscore_International";
+
+        public SocialTests()
+        {
+            // the achievements' queue is static: a new process starts with it empty
+            ((IList)typeof(_WildCity.PowerUp.AchievementsManager).GetField("UpdateQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        }
+
+        // A player of level 3 with 100 coins and a highscore of 2000, whose Facebook friends Fred and Gina play too
+        // (their devices saved their highscores, 3500 and 1000, in the highscore table).
+        static void SavePlayer()
+        {
+            SaveProgress(3, 100);
+            CloudVariables.Highscore = 2000;
+            FB.SignInForTest("me1", "Me Player", ("f1", "Fred"), ("f2", "Gina"));
+            var table = new DynamoDBContext(null);
+            table.SaveAsync(new FacebookHandler.ScoreEntry("f1", 3500));
+            table.SaveAsync(new FacebookHandler.ScoreEntry("f2", 1000));
+        }
+
+        void OpenLeaderboard()
+        {
+            OpenMenu();
+            Assert.True(Tap("NavLeaderboard"));
+            EngineLoop.RunFor(1f);
+        }
+
+        // The Facebook button of the leaderboard, the benefits panel, its login button.
+        void LogIn()
+        {
+            Assert.True(Tap(Scene.FacebookLoginButton));
+            Assert.True(Get<GameObject>(Scene.Facebook, "_facebookBenefitsPanel").activeSelf);
+            Assert.True(Tap("Login"));
+            EngineLoop.RunFor(2f);
+        }
+
+        FBUsers[] Entries { get { return Get<GameObject>(Scene.Facebook, "_leaderboardPanel").GetComponentsInChildren<FBUsers>(); } }
+
+        string[] Rows { get { return Entries.Select(u => Get<Text>(u, "_placement").text + " " + Get<Text>(u, "_name").text + " " + Get<Text>(u, "_score").text).ToArray(); } }
+
+        FBUsers Row(string name) { return Entries.Single(u => Get<Text>(u, "_name").text == name); }
+
+        static bool Shown(object target, string field) { return Get<Component>(target, field).gameObject.activeSelf; }
+
+        static int TableScore(string playerId)
+        {
+            var get = new DynamoDBContext(null).CreateBatchGet<FacebookHandler.ScoreEntry>();
+            get.AddKey(playerId);
+            get.ExecuteAsync();
+            EngineLoop.Step();
+            return get.Results.Select(e => e.Score).DefaultIfEmpty(-1).Single();
+        }
+
+        [Fact]
+        public void FacebookLoginFillsTheLeaderboardWithFriendsNpcsAndGlobalRanks()
+        {
+            Social.SignInForTest("g1", "Me Google");
+            Social.AddPlayerForTest("g2", "Gus", false);
+            Social.ReportScoreForTest("g2", 5000, Board);
+            Social.ReportScoreForTest("g1", 2000, Board);
+            SavePlayer();
+            OpenLeaderboard();
+            LogIn();
+
+            Assert.True(FB.IsLoggedIn);
+            Assert.Equal(1100, PlayerInventory.Coins);
+            Assert.True(CloudVariables.FacebookConnectDone);
+            Assert.False(Scene.FacebookLoginButton.gameObject.activeSelf);
+            Assert.True(Scene.FacebookInviteButton.gameObject.activeSelf);
+            // the NPCs rank among the friends
+            Assert.Equal(new[] { "1. Fred 3,500", "2. Paul 3,000", "3. Me Player 2,000", "4. Lisa 1,500", "5. Gina 1,000", "6. Max 700", "7. Anna 300", "8. Tom 100" }, Rows);
+            Assert.Equal(2000, TableScore("me1"));
+
+            Assert.True(Tap(Scene.LeaderboardFilter.GlobalFilterButton));
+            EngineLoop.Step();
+            Assert.Equal(new[] { "1. Gus 5,000", "2. Me Player 2,000" }, Rows);
+            Assert.True(Tap(Scene.LeaderboardFilter.FriendFilterButton));
+            EngineLoop.Step();
+            Assert.Equal(8, Rows.Length);
+        }
+
+        [Fact]
+        public void WithoutAnAccountLoginIsCancelledAndTheBonusIsPaidOnce()
+        {
+            SaveProgress(3, 100);
+            CloudVariables.Highscore = 2000;
+            OpenLeaderboard();
+            LogIn();
+            Assert.False(FB.IsLoggedIn);
+            Assert.Equal(100, PlayerInventory.Coins);
+            Assert.False(CloudVariables.FacebookConnectDone);
+            Assert.True(Scene.FacebookLoginButton.gameObject.activeSelf);
+            Assert.Equal(new[] { "1. Paul 3,000", "2. Your score 2,000", "3. Lisa 1,500", "4. Max 700", "5. Anna 300", "6. Tom 100" }, Rows);
+
+            // the settings' Facebook toggle: in without the benefits panel, out, in again without a second bonus
+            FB.SignInForTest("me1", "Me Player");
+            Assert.True(Tap("NavRun"));
+            EngineLoop.RunFor(1f);
+            Assert.True(Tap(Scene.SettingsButton));
+            var label = Scene.FacebookToggle.GetComponentInChildren<Text>();
+            Assert.Equal("Sign in", label.text);
+            Assert.True(Tap(Scene.FacebookToggle));
+            EngineLoop.RunFor(2f);
+            Assert.True(FB.IsLoggedIn);
+            Assert.False(Get<GameObject>(Scene.Facebook, "_facebookBenefitsPanel").activeSelf);
+            Assert.Equal(1100, PlayerInventory.Coins);
+            Assert.Contains("2. Me Player 2,000", Rows);
+            Assert.True(Tap(Scene.FacebookToggle));
+            EngineLoop.RunFor(2f);
+            Assert.False(FB.IsLoggedIn);
+            Assert.Equal("Sign in", label.text);
+            Assert.True(Scene.FacebookLoginButton.gameObject.activeSelf);
+            Assert.False(Scene.FacebookInviteButton.gameObject.activeSelf);
+            Assert.Contains("2. Your score 2,000", Rows);
+            Assert.True(Tap(Scene.FacebookToggle));
+            EngineLoop.RunFor(2f);
+            Assert.True(FB.IsLoggedIn);
+            Assert.Equal(1100, PlayerInventory.Coins);
+        }
+
+        [Fact]
+        public void FriendRewardIsCollectedFromTheFriendsEntry()
+        {
+            SavePlayer();
+            OpenLeaderboard();
+            LogIn();
+            var badge = Get<Component>(Scene.FriendRewardsBadge, "_panel").gameObject;
+            Assert.True(badge.activeSelf);
+            Assert.Equal("1", Get<Text>(Scene.FriendRewardsBadge, "_text").text);
+            Assert.False(Shown(Row("Gina"), "_collectFriendRewardButton"));
+            Assert.Equal("2,500", Get<Text>(Row("Gina"), "_nextFriendRewardScoreText").text);
+
+            Assert.True(Tap(Get<Component>(Row("Fred"), "_collectFriendRewardButton")));
+            EngineLoop.RunFor(1f);
+            OpenAllItems();
+            Assert.InRange(PlayerInventory.Coins, 1100 + 50, 1100 + 600);
+            Assert.Equal("{\"keys\":[\"f1\"],\"values\":[3500]}", CloudOnceUtils.FromBase64StringToString(CloudVariables.FriendRewardScores));
+            EngineLoop.RunFor(1f);
+            Assert.False(badge.activeSelf);
+        }
+
+        [Fact]
+        public void FriendRewardNeedsAFriendWith2500MorePointsAndComesOnce()
+        {
+            SavePlayer();
+            OpenLeaderboard();
+            LogIn();
+            Friend Friend(string name) { return Scene.Facebook.FriendList.Single(f => f.Name == name); }
+            bool Collect(string name)
+            {
+                Scene.Facebook.CollectFriendReward(Friend(name));
+                EngineLoop.RunFor(1f);
+                bool opened = Scene.BoxOpenDisplay.gameObject.activeSelf;
+                if (opened) OpenAllItems();
+                return opened;
+            }
+            Assert.False(Collect("Paul")); // an NPC with 3000
+            Assert.False(Collect("Gina")); // 1000 of 2500
+            Assert.True(Collect("Fred"));
+            Assert.False(Collect("Fred"));
+
+            // the leaderboard built again: no collect button for Fred until he has 5000
+            Assert.True(Tap(Scene.LeaderboardFilter.GlobalFilterButton));
+            Assert.True(Tap(Scene.LeaderboardFilter.FriendFilterButton));
+            EngineLoop.Step();
+            Assert.False(Shown(Row("Fred"), "_collectFriendRewardButton"));
+            Assert.True(Shown(Row("Fred"), "_nextFriendRewardPanel"));
+            Assert.Equal("5,000", Get<Text>(Row("Fred"), "_nextFriendRewardScoreText").text);
+            Assert.Equal(0, Scene.Facebook.FriendRewardsAvailable);
+        }
+
+        [Fact]
+        public void GooglePlayGamesPopupOpensTheOverlaysAndSignsOut()
+        {
+            Social.SignInForTest("g1", "Me Google");
+            Social.ReportScoreForTest("g1", 2000, Board);
+            SaveProgress(3);
+            CloudVariables.Highscore = 2000;
+            OpenLeaderboard();
+            Assert.Contains("2. Me Google 2,000", Rows);
+            Assert.True(Tap(Scene.GooglePlayGamesButton));
+            Assert.True(Scene.GooglePlayGames.IsShown());
+            Assert.True(Tap("Achievements"));
+            Assert.Contains("CloudOnce: achievements overlay asked for (no UI here)", Log);
+            Assert.True(Tap("Leaderboards"));
+            Assert.Contains("CloudOnce: leaderboard overlay '' asked for (no UI here)", Log);
+            Input.PressKey(KeyCode.Escape);
+            EngineLoop.Step();
+            Assert.False(Scene.GooglePlayGames.IsShown());
+
+            Assert.True(Tap(Scene.GooglePlayGamesButton));
+            Assert.True(Tap("SignOut"));
+            Assert.False(Scene.GooglePlayGames.IsShown());
+            Assert.False(Cloud.IsSignedIn);
+            EngineLoop.RunFor(2f);
+            Assert.Contains("2. Your score 2,000", Rows);
+        }
+
+        static UnifiedAchievement A(string id) { return (UnifiedAchievement)typeof(Achievement).GetField(id).GetValue(null); }
+
+        [Fact]
+        public void AchievementsUnlockTierByTierWhenSignedIn()
+        {
+            Social.SignInForTest("g1", "Me Google");
+            SaveProgress(3);
+            CloudVariables.Highscore = 2000;
+            OpenMenu();
+            EngineLoop.RunFor(4f);
+            // the leaderboard: four NPCs below the player (tiers at 1, 3, 9)
+            Assert.True(A("FriendsBeatenT1").IsUnlocked && A("FriendsBeatenT2").IsUnlocked);
+            Assert.False(A("FriendsBeatenT3").IsUnlocked);
+            Assert.True(A("FriendsBeatenT3").IsRevealed);
+            Assert.InRange(A("FriendsBeatenT3").Progress, 44, 45);
+            Assert.False(A("FriendsBeatenT4").IsRevealed);
+        }
+
+        [Fact]
+        public void DaysPlayedCountOncePerDay()
+        {
+            Social.SignInForTest("g1", "Me Google");
+            SaveProgress(3);
+            OpenMenu();
+            EngineLoop.RunFor(3f);
+            Assert.Equal(1, CloudVariables.DaysPlayed);
+            BackFromRun();
+            EngineLoop.RunFor(3f);
+            Assert.Equal(1, CloudVariables.DaysPlayed);
+            Assert.Equal(50, A("DaysPlayedT2").Progress);
+
+            CloudVariables.LastPlayDay = DateTime.Now.AddDays(-1).DayOfYear;
+            BackFromRun();
+            EngineLoop.RunFor(3f);
+            Assert.Equal(2, CloudVariables.DaysPlayed);
+            Assert.True(A("DaysPlayedT2").IsUnlocked);
+            Assert.Equal(40, A("DaysPlayedT3").Progress);
+        }
+    }
+}
