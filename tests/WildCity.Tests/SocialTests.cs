@@ -20,12 +20,6 @@ namespace WildCity.Tests
     {
         const string Board = "Highscore_International";
 
-        public SocialTests()
-        {
-            // the achievements' queue is static: a new process starts with it empty
-            ((IList)typeof(_WildCity.PowerUp.AchievementsManager).GetField("UpdateQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-        }
-
         // A player of level 3 with 100 coins and a highscore of 2000, whose Facebook friends Fred and Gina play too
         // (their devices saved their highscores, 3500 and 1000, in the highscore table).
         static void SavePlayer()

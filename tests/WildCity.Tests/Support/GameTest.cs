@@ -45,6 +45,7 @@ namespace WildCity.Tests.Support
             typeof(_WildCity.Rewards.RewardBoxesInventory).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             PlayerInventory.ClearEvents();
             PlayerInventory.DebugStartWithoutMenu = false;
+            ((System.Collections.IList)typeof(_WildCity.PowerUp.AchievementsManager).GetField("UpdateQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             LevelSelectionMenu.WonLastLevel = false;
             _WildCity.Map.MapManager.StartupParameters = null;
             _WildCity.Map.MapManager.LastPlayedLevel = -1;
