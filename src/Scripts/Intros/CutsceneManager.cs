@@ -63,7 +63,7 @@ namespace _WildCity.Map
             {
                 AudioListener.volume = 0;
                 _cutscene.Skip();
-                _cutscene.DelayExec(0, () => AudioListener.volume = 1);
+                Singleton<CameraController>.Instance.DelayExec(0, () => AudioListener.volume = 1);
             }
         }
     }

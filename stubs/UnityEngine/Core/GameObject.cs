@@ -205,7 +205,8 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
-            var objects = includeInactive ? Subtree() : ActiveSubtree();
+            // as Unity: the GameObject it is called on is always searched, its children only when active (or asked for)
+            var objects = includeInactive ? Subtree() : activeInHierarchy ? ActiveSubtree() : new List<GameObject> { this };
             return objects.SelectMany(go => go.GetComponents<T>()).ToArray();
         }
 

@@ -43,6 +43,8 @@ namespace WildCity.Tests.Support
         public EndgameMenu EndgameMenu;
         public AdManager AdManager;
         public PopupManager PopupManager;
+        public _WildCity.Menu.PauseMenu PauseMenu;
+        public SkipCutcenePanel SkipCutcenePanel;
 
         public static void Register()
         {
@@ -124,6 +126,7 @@ namespace WildCity.Tests.Support
             s.EventSystem.gameObject.AddComponent<StandaloneInputModule>();
 
             BuildUi(s);
+            BuildRunEnd(s);
 
             Activate(s.MapManager, s.ScoreManager, s.AudioManager, s.CoinSpawner, s.PowerupManager, s.GraphicsManager,
                 s.ParticleManager, s.FriendScoreSpawner, s.TutorialManager, s.Camera, notifier, s.Player,
@@ -152,7 +155,7 @@ namespace WildCity.Tests.Support
 
             var c = s.ContinueMenu = Ui<ContinueMenu>("ContinueMenu", root);
             c.gameObject.AddComponent<CanvasGroup>();
-            Ui<Animator>("ContinueAnimator", c.transform);
+            c.gameObject.AddComponent<Animator>(); // on the menu itself: its Awake looks for it after switching the menu off
             Set(c, "_continueTime", 5f);
             Set(c, "_clockImage", Ui<Image>("Clock", c.transform));
             Set(c, "_distanceBar", Ui<Image>("DistanceBar", c.transform));
@@ -228,6 +231,44 @@ namespace WildCity.Tests.Support
             Set(s.PopupManager, "_passiveWindowText", Ui<Text>("PassiveText", passive.transform));
             popup.gameObject.SetActive(false);
             passive.gameObject.SetActive(false);
+        }
+
+        // --- the end of a run and the level's frame: pause, the back button, the intro's skip panel ---
+        // The pause button opens the pause menu (its menu button goes back to the menu, as the back key does when
+        // paused); the skip panel is up while level 0 plays its intro (CutsceneManager hides it). Level 0 hides the
+        // coin and life counters (TutorialManager). The continue screen's distance bar gets its width. Popups stay on top;
+        // the pause and skip buttons sit in the top corners, the menus' buttons side by side, so that each can be pressed.
+        static void BuildRunEnd(GameScene s)
+        {
+            var root = s.Canvas.transform;
+            var p = s.PauseMenu = Ui<_WildCity.Menu.PauseMenu>("PauseMenu", root);
+            p.gameObject.AddComponent<CanvasGroup>();
+            var menuButton = Button("MenuButton", p.transform);
+            var loader = menuButton.gameObject.AddComponent<MenuLoadScene>();
+            menuButton.onClick.AddListener(() => loader.LoadScene(MapManager.MenuSceneName));
+            Set(p, "_menuButton", menuButton.gameObject);
+            Button("ResumeButton", p.transform).onClick.AddListener(p.Hide);
+            var pauseButton = Get<GameObject>(s.ResultsMenu, "_pauseButton");
+            pauseButton.AddComponent<PauseButtonMarker>();
+            pauseButton.GetComponent<Button>().onClick.AddListener(p.Show);
+            ((RectTransform)pauseButton.transform).anchoredPosition = new Vector2(440f, 860f);
+            Make<AndroidBackButtonHandler>("BackButtonHandler").gameObject.SetActive(true);
+
+            s.SkipCutcenePanel = Ui<SkipCutcenePanel>("SkipCutscenePanel", root);
+            var skip = Button("SkipCutsceneButton", s.SkipCutcenePanel.transform);
+            ((RectTransform)skip.transform).anchoredPosition = new Vector2(-440f, 860f);
+            Set(s.SkipCutcenePanel, "_skipButton", skip);
+
+            Set(s.TutorialManager, "_coinsParent", s.CoinCounter.gameObject);
+            Set(s.TutorialManager, "_lifesParent", Ui<RectTransform>("LifesParent", root).gameObject);
+            Get<LayoutElement>(s.ContinueMenu, "_distanceBarParent").preferredWidth = 500f;
+            s.PopupManager.transform.SetAsLastSibling();
+            foreach (var menu in new Component[] { s.ContinueMenu, s.ResultsMenu, p })
+            {
+                var buttons = menu.GetComponentsInChildren<Button>(true);
+                for (int i = 0; i < buttons.Length; i++)
+                    ((RectTransform)buttons[i].transform).anchoredPosition = new Vector2(-450f + 130f * i, -350f);
+            }
         }
 
         static void CameraSettings(object settings)

@@ -1293,8 +1293,8 @@ public class TutorialManager : Singleton<TutorialManager>
 
         Player.Instance.IsDead = true;
         ZooGateMesh.Instance.CloseGate();
-        PowerupManager.Instance.SpawnPowerup(new Point(MapManager.Instance.LevelLength - 3,
-                Mathf.RoundToInt(Player.Instance.transform.position.z)), PowerupType.Dash);
+        PowerupManager.Instance.SpawnPowerup(new Point(Mathf.RoundToInt(Player.Instance.transform.position.x),
+                MapManager.Instance.LevelLength - 3), PowerupType.Dash);
         yield return new WaitForSeconds(0.5f);
         PopupManager.Instance.DoPopupWindow(LanguageManager.Instance.GetTextValue("Tutorial.ZooEscapePopup"), null,
             () =>

@@ -1,0 +1,130 @@
+using System.Linq;
+using CloudOnce;
+using SIS;
+using UnityEngine;
+using WildCity.Tests.Support;
+using Xunit;
+
+namespace WildCity.Tests
+{
+    // Continue: an animal caught from row 10 on may be revived for lives on the continue screen, before its countdown
+    // runs out; otherwise the results come.
+    public class ContinueTests : RunEndTest
+    {
+        public ContinueTests()
+        {
+            CloudVariables.LevelReached = 4;
+        }
+
+        [Fact]
+        public void DyingFarIntoALevelOffersAContinueThatSpendsALifeToReviveAndGoOn()
+        {
+            PlayerInventory.AddLifes(3, "test");
+            StartLevel(5, 1, empty: true);
+            DieAtRow(12);
+
+            Assert.True(Scene.ContinueMenu.gameObject.activeSelf);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal("1x", Text("LifeCost"));
+            Assert.True(Click("ContinueButton"));
+            EngineLoop.Run(3);
+
+            Assert.Equal(2, PlayerInventory.Lifes);
+            Assert.False(Player.IsDead);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
+            Assert.False(Scene.ResultsMenu.gameObject.activeSelf);
+            Assert.True(Player.LogicalPosition > 12);
+            int score = Scene.ScoreManager.ScoreLevel;
+            EngineLoop.RunFor(0.5f);
+            Tap();
+            EngineLoop.Run(10);
+            Assert.Equal(score + 1, Scene.ScoreManager.ScoreLevel);
+        }
+
+        // Without lives the continue button offers the smallest life pack for coins, and without coins the coin pack
+        // that pays for it (real money, unpaid until the store completes it); once bought, the animal is revived.
+        [Fact]
+        public void ContinuingWithoutLivesOffersAPackInsteadAndRevivesOnlyOnceItIsBought()
+        {
+            StartLevel(5, 1, empty: true);
+            DieAtRow(12);
+
+            Assert.True(Click("ContinueButton"));
+            EngineLoop.Run(3);
+            Assert.True(Player.IsDead);
+            Assert.True(Shown("UseCoinsPanel"));
+            Assert.False(Shown("ContinuePanel"));
+            Assert.Equal("+5", Text("PlusLifes"));
+            Assert.Equal("4,500", Text("CoinsCost"));
+
+            Assert.True(Click("BuyLifesCoinsButton"));
+            EngineLoop.Run(3);
+            Assert.True(Shown("UseMoneyPanel"));
+            Assert.Equal("0.99 €", Text("MoneyCost"));
+            Assert.True(Click("BuyLifesMoneyButton"));
+            EngineLoop.RunFor(1f);
+            Assert.True(Player.IsDead);
+            Assert.Equal(0, PlayerInventory.Coins);
+
+            Assert.True(IAPManager.CompletePurchaseForTest("coinpack_small"));
+            EngineLoop.Run(5);
+            Assert.False(Player.IsDead);
+            Assert.Equal(8000 - 4500, PlayerInventory.Coins);
+            Assert.Equal(5 - 1, PlayerInventory.Lifes);
+            Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        // The results come without a continue screen before row 10; after it when its countdown runs out or it is
+        // skipped. Either way they come once and add the run's coins to the funds once.
+        [Fact]
+        public void WithoutAContinueTheResultsComeOnceAndAddTheCoinsOnce()
+        {
+            StartLevel(5, 1, empty: true);
+            DieAtRow(5);
+            Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
+            EngineLoop.RunFor(1f);
+            Assert.True(Scene.ResultsMenu.gameObject.activeSelf);
+            int funds = Scene.ScoreManager.CoinCount;
+            Assert.Equal(funds, PlayerInventory.Coins);
+
+            StartLevel(5, 1, empty: true);
+            DieAtRow(12);
+            EngineLoop.RunFor(6f);
+            Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
+            Assert.True(Scene.ResultsMenu.gameObject.activeSelf);
+            Assert.True(Scene.DeathMenu.gameObject.activeSelf);
+            funds += Scene.ScoreManager.CoinCount;
+            Assert.Equal(funds, PlayerInventory.Coins);
+
+            StartLevel(5, 1, empty: true);
+            DieAtRow(12);
+            int shown = Log.Count(l => l == "ResultsMenu Shown");
+            Assert.True(Click("SkipButton"));
+            EngineLoop.RunFor(6f);
+            Assert.True(Scene.ResultsMenu.gameObject.activeSelf);
+            Assert.Equal(shown + 1, Log.Count(l => l == "ResultsMenu Shown"));
+            Assert.Equal(funds + Scene.ScoreManager.CoinCount, PlayerInventory.Coins);
+        }
+
+        // The chest on the distance bar marks where the next distance box would be reached; while the tutorial's boxes
+        // come first there is no next distance box, and no chest.
+        [Fact]
+        public void TheContinueScreenMarksTheNextDistanceBoxOnlyWhenOneIsDue()
+        {
+            CloudVariables.TutorialBoxIndex = 4;
+            CloudVariables.DistanceSinceLastRewardBox = 40;
+            StartLevel(5, 1, empty: true);
+            DieAtRow(12);
+            var chest = (RectTransform)GameObject.Find("DistanceBarChest").transform;
+            Assert.Equal(500f * (12 + 60 - 40) / Map.LevelLength, chest.anchoredPosition.x, 3);
+
+            CloudVariables.TutorialBoxIndex = 3;
+            StartLevel(5, 1, empty: true);
+            DieAtRow(12);
+            Assert.True(Scene.ContinueMenu.gameObject.activeSelf);
+            Assert.False(Shown("DistanceBarChest"));
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System.Linq;
+using _WildCity.Map;
+using UnityEngine;
+using WildCity.Tests.Support;
+using Xunit;
+
+namespace WildCity.Tests
+{
+    // The first level (level 0, the zoo): the intro cutscene plays before the animal can move and can be skipped; the
+    // level ends at the zoo gate.
+    public class IntroTests : RunEndTest
+    {
+        [Fact]
+        public void TheFirstLevelPlaysTheIntroAndSkippingItHandsTheAnimalToThePlayer()
+        {
+            StartLevel(0, 1);
+            var start = PlayerTile;
+
+            Assert.True(Shown("IntroScene(Clone)"));
+            Assert.True(Shown("SkipCutscenePanel"));
+            Assert.False(Scene.Camera.enabled);
+            Tap();
+            EngineLoop.Run(10);
+            Assert.Equal(start, PlayerTile);
+
+            Assert.True(Click("SkipCutsceneButton"));
+            EngineLoop.RunFor(2f);
+
+            Assert.False(Shown("IntroScene(Clone)"));
+            Assert.False(Shown("SkipCutscenePanel"));
+            Assert.True(Scene.Camera.enabled);
+            Assert.Equal(1f, AudioListener.volume);
+            Assert.True(Click("PopupOkButton"));
+            EngineLoop.Run(10);
+            Assert.Equal(start + new Point(0, 1), PlayerTile);
+            Assert.True(WalkTo(FreePath().First(t => Map.CurveMap.GetLogicalPositionForStreetWorlPos(t) == 3)));
+            Assert.Equal(4, Scene.ScoreManager.ScoreLevel);
+        }
+
+        // Dying in the first level before it was ever won starts it again at once, and the intro is not played again.
+        [Fact]
+        public void RetryingTheFirstLevelAfterDyingSkipsTheResultsAndTheIntro()
+        {
+            StartLevel(0, 1, empty: true);
+            Click("SkipCutsceneButton");
+            EngineLoop.RunFor(2f);
+            Click("PopupOkButton");
+            var firstScene = Scene;
+
+            DieAtRow(2);
+            Assert.True(EngineLoop.RunUntil(() => Scene != firstScene && Map.LevelGenerationDone && Player.enabled, 600));
+            EngineLoop.Run(5);
+
+            Assert.False(Scene.ResultsMenu.gameObject.activeSelf);
+            Assert.False(Shown("IntroScene(Clone)"));
+            Assert.False(Shown("SkipCutscenePanel"));
+            Assert.False(Player.IsDead);
+            Assert.True(Scene.Camera.enabled);
+            Assert.Equal(0, MenuLoads);
+        }
+
+        // Near the end the tutorial stops the animal, closes the gate in front of it and puts a dash where its next hop
+        // lands, to break through.
+        [Fact]
+        public void AtTheEndOfTheFirstLevelTheZooGateClosesAndADashIsPlacedOnTheNextRow()
+        {
+            StartLevel(0, 1, empty: true);
+            Click("SkipCutsceneButton");
+            EngineLoop.RunFor(2f);
+            Click("PopupOkButton");
+            int length = Map.LevelLength;
+            Assert.True(WalkTo(FreePath().Last(t => Map.CurveMap.GetLogicalPositionForStreetWorlPos(t) == length - 5)));
+            Assert.True(ZooGateMesh.Instance.IsOpen);
+
+            Tap();
+            EngineLoop.RunFor(1f);
+
+            Assert.True(Player.IsDead);
+            Assert.False(ZooGateMesh.Instance.IsOpen);
+            Assert.True(Scene.PopupManager.IsShown());
+            Assert.IsType<MapElementPowerup>(Map.GetMapElementAt(PlayerTile + new Point(0, 1)).TopMost);
+        }
+    }
+}

@@ -1,0 +1,115 @@
+using System.Linq;
+using _WildCity.Rewards;
+using CloudOnce;
+using GameAnalyticsSDK;
+using Google2u;
+using UnityEngine;
+using WildCity.Tests.Support;
+using Xunit;
+
+namespace WildCity.Tests
+{
+    // The results after a run: score, the coins added to the funds, a reward box for the distance walked, the level
+    // progress and the highscore; a touch leaves them for the menu.
+    public class ResultsTests : RunEndTest
+    {
+        public ResultsTests()
+        {
+            CloudVariables.LevelReached = 4;
+            CloudVariables.TutorialBoxIndex = 4;
+        }
+
+        static string ContinueText { get { return ((UnityEngine.UI.Text)Get(Scene.ResultsMenu, "_continueButtonText")).text; } }
+
+        [Fact]
+        public void WinningShowsScoreCoinsAndTheDistanceBoxAndSavesProgressAndHighscore()
+        {
+            CloudVariables.DistanceSinceLastRewardBox = 30;
+            StartLevel(5, 1, empty: true);
+            Win();
+
+            var score = Scene.ScoreManager;
+            Assert.True(Scene.ResultsMenu.gameObject.activeSelf);
+            Assert.True(Shown("WonTextHolder"));
+            Assert.True(Shown("NewHighscore"));
+            Assert.Equal(score.ScoreTotal.ToString("#,0", System.Globalization.CultureInfo.InvariantCulture), Text("Score"));
+            Assert.True(score.CoinCount > 0);
+            Assert.Equal(score.CoinCount.ToString(), Text("Coins"));
+            Assert.Equal(score.CoinCount, PlayerInventory.Coins);
+            Assert.True(Shown("RewardBoxParent"));
+            Assert.Equal("Small chest", Text("RewardBoxName"));
+            Assert.Contains(RewardBoxesInventory.Instance.RewardBoxes, b => b.BoxType == GSBoxConfig.rowIds.Small);
+            Assert.Equal(0, CloudVariables.DistanceSinceLastRewardBox);
+            Assert.Equal(5, CloudVariables.LevelReached);
+            Assert.True(LevelSelectionMenu.WonLastLevel);
+            Assert.True(Shown("NewLevelUnlocked"));
+            Assert.True(CloudVariables.Highscore >= score.ScoreTotal);
+            Assert.Equal(CloudVariables.Highscore.ToString(), PlayerPrefs.GetString("CloudOnce:Leaderboard.Highscore_International"));
+
+            EngineLoop.RunFor(1f);
+            Tap();
+            EngineLoop.RunFor(0.5f);
+            Assert.Equal(1, MenuLoads);
+            var progression = GameAnalytics.RecordedEvents.Where(e => e.Category == "progression").Select(e => e.EventId).ToList();
+            Assert.Contains(progression, id => id.StartsWith("Complete:Level.5:"));
+            Assert.DoesNotContain(progression, id => id.StartsWith("Fail:"));
+        }
+
+        // The distance walked adds up from run to run; a box comes when it passes the next box's distance, and not
+        // while the tutorial's boxes (given for won levels) come first. Leaving lost results reports the level failed.
+        [Fact]
+        public void ADistanceBoxComesOnlyOnceTheDistanceIsReached()
+        {
+            CloudVariables.DistanceSinceLastRewardBox = 50;
+            StartLevel(5, 1, empty: true);
+            DieAtRow(5);
+            EngineLoop.RunFor(3f);
+            Assert.True(Shown("LostTextHolder"));
+            Assert.False(Shown("RewardBoxParent"));
+            Assert.Equal("Continue", ContinueText);
+            Assert.Equal(56, CloudVariables.DistanceSinceLastRewardBox);
+
+            StartLevel(5, 1, empty: true);
+            DieAtRow(5);
+            EngineLoop.RunFor(3f);
+            Assert.True(Shown("RewardBoxParent"));
+            Assert.Equal("Get reward", ContinueText);
+            Assert.Equal(0, CloudVariables.DistanceSinceLastRewardBox);
+            Assert.Equal(1, CloudVariables.RewardBoxIndex);
+
+            CloudVariables.TutorialBoxIndex = 3;
+            CloudVariables.DistanceSinceLastRewardBox = 100;
+            StartLevel(5, 1, empty: true);
+            DieAtRow(5);
+            EngineLoop.RunFor(3f);
+            Assert.False(Shown("RewardBoxParent"));
+            Assert.Equal(106, CloudVariables.DistanceSinceLastRewardBox);
+            Assert.Single(RewardBoxesInventory.Instance.RewardBoxes, b => !b.IsEmptyBox);
+
+            EngineLoop.RunFor(1f);
+            Tap();
+            EngineLoop.RunFor(0.5f);
+            Assert.Equal(1, MenuLoads);
+            Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Fail:Level.5:Distance.6"));
+        }
+
+        // Winning a level below the one reached opens no new level, and a score below the highscore keeps it.
+        [Fact]
+        public void ProgressAndHighscoreChangeOnlyWhenBeaten()
+        {
+            CloudVariables.LevelReached = 9;
+            CloudVariables.Highscore = 100000;
+            StartLevel(5, 1, empty: true);
+            Win();
+
+            Assert.True(Shown("WonTextHolder"));
+            Assert.Equal(9, CloudVariables.LevelReached);
+            Assert.False(LevelSelectionMenu.WonLastLevel);
+            Assert.False(Shown("NewLevelUnlocked"));
+            Assert.Equal(100000u, CloudVariables.Highscore);
+            Assert.False(Shown("NewHighscore"));
+            Assert.True(Shown("StepsText"));
+            Assert.Equal(DifficultyManager.LevelLength + "/" + DifficultyManager.LevelLength, Text("Score"));
+        }
+    }
+}
