@@ -46,6 +46,8 @@ namespace WildCity.Tests.Support
             PlayerInventory.ClearEvents();
             PlayerInventory.DebugStartWithoutMenu = false;
             ((System.Collections.IList)typeof(_WildCity.PowerUp.AchievementsManager).GetField("UpdateQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            typeof(_WildCity.Map.SkipCutcenePanel).Assembly.GetType("_WildCity.Map.CutsceneManager")
+                .GetField("_hasPlayedScene", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             LevelSelectionMenu.WonLastLevel = false;
             _WildCity.Map.MapManager.StartupParameters = null;
             _WildCity.Map.MapManager.LastPlayedLevel = -1;

@@ -17,8 +17,6 @@ namespace WildCity.Tests.Support
         protected RunEndTest()
         {
             EngineLoop.RegisterScene(MapManager.MenuSceneName, () => MenuLoads++);
-            typeof(SkipCutcenePanel).Assembly.GetType("_WildCity.Map.CutsceneManager")
-                .GetField("_hasPlayedScene", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         }
 
         // Walks to the free path's tile on that row and stands there until the camera has left the animal behind; the
