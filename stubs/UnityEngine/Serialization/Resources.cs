@@ -31,6 +31,9 @@
 //   Where no file is at the path and the field's type is an art type (not GameObject, Component or ScriptableObject:
 //   Mesh, Material, Sprite, AudioClip, ...), a blank one named after the path's last part stands in (one per path
 //   and type). null or "" is no reference.
+// A UnityEvent's persistent calls (as wired in Unity's inspector) are its "m_Calls": a target and a parameterless
+// public method, the target a GameObject reference whose component has that method, e.g. a Button's
+//   "m_OnClick": { "m_Calls": [ { "m_Target": "#", "m_MethodName": "Purchase" } ] }
 using System;
 using System.Collections.Generic;
 using System.IO;

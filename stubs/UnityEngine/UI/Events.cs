@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Events (Unity cannot be had here): UnityAction and UnityEvent, with persistent listeners that Instantiate copies as Unity copies a prefab's, and runtime ones that stay with their object.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -25,6 +26,9 @@ namespace UnityEngine.Events
         [SerializeField] List<Listener> m_Persistent = new List<Listener>();
         // The target of each persistent listener when it is an Object: Instantiate remaps it.
         [SerializeField] List<Object> m_Targets = new List<Object>();
+        // Persistent calls written in an asset (Resources prefab data): a target (an Object, or a GameObject whose
+        // component has the method) and a public parameterless method's name; made listeners when the data is read.
+        [SerializeField] List<PersistentCall> m_Calls = new List<PersistentCall>();
         [NonSerialized] List<Delegate> _runtime = new List<Delegate>();
         [NonSerialized] bool _ownerAwoke;
 
@@ -72,8 +76,18 @@ namespace UnityEngine.Events
 
         void ISerializationCallbackReceiver.OnBeforeSerialize() { }
 
+        internal virtual Type CallType { get { return typeof(UnityAction); } }
+
         void ISerializationCallbackReceiver.OnAfterDeserialize()
         {
+            foreach (var c in m_Calls)
+            {
+                var go = c.m_Target as GameObject;
+                var target = go == null ? c.m_Target : go.GetComponents<Component>().FirstOrDefault(x => x.GetType().GetMethod(c.m_MethodName, Type.EmptyTypes) != null);
+                if (target == null) Debug.LogError("UnityEvent: no target with a method " + c.m_MethodName);
+                else Add(Delegate.CreateDelegate(CallType, target, c.m_MethodName));
+            }
+            m_Calls.Clear();
             for (int i = 0; i < m_Persistent.Count && i < m_Targets.Count; i++)
             {
                 var call = m_Persistent[i].call;
@@ -82,6 +96,13 @@ namespace UnityEngine.Events
                     m_Persistent[i] = new Listener(Delegate.CreateDelegate(call.GetType(), target, call.Method));
             }
         }
+    }
+
+    [Serializable]
+    internal sealed class PersistentCall
+    {
+        public Object m_Target;
+        public string m_MethodName;
     }
 
     [Serializable]
@@ -99,6 +120,8 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
+        internal override Type CallType { get { return typeof(UnityAction<T0>); } }
+
         public void AddListener(UnityAction<T0> call) { Add(call); }
         public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 

@@ -18,7 +18,7 @@ namespace WildCity.Tests.Support
     // overlay canvas (1080 x 1920, positions from the parent's centre), its popups above it, the EventSystem with the
     // game's touch module and the menu's managers. The parts are built inactive, wired, then switched on in the order
     // their Awake needs (popups, managers, menu). What tests and further builders use is kept in the named fields.
-    public class MenuScene
+    public partial class MenuScene
     {
         public const float W = 1080, H = 1920;
 
@@ -86,6 +86,7 @@ namespace WildCity.Tests.Support
                 "_popupPanelsBlockingSwipe", _panels.ToArray(), "_animalTouchGraphic", _animalTouch);
             Wire(StartButton, "_mainMenuTab", Tabs[2].gameObject, "_MenuNavigation", _nav, "_playAnywayPopup", Get(PlayAnyway, "_panel"),
                 "_playAnywayReasonText", Get(PlayAnyway, "_text"));
+            BuildCollectionShopAndSlotMachine();
 
             Popups.SetActive(true);
             Managers.SetActive(true);
@@ -217,7 +218,7 @@ namespace WildCity.Tests.Support
                 "_openNowButton", Btn(p, "OpenNow", 250, -300), "_buyButton", Btn(p, "Buy", 0, -450) });
             PlayAnyway = Popup<PlayAnywayPopup>(p => new object[] { "_playButton", Btn(p, "PlayAnyway", -250, -300), "_alternativeButton", Btn(p, "Alternative", 250, -300) });
             NoFunds = Popup<NoFundsPopup>(p => new object[] { "_shopButton", Btn(p, "ToShop", 0, -300) });
-            Popup<BuyItemPopup>();
+            Popup<BuyItemPopup>(p => new object[] { "_buyButton", Btn(p, "BuyItem", 0, -300), "_closeButton", Btn(p, "Close", 400, 550) });
             AnimalInfo = Popup<AnimalInfoPopup>(p => new object[] { "_levelUpButton", Btn(p, "LevelUp", -250, -400), "_runButton", Btn(p, "Run", 250, -400) });
             Popup<PowerupInfoPopup>(p => new object[] { "_levelUpButton", Btn(p, "LevelUp", 0, -400) });
             Transform settings = null;

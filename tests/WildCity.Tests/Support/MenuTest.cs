@@ -32,12 +32,13 @@ namespace WildCity.Tests.Support
         }
 
         // The saved game of a player who has won levelReached (all tutorials and tutorial boxes seen, the free box
-        // opened a while ago), with these boxes in the slots.
+        // opened a while ago, today's special offer seen), with these boxes in the slots.
         protected static void SaveProgress(int levelReached, int coins = 0, int lifes = 0, params RewardBox[] boxes)
         {
             CloudVariables.LevelReached = levelReached;
             CloudVariables.TutorialBoxIndex = Mathf.Clamp(levelReached + 1, 0, 4);
             CloudVariables.FreeBoxAvailable = System.DateTime.Now.AddHours(1);
+            PlayerPrefs.SetString("ShopPackages.LastOffer", System.DateTime.Now.ToString("o"));
             DBManager.SetFunds("coins", coins);
             DBManager.SetFunds("lifes", lifes);
             SaveTutorials(t => true);
