@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine.UI.GridLayoutGroup (Unity cannot be had here): the scene's lists (shop items, collection
-// buttons) are laid out by it, as Unity's grid does with a fixed column count: its active children get the cell size
-// and stand in rows from its top, each row centred, at the end of a frame in which they changed.
+// Stand-in for UnityEngine.UI's layout groups (Unity cannot be had here): the scene's lists (shop items, collection
+// buttons, leaderboard rows) are laid out by them. GridLayoutGroup: with a fixed column count, its active children get
+// the cell size and stand in rows from its top, each row centred, at the end of a frame in which they changed.
+// VerticalLayoutGroup: at LateUpdate each frame it places its active children one below the other from its top edge,
+// centred, each at its own height, spacing apart (Unity lays out before the frame is drawn).
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
@@ -41,6 +43,27 @@ namespace UnityEngine.UI
                 c.anchoredPosition = new Vector2((col - (inRow - 1) / 2f) * (m_CellSize.x + m_Spacing.x),
                     rt.rect.height / 2f - m_CellSize.y / 2f - row * (m_CellSize.y + m_Spacing.y));
                 i++;
+            }
+        }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class VerticalLayoutGroup : EventSystems.UIBehaviour
+    {
+        [SerializeField] float m_Spacing;
+
+        public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
+
+        void LateUpdate()
+        {
+            float top = 0f;
+            foreach (Transform child in transform)
+            {
+                var rt = child as RectTransform;
+                if (rt == null || !child.gameObject.activeSelf) continue;
+                rt.anchorMin = rt.anchorMax = new Vector2(0.5f, 1f);
+                rt.anchoredPosition = new Vector2(0f, -top - rt.sizeDelta.y * (1f - rt.pivot.y));
+                top += rt.sizeDelta.y + m_Spacing;
             }
         }
     }
