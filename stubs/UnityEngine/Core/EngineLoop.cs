@@ -203,7 +203,7 @@ namespace UnityEngine
             _destroyQueue.Clear();
             _pendingScene = null;
             _pendingOperation = null;
-            Time.timeScale = 1f;
+            Time.Reset();
         }
     }
 
@@ -222,7 +222,7 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime { get { return _inFixedStep ? _fixedDeltaTime : _deltaTime; } }
         public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedDeltaTime { get { return _fixedDeltaTime; } set { _fixedDeltaTime = value; } }
+        public static float fixedDeltaTime { get { return _fixedDeltaTime; } set { _fixedDeltaTime = Mathf.Max(value, 0.0001f); } }
 
         internal static void Advance(float dt)
         {
@@ -231,6 +231,15 @@ namespace UnityEngine
             unscaledTime += dt;
             _deltaTime = dt * timeScale;
             time += _deltaTime;
+        }
+
+        // A new start: the clocks at zero and the default settings.
+        internal static void Reset()
+        {
+            time = fixedTime = unscaledTime = unscaledDeltaTime = _deltaTime = 0f;
+            frameCount = 0;
+            timeScale = 1f;
+            _fixedDeltaTime = 0.02f;
         }
 
         internal static void BeginFixedStep() { fixedTime += _fixedDeltaTime; _inFixedStep = true; }

@@ -15,7 +15,7 @@ namespace WildCity.Tests.Support
     // registers it); the references stay in Current, named, for the tests and for the jobs built on this scene.
     // Art is blank (Resources placeholders); of the UI there is what the run touches: coin counter, powerup bar,
     // popups, the continue screen and the results.
-    public sealed class GameScene
+    public sealed partial class GameScene
     {
         public static GameScene Current { get; private set; }
 
@@ -133,6 +133,7 @@ namespace WildCity.Tests.Support
                 s.RescueRingMarker, s.EventSystem, s.Canvas);
             s.DeathMenu.gameObject.SetActive(false);
             s.EndgameMenu.gameObject.SetActive(false);
+            BuildPowerups(s);
         }
 
         static void BuildUi(GameScene s)

@@ -366,7 +366,7 @@ namespace _WildCity.PowerUp
 				_powerupsToSpawn = new Queue<Tuple2<int, PowerupType>>();
 				int powerupAmount = GetPowerupAmount();
 
-				if (powerupAmount == 0 || typesThatCanBeplaced.Count == 0)
+				if (powerupAmount <= 0 || typesThatCanBeplaced.Count == 0)
 				{
 					return;
 				}
