@@ -305,11 +305,10 @@ namespace WildCity.Tests
             float left = shield.TimeLeft;
             Assert.InRange(left, 7.2f, 7.5f);
 
-            var pause = THUtils.Singleton<PauseMenu>.Instance;
-            pause.Show();
+            Assert.True(UnityEngine.EventSystems.EventSystem.Click("PauseButton"));
             EngineLoop.RunFor(5f);
             Assert.Equal(left, shield.TimeLeft);
-            pause.Hide();
+            Assert.True(UnityEngine.EventSystems.EventSystem.Click("ResumeButton"));
             EngineLoop.RunFor(5f);
             Assert.Equal(left - 5f, shield.TimeLeft, 1);
 

@@ -42,15 +42,6 @@ namespace WildCity.Tests.Support
             Set(s.Bird, "_flightLoop", Clip("BirdFlight"));
 
             Activate(s.ShieldMarker, s.MagnetMarker, s.DashMarker, s.Bird);
-
-            if (THUtils.Singleton<PauseMenu>.Instance == null)
-            {
-                var pause = Make<PauseMenu>("PauseMenu", true);
-                pause.transform.SetParent(s.Canvas.transform, false);
-                pause.gameObject.AddComponent<CanvasGroup>();
-                Set(pause, "_menuButton", Button("MenuButton", pause.transform).gameObject);
-                pause.gameObject.SetActive(true);
-            }
         }
 
         static T Marker<T>(string name, Transform parent) where T : Component
