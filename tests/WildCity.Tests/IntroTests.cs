@@ -62,7 +62,7 @@ namespace WildCity.Tests
         // Near the end the tutorial stops the animal, closes the gate in front of it and puts a dash where its next hop
         // lands, to break through.
         [Fact]
-        public void AtTheEndOfTheFirstLevelTheZooGateClosesAndADashIsPlacedOnTheNextRow()
+        public void AtTheEndOfTheFirstLevelTheZooGateClosesAndADashCarriesTheAnimalOut()
         {
             StartLevel(0, 1, empty: true);
             Click("SkipCutsceneButton");
@@ -79,6 +79,16 @@ namespace WildCity.Tests
             Assert.False(ZooGateMesh.Instance.IsOpen);
             Assert.True(Scene.PopupManager.IsShown());
             Assert.IsType<MapElementPowerup>(Map.GetMapElementAt(PlayerTile + new Point(0, 1)).TopMost);
+
+            // the popup sends the animal onto the Dash, which carries it out of the zoo: the first level is won
+            for (int i = 0; i < 3 && Scene.PopupManager.IsShown(); i++)
+            {
+                Click("PopupOkButton");
+                EngineLoop.RunFor(2f);
+            }
+            EngineLoop.RunFor(3f);
+            Assert.Equal(0, CloudOnce.CloudVariables.LevelReached);
+            Assert.True(Shown("ResultsMenu"));
         }
     }
 }
