@@ -4,12 +4,13 @@ using CloudOnce;
 using com.adjust.sdk;
 using GameAnalyticsSDK;
 using UnityEngine;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
 
 namespace WildCity.Tests
 {
-    public class AnalyticsTests : StartScenes
+    public class AnalyticsTests : GameTest
     {
         static string[] Events(string category)
         {
@@ -25,8 +26,9 @@ namespace WildCity.Tests
         public void TheAppStartIsReportedToGameAnalyticsAndAdjust()
         {
             Social.SignInForTest("g-1", "Player One");
+            CloudVariables.LevelReached = 0;
             StartApp(() => 1 / 60f);
-            MenuReady();
+            EngineLoop.RunFor(1.5f);
 
             Assert.Equal(CloudVariables.UniqueID, GameAnalytics.CustomId);
             Assert.Equal(new[] { "inventory:itemunlocked:Tiger=1", "animal:unlocked:Tiger=", // the first animal
@@ -35,7 +37,7 @@ namespace WildCity.Tests
             Assert.Equal(new[] { "svcld1", "mnrch1" }, AdjustTokens()); // signed in to the cloud, menu reached
 
             StartApp();
-            MenuReady();
+            EngineLoop.RunFor(1.5f);
             Assert.Equal(new[] { "svcld1", "mnrch1", "svcld1" }, AdjustTokens()); // the menu is reported once
         }
 
@@ -46,6 +48,7 @@ namespace WildCity.Tests
             _WildCity.QualityManager.CurrentQualityLevel = _WildCity.QualityManager.QualityLevel.Low;
             StartApp();
             GameAnalytics.ResetForTest();
+            Adjust.ResetForTest();
 
             PlayerInventory.AddCoins(250, "Shop", "coinpack_small");
             PlayerInventory.AddCoins(0, "Shop", "coinpack_small");

@@ -2,12 +2,13 @@ using CloudOnce;
 using GameAnalyticsSDK;
 using SIS;
 using UnityEngine;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
 
 namespace WildCity.Tests
 {
-    public class CloudTests : StartScenes
+    public class CloudTests : GameTest
     {
         [Fact]
         public void ASignedInPlayerIsConnectedAtStartAndTheGameIsSavedToTheCloudVariables()

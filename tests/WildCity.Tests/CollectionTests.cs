@@ -3,8 +3,10 @@ using System.Linq;
 using _WildCity.Data;
 using UnityEngine;
 using UnityEngine.UI;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using static WildCity.Host.Wiring;
 using static MainMenuController;
 
 namespace WildCity.Tests
@@ -215,7 +217,7 @@ namespace WildCity.Tests
             Assert.True(powerups.gameObject.activeSelf);
             Assert.True(Tap(Scene.StartButton));
             EngineLoop.Step();
-            Assert.Single(GameLoads);
+            Assert.NotNull(StartedLevel);
         }
 
         static void Sleep(AnimalType type)
@@ -248,7 +250,7 @@ namespace WildCity.Tests
             Assert.True(Tap(Scene.StartButton));
             Assert.False(Scene.SleepingPopup.IsShown());
             EngineLoop.Step();
-            Assert.Single(GameLoads);
+            Assert.NotNull(StartedLevel);
         }
     }
 }

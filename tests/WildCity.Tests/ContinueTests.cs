@@ -2,6 +2,7 @@ using System.Linq;
 using CloudOnce;
 using SIS;
 using UnityEngine;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
 

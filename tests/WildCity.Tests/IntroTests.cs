@@ -1,6 +1,7 @@
 using System.Linq;
 using _WildCity.Map;
 using UnityEngine;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
 
@@ -33,8 +34,10 @@ namespace WildCity.Tests
             Assert.True(Click("PopupOkButton"));
             EngineLoop.Run(10);
             Assert.Equal(start + new Point(0, 1), PlayerTile);
-            Assert.True(WalkTo(FreePath().First(t => Map.CurveMap.GetLogicalPositionForStreetWorlPos(t) == 3)));
-            Assert.Equal(4, Scene.ScoreManager.ScoreLevel);
+            // the blocker tutorial stands on the way at row 3: the animal goes round it
+            Assert.IsType<MapElementBlocker>(Map.GetMapElementAt(FreePath().First(t => Map.CurveMap.GetLogicalPositionForStreetWorlPos(t) == 3)).TopMost);
+            Assert.True(WalkTo(FreePath().First(t => Map.CurveMap.GetLogicalPositionForStreetWorlPos(t) == 4)));
+            Assert.Equal(5, Scene.ScoreManager.ScoreLevel);
         }
 
         // Dying in the first level before it was ever won starts it again at once, and the intro is not played again.
@@ -56,7 +59,7 @@ namespace WildCity.Tests
             Assert.False(Shown("SkipCutscenePanel"));
             Assert.False(Player.IsDead);
             Assert.True(Scene.Camera.enabled);
-            Assert.Equal(0, MenuLoads);
+            Assert.Equal(MapManager.GameSceneName, ActiveScene);
         }
 
         // Near the end the tutorial stops the animal, closes the gate in front of it and puts a dash where its next hop

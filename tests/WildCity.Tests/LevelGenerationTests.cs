@@ -8,6 +8,7 @@ using _WildCity.Procedual.Sections;
 using CloudOnce;
 using CloudOnce.Internal.Utils;
 using UnityEngine;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
 
@@ -143,6 +144,7 @@ namespace WildCity.Tests
         [Fact]
         public void TheAnimalsPowerupsArePlacedAlongTheLevelWhileItHasStamina()
         {
+            StartApp(); // the saved inventory is loaded, then added to
             CloudVariables.LevelReached = 9;
             PlayerInventory.AddPowerup(PowerupType.Shield);
             PlayerInventory.AddPowerup(PowerupType.SlowMotion);

@@ -5,8 +5,10 @@ using CloudOnce;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using static WildCity.Host.Wiring;
 using static MainMenuController;
 using TutorialType = TutorialManager.TutorialType;
 
@@ -149,7 +151,7 @@ namespace WildCity.Tests
             var toast = Scene.Notifications.GetComponentInChildren<Animator>();
             Assert.True(toast.GetBool("show"));
             Assert.Equal(Text("Menu.Popup.RemainingTutorialBox"), toast.GetComponentInChildren<Text>().text);
-            Assert.Empty(GameLoads);
+            Assert.Null(StartedLevel);
             Assert.True(Tap("NavMap"));
             Assert.False(toast.GetBool("show"));
             EngineLoop.RunFor(0.5f);
@@ -261,7 +263,7 @@ namespace WildCity.Tests
             OpenMenu();
             Assert.True(Tap(Scene.StartButton));
             EngineLoop.Step();
-            Assert.Equal(4, Assert.Single(GameLoads).LevelNumber);
+            Assert.Equal(4, StartedLevel);
             Assert.Contains("[GameAnalytics] design startlevel:Tiger = 1", Log);
         }
 
@@ -269,7 +271,7 @@ namespace WildCity.Tests
         public void FirstStartGoesStraightToTheFirstLevel()
         {
             OpenMenu();
-            Assert.Equal(0, Assert.Single(GameLoads).LevelNumber);
+            Assert.Equal(0, StartedLevel);
         }
 
         [Fact]
@@ -291,10 +293,10 @@ namespace WildCity.Tests
             Assert.Equal(Ask("NoMoreSlots"), Question);
             Assert.True(Get<GameObject>(Scene.PlayAnyway, "_warningIcon").activeSelf);
             Assert.False(Shown(Scene.PlayAnyway, "_alternativeButton"));
-            Assert.Empty(GameLoads);
+            Assert.Null(StartedLevel);
             Assert.True(Tap("PlayAnyway"));
             EngineLoop.Step();
-            Assert.Single(GameLoads);
+            Assert.NotNull(StartedLevel);
         }
 
         [Fact]
@@ -308,7 +310,7 @@ namespace WildCity.Tests
             Assert.False(Scene.SleepingPopup.IsShown());
             Assert.Equal(MENU_TAB_SHOP, Tab);
             Assert.True(PlayerInventory.SelectedAnimalInfo.StaminaCooldownFinishTime > DateTime.Now);
-            Assert.Empty(GameLoads);
+            Assert.Null(StartedLevel);
         }
 
         [Fact]
@@ -333,9 +335,9 @@ namespace WildCity.Tests
             Assert.Equal(Ask("FreeBoxAvailable"), Next());
             PlayerPrefs.SetString("pan_1", DateTime.Now.AddMinutes(-11).ToString("o"));
             Assert.Equal(Ask("NoUnlockInProgress"), Next());
-            Assert.Empty(GameLoads);
+            Assert.Null(StartedLevel);
             Assert.Equal("none", Next());
-            Assert.Single(GameLoads);
+            Assert.NotNull(StartedLevel);
         }
 
         [Fact]
@@ -351,7 +353,7 @@ namespace WildCity.Tests
             Assert.False(Scene.PlayAnyway.IsShown());
             Assert.Equal(MENU_TAB_COLLECTION, Tab);
             EngineLoop.RunFor(1f);
-            Assert.Empty(GameLoads);
+            Assert.Null(StartedLevel);
         }
     }
 }

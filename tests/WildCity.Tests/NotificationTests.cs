@@ -6,12 +6,13 @@ using CloudOnce;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UTNotifications;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
 
 namespace WildCity.Tests
 {
-    public class NotificationTests : StartScenes
+    public class NotificationTests : GameTest
     {
         static int[] Scheduled()
         {
@@ -22,10 +23,9 @@ namespace WildCity.Tests
         public void GoingToTheBackgroundSchedulesAReminderUnlessNotificationsAreOff()
         {
             CloudVariables.LevelReached = 4;
-            StartApp();
-            MenuReady();
-            SettingsPopup().Show();
-            Assert.True(EventSystem.Click("notificationsToggle"));
+            OpenMenu();
+            OpenSettings();
+            Assert.True(EventSystem.Click("Notifications"));
 
             EngineLoop.SendApplicationPause(true);
             var reminder = Manager.Instance.ScheduledNotifications.Single();
@@ -35,7 +35,7 @@ namespace WildCity.Tests
             Assert.InRange((reminder.TriggerAt - DateTime.Now).TotalHours, 23.9, 24);
 
             EngineLoop.SendApplicationPause(false);
-            Assert.True(EventSystem.Click("notificationsToggle"));
+            Assert.True(EventSystem.Click("Notifications"));
             Assert.Empty(Manager.Instance.ScheduledNotifications);
             EngineLoop.SendApplicationPause(true);
             Assert.Empty(Manager.Instance.ScheduledNotifications);

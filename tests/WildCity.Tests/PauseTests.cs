@@ -1,6 +1,8 @@
 using CloudOnce;
+using _WildCity.Map;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
 
@@ -30,7 +32,7 @@ namespace WildCity.Tests
 
             Assert.True(Click("MenuButton"));
             EngineLoop.Run(3);
-            Assert.Equal(1, MenuLoads);
+            Assert.Equal(MapManager.MenuSceneName, ActiveScene);
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);
             Assert.Equal(1f, Time.timeScale);
         }
@@ -57,10 +59,10 @@ namespace WildCity.Tests
             Input.PressKey(KeyCode.Escape);
             EngineLoop.Run(2);
             Assert.True(Scene.PauseMenu.IsPause);
-            Assert.Equal(0, MenuLoads);
+            Assert.Equal(MapManager.GameSceneName, ActiveScene);
             Input.PressKey(KeyCode.Escape);
             EngineLoop.Run(2);
-            Assert.Equal(1, MenuLoads);
+            Assert.Equal(MapManager.MenuSceneName, ActiveScene);
 
             CloudVariables.LevelReached = -1;
             StartLevel(0, 1, empty: true);

@@ -11,8 +11,10 @@ using CloudOnce;
 using CloudOnce.Internal.Utils;
 using UnityEngine;
 using UnityEngine.UI;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using static WildCity.Host.Wiring;
 
 namespace WildCity.Tests
 {
@@ -28,6 +30,7 @@ namespace WildCity.Tests
         [Fact]
         public void APowerupOnTheWayIsCollectedAndShieldsTheAnimalUntilItsBarRunsOut()
         {
+            StartApp(); // the saved inventory is loaded, then added to
             CloudVariables.LevelReached = 9;
             PlayerInventory.AddPowerup(PowerupType.Shield);
             PlayerInventory.SelectedAnimalInfo.CheckResetStamina();
@@ -55,6 +58,7 @@ namespace WildCity.Tests
         [Fact]
         public void TheShieldTakesTheCarsHitsButNotTheWater()
         {
+            StartApp(); // the saved inventory is loaded, then added to
             PlayerInventory.AddPowerup(PowerupType.Shield);
             PlayerInventory.GetPowerupInfo(PowerupType.Shield).Level = 3;
             StartOnCarLevel();
@@ -79,6 +83,7 @@ namespace WildCity.Tests
         [Fact]
         public void TheRescueRingFloatsTheAnimalOnWaterAndBurstsInItsPlaceWhenACarHits()
         {
+            StartApp(); // the saved inventory is loaded, then added to
             PlayerInventory.AddPowerup(PowerupType.RescueRing);
             PlayerInventory.GetPowerupInfo(PowerupType.RescueRing).Level = 3;
             StartOnCarLevel();
@@ -112,6 +117,7 @@ namespace WildCity.Tests
         [Fact]
         public void InvincibilityTurnsTheAnimalIntoAMammothThatWalksThroughBlockersAndCars()
         {
+            StartApp(); // the saved inventory is loaded, then added to
             PlayerInventory.AddPowerup(PowerupType.Invincibility);
             StartOnCarLevel();
             var animal = (Transform)Get(Player, "_animal");
@@ -205,6 +211,7 @@ namespace WildCity.Tests
         [Fact]
         public void HordeCallAndPowerShotSendFriendlyRhinosThatRunOverTheCars()
         {
+            StartApp(); // the saved inventory is loaded, then added to
             PlayerInventory.AddPowerup(PowerupType.HordeCall);
             PlayerInventory.GetPowerupInfo(PowerupType.HordeCall).Level = 5;
             StartOnCarLevel();
@@ -247,6 +254,7 @@ namespace WildCity.Tests
         [Fact]
         public void TheCoinMagnetPullsInTheCoinsWithinThreeTilesOfTheAnimal()
         {
+            StartApp(); // the saved inventory is loaded, then added to
             PlayerInventory.AddPowerup(PowerupType.CoinMagnet);
             StartOnCarLevel();
             var stone = Stone();
@@ -297,6 +305,7 @@ namespace WildCity.Tests
         [Fact]
         public void APowerupLastsAsLongAsItsLevelSaysStopsWhilePausedAndGivesWayToTheNextOne()
         {
+            StartApp(); // the saved inventory is loaded, then added to
             PlayerInventory.AddPowerup(PowerupType.Shield);
             PlayerInventory.GetPowerupInfo(PowerupType.Shield).Level = 4;
             StartLevel(10, 1, empty: true);
@@ -324,6 +333,7 @@ namespace WildCity.Tests
         [Fact]
         public void ATutorialPowerupWaitsAtTheStartAndCountsAsOneOfTheRunsPowerups()
         {
+            StartApp(); // the saved inventory is loaded, then added to
             CloudVariables.LevelReached = 9;
             PlayerInventory.AddPowerup(PowerupType.Shield);
             PlayerInventory.SelectedAnimalInfo.CheckResetStamina();
@@ -355,7 +365,7 @@ namespace WildCity.Tests
         }
 
         // Level 5 seed 13, the animal two rows before the car lane.
-        static void StartOnCarLevel()
+        void StartOnCarLevel()
         {
             CloudVariables.LevelReached = 4;
             StartLevel(5, 13);

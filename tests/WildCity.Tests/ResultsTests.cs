@@ -3,9 +3,12 @@ using _WildCity.Rewards;
 using CloudOnce;
 using GameAnalyticsSDK;
 using Google2u;
+using _WildCity.Map;
 using UnityEngine;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using static WildCity.Host.Wiring;
 
 namespace WildCity.Tests
 {
@@ -49,7 +52,7 @@ namespace WildCity.Tests
             EngineLoop.RunFor(1f);
             Tap();
             EngineLoop.RunFor(0.5f);
-            Assert.Equal(1, MenuLoads);
+            Assert.Equal(MapManager.MenuSceneName, ActiveScene);
             var progression = GameAnalytics.RecordedEvents.Where(e => e.Category == "progression").Select(e => e.EventId).ToList();
             Assert.Contains(progression, id => id.StartsWith("Complete:Level.5:"));
             Assert.DoesNotContain(progression, id => id.StartsWith("Fail:"));
@@ -89,7 +92,7 @@ namespace WildCity.Tests
             EngineLoop.RunFor(1f);
             Tap();
             EngineLoop.RunFor(0.5f);
-            Assert.Equal(1, MenuLoads);
+            Assert.Equal(MapManager.MenuSceneName, ActiveScene);
             Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Fail:Level.5:Distance.6"));
         }
 

@@ -6,8 +6,10 @@ using CloudOnce;
 using Google2u;
 using UnityEngine;
 using UnityEngine.UI;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using static WildCity.Host.Wiring;
 
 namespace WildCity.Tests
 {

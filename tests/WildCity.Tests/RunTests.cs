@@ -5,8 +5,10 @@ using _WildCity.Procedual.Sections;
 using CloudOnce;
 using UnityEngine;
 using EventSystems = UnityEngine.EventSystems;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using static WildCity.Host.Wiring;
 
 namespace WildCity.Tests
 {

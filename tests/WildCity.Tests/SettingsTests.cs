@@ -4,12 +4,15 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using CloudOnce;
+using static WildCity.Host.Wiring;
 
 namespace WildCity.Tests
 {
-    public class SettingsTests : StartScenes
+    public class SettingsTests : GameTest
     {
         static float Mixer(string name)
         {
@@ -20,48 +23,47 @@ namespace WildCity.Tests
 
         static bool[] Toggles()
         {
-            return new[] { "soundToggle", "musicToggle", "notificationsToggle", "shadowsToggle" }
+            return new[] { "Sound", "Music", "Notifications", "Shadows" }
                 .Select(n => GameObject.Find(n).GetComponent<Toggle>().isOn).ToArray();
         }
 
         [Fact]
         public void TheSettingsPopupSwitchesSoundMusicNotificationsShadowsAndVolumeForGood()
         {
-            StartApp();
-            MenuReady();
-            SettingsPopup().Show();
+            CloudVariables.LevelReached = 0;
+            OpenMenu();
+            OpenSettings();
             Assert.Equal(new[] { true, true, false, true }, Toggles());
             Assert.Equal(0f, Mixer("VolumeSFX"));
             Assert.Equal(0f, Mixer("VolumeMusic"));
 
-            Assert.True(EventSystem.Click("soundToggle"));
-            Assert.True(EventSystem.Click("musicToggle"));
-            Assert.True(EventSystem.Click("notificationsToggle"));
-            Assert.True(EventSystem.Click("shadowsToggle"));
+            Assert.True(EventSystem.Click("Sound"));
+            Assert.True(EventSystem.Click("Music"));
+            Assert.True(EventSystem.Click("Notifications"));
+            Assert.True(EventSystem.Click("Shadows"));
             EventSystem.Click("VolumeSlider"); // a tap in the middle of the slider (a press: no click)
             Assert.Equal(-80f, Mixer("VolumeSFX"));
             Assert.Equal(-80f, Mixer("VolumeMusic"));
             Assert.True(UTNotifications.Manager.Instance.NotificationsEnabled());
             Assert.Equal(0.5f, AudioListener.volume, 3);
 
-            StartApp();
+            OpenMenu();
             Assert.Equal(-80f, Mixer("VolumeSFX"));
             Assert.Equal(-80f, Mixer("VolumeMusic"));
             Assert.Equal(0.5f, AudioListener.volume, 3);
-            MenuReady();
-            SettingsPopup().Show();
+            OpenSettings();
             Assert.Equal(new[] { false, false, true, false }, Toggles());
             Assert.Equal(0.5f, GameObject.Find("VolumeSlider").GetComponent<Slider>().value, 3);
-            Assert.True(EventSystem.Click("CloseButton"));
+            Assert.True(EventSystem.Click(Get<Button>(SettingsPopupscript.Instance, "_closeButton").gameObject));
             Assert.False(SettingsPopupscript.Instance.IsShown());
         }
 
         [Fact]
         public void TheLanguageChosenInTheSettingsIsUsedFromTheNextStartOn()
         {
-            StartApp();
-            MenuReady();
-            SettingsPopup().Show();
+            CloudVariables.LevelReached = 0;
+            OpenMenu();
+            OpenSettings();
             Assert.True(EventSystem.Click("LanguageButton"));
             var choices = Object.FindObjectOfType<LanguageSelectionMenu>().GetComponentsInChildren<Toggle>()
                 .ToDictionary(t => t.GetComponentInChildren<Text>().text);

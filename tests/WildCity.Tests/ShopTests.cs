@@ -5,8 +5,10 @@ using _WildCity.Data;
 using SIS;
 using UnityEngine;
 using UnityEngine.UI;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using static WildCity.Host.Wiring;
 using Packages = ShopPackages.Packages;
 
 namespace WildCity.Tests

@@ -8,8 +8,10 @@ using CloudOnce.Internal.Utils;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using static WildCity.Host.Wiring;
 using Achievement = CloudOnce.Achievements;
 
 namespace WildCity.Tests

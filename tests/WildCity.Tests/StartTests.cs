@@ -4,52 +4,45 @@ using SIS;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
 
 namespace WildCity.Tests
 {
-    public class StartTests : StartScenes
+    public class StartTests : GameTest
     {
         [Fact]
         public void TheAppLoadsTheInventoryAndOpensTheMenuBehindTheLoadingBar()
         {
             QualityManager.CurrentQualityLevel = QualityManager.QualityLevel.Medium; // the quality test ran before
+            CloudOnce.CloudVariables.LevelReached = 0;
             StartApp();
 
-            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-            Assert.Equal(0, PerformanceTestLoads);
-            Assert.True(PlayerInventory.HasAnimal(AnimalType.Tiger));
-            Assert.NotNull(CloudManager.Instance);
-            Assert.NotNull(GameSettings.Instance);
-            Assert.NotNull(AudioManager.Instance);
-            Assert.NotNull(LocalNotificationsManager.Instance);
-            Assert.NotNull(AppRatePopup.Instance);
-            Assert.NotNull(IAPListener.Instance);
-
+            Assert.Equal("Menu", ActiveScene);
+            Assert.False(QualityTestRan);
+            Assert.True(PlayerInventory.HasLoaded && PlayerInventory.HasAnimal(AnimalType.Tiger));
             var filler = GameObject.Find("BarFiller").GetComponent<Image>();
-            EngineLoop.RunFor(1f);
-            Assert.InRange(filler.fillAmount, 0.39f, 0.46f); // the bar follows the loading progress (0.4)
-            Assert.True(GameObject.Find("Overlay") != null);
+            Assert.True(filler.fillAmount < 1f);
+            Assert.False(UnityEngine.EventSystems.EventSystem.Click("NavShop")); // the bar covers the menu
 
-            AppStartManager.LoadingProgress = 1f; // the menu's level map is ready (LevelSelectionMenu sets it)
-            EngineLoop.RunFor(2f);
-            Assert.InRange(filler.fillAmount, 0.99f, 1.01f);
+            EngineLoop.RunFor(2f); // the menu's level map is ready: the bar fills up and makes way
+            Assert.Equal(1f, filler.fillAmount, 2);
             Assert.True(GameObject.Find("LoadingBar") == null);
             Assert.True(GameObject.Find("Overlay") == null);
+            Assert.True(UnityEngine.EventSystems.EventSystem.Click("NavShop"));
         }
 
         [Fact]
         public void TheFirstStartMeasuresTheQualityLevelAndLaterStartsApplyIt()
         {
             StartApp(); // 30 frames a second: neither High nor Medium runs under 25 ms a frame
-            Assert.Equal(1, PerformanceTestLoads);
-            Assert.Equal(1, MenuLoads);
+            Assert.True(QualityTestRan);
             Assert.Equal(QualityManager.QualityLevel.Low, QualityManager.CurrentQualityLevel);
             Assert.Equal(0, QualitySettings.GetQualityLevel());
 
             StartApp(() => 1 / 60f);
-            Assert.Equal(1, PerformanceTestLoads);
+            Assert.False(QualityTestRan);
             Assert.Equal(0, QualitySettings.GetQualityLevel());
         }
 

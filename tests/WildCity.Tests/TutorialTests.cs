@@ -7,8 +7,10 @@ using CloudOnce.Internal.Utils;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
+using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using static WildCity.Host.Wiring;
 using TutorialType = TutorialManager.TutorialType;
 
 namespace WildCity.Tests

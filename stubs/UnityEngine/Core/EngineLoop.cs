@@ -203,6 +203,7 @@ namespace UnityEngine
             _destroyQueue.Clear();
             _pendingScene = null;
             _pendingOperation = null;
+            SceneManagement.SceneManager.SetActive("");
             Time.Reset();
         }
     }

@@ -3,35 +3,22 @@ using _WildCity;
 using _WildCity.Enemies;
 using _WildCity.Map;
 using _WildCity.Procedual;
-using Galbezo.Tracking.Adjust;
 using UnityEngine;
+using WildCity.Host;
 using Math = System.Math;
 
 namespace WildCity.Tests.Support
 {
-    // Base of the game scene's tests: the device has run the app before (quality chosen), the objects the start scene
-    // keeps across loads are there as it creates them (CloudManager, which loads the player's inventory, and the Adjust
-    // tracker with the event token the results send), the game scene's builder is registered, and a level is started
-    // as the menu starts it. The game scene is entered without the menu (the game's own
-    // PlayerInventory.DebugStartWithoutMenu), so no Facebook friends are asked for. The helpers play as a player
-    // does: taps and swipes, and a walk that plans its hops around blockers, open water and nearby enemies.
+    // Base of the game scene's tests: the device has run the app before (quality chosen), the app is started as the
+    // program starts it, and a level is started as the menu starts it. The helpers play as a player does: taps and
+    // swipes, and a walk that plans its hops around blockers, open water and nearby enemies.
     public abstract class GameSceneTest : GameTest
     {
         static readonly Vector2 TouchPoint = new Vector2(540f, 400f);
 
         protected GameSceneTest()
         {
-            GameScene.Register();
             QualityManager.CurrentQualityLevel = QualityManager.QualityLevel.Medium;
-            PlayerInventory.DebugStartWithoutMenu = true;
-            new GameObject("CloudManager").AddComponent<CloudManager>();
-            var tokens = ScriptableObject.CreateInstance<EventTokenMap>();
-            tokens.eventTokens = new[] { new EventTokenMap.MappedEventToken { id = "Finish.Level6", adjustEventToken = "finish6" } };
-            var adjust = new GameObject("Adjust", typeof(com.adjust.sdk.Adjust));
-            adjust.SetActive(false);
-            adjust.AddComponent<AdjustTracking>().tokenMap = tokens;
-            adjust.SetActive(true);
-            EngineLoop.Run(3);
         }
 
         protected static GameScene Scene { get { return GameScene.Current; } }
@@ -42,16 +29,18 @@ namespace WildCity.Tests.Support
 
         protected static Point PlayerTile { get { return MapManager.GetMapPos(Player.transform); } }
 
-        // Loads the game scene for the level as the menu does and steps until it is generated and the player can move.
-        protected static void StartLevel(int levelNumber, int seed, bool curves = true, bool empty = false)
+        // From the menu (the app is started first), loads the game scene for the level as the menu does and steps
+        // until it is generated and the player can move.
+        protected void StartLevel(int levelNumber, int seed, bool curves = true, bool empty = false)
         {
+            if (ActiveScene != MapManager.MenuSceneName && ActiveScene != MapManager.GameSceneName) StartApp();
             MapManager.StartupParameters = new ProcedualLevelParametersOverride
             {
                 LevelNumber = levelNumber, Seed = seed, LevelHasCurves = curves, EmptyLevel = empty
             };
             MapManager.LoadGameLevel();
             EngineLoop.Step();
-            EngineLoop.RunUntil(() => Map != null && Map.LevelGenerationDone && Player.enabled, 3000);
+            EngineLoop.RunUntil(() => Map != null && Map.LevelGenerationDone && Player.enabled && GameObject.Find("LoadingBar") == null, 3000);
             EngineLoop.Run(2);
         }
 

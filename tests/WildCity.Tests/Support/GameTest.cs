@@ -3,21 +3,29 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using WildCity.Host;
 using Xunit;
 
 namespace WildCity.Tests.Support
 {
-    // Base of every test: a fresh engine, fresh saved data in a folder of its own, the services' stand-ins as on a
-    // new device, and the game's log collected; a test fails if the game logged an exception.
+    // Base of every test: a fresh engine with the program's scenes, fresh saved data in a folder of its own, the
+    // services' stand-ins as on a new device, and the game's log collected; a test fails if the game logged an exception.
     public abstract class GameTest : IDisposable
     {
         protected readonly List<string> Log = new List<string>();
         protected readonly List<string> Errors = new List<string>();
         readonly string _dataPath;
 
+        // Whether the last StartApp went through the quality test.
+        protected bool QualityTestRan;
+
+        protected static string ActiveScene { get { return SceneManager.GetActiveScene().name; } }
+
         protected GameTest()
         {
             EngineLoop.Reset();
+            Scenes.Register();
             _dataPath = Path.Combine(Path.GetTempPath(), "wildcity-test-" + Guid.NewGuid().ToString("N"));
             Application.SetPersistentDataPath(_dataPath);
             Application.LogWriter = null;
@@ -53,6 +61,39 @@ namespace WildCity.Tests.Support
             _WildCity.Map.MapManager.LastPlayedLevel = -1;
         }
 
+        // The app starts on this device (its saved data kept), as the program starts it: a new process, with the
+        // engine's defaults and nothing of the game in memory, loads the first scene and runs until the menu is loaded.
+        // frameTime: the device's frame time, asked for each frame.
+        protected void StartApp(Func<float> frameTime = null)
+        {
+            EngineLoop.Reset();
+            ForgetGameState();
+            QualityTestRan = false;
+            SceneManager.LoadScene("LoadingInitial");
+            bool reached = EngineLoop.RunUntil(() =>
+            {
+                if (frameTime != null) EngineLoop.FrameTime = frameTime();
+                QualityTestRan |= ActiveScene == "PerformanceTest";
+                return ActiveScene == "Menu";
+            }, 3000);
+            Assert.True(reached, "the app did not reach the menu");
+            EngineLoop.Run(5);
+        }
+
+        // The app start, from LoadingInitial to the menu, until the loading bar has made way for it.
+        protected void OpenMenu()
+        {
+            StartApp();
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("LoadingBar") == null, 300), "the loading bar stayed");
+        }
+
+        // The settings popup, opened with its button on the menu's run tab.
+        protected static void OpenSettings()
+        {
+            Assert.True(UnityEngine.EventSystems.EventSystem.Click("SettingsButton"));
+            EngineLoop.Step();
+        }
+
         void OnLog(string message, string stackTrace, LogType type)
         {
             Log.Add(message);
@@ -65,43 +106,6 @@ namespace WildCity.Tests.Support
             Application.logMessageReceived -= OnLog;
             try { Directory.Delete(_dataPath, true); } catch (IOException) { }
             Assert.True(Errors.Count == 0, "The game logged exceptions:\n" + string.Join("\n", Errors));
-        }
-
-        // Sets a field of a game object as the scene or prefab would (serialized fields are private).
-        protected static T Set<T>(T target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f == null) continue;
-                f.SetValue(target, value);
-                return target;
-            }
-            throw new ArgumentException(target.GetType().Name + " has no field " + field);
-        }
-
-        protected static object Get(object target, string field)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return f.GetValue(target);
-            }
-            throw new ArgumentException(target.GetType().Name + " has no field " + field);
-        }
-
-        // A scene object made inactive, so that its fields can be set before Awake runs (call Activate after).
-        protected static T Make<T>(string name, Transform parent = null, bool ui = false) where T : Component
-        {
-            var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
-            go.SetActive(false);
-            if (parent != null) go.transform.SetParent(parent, false);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
-        protected static void Activate(params Component[] components)
-        {
-            foreach (var c in components) c.gameObject.SetActive(true);
         }
     }
 }

@@ -12,23 +12,21 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using WildCity.Host;
 using Xunit;
+using static WildCity.Host.Wiring;
 
 namespace WildCity.Tests.Support
 {
-    // Base of the menu's tests: the saved data of a player, the objects the start scene (LoadingInitial) leaves for
-    // the menu, and the menu opened as the app start opens it. The game scene is only recorded (GameLoads).
+    // Base of the menu's tests: the saved data of a player, and the app started as the program starts it, up to
+    // the menu.
     public abstract class MenuTest : GameTest
     {
-        protected readonly List<ProcedualLevelParametersOverride> GameLoads = new List<ProcedualLevelParametersOverride>();
-
         protected MenuScene Scene { get { return MenuScene.Current; } }
 
         protected MenuTest()
         {
             QualityManager.CurrentQualityLevel = QualityManager.QualityLevel.High;
-            MenuScene.Register();
-            EngineLoop.RegisterScene("Game", () => GameLoads.Add(MapManager.StartupParameters));
         }
 
         // The saved game of a player who has won levelReached (all tutorials and tutorial boxes seen, the free box
@@ -59,28 +57,10 @@ namespace WildCity.Tests.Support
             RewardBoxesInventory.Load();
         }
 
-        // What LoadingInitial creates and keeps, then the app start: the saved game loaded, the menu scene loaded.
-        protected void OpenMenu()
+        // The level the menu started: the game scene is loaded and plays it (null while the menu is up).
+        protected static int? StartedLevel
         {
-            var start = new GameObject("AppStart");
-            start.SetActive(false);
-            start.AddComponent<AppStartManager>();
-            start.AddComponent<AudioListener>();
-            start.AddComponent<AudioManager>();
-            MenuScene.Wire(start.AddComponent<GameSettings>(), "_mixer", new AudioMixer { name = "Mixer" });
-            start.AddComponent<LocalNotificationsManager>();
-            start.SetActive(true);
-            new GameObject("CloudManager").AddComponent<CloudManager>();
-            var adjust = new GameObject("Adjust");
-            adjust.SetActive(false);
-            adjust.AddComponent<AdjustTracking>().tokenMap = Resources.Load<EventTokenMap>("EventTokenMap");
-            adjust.SetActive(true);
-            CreateAppRatePopup();
-            IAPManager.GetInstance();
-            EngineLoop.RunUntil(() => PlayerInventory.HasLoaded && AppStartManager.LoadingProgress >= 0.4f, 10);
-
-            SceneManager.LoadScene("Menu");
-            EngineLoop.RunFor(1f);
+            get { return ActiveScene == MapManager.GameSceneName ? MapManager.StartupParameters.LevelNumber : (int?)null; }
         }
 
         // Back from a run: the game scene loads the menu again (the kept objects stay).
@@ -96,20 +76,6 @@ namespace WildCity.Tests.Support
             Assert.True(Scene.BoxOpenDisplay.gameObject.activeSelf);
             Assert.True(EngineLoop.RunUntil(() => { Input.PressKey(KeyCode.Return); return !Scene.BoxOpenDisplay.gameObject.activeSelf; }, 600));
         }
-
-        static void CreateAppRatePopup()
-        {
-            var root = MenuScene.Node("AppRatePopup", null, 0, 0, MenuScene.W, MenuScene.H, false);
-            root.AddComponent<Canvas>().sortingOrder = 10;
-            var bg = MenuScene.Bg(root.transform, "Bg");
-            var panel = MenuScene.Node("Panel", root.transform, 0, 0, 900, 900, false).transform;
-            Button Btn(string name, float y) { return MenuScene.Node(name, panel, 0, y, 300, 120).AddComponent<Image>().gameObject.AddComponent<Button>(); }
-            MenuScene.Wire(root.AddComponent<AppRatePopup>(), "_panel", panel.gameObject, "_bg", bg,
-                "_rateButton", Btn("Rate", 200), "_laterButton", Btn("Later", 0), "_neverButton", Btn("Never", -200));
-            root.SetActive(true);
-        }
-
-        protected static T Get<T>(object target, string field) { return (T)Get(target, field); }
 
         // A tap on a UI object of the running scene (or the one of that name), as the player taps it; the frame is run.
         protected static bool Tap(string name) { return Tap(GameObject.Find(name).transform); }

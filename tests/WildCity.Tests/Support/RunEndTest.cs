@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using _WildCity.Map;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,18 +6,9 @@ using EventSystem = UnityEngine.EventSystems.EventSystem;
 
 namespace WildCity.Tests.Support
 {
-    // Base of the tests of a run's end (continue, results, pause) and of the intro: the game scene as GameSceneTest
-    // gives it, a stand-in "Menu" scene that only counts its loads, and the intro not yet played in this process
-    // (CutsceneManager keeps that in a static, which GameTest does not forget).
+    // Base of the tests of a run's end (continue, results, pause) and of the intro.
     public abstract class RunEndTest : GameSceneTest
     {
-        protected int MenuLoads;
-
-        protected RunEndTest()
-        {
-            EngineLoop.RegisterScene(MapManager.MenuSceneName, () => MenuLoads++);
-        }
-
         // Walks to the free path's tile on that row and stands there until the camera has left the animal behind; the
         // popup that explains this the first time is closed as the player closes it. Then the continue screen (from
         // row 10 on) or the results are up.

@@ -5,8 +5,9 @@ using _WildCity.Scripts.UI;
 using SIS;
 using UnityEngine;
 using UnityEngine.UI;
+using static WildCity.Host.Wiring;
 
-namespace WildCity.Tests.Support
+namespace WildCity.Host
 {
     // The menu scene's collection (animals and powerups), shop (SIS shop rows, special offers, the packages),
     // slot machine and the selected animal's stats, as the Unity scene holds them; built inactive with the rest.

@@ -10,9 +10,10 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static WildCity.Host.Wiring;
 using Object = UnityEngine.Object;
 
-namespace WildCity.Tests.Support
+namespace WildCity.Host
 {
     // The scene "Menu" as the Unity scene holds it: the main menu (tabs shop, collection, run, map, leaderboard) on an
     // overlay canvas (1080 x 1920, positions from the parent's centre), its popups above it, the EventSystem with the
@@ -231,6 +232,8 @@ namespace WildCity.Tests.Support
             });
             SettingsButton.onClick.AddListener(Settings.Show);
             var creditsButton = Btn(settings, "Credits", 0, -400);
+            Btn<Slider>(settings, "VolumeSlider", -250, 300).gameObject.AddComponent<VolumeSlider>();
+            BuildLanguages(settings);
             GameObject panel;
 
             Credits = Add<CreditsMenu>("Credits", Popups.transform, W, H);
@@ -280,6 +283,27 @@ namespace WildCity.Tests.Support
             Wire(Notifications, "_textAnimator", toast.AddComponent<Animator>());
             Loading = Add<LoadingManager>("Loading", Popups.transform, W, H);
             Wire(Loading, "_panel", Graphic<Image>("Panel", Loading.transform, 0, 0, W, H).gameObject);
+        }
+
+        // The language list, in place of the settings' panel while it is open; LanguageSelectionMenu makes a toggle
+        // of the template for each language.
+        void BuildLanguages(Transform settings)
+        {
+            var panel = Graphic<Image>("LanguagePanel", Popups.transform, 0, 0, W, H);
+            var languages = Add<LanguageSelectionMenu>("Languages", panel.transform, 1000, 1400);
+            languages.gameObject.AddComponent<VerticalLayoutGroup>().spacing = 20f;
+            Label(Btn<Toggle>(languages.transform, "LanguageTemplate", 0, 0).transform, "Label");
+            var settingsBg = Get<Graphic>(Settings, "_bg");
+            Wire(languages, "_bg", panel, "_panel", panel.gameObject, "_settingsBg", settingsBg, "_settingsPanel", settings.gameObject);
+            panel.gameObject.SetActive(false);
+            _panels.Add(panel.gameObject);
+            Btn(settings, "LanguageButton", -250, 100).onClick.AddListener(() =>
+            {
+                settings.gameObject.SetActive(false);
+                settingsBg.raycastTarget = false;
+                panel.gameObject.SetActive(true);
+                panel.raycastTarget = true;
+            });
         }
 
         void BuildBoxOpenDisplay()
@@ -392,11 +416,6 @@ namespace WildCity.Tests.Support
             return go;
         }
 
-        // The sound as the menu's AudioClipSettings lists it (the asset the scene references).
-        static AudioClip Clip(string name)
-        {
-            return AudioClipSettings.Instance.Settings.Keys.FirstOrDefault(c => c.name == name) ?? new AudioClip { name = name };
-        }
 
         // Each serialized reference of c still unset gets its own object below parent, named after the field: a UI
         // object with the engine component the field asks for (a Graphic is a label; labels and images take no touches), or a blank art
@@ -432,24 +451,7 @@ namespace WildCity.Tests.Support
             return c;
         }
 
-        static FieldInfo Field(object target, string field)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return f;
-            }
-            throw new ArgumentException(target.GetType().Name + " has no field " + field);
-        }
 
-        static object Get(object target, string field) { return Field(target, field).GetValue(target); }
-
-        // Sets serialized fields as the scene does: pairs of field name and value.
-        public static T Wire<T>(T target, params object[] pairs)
-        {
-            for (int i = 0; i < pairs.Length; i += 2) Field(target, (string)pairs[i]).SetValue(target, pairs[i + 1]);
-            return target;
-        }
 
         // --- social parts: Facebook login and leaderboard, friend rewards, Google Play Games popup, achievements ---
         public Button FacebookLoginButton, FacebookInviteButton, GooglePlayGamesButton;
@@ -479,12 +481,6 @@ namespace WildCity.Tests.Support
             filter.SetActive(true);
             var badge = Node("FriendRewards", TabButtons[4].transform, 70, 70, 60, 60).transform;
             FriendRewardsBadge = Wire(Add<FriendRewardsAvailableDisplay>("FriendRewardsDisplay", TabButtons[4].transform), "_panel", badge, "_text", Label(badge, "Count"));
-
-            // the leaderboard entry's collect button calls its FBUsers (wired on the prefab)
-            var user = Resources.Load<GameObject>("Menu/FBUser");
-            var collect = user.transform.Find("Collect").GetComponent<Button>();
-            collect.onClick.RemoveListener(user.GetComponent<FBUsers>().CollectReward);
-            collect.onClick.AddListener(user.GetComponent<FBUsers>().CollectReward);
 
             GooglePlayGames = Popups.GetComponentInChildren<GooglePlayGamesFeaturesPopup>(true);
             GooglePlayGamesButton = Btn(tab, "GooglePlayGamesButton", 430, 600);

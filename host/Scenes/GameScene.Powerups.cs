@@ -1,8 +1,9 @@
 using _WildCity.Menu;
 using _WildCity.PowerUp;
 using UnityEngine;
+using static WildCity.Host.Wiring;
 
-namespace WildCity.Tests.Support
+namespace WildCity.Host
 {
     // The game scene's part for the powerups: the markers the powerups show on the animal (shield, magnet, dash), the
     // bird that carries it, and the pause menu whose state the powerups' clocks read (made here only when the scene has

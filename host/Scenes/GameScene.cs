@@ -1,5 +1,6 @@
 using System;
 using _WildCity;
+using _WildCity.Data;
 using _WildCity.Map;
 using _WildCity.PowerUp;
 using _WildCity.Procedual;
@@ -7,8 +8,9 @@ using _WildCity.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static WildCity.Host.Wiring;
 
-namespace WildCity.Tests.Support
+namespace WildCity.Host
 {
     // The game scene ("Game", loaded by MapManager.LoadGameLevel) as the Unity scene holds it: its objects with their
     // real components and serialized references, wired before they wake up. Build() is the scene's builder (Register()
@@ -27,7 +29,6 @@ namespace WildCity.Tests.Support
         public PowerupManager PowerupManager;
         public GraphicsManager GraphicsManager;
         public ScoreManager ScoreManager;
-        public AudioManager AudioManager;
         public IngameParticleManager ParticleManager;
         public TutorialManager TutorialManager;
         public FriendScoreSpawner FriendScoreSpawner;
@@ -57,17 +58,15 @@ namespace WildCity.Tests.Support
 
             s.MapManager = Make<MapManager>("MapManager");
             s.ScoreManager = Make<ScoreManager>("ScoreManager");
-            s.AudioManager = Make<AudioManager>("AudioManager");
-            s.AudioManager.gameObject.AddComponent<AudioListener>();
 
             s.CoinSpawner = Make<CoinSpawner>("CoinSpawner");
             Set(s.CoinSpawner, "_coinPrefab", Load<GameObject>("MapElements/Coin"));
             Set(s.CoinSpawner, "_diamondPrefab", Load<GameObject>("MapElements/Diamond"));
             Set(s.CoinSpawner, "_boxPrefab", Load<GameObject>("MapElements/Box"));
             Set(s.CoinSpawner, "_bananaPrefab", Load<GameObject>("MapElements/Banana"));
-            Set(s.CoinSpawner, "_coinCollectSound", Clip("Coin"));
-            Set(s.CoinSpawner, "_diamondCollectSound", Clip("Diamond"));
-            Set(s.CoinSpawner, "_boxCollectSound", Clip("Box"));
+            Set(s.CoinSpawner, "_coinCollectSound", Clip("CoinCollect"));
+            Set(s.CoinSpawner, "_diamondCollectSound", Clip("DiamondCollect"));
+            Set(s.CoinSpawner, "_boxCollectSound", Clip("BoxCollect"));
             var boxSpawn = (CoinSpawner.BoxSpawningSettings)Get(s.CoinSpawner, "_boxSpawnSettings");
             boxSpawn.BoxDestroyParticlePrefab = Load<ParticleSystem>("Particles/Burst");
             boxSpawn.BananaFlyParticlePrefab = boxSpawn.BoxDestroyParticlePrefab;
@@ -90,6 +89,12 @@ namespace WildCity.Tests.Support
             Set(s.TutorialManager, "_mode", Enum.Parse(Field(s.TutorialManager, "_mode").FieldType, "Ingame"));
             Set(s.TutorialManager, "_tapTutorialPrefab", Load<GameObject>("Tutorial/TapHint"));
             Set(s.TutorialManager, "_swipeTutorialPrefab", Load<GameObject>("Tutorial/SwipeHint"));
+            Set(s.TutorialManager, "_blockerTutorialSection", Load<Section>("Sections/BlockerFirst"));
+            Set(s.TutorialManager, "_rescueRingTapPrefab", Load<GameObject>("Tutorial/RescueRingTap"));
+            var powerupSections = (System.Collections.IDictionary)Get(s.TutorialManager, "_powerupSectionMapping");
+            powerupSections.Add(PowerupType.CoinMagnet, Load<Section>("Sections/CoinMagnetTutorial"));
+            powerupSections.Add(PowerupType.HordeCall, Load<Section>("Sections/TurtlePowerupTutorial"));
+            powerupSections.Add(PowerupType.BirdCall, Load<Section>("Sections/BirdCallPowerupTutorial"));
 
             // the camera rig: the controller moves and turns the camera it carries
             s.Camera = Make<Camera>("Main Camera");
@@ -119,7 +124,7 @@ namespace WildCity.Tests.Support
             Set(s.RescueRingMarker, "_destroyParticles", Child<ParticleSystem>("DestroyParticles", s.RescueRingMarker.transform));
             Set(s.RescueRingMarker, "_waterSplashParticles", Child<ParticleSystem>("WaterSplash", s.RescueRingMarker.transform));
             Set(s.RescueRingMarker, "_showScaleCurve", Curve(0f, 0f, 1f, 1f));
-            Set(s.RescueRingMarker, "_waterSplashSound", Clip("WaterSplash"));
+            Set(s.RescueRingMarker, "_waterSplashSound", Clip("Splash"));
             Set(s.RescueRingMarker, "_inflateSplashSound", Clip("Inflate"));
 
             s.EventSystem = Make<EventSystem>("EventSystem");
@@ -128,7 +133,7 @@ namespace WildCity.Tests.Support
             BuildUi(s);
             BuildRunEnd(s);
 
-            Activate(s.MapManager, s.ScoreManager, s.AudioManager, s.CoinSpawner, s.PowerupManager, s.GraphicsManager,
+            Activate(s.MapManager, s.ScoreManager, s.CoinSpawner, s.PowerupManager, s.GraphicsManager,
                 s.ParticleManager, s.FriendScoreSpawner, s.TutorialManager, s.Camera, notifier, s.Player,
                 s.RescueRingMarker, s.EventSystem, s.Canvas);
             s.DeathMenu.gameObject.SetActive(false);
@@ -138,7 +143,7 @@ namespace WildCity.Tests.Support
 
         static void BuildUi(GameScene s)
         {
-            s.Canvas = Make<Canvas>("Canvas", true);
+            s.Canvas = Make<Canvas>("Canvas", ui: true);
             var root = s.Canvas.transform;
 
             s.CoinCounter = Ui<CoinCounter>("CoinCounter", root);
@@ -262,6 +267,15 @@ namespace WildCity.Tests.Support
 
             Set(s.TutorialManager, "_coinsParent", s.CoinCounter.gameObject);
             Set(s.TutorialManager, "_lifesParent", Ui<RectTransform>("LifesParent", root).gameObject);
+            // the powerup button and its mask, shown by nothing in this version of the game
+            var powerupButton = Ui<PowerupButton>("PowerupButton", root);
+            powerupButton.gameObject.SetActive(false);
+            Wire(powerupButton, "_icon", Ui<Image>("Icon", powerupButton.transform), "_countdownImage", Ui<Image>("Countdown", powerupButton.transform),
+                "_button", Button("Button", powerupButton.transform), "_levelText", Ui<Text>("LevelText", powerupButton.transform),
+                "_levelParent", Ui<RectTransform>("LevelParent", powerupButton.transform).gameObject);
+            var mask = Ui<Image>("PowerupButtonMask", root).gameObject;
+            mask.SetActive(false);
+            Wire(s.TutorialManager, "_powerupButton", powerupButton, "_powerupButtonMask", mask);
             Get<LayoutElement>(s.ContinueMenu, "_distanceBarParent").preferredWidth = 500f;
             s.PopupManager.transform.SetAsLastSibling();
             foreach (var menu in new Component[] { s.ContinueMenu, s.ResultsMenu, p })
@@ -279,15 +293,7 @@ namespace WildCity.Tests.Support
             Set(settings, "ScrollSpeedCurve", Curve(0f, 0f, 6f, 6f));
         }
 
-        // --- wiring helpers (as GameTest's, for a builder that is not a test) ---
-
-        // A root object made inactive, so that Awake sees the wiring once it is activated.
-        static T Make<T>(string name, bool ui = false) where T : Component
-        {
-            var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
-            go.SetActive(false);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
+        // --- wiring helpers ---
 
         // An active child (its root is still inactive while the scene is wired); Ui gives it a RectTransform.
         static T Child<T>(string name, Transform parent) where T : Component
@@ -310,55 +316,11 @@ namespace WildCity.Tests.Support
             return image.gameObject.AddComponent<Button>();
         }
 
-        static void Activate(params Component[] components)
-        {
-            foreach (var c in components) c.gameObject.SetActive(true);
-        }
-
         static T Load<T>(string path) where T : UnityEngine.Object
         {
             var asset = Resources.Load<T>(path);
             if (asset == null) throw new InvalidOperationException("No " + typeof(T).Name + " asset at Resources/" + path);
             return asset;
-        }
-
-        static AudioClip Clip(string name)
-        {
-            return new AudioClip { name = name };
-        }
-
-        static AnimationCurve Curve(params float[] timeValue)
-        {
-            var keys = new Keyframe[timeValue.Length / 2];
-            for (int i = 0; i < keys.Length; i++) keys[i] = new Keyframe(timeValue[2 * i], timeValue[2 * i + 1]);
-            return new AnimationCurve(keys);
-        }
-
-        static void Set(object target, string field, object value)
-        {
-            Field(target, field).SetValue(target, value);
-        }
-
-        static object Get(object target, string field)
-        {
-            return Field(target, field).GetValue(target);
-        }
-
-        static T Get<T>(object target, string field)
-        {
-            return (T)Get(target, field);
-        }
-
-        static System.Reflection.FieldInfo Field(object target, string field)
-        {
-            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
-                | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, flags);
-                if (f != null) return f;
-            }
-            throw new ArgumentException(target.GetType().Name + " has no field " + field);
         }
     }
 }

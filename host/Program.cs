@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace WildCity.Host
+{
+    // The start of the game: does Unity's part. It loads the first scene, runs the frames and takes the player's
+    // actions from standard input, one a line ("#" lines are comments):
+    //   click NAME        a tap on the named button
+    //   tap               a tap on the game's view
+    //   swipe left|right|up|down
+    //   back              the Android back key
+    //   wait SECONDS      runs the frames of that time
+    //   screen            prints the scene, its buttons that can be tapped and its texts
+    //   quit
+    // It ends at quit, at the end of the input or when the game quits. The game's log goes to standard output.
+    public static class Program
+    {
+        static readonly Vector2 TouchPoint = new Vector2(540f, 400f);
+
+        public static int Main(string[] args)
+        {
+            string data = "wildcity-data";
+            for (int i = 0; i + 1 < args.Length; i++)
+                if (args[i] == "--data") data = args[i + 1];
+            Application.SetPersistentDataPath(Path.GetFullPath(data));
+
+            Scenes.Register();
+            SceneManager.LoadScene("LoadingInitial");
+            EngineLoop.Step();
+            string line;
+            while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                if (line == "quit") break;
+                Act(line);
+            }
+            return 0;
+        }
+
+        static void Act(string line)
+        {
+            var parts = line.Split(new[] { ' ' }, 2);
+            string argument = parts.Length > 1 ? parts[1].Trim() : "";
+            float seconds;
+            switch (parts[0])
+            {
+                case "click":
+                    if (!EventSystem.Click(argument)) Console.WriteLine("> no button '" + argument + "' to tap");
+                    EngineLoop.Step();
+                    break;
+                case "tap":
+                    Touch(Vector2.zero);
+                    break;
+                case "swipe":
+                    var directions = new Dictionary<string, Vector2>
+                    {
+                        { "left", new Vector2(-1f, 0f) }, { "right", new Vector2(1f, 0f) }, { "up", new Vector2(0f, 1f) }, { "down", new Vector2(0f, -1f) }
+                    };
+                    if (directions.ContainsKey(argument)) Touch(directions[argument] * 300f);
+                    else Console.WriteLine("> swipe left, right, up or down");
+                    break;
+                case "back":
+                    Input.PressKey(KeyCode.Escape);
+                    EngineLoop.Step();
+                    break;
+                case "wait":
+                    if (!float.TryParse(argument, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+                    {
+                        Console.WriteLine("> wait SECONDS");
+                        break;
+                    }
+                    float end = Time.unscaledTime + seconds - EngineLoop.FrameTime * 0.5f;
+                    while (Time.unscaledTime < end && !Application.QuitRequested) EngineLoop.Step();
+                    break;
+                case "screen":
+                    PrintScreen();
+                    break;
+                default:
+                    Console.WriteLine("> unknown action: " + line);
+                    break;
+            }
+        }
+
+        // A finger down, then up after moving by delta (none: a tap).
+        static void Touch(Vector2 delta)
+        {
+            Input.AddTouch(0, TouchPoint, TouchPhase.Began);
+            EngineLoop.Step();
+            Input.AddTouch(0, TouchPoint + delta, TouchPhase.Ended);
+            EngineLoop.Step();
+        }
+
+        static void PrintScreen()
+        {
+            Console.WriteLine("> scene: " + SceneManager.GetActiveScene().name);
+            var buttons = UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => s.IsActive() && s.IsInteractable() && Reachable(s));
+            Console.WriteLine("> buttons: " + string.Join(", ", buttons.Select(b => b.name).Distinct()));
+            var texts = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.IsActive() && !string.IsNullOrEmpty(t.text) && OnScreen(Centre(t)));
+            Console.WriteLine("> texts: " + string.Join(" | ", texts.Select(t => t.text.Replace("\n", " "))));
+        }
+
+        // A tap at the button's centre, on the screen, would reach it (nothing covers it).
+        static bool Reachable(Selectable selectable)
+        {
+            var centre = Centre(selectable);
+            if (EventSystem.current == null || !OnScreen(centre)) return false;
+            var hits = new List<RaycastResult>();
+            EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = centre }, hits);
+            return hits.Count > 0 && hits[0].gameObject.transform.IsChildOf(selectable.transform);
+        }
+
+        static Vector2 Centre(Component c)
+        {
+            var corners = new Vector3[4];
+            ((RectTransform)c.transform).GetWorldCorners(corners);
+            return (corners[0] + corners[2]) * 0.5f;
+        }
+
+        static bool OnScreen(Vector2 point)
+        {
+            return point.x >= 0 && point.y >= 0 && point.x <= Screen.width && point.y <= Screen.height;
+        }
+    }
+}
