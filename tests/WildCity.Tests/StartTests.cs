@@ -1,5 +1,7 @@
+using System.Linq;
 using _WildCity;
 using _WildCity.Data;
+using _WildCity.Map;
 using SIS;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,6 +14,32 @@ namespace WildCity.Tests
 {
     public class StartTests : GameTest
     {
+        // The program, as a player runs it with the example input (host/example.txt): the first start plays the first
+        // level's intro, the back key pauses and then leaves for the menu, whose start button plays the level again,
+        // and a pause and the back key return to the menu. Each button the input taps can be tapped.
+        [Fact]
+        public void TheProgramGoesFromTheStartThroughTheMenuIntoALevelAndBack()
+        {
+            var output = new System.IO.StringWriter();
+            var stdin = System.Console.In;
+            var stdout = System.Console.Out;
+            System.Console.SetIn(new System.IO.StringReader(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "example.txt"))));
+            System.Console.SetOut(output);
+            try { Program.Main(new[] { "--data", Application.persistentDataPath }); }
+            finally
+            {
+                System.Console.SetIn(stdin);
+                System.Console.SetOut(stdout);
+            }
+
+            var screens = output.ToString().Split('\n').Where(l => l.StartsWith("> ")).ToList();
+            Assert.DoesNotContain(screens, l => l.StartsWith("> no button"));
+            Assert.Equal(new[] { "Game", "Menu", "Game", "Game", "Menu" }, screens.Where(l => l.StartsWith("> scene: ")).Select(l => l.Substring(9).Trim()));
+            Assert.Contains("ResumeButton", screens[screens.Count - 5]); // paused
+            Assert.Contains("StartButton", screens[screens.Count - 2]);
+            Assert.Equal(0, MapManager.StartupParameters.LevelNumber);
+        }
+
         [Fact]
         public void TheAppLoadsTheInventoryAndOpensTheMenuBehindTheLoadingBar()
         {
