@@ -119,6 +119,11 @@ namespace WildCity.Host
             Set(s.Player, "_jumpSound", Clip("Jump"));
             Set(s.Player, "_dieSound", Clip("Die"));
 
+            // footprints in the snow, left on each tile in winter
+            var footprints = Load<ParticleSystem>("Particles/Footprints");
+            var footsteps = Wire(Make<PlayerFootsteps>("PlayerFootsteps"), "_oneFootSystem", footprints, "_twoFeetSystem", footprints,
+                "_fourFeetSystem", footprints, "_specialFeetSystem", footprints);
+
             s.RescueRingMarker = Make<RescueRingMarker>("RescueRingMarker");
             Set(s.RescueRingMarker, "_renderer", s.RescueRingMarker.gameObject.AddComponent<MeshRenderer>());
             Set(s.RescueRingMarker, "_destroyParticles", Child<ParticleSystem>("DestroyParticles", s.RescueRingMarker.transform));
@@ -134,7 +139,7 @@ namespace WildCity.Host
             BuildRunEnd(s);
 
             Activate(s.MapManager, s.ScoreManager, s.CoinSpawner, s.PowerupManager, s.GraphicsManager,
-                s.ParticleManager, s.FriendScoreSpawner, s.TutorialManager, s.Camera, notifier, s.Player,
+                s.ParticleManager, s.FriendScoreSpawner, s.TutorialManager, s.Camera, notifier, s.Player, footsteps,
                 s.RescueRingMarker, s.EventSystem, s.Canvas);
             s.DeathMenu.gameObject.SetActive(false);
             s.EndgameMenu.gameObject.SetActive(false);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using _WildCity.Data;
@@ -11,6 +12,7 @@ using UnityEngine;
 using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using static WildCity.Host.Wiring;
 
 namespace WildCity.Tests
 {
@@ -199,6 +201,16 @@ namespace WildCity.Tests
                 }
             }
             return seen;
+        }
+
+        // Winter runs from December over the new year to the end of February, and snows the sidewalks over.
+        [Fact]
+        public void WinterRunsOverTheNewYearAndSnowsTheSidewalksOver()
+        {
+            var winter = ((List<SeasonSettings.SeasonSetup>)Get(SeasonSettings.Instance, "_seasons")).Single(s => s.Season == SeasonSettings.Season.Winter);
+            Assert.All(new[] { new DateTime(2026, 12, 1), new DateTime(2027, 1, 15), new DateTime(2028, 2, 29) }, d => Assert.True(winter.Contains(d)));
+            Assert.All(new[] { new DateTime(2026, 11, 30), new DateTime(2027, 3, 1), new DateTime(2027, 7, 1) }, d => Assert.False(winter.Contains(d)));
+            Assert.Same(Resources.Load<VaryingLengthMesh>("Graphics/Sidewalk"), winter.VaryingMeshReplacements.Single().Original);
         }
     }
 }
