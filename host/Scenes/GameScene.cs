@@ -261,6 +261,7 @@ namespace WildCity.Host
             Button("ResumeButton", p.transform).onClick.AddListener(p.Hide);
             var pauseButton = Get<GameObject>(s.ResultsMenu, "_pauseButton");
             pauseButton.AddComponent<PauseButtonMarker>();
+            Set(s.TutorialManager, "_pauseButton", pauseButton);
             pauseButton.GetComponent<Button>().onClick.AddListener(p.Show);
             ((RectTransform)pauseButton.transform).anchoredPosition = new Vector2(440f, 860f);
             Make<AndroidBackButtonHandler>("BackButtonHandler").gameObject.SetActive(true);

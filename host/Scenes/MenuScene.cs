@@ -156,7 +156,7 @@ namespace WildCity.Host
 
             var top = Node("TopBar", tab, 0, 760, W, 200).transform;
             LivesText = Graphic<Text>("Lives", top, 200, 0, 150, 100);
-            LivesText.gameObject.AddComponent<LifeDisplay>();
+            Wire(LivesText.gameObject.AddComponent<LifeDisplay>(), "_animator", LivesText.gameObject.AddComponent<Animator>());
             var freeLife = Btn<THButton>(top, "FreeLifeButton", 400, 0);
             FreeLife = Fill(Wire(freeLife.gameObject.AddComponent<FreeLifeButton>(), "_button", freeLife), freeLife.transform);
             freeLife.onClick.AddListener(FreeLife.OnButtonClick);
@@ -350,6 +350,7 @@ namespace WildCity.Host
             Fill(Wire(Facebook, "_leaderboardPanel", _leaderboard, "_user", Resources.Load<GameObject>("Menu/FBUser"), "_facebookInvitePanel", invite,
                 "_facebookBenefitsPanel", benefits, "_facebookBenefitsLoginButton", Btn(benefits.transform, "Login", 0, -300),
                 "_npcSprites", Google2u.GSLeaderboardNPCs.Instance.Rows.Select(r => new Sprite { name = "Npc" + r._Name }).ToArray(),
+                "_genericPlayerSprites", Enumerable.Range(1, 4).Select(i => new Sprite { name = "PlayerAvatar" + i }).ToArray(),
                 "_facebookParticleEffect", Add<ParticleSystem>("FacebookParticles", fb.transform).gameObject), Popups.transform);
         }
 

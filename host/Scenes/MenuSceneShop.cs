@@ -26,6 +26,14 @@ namespace WildCity.Host
             BuildCollection();
             BuildShop();
             BuildSlotMachine();
+            // what the collection's and the shop's tutorials point at; the masks darken the menu around the hand
+            var collection = Tabs[1].GetComponentInChildren<CollectionScroller>(true);
+            var powerupInfo = Popups.GetComponentInChildren<PowerupInfoPopup>(true);
+            Wire(Tutorial, "_animalsButtonsParent", AnimalButtons, "_animalScrollView", Get(collection, "_scrollRect"),
+                "_animalLevelupButton", Get(AnimalInfo, "_levelUpButton"), "_powerupButtonsParent", Get(collection, "_powerupsHolder"),
+                "_powerupLevelupButton", Get(powerupInfo, "_levelUpButton"), "_powerupInfoPopupCloseButton", Get(powerupInfo, "_closeButton"),
+                "_shopScrollView", Get(Tabs[0].GetComponentInChildren<ShopScroller>(true), "_scrollRect"),
+                "_animalsButtonMask", Mask("AnimalsButtonMask"), "_runButtonMask", Mask("RunButtonMask"));
             var stats = Node("AnimalStats", Tabs[2].transform, -300, -120, 300, 100);
             AnimalStats = Fill(stats.AddComponent<MainMenuAnimalStatsDisplay>(), stats.transform);
         }
@@ -129,6 +137,13 @@ namespace WildCity.Host
             Wire(open.AddComponent<SlotmachineButtonHighlight>(), "_highlight", Node("Highlight", open.transform));
             Wire(StartButton, "_slotMachine", SlotMachine);
             Wire(Tutorial, "_slotmachineParent", root, "_slotmachineBackButton", back);
+        }
+
+        GameObject Mask(string name)
+        {
+            var mask = Bg(Popups.transform, name).gameObject;
+            mask.SetActive(false);
+            return mask;
         }
 
         static Transform Arrange(Transform t, float x, float y, float w, float h)
