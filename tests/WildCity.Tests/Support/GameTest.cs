@@ -52,7 +52,6 @@ namespace WildCity.Tests.Support
             PlayerInventory.DebugClearPowerups();
             typeof(_WildCity.Rewards.RewardBoxesInventory).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             PlayerInventory.ClearEvents();
-            PlayerInventory.DebugStartWithoutMenu = false;
             ((System.Collections.IList)typeof(_WildCity.PowerUp.AchievementsManager).GetField("UpdateQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             typeof(_WildCity.Map.SkipCutcenePanel).Assembly.GetType("_WildCity.Map.CutsceneManager")
                 .GetField("_hasPlayedScene", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
