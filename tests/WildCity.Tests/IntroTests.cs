@@ -4,6 +4,7 @@ using UnityEngine;
 using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
+using static WildCity.Host.Wiring;
 
 namespace WildCity.Tests
 {
@@ -73,13 +74,13 @@ namespace WildCity.Tests
             Click("PopupOkButton");
             int length = Map.LevelLength;
             Assert.True(WalkTo(FreePath().Last(t => Map.CurveMap.GetLogicalPositionForStreetWorlPos(t) == length - 5)));
-            Assert.True(ZooGateMesh.Instance.IsOpen);
+            Assert.True(Get<bool>(ZooGateMesh.Instance, "_isOpen"));
 
             Tap();
             EngineLoop.RunFor(1f);
 
             Assert.True(Player.IsDead);
-            Assert.False(ZooGateMesh.Instance.IsOpen);
+            Assert.False(Get<bool>(ZooGateMesh.Instance, "_isOpen"));
             Assert.True(Scene.PopupManager.IsShown());
             Assert.IsType<MapElementPowerup>(Map.GetMapElementAt(PlayerTile + new Point(0, 1)).TopMost);
 

@@ -48,10 +48,9 @@ namespace WildCity.Tests
 
             var pathTiles = new HashSet<Point>(FreePath());
             var coins = Tiles<MapElementCoin>();
-            Assert.Equal(Scene.ScoreManager.MaxCoins, coins.Count);
             Assert.Equal(Mathf.RoundToInt(Map.LevelLength * 0.2f), coins.Count);
             Assert.All(coins, tile => Assert.Contains(tile, pathTiles));
-            Assert.True(Scene.GraphicsManager.SpawnedCount > 0);
+            Assert.NotEmpty((System.Collections.IDictionary)Get(Scene.GraphicsManager, "_spawned"));
         }
 
         [Fact]

@@ -225,7 +225,7 @@ namespace WildCity.Tests
 
             BackFromRun();
             Assert.Equal(MENU_TAB_MAP, Tab);
-            Assert.False(Scene.Loading.IsShown());
+            Assert.False(Get<GameObject>(Scene.Loading, "_panel").activeSelf);
             Assert.False(Scene.Input.enabled);
             Assert.True(EngineLoop.RunUntil(() => Scene.BoxOpenDisplay.gameObject.activeSelf, 300));
             Assert.True(LevelButton(7).IsEnabled);

@@ -139,7 +139,7 @@ namespace WildCity.Tests
             Assert.IsType<MapElementBlocker>(Map.GetMapElementAt(blocker).TopMost);
             Hop(blocker);
             Assert.Equal(blocker, PlayerTile);
-            Assert.True(((MapElementBlocker)Map.GetMapElementAt(blocker).TopMost).IsDestroyed);
+            Assert.True(Map.GetMapElementAt(blocker).TopMost.IsWalkable); // broken
 
             EngineLoop.RunFor(3f);
             Assert.Null(Powerups.ActivePowerup);

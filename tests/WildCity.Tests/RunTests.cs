@@ -26,7 +26,6 @@ namespace WildCity.Tests
 
             Assert.Equal(start + new Point(0, 1), PlayerTile);
             Assert.Equal(2, Scene.ScoreManager.ScoreLevel);
-            Assert.True(Map.LevelRunning);
 
             var coin = FreePath().First(tile => Map.GetMapElementAt(tile).TopMost is MapElementCoin);
             Assert.True(WalkTo(coin));
@@ -55,7 +54,6 @@ namespace WildCity.Tests
 
             Assert.Equal(cars.LogicalStartPosition, Player.LogicalPosition);
             Assert.Equal(1, deaths);
-            Assert.False(Map.LevelRunning);
             Assert.False(Scene.RescueRingMarker.WaterSplashParticles.isPlaying);
             EngineLoop.RunFor(2f);
             Assert.True(Scene.ResultsMenu.gameObject.activeSelf);
@@ -116,7 +114,6 @@ namespace WildCity.Tests
 
             Assert.True(won);
             Assert.True(Player.IsDead);
-            Assert.False(Map.LevelRunning);
             Assert.Equal(DifficultyManager.LevelLength, Scene.ScoreManager.ScoreLevel);
             Assert.Equal(5, CloudVariables.LevelReached);
             Assert.Equal(5, MapManager.LastPlayedLevel);

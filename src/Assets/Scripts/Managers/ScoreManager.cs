@@ -2,10 +2,6 @@ using System;
 using CloudOnce;
 using MiveRix;
 
-/// <summary>
-/// The score and the collectables of the current run. ScoreLevel is the distance reached in this level, ScoreTotal
-/// adds the lengths of the levels before it (the scale of the highscore and the friends' scores).
-/// </summary>
 public class ScoreManager : Singleton<ScoreManager>
 {
     public event Action ScoreChanged;
@@ -23,8 +19,6 @@ public class ScoreManager : Singleton<ScoreManager>
     public int CoinCount { get; private set; }
 
     public int DiamondCount { get; private set; }
-
-    public int MaxCoins { get; private set; }
 
     public bool NewHighscore { get; private set; }
 
@@ -76,12 +70,10 @@ public class ScoreManager : Singleton<ScoreManager>
 
     public void SetMaxCoins(int coins)
     {
-        MaxCoins = coins;
     }
 
     public void AddMaxCoins(int coins)
     {
-        MaxCoins += coins;
     }
 
     private void OnScoreChanged()

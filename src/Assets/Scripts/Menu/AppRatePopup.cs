@@ -4,11 +4,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Asks for a rating in the store, after a won level, from a certain level on, every few days until the player has
-/// rated or said no. It stays from scene to scene (a root object with its own canvas), so the results of a run can
-/// tell it that the level was won.
-/// </summary>
 public class AppRatePopup : Singleton<AppRatePopup>
 {
     [SerializeField] private GameObject _panel;
@@ -46,11 +41,6 @@ public class AppRatePopup : Singleton<AppRatePopup>
         _rateButton.onClick.AddListener(Rate);
         _laterButton.onClick.AddListener(Hide);
         _neverButton.onClick.AddListener(Never);
-    }
-
-    public bool IsShown()
-    {
-        return _panel.activeInHierarchy;
     }
 
     public void Show()

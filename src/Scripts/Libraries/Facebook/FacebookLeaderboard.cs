@@ -7,9 +7,6 @@ using UnityEngine;
 
 namespace Galbezo.Social.Facebook
 {
-    /// <summary>
-    /// The scores the player and his Facebook friends posted for the app (Graph API /me/scores and /app/scores).
-    /// </summary>
     public class FacebookLeaderboard : LeaderboardScoreSystem
     {
         [SerializeField]
@@ -104,18 +101,10 @@ namespace Galbezo.Social.Facebook
             foreach (object item in (List<object>)data)
             {
                 var score = item as Dictionary<string, object>;
-                object userObject;
-                if (score == null || !score.TryGetValue("user", out userObject))
+                if (score != null)
                 {
-                    continue;
+                    entries.Add(new LeaderboardEntry(Convert.ToInt32(score["score"])));
                 }
-                var user = userObject as Dictionary<string, object>;
-                if (user == null)
-                {
-                    continue;
-                }
-
-                entries.Add(new LeaderboardEntry(Convert.ToString(user["id"]), Convert.ToString(user["name"]), Convert.ToInt32(score["score"]), ScoreSystemID));
             }
         }
     }

@@ -3,10 +3,6 @@ using UnityEngine;
 
 namespace _WildCity.Map
 {
-    /// <summary>
-    /// The gate at the end of the zoo level (ZooEscapeSection): the tutorial closes it in front of the player,
-    /// breaking through its trigger blocker opens it.
-    /// </summary>
     public class ZooGateMesh : Singleton<ZooGateMesh>
     {
         [SerializeField]
@@ -26,11 +22,6 @@ namespace _WildCity.Map
 
         [SerializeField]
         private bool _isOpen = true;
-
-        public bool IsOpen
-        {
-            get { return _isOpen; }
-        }
 
         protected override void Awake()
         {

@@ -9,11 +9,6 @@ using UnityEngine.SceneManagement;
 
 namespace _WildCity.Map
 {
-	/// <summary>
-	/// The hub of a run. It lives in the game scene: it applies the StartupParameters, generates the level, places
-	/// coins, powerups and friends, joins the camera edges to the GameplayLayout and answers the questions about tiles
-	/// (walkability, elements, collisions).
-	/// </summary>
 	public class MapManager : Singleton<MapManager>
 	{
 		public const string GameSceneName = "Game";
@@ -26,18 +21,9 @@ namespace _WildCity.Map
 
 		private CameraNotifier _cameraNotifier;
 		private int _levelLength;
-		private bool _levelRunning;
-		private float _levelTime;
-		private float _runStartTime;
 
-		/// <summary>
-		/// What the next game scene plays (set by the menu before LoadGameLevel; kept for a retry).
-		/// </summary>
 		public static ProcedualLevelParametersOverride StartupParameters { get; set; }
 
-		/// <summary>
-		/// The last level won (-1: none yet).
-		/// </summary>
 		public static int LastPlayedLevel { get; set; } = -1;
 
 		public static event Action BackToMenu;
@@ -59,36 +45,13 @@ namespace _WildCity.Map
 
 		public bool LoadingScreenClosed { get; private set; }
 
-		/// <summary>
-		/// The logical position where the generated level ends (the length the difficulty asks for until it is generated).
-		/// </summary>
 		public int LevelLength
 		{
 			get { return _levelLength > 0 ? _levelLength : DifficultyManager.LevelLength; }
 		}
 
-		/// <summary>
-		/// From the player's first move (again after a revive) until he dies or wins.
-		/// </summary>
-		public bool LevelRunning
-		{
-			get { return _levelRunning; }
-		}
-
-		/// <summary>
-		/// Seconds the level has been running.
-		/// </summary>
-		public float LevelTime
-		{
-			get { return _levelTime + (_levelRunning ? Time.time - _runStartTime : 0f); }
-		}
-
 		#region Scenes
 
-		/// <summary>
-		/// Loads the game scene, which plays StartupParameters. showLoadingScreen: the menu's loading screen covers the
-		/// load (the first run comes from the app start, whose loading bar is still up).
-		/// </summary>
 		public static void LoadGameLevel(bool showLoadingScreen = false)
 		{
 			_loadingScreenShown = showLoadingScreen;
@@ -170,32 +133,12 @@ namespace _WildCity.Map
 			GameplayLayout = gameplayLayout;
 		}
 
-		/// <summary>
-		/// The player moved for the first time (or again after a revive).
-		/// </summary>
 		public void PlayerStartedMoving()
 		{
-			if (_levelRunning)
-			{
-				return;
-			}
-
-			_levelRunning = true;
-			_runStartTime = Time.time;
 		}
 
-		/// <summary>
-		/// The player died or won.
-		/// </summary>
 		public void StopLevel()
 		{
-			if (!_levelRunning)
-			{
-				return;
-			}
-
-			_levelTime += Time.time - _runStartTime;
-			_levelRunning = false;
 		}
 
 		private int GetGeneratedLevelLength()
@@ -267,9 +210,6 @@ namespace _WildCity.Map
 			return GetMapElementAt(new Point(x, y));
 		}
 
-		/// <summary>
-		/// A tile that exists, can be walked on and has no collision object on it.
-		/// </summary>
 		public bool IsFree(Point point)
 		{
 			MapElement element = GetMapElementAt(point);
@@ -291,9 +231,6 @@ namespace _WildCity.Map
 			return GameplayLayout.IsWalkable(new Point(x, y), ignoreNonWalkables, from);
 		}
 
-		/// <summary>
-		/// The tiles of the row at a logical position, across the whole level width.
-		/// </summary>
 		public List<Point> GetLine(int logicalPosition)
 		{
 			List<Point> line = new List<Point>();
@@ -341,9 +278,6 @@ namespace _WildCity.Map
 
 		#region Collisions
 
-		/// <summary>
-		/// collisionObject is now on the tile: it meets every object already there (see MapElement.CollisionObjectEnter).
-		/// </summary>
 		public void CollisionManualEnter(ICollisionObject collisionObject, Point point)
 		{
 			MapElement element = GetMapElementAt(point);
@@ -353,18 +287,12 @@ namespace _WildCity.Map
 			}
 		}
 
-		/// <summary>
-		/// collisionObject is off the tile; false if it was not registered there.
-		/// </summary>
 		public bool CollisionManualLeave(ICollisionObject collisionObject, Point point)
 		{
 			MapElement element = GetMapElementAt(point);
 			return element != null && element.CollisionObjectLeave(collisionObject);
 		}
 
-		/// <summary>
-		/// collisionObject is about to leave the tile.
-		/// </summary>
 		public void CollisionManualTryLeave(ICollisionObject collisionObject, Point point)
 		{
 			MapElement element = GetMapElementAt(point);
@@ -374,10 +302,6 @@ namespace _WildCity.Map
 			}
 		}
 
-		/// <summary>
-		/// Tells notify (and the collision objects on its tile, when notify is one itself) once it has reached the
-		/// middle of the tile it is on, moving along axis. Returns the tile last reported.
-		/// </summary>
 		public Point CheckReachedCenter(Vector3 position, Point lastPosition, Vector3 axis, ICenterReachedNotify notify)
 		{
 			Point point = GetMapPos(position);

@@ -3,9 +3,6 @@ using UnityEngine;
 
 namespace _WildCity.Map
 {
-	/// <summary>
-	/// A tile of the map: X is the world x, Y the world z.
-	/// </summary>
 	[Serializable]
 	public struct Point : IEquatable<Point>
 	{

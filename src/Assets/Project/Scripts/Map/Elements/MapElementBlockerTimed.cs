@@ -7,8 +7,6 @@ using Random = UnityEngine.Random;
 
 namespace _WildCity.Map
 {
-    // A blocker that rises (after shaking) for a while and sinks again: while up, its tile cannot be entered. It
-    // does not rise under the player: it waits, shaking, until the player has left the tile.
     public class MapElementBlockerTimed : MapElement, ICollisionObject
     {
         readonly GameObject _blockingObjectPrefab;
@@ -45,6 +43,9 @@ namespace _WildCity.Map
             _shakeTime = shakeTime;
             _shakeStrength = shakeStrength;
             _switchTimeLeft = Random.Range(0, safeTime);
+
+            // the update helper outlives the scene: a level left for another stops updating its timed blockers
+            MapManager.Instance.Destroyed += () => UnityUpdateHelper.Instance.OnUpdate -= Update;
         }
 
         #region CollisionObject
@@ -85,8 +86,6 @@ namespace _WildCity.Map
 
         public override bool IsWalkable => !_blocking;
 
-        public bool Blocking => _blocking;
-
         public override void AddDistanceFunctionCalls(Action<int, Action, Edge> addFunction,
             bool addStartDistanceFunction,
             bool addStopDistanceFunction)
@@ -118,9 +117,6 @@ namespace _WildCity.Map
 
             UnityUpdateHelper.Instance.OnUpdate += Update;
             _updating = true;
-
-            // the update helper outlives the scene: a level left for another stops updating its timed blockers
-            MapManager.Instance.Destroyed += () => UnityUpdateHelper.Instance.OnUpdate -= Update;
         }
 
         void DespawnObjects()

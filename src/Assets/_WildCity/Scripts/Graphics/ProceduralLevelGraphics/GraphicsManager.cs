@@ -5,10 +5,6 @@ using UnityEngine;
 
 namespace _WildCity.Procedual
 {
-	/// <summary>
-	/// Shows the generated graphics (GenericGraphicsLayout): a row's meshes and prefabs are spawned when the camera
-	/// notifier asks for the row and taken away once the camera's bottom edge has passed all rows they cover.
-	/// </summary>
 	public class GraphicsManager : Singleton<GraphicsManager>
 	{
 		[SerializeField]
@@ -26,20 +22,6 @@ namespace _WildCity.Procedual
 		{
 			public GraphicsPlacementHolder Holder;
 			public Transform Instance;
-		}
-
-		public int SpawnedCount
-		{
-			get
-			{
-				int count = 0;
-				foreach (List<SpawnedGraphics> row in _spawned.Values)
-				{
-					count += row.Count;
-				}
-
-				return count;
-			}
 		}
 
 		public void SetGraphicsLayout(GenericGraphicsLayout layout)

@@ -5,10 +5,6 @@ using System.Linq;
 
 namespace Galbezo.Social.Leaderboard
 {
-    /// <summary>
-    /// The scores of one or more score systems (e.g. Facebook friends) in one ranking. Each system's scores are kept
-    /// for its TimeValidityMinutes; Refresh asks the systems whose scores are older again.
-    /// </summary>
     public class Leaderboard
     {
         private readonly List<LeaderboardScoreSystem> _scoreSystems;
@@ -20,19 +16,11 @@ namespace Galbezo.Social.Leaderboard
             _scoreSystems = new List<LeaderboardScoreSystem>(scoreSystems);
         }
 
-        /// <summary>
-        /// All systems' entries, best score first, ranked from 1.
-        /// </summary>
         public List<LeaderboardEntry> Entries
         {
             get
             {
-                List<LeaderboardEntry> entries = _entries.Values.SelectMany(e => e).OrderByDescending(e => e.Score).ToList();
-                for (int i = 0; i < entries.Count; i++)
-                {
-                    entries[i].Rank = i + 1;
-                }
-                return entries;
+                return _entries.Values.SelectMany(e => e).OrderByDescending(e => e.Score).ToList();
             }
         }
 
@@ -47,22 +35,10 @@ namespace Galbezo.Social.Leaderboard
             }
         }
 
-        /// <summary>
-        /// A score system's answer to RequestUpdate: its entries replace those it gave before.
-        /// </summary>
         public void SetEntries(LeaderboardScoreSystem scoreSystem, List<LeaderboardEntry> entries)
         {
             _entries[scoreSystem.ScoreSystemID] = entries;
             _updateTimes[scoreSystem.ScoreSystemID] = DateTime.Now;
-        }
-
-        public void ReportNewLocalUserScore(int newLocalUserScore)
-        {
-            foreach (LeaderboardScoreSystem scoreSystem in _scoreSystems)
-            {
-                scoreSystem.ReportNewLocalUserScore(newLocalUserScore);
-                _updateTimes.Remove(scoreSystem.ScoreSystemID);
-            }
         }
 
         private bool IsValid(LeaderboardScoreSystem scoreSystem)

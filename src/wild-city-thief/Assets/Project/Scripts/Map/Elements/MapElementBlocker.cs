@@ -3,16 +3,10 @@ using THUtils;
 
 namespace _WildCity.Map
 {
-    /// <summary>
-    /// An obstacle on a tile. Its model (BlockerSettings) is spawned while the tile is in view; then it is also a
-    /// collision object of its tile, so that an invincible player (unless BlockInviPlayer) or, where BlockForTurtles,
-    /// a moving animal breaks it, which frees the tile.
-    /// </summary>
     public class MapElementBlocker : MapElement, ICollisionObject
     {
         readonly BiomeType _biomeType;
         readonly bool _isSidewalk;
-        readonly bool _canBlockPartyStreet;
         readonly BlockerPrefab _customBlockerPrefab;
         readonly bool _blockInviPlayer;
         readonly bool _blockForTurtles;
@@ -29,7 +23,6 @@ namespace _WildCity.Map
         {
             _biomeType = biomeType;
             _isSidewalk = isSidewalk;
-            _canBlockPartyStreet = canBlockPartyStreet;
             _customBlockerPrefab = customBlockerPrefab;
             _blockInviPlayer = blockInviPlayer;
             _blockForTurtles = blockForTurtles;
@@ -43,21 +36,6 @@ namespace _WildCity.Map
         public bool BlockInviPlayer
         {
             get { return _blockInviPlayer; }
-        }
-
-        public bool BlockForTurtles
-        {
-            get { return _blockForTurtles; }
-        }
-
-        public bool CanBlockPartyStreet
-        {
-            get { return _canBlockPartyStreet; }
-        }
-
-        public bool IsDestroyed
-        {
-            get { return _isDestroyed; }
         }
 
         public override void Activate()

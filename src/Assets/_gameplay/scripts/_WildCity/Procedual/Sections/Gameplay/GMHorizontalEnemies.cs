@@ -50,14 +50,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 			}
 		}
 
-		public List<Point> SpawnPoints
-		{
-			get
-			{
-				return _spawnPoints;
-			}
-		}
-
 		public override void Generate(ISectionPlacement sectionPlacement)
 		{
 			List<int> lines = GetLines(sectionPlacement);
@@ -96,7 +88,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 			}
 		}
 
-		// The rows (section y) that get an enemy lane, ascending.
 		protected virtual List<int> GetLines(ISectionPlacement sectionPlacement)
 		{
 			List<int> lineNumbers = new List<int>();
@@ -110,7 +101,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 			return lines;
 		}
 
-		// One spawner beside the street on the given row, its enemies crossing the street towards the other side.
 		protected ISpawner PlaceLane(int line, SpawnFrom spawnFrom, float initialSpawnDelay, float speedMultiplier, ISectionPlacement sectionPlacement)
 		{
 			Point point = spawnFrom == SpawnFrom.Left
