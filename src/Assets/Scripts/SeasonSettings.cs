@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using THUtils;
 using UnityEngine;
 
-/// <summary>
-/// Seasonal looks: the season whose dates contain today and the meshes it replaces (e.g. snowy sidewalks, and
-/// footprints in the snow in winter).
-/// </summary>
 public class SeasonSettings : ScriptableSingleton<SeasonSettings>
 {
     public enum Season

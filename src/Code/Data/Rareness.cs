@@ -1,6 +1,5 @@
 namespace _WildCity.Data
 {
-    // The rarities of the GSRarityConfig rows; the config tables name them as strings.
     public enum Rareness
     {
         Normal,

@@ -2,10 +2,6 @@ using System;
 
 namespace _WildCity.Enemies
 {
-	/// <summary>
-	/// The ball two monkeys roll to each other across the street (GMAperoller): it waits at the monkey it starts from,
-	/// rolls to the other one, waits and rolls back. The monkeys' animations follow its events.
-	/// </summary>
 	public class Aperoller : PausingPatrolEnemy<Aperoller.AperollerParameters>
 	{
 		public class AperollerParameters : PausingPatrolParameters
@@ -15,19 +11,10 @@ namespace _WildCity.Enemies
 			}
 		}
 
-		/// <summary>
-		/// The ball stopped at an end of its path (true: the end it was spawned at).
-		/// </summary>
 		public event Action<Aperoller, bool> PointReached;
 
-		/// <summary>
-		/// The ball is pushed off from an end of its path (true: from the end it was spawned at).
-		/// </summary>
 		public event Action<Aperoller, bool> StartMovement;
 
-		/// <summary>
-		/// The ball went back to the pool.
-		/// </summary>
 		public event Action<Aperoller> Deactivated;
 
 		protected override KillReason PlayerKillReason

@@ -4,11 +4,6 @@ using _WildCity.Map;
 
 namespace _WildCity.Enemies
 {
-	/// <summary>
-	/// A patroling enemy that goes to and fro on its lane: it waits PauseDuration on the tile it was spawned on, runs
-	/// PauseIndex tiles in its direction, waits PauseDuration, runs back to the start, and so on until its spawner
-	/// sends it back to the pool.
-	/// </summary>
 	public abstract class PausingPatrolEnemy<T> : PatrolingEnemy<T> where T : PausingPatrolParameters
 	{
 		private Point _start;
@@ -31,14 +26,8 @@ namespace _WildCity.Enemies
 			base.SetDestroyed();
 		}
 
-		/// <summary>
-		/// The enemy stopped at an end of its path (start: the tile it was spawned on).
-		/// </summary>
 		protected abstract void OnPointReached(bool start);
 
-		/// <summary>
-		/// The enemy starts running from an end of its path (fromStart: from the tile it was spawned on).
-		/// </summary>
 		protected abstract void OnStartMovement(bool fromStart);
 
 		protected override void Init(int distanceToMove)

@@ -4,10 +4,6 @@ using UnityEngine.UI;
 
 namespace _WildCity.Map
 {
-    /// <summary>
-    /// Shown while the intro cutscene plays: its button skips the cutscene (CutsceneManager hides the panel when the
-    /// cutscene has finished).
-    /// </summary>
     public class SkipCutcenePanel : Singleton<SkipCutcenePanel>
     {
         [SerializeField] private Button _skipButton;

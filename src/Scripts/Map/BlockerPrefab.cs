@@ -3,9 +3,6 @@ using UnityEngine;
 
 namespace _WildCity.Map
 {
-    /// <summary>
-    /// The model of a MapElementBlocker, spawned from a pool by BlockerSettings.
-    /// </summary>
     public class BlockerPrefab : MonoBehaviour
     {
         [SerializeField]
@@ -18,9 +15,6 @@ namespace _WildCity.Map
             _pool = pool;
         }
 
-        /// <summary>
-        /// Back to the pool (the row left the view).
-        /// </summary>
         public void Despawn()
         {
             if (_pool != null)
@@ -30,9 +24,6 @@ namespace _WildCity.Map
             }
         }
 
-        /// <summary>
-        /// Knocked over: break particles where it stood, then back to the pool.
-        /// </summary>
         public void Break()
         {
             if (_breakParticlePrefab != null)

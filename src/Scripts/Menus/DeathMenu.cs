@@ -2,9 +2,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The results' part for a lost run: how many steps were missing to the end of the level.
-/// </summary>
 public class DeathMenu : Singleton<DeathMenu>
 {
     [SerializeField] private Text _stepsLeftText;

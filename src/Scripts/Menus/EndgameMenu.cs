@@ -3,9 +3,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The results' part for a won level: the level won, and whether it opened a new one on the map.
-/// </summary>
 public class EndgameMenu : Singleton<EndgameMenu>
 {
     [SerializeField] private Text _levelText;

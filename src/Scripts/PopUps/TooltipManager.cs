@@ -3,9 +3,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// A short explanation next to what was tapped; it goes away after a while or with the next touch.
-/// </summary>
 public class TooltipManager : Singleton<TooltipManager>
 {
     [SerializeField] private RectTransform _tooltip;
@@ -26,9 +23,6 @@ public class TooltipManager : Singleton<TooltipManager>
         return _tooltip.gameObject.activeInHierarchy;
     }
 
-    /// <param name="locKey">the text's key in the language table</param>
-    /// <param name="pos">where the tooltip points to, in world space</param>
-    /// <param name="pivot">the point of the tooltip placed there</param>
     public void Show(string locKey, Vector2 pos, Vector2 pivot)
     {
         _text.text = LanguageManager.Instance.GetTextValue(locKey);

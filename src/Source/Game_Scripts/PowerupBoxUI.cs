@@ -23,9 +23,6 @@ public class PowerupBoxUI : Singleton<PowerupBoxUI>
 		
 	private bool _init;
 
-	/// <summary>
-	/// The powerup box can be opened: it is unlocked, its wait is over and enough powerups were used since.
-	/// </summary>
 	public bool PowerupBoxAvaiable
 	{
 		get

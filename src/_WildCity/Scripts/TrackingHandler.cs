@@ -6,10 +6,6 @@ using GameAnalyticsSDK;
 
 namespace _WildCity
 {
-    /// <summary>
-    /// Sends the game's tracking events as GameAnalytics design events ("category:action:label", a number as the
-    /// event's value) and to Adjust where the AdjustTracking token map has a token for the event id.
-    /// </summary>
     public static class TrackingHandler
     {
         private const string Separator = ":";
@@ -30,9 +26,6 @@ namespace _WildCity
             Send(category + Separator + action, value);
         }
 
-        /// <summary>
-        /// The values in the order given make the event id; the "amount" entry is the event's value.
-        /// </summary>
         public static void TrackEvent(string category, Dictionary<string, string> data)
         {
             string eventId = category;

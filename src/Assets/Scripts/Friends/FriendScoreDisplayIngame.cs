@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The sign at a friend's best distance in the level (MapElementFriendScore): the friend's picture and score.
-/// </summary>
 public class FriendScoreDisplayIngame : MonoBehaviour
 {
     [SerializeField]

@@ -3,10 +3,6 @@ using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// An animal of the collection (a toggle in the animals list, like PowerupInfoDisplay for powerups): its picture (a
-/// silhouette until it is found), its level and whether it can be levelled up; a tap shows it in the AnimalInfoPopup.
-/// </summary>
 public class AnimalInfoDisplay : MonoBehaviour
 {
     [SerializeField] private AnimalType _animal;

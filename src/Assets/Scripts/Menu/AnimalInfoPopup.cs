@@ -4,10 +4,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// An animal of the collection: its level and cards, the level up (for coins once there are cards enough) and the
-/// button that chooses it for the next run.
-/// </summary>
 public class AnimalInfoPopup : Singleton<AnimalInfoPopup>
 {
     [SerializeField] private GameObject _panel;
@@ -62,9 +58,6 @@ public class AnimalInfoPopup : Singleton<AnimalInfoPopup>
         _bg.raycastTarget = false;
     }
 
-    /// <summary>
-    /// Levels the shown animal up; without coins enough the no-funds popup comes and calls this again after buying.
-    /// </summary>
     public void LevelUpOnClick()
     {
         PlayerInventory.AnimalLevelInfo info = PlayerInventory.GetAnimalInfo(_animal);

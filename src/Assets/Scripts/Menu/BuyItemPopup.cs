@@ -4,9 +4,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Asks before a shop item is bought with coins (e.g. a life pack) and buys it through the shop.
-/// </summary>
 public class BuyItemPopup : Singleton<BuyItemPopup>
 {
     [SerializeField] private GameObject _panel;

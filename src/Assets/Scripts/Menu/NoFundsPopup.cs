@@ -3,10 +3,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Says how many coins are missing and leads to the coins in the shop; once enough coins are bought, what the player
-/// wanted to do is done.
-/// </summary>
 public class NoFundsPopup : Singleton<NoFundsPopup>
 {
     [SerializeField] private GameObject _panel;
@@ -38,8 +34,6 @@ public class NoFundsPopup : Singleton<NoFundsPopup>
         return _panel.activeInHierarchy;
     }
 
-    /// <param name="coinsNeeded">the price that could not be paid</param>
-    /// <param name="onPurchased">done again once the player has that many coins</param>
     public void Show(int coinsNeeded, Action onPurchased)
     {
         _coinsNeeded = coinsNeeded;
@@ -55,9 +49,6 @@ public class NoFundsPopup : Singleton<NoFundsPopup>
         }
     }
 
-    /// <summary>
-    /// Closes the popup and gives up what was to be paid.
-    /// </summary>
     public void Hide()
     {
         Close();

@@ -3,10 +3,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Before a run: tells the player what he could do first (upgrade, open a box, ...). He may do that (the alternative)
-/// or play anyway.
-/// </summary>
 public class PlayAnywayPopup : Singleton<PlayAnywayPopup>
 {
     [SerializeField] private GameObject _panel;
@@ -35,9 +31,6 @@ public class PlayAnywayPopup : Singleton<PlayAnywayPopup>
         return _panel.activeInHierarchy;
     }
 
-    /// <param name="alternative">what the player may do instead, offered on its own button (none when null)</param>
-    /// <param name="isWarning">playing now costs the player something (a tired animal, a lost box)</param>
-    /// <param name="onClosed">called when the popup closes, whichever way</param>
     public void Show(string text, Action alternative, string alternativeLabel, bool isWarning = false, Action onClosed = null)
     {
         _alternative = alternative;

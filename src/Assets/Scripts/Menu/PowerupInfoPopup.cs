@@ -4,10 +4,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// A powerup of the collection: what it does, its level and cards, and the level up (for coins once there are cards
-/// enough).
-/// </summary>
 public class PowerupInfoPopup : Singleton<PowerupInfoPopup>
 {
     [SerializeField] private GameObject _panel;
@@ -60,9 +56,6 @@ public class PowerupInfoPopup : Singleton<PowerupInfoPopup>
         _bg.raycastTarget = false;
     }
 
-    /// <summary>
-    /// Levels the shown powerup up; without coins enough the no-funds popup comes and calls this again after buying.
-    /// </summary>
     public void LevelUpOnClick()
     {
         PlayerInventory.ItemLevelInfo info = PlayerInventory.GetPowerupInfo(_powerup);

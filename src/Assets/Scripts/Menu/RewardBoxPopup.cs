@@ -8,10 +8,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Shows what a reward box may hold. A box in a slot can start unlocking here (the only place that starts an
-/// unlock) or be opened at once for coins; a box of the shop is bought here.
-/// </summary>
 public class RewardBoxPopup : Singleton<RewardBoxPopup>
 {
     [SerializeField] private GameObject _panel;
@@ -62,10 +58,6 @@ public class RewardBoxPopup : Singleton<RewardBoxPopup>
         return _panel.activeInHierarchy;
     }
 
-    /// <param name="slotIndex">the box's slot in the inventory, -1 for a box that is not there</param>
-    /// <param name="iapProductId">the shop product that sells the box, null when it is not for sale</param>
-    /// <param name="fromInventory">the box is one of the player's slots: it can be opened now for coins</param>
-    /// <param name="canStartUnlock">no other box is unlocking: this one may start</param>
     public void Show(RewardBox box, int slotIndex, string iapProductId, bool fromInventory, bool canStartUnlock)
     {
         _box = box;
@@ -159,7 +151,6 @@ public class RewardBoxPopup : Singleton<RewardBoxPopup>
         inventory.OpenBox(true, slotIndex);
     }
 
-    // The coins that open the box at once: for the time it still needs, all of its time when it has not started.
     private static int OpenNowPrice(RewardBox box)
     {
         if (box.IsUnlocked)

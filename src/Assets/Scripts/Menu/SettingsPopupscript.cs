@@ -2,9 +2,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The settings: sound effects, music, notifications and shadows, each a toggle kept in GameSettings.
-/// </summary>
 public class SettingsPopupscript : Singleton<SettingsPopupscript>
 {
     [SerializeField] private GameObject _panel;

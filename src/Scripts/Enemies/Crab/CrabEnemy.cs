@@ -2,10 +2,6 @@ using UnityEngine;
 
 namespace _WildCity.Enemies.Crab
 {
-	/// <summary>
-	/// The crab GMCrabs places on a street border: it walks PauseIndex tiles across the street and back, resting at
-	/// both ends; its animator walks while it moves.
-	/// </summary>
 	public class CrabEnemy : PausingPatrolEnemy<CrabParameters>
 	{
 		[SerializeField]

@@ -7,9 +7,6 @@ using UnityEngine;
 
 namespace Galbezo.Social.Facebook
 {
-    /// <summary>
-    /// The scores the player and his Facebook friends posted for the app (Graph API /me/scores and /app/scores).
-    /// </summary>
     public class FacebookLeaderboard : LeaderboardScoreSystem
     {
         [SerializeField]

@@ -1,6 +1,5 @@
 namespace _WildCity.Procedual
 {
-    // A rotation in degrees (cast to int).
     public enum Direction
     {
         D0 = 0,

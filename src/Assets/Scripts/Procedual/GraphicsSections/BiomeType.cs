@@ -10,7 +10,6 @@ namespace _WildCity.Procedual.GraphicsSections
         Skyscrapers
     }
 
-    // One bit per BiomeType: 1 << (int)biomeType.
     [Flags]
     public enum BiomeTypeFlags
     {

@@ -2,9 +2,6 @@ using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Scrolls the collection tab to its animals or its powerups.
-/// </summary>
 public class CollectionScroller : Singleton<CollectionScroller>
 {
     [SerializeField]

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-/// <summary>
-/// The menu's input module: tells the menu about every touch (for swiping between the tabs and turning the animal),
-/// and lets a tutorial lock the UI to one object until that object is clicked.
-/// </summary>
 public class CustomTouchInputModule : StandaloneInputModule
 {
     public static CustomTouchInputModule Instance { get; private set; }
@@ -15,10 +11,6 @@ public class CustomTouchInputModule : StandaloneInputModule
     public event Action<PointerEventData> PointerDown;
     public event Action<PointerEventData> PointerUp;
 
-    /// <summary>
-    /// While set, only presses on this object (or on something inside it) reach the UI. Cleared once it is clicked.
-    /// While something in front of it (a popup) keeps it from being pressed, the UI works as usual.
-    /// </summary>
     public GameObject ForceOnlyInteractWithThisObject { get; set; }
 
     protected override void Awake()
@@ -100,7 +92,6 @@ public class CustomTouchInputModule : StandaloneInputModule
         base.ProcessDrag(pointerEvent);
     }
 
-    // The UI raycast at the centre of target reaches it.
     private bool CanBePressed(GameObject target)
     {
         var rectTransform = target.transform as RectTransform;

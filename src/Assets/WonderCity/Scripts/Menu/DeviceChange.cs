@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Watches the screen and tells when its size or the device's orientation changes.
-/// </summary>
 public class DeviceChange : MonoBehaviour
 {
     public static event Action<Vector2> OnResolutionChange;

@@ -1,9 +1,6 @@
 using THUtils;
 using UnityEngine;
 
-/// <summary>
-/// Turns the animal on the run tab while the player swipes over it; let go, it turns back to face the player.
-/// </summary>
 public class MenuRotateAnimal : Singleton<MenuRotateAnimal>
 {
     [SerializeField]

@@ -2,9 +2,6 @@ using _WildCity.Data;
 using THUtils;
 using UnityEngine;
 
-/// <summary>
-/// Shows the selected animal's model on the run tab (again whenever another animal is chosen) and lets it jump.
-/// </summary>
 public class PlayerAnimalMenuModelLoader : Singleton<PlayerAnimalMenuModelLoader>
 {
     [SerializeField]

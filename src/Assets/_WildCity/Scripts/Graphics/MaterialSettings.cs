@@ -4,10 +4,6 @@ using UnityEngine;
 
 namespace _WildCity
 {
-    /// <summary>
-    /// The shared environment materials: the colour atlas their vertex colours come from, the slow motion
-    /// desaturation and the menu's lighting.
-    /// </summary>
     public class MaterialSettings : ScriptableSingleton<MaterialSettings>
     {
         [SerializeField]
@@ -36,9 +32,6 @@ namespace _WildCity
             SetSlowmotionEffect(1f);
         }
 
-        /// <summary>
-        /// saturation: 1 = normal colours, less = greyer.
-        /// </summary>
         public void SetSlowmotionEffect(float saturation)
         {
             SetFloat(_saturationProperty, saturation);

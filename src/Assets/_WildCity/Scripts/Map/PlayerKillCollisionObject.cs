@@ -1,8 +1,5 @@
 namespace _WildCity.Map
 {
-	/// <summary>
-	/// Kills the player who enters its tile (e.g. drifting out of the map on a platform).
-	/// </summary>
 	public class PlayerKillCollisionObject : ICollisionObject
 	{
 		readonly KillReason _killReason;

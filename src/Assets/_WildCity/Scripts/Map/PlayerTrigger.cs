@@ -2,10 +2,6 @@ using _WildCity.Procedual;
 
 namespace _WildCity.Map
 {
-	/// <summary>
-	/// An invisible collision object on a tile of a section that reacts to the player entering the tile and to the
-	/// player starting to jump off it.
-	/// </summary>
 	public abstract class PlayerTrigger : ICollisionObject
 	{
 		protected PlayerTrigger(ISectionPlacement sectionPlacement, Point position)

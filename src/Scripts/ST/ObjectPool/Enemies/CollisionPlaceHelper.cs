@@ -4,41 +4,22 @@ using _WildCity.Map;
 
 namespace _WildCity.Enemies
 {
-	/// <summary>
-	/// One tile-sized part of an enemy (MovingEnemyBase generates them under "CollisionObjects"). It registers with
-	/// the enemy above it and keeps the enemy in MapManager's collisions on the tile it is on as the enemy moves.
-	/// </summary>
 	public class CollisionPlaceHelper : MonoBehaviour
 	{
 		public enum CollisionPlaceType
 		{
-			/// <summary>
-			/// Holds the tile it is on: enters each new tile and leaves the one behind.
-			/// </summary>
 			Body,
 
-			/// <summary>
-			/// The head of a long enemy: enters each new tile and leaves none (the Back helper does).
-			/// </summary>
 			Front,
 
-			/// <summary>
-			/// The tail of a long enemy: leaves the tiles it moves off and enters none.
-			/// </summary>
 			Back
 		}
 
 		[SerializeField]
 		private CollisionPlaceType _placeType = CollisionPlaceType.Body;
 
-		/// <summary>
-		/// Raised when this helper has taken the enemy onto a new tile (Body and Front helpers).
-		/// </summary>
 		public event Action<Point> FrontEntered;
 
-		/// <summary>
-		/// Raised when this helper has moved off a tile and released it (Body and Back helpers).
-		/// </summary>
 		public event Action<Point> BackLeft;
 
 		private MovingEnemyBase _enemy;
@@ -65,10 +46,6 @@ namespace _WildCity.Enemies
 			}
 		}
 
-		/// <summary>
-		/// Gives up the tile this helper holds and forgets it (the enemy is destroyed or goes back to the pool); the
-		/// helper takes the enemy onto its tile again at the next fixed step the enemy is alive.
-		/// </summary>
 		public void OnDisable()
 		{
 			if (_enemy != null && _hasTile && _placeType == CollisionPlaceType.Body)
@@ -125,9 +102,6 @@ namespace _WildCity.Enemies
 			}
 		}
 
-		/// <summary>
-		/// Finds the enemy above this helper and registers with it (once).
-		/// </summary>
 		private bool FindEnemy()
 		{
 			if (_enemy == null)

@@ -6,11 +6,6 @@ using _WildCity.Map;
 
 namespace _WildCity.Enemies
 {
-	/// <summary>
-	/// An enemy on the map: it occupies the tiles its CollisionPlaceHelpers are on, kills the player it meets (unless
-	/// its spawner made it harmless) and is run over by the friendly enemies of the power-ups. It comes from and goes
-	/// back to the "Enemies" pool.
-	/// </summary>
 	public abstract class EnemyBase : MonoBehaviour, ICollisionObject, ICenterReachedNotify
 	{
 		#region Variables
@@ -41,15 +36,8 @@ namespace _WildCity.Enemies
 			get { return _destroyed; }
 		}
 
-		/// <summary>
-		/// False for the enemies the player's power-ups send out (and a horde's sound carrier): they do not kill the
-		/// player and they run over the enemies that do.
-		/// </summary>
 		public bool HurtPlayer { get; set; } = true;
 
-		/// <summary>
-		/// Position hash of the spawner that spawned this instance last (pooled instances are reused).
-		/// </summary>
 		public int SpawnerId { get; set; }
 
 		protected virtual KillReason PlayerKillReason
@@ -93,22 +81,18 @@ namespace _WildCity.Enemies
 
 		public virtual void CollisionObjectLeft(ICollisionObject other)
 		{
-			// Nothing stays behind when an object leaves a tile of an enemy; subclasses that carry the player react.
 		}
 
 		public void CollisionObjectReachedCenter(ICollisionObject other)
 		{
-			// The meeting was settled when the other object entered the tile.
 		}
 
 		public void CollisionObjectTryLeft(ICollisionObject other)
 		{
-			// The meeting was settled when the other object entered the tile.
 		}
 
 		public void FrontEnteredNewTile(Point point)
 		{
-			// An enemy's tiles are kept by its CollisionPlaceHelpers (OccupyTile / ReleaseTile).
 		}
 		#endregion
 
@@ -129,9 +113,6 @@ namespace _WildCity.Enemies
 			ReleaseAllTiles();
 		}
 
-		/// <summary>
-		/// Puts the enemy back into the pool (no effect when it is there already).
-		/// </summary>
 		public void DestroyObject()
 		{
 			ReleaseAllTiles();
@@ -159,11 +140,6 @@ namespace _WildCity.Enemies
 			}
 		}
 
-		/// <summary>
-		/// Called by every CollisionPlaceHelper each fixed step; the first call of a step moves all of them on to their
-		/// current tiles (first every helper enters, then every helper leaves, so a tile that one helper leaves as
-		/// another arrives is never given up in between) and reports when the enemy reached the middle of a tile.
-		/// </summary>
 		internal void UpdateCollisionPlaces()
 		{
 			if (_placesUpdateTime == Time.fixedTime)
@@ -177,6 +153,7 @@ namespace _WildCity.Enemies
 				return;
 			}
 
+			// all helpers enter before any leaves, so a tile one leaves as another arrives is never given up in between
 			for (int i = 0; i < _placeHelpers.Count && !_destroyed; i++)
 			{
 				if (_placeHelpers[i] != null && _placeHelpers[i].isActiveAndEnabled)
@@ -199,9 +176,6 @@ namespace _WildCity.Enemies
 			}
 		}
 
-		/// <summary>
-		/// A helper of this enemy is now on the tile; the enemy meets what is there when it was not on it yet.
-		/// </summary>
 		internal void OccupyTile(Point point)
 		{
 			if (_destroyed)
@@ -219,9 +193,6 @@ namespace _WildCity.Enemies
 			}
 		}
 
-		/// <summary>
-		/// A helper of this enemy is off the tile; the enemy leaves it when no other helper holds it.
-		/// </summary>
 		internal void ReleaseTile(Point point)
 		{
 			int count;
@@ -265,13 +236,8 @@ namespace _WildCity.Enemies
 			_movementAxis = Vector3.zero;
 		}
 
-		/// <summary>
-		/// The enemy's origin reached the middle of the tile at point (from Init on; the tile it started on is not
-		/// reported).
-		/// </summary>
 		protected virtual void CenterReached(Point point)
 		{
-			// Most enemies just run on; patroling ones turn here.
 		}
 		#endregion
 

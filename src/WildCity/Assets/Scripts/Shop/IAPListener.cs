@@ -5,10 +5,6 @@ using UnityEngine;
 
 namespace SIS
 {
-    // The game's part of SIS: gives the player what a completed purchase buys (coin and life packs, amounts from
-    // GSShopConfig) and lets the continue menu go on. It sits on the IAPManager prefab (Resources/SIS/IAPProducts), so
-    // it is kept across scenes. Reward boxes and packages (special offers, starter package) are given by those who
-    // sell them (RewardBoxPopup, ShopPackages).
     public class IAPListener : Singleton<IAPListener>
     {
         [SerializeField] private Animator _lifesGainAnimator;
@@ -70,7 +66,6 @@ namespace SIS
             return ContinueMenu.Instance != null && ContinueMenu.Instance.gameObject.activeInHierarchy;
         }
 
-        // The hearts flying to the life counter after free lives (LifeDisplay counts up after its delay).
         public void PlayLifesGainAnimFree()
         {
             if (_lifesGainAnimator != null)

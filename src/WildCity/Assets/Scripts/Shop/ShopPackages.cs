@@ -8,11 +8,6 @@ using SIS;
 using THUtils;
 using UnityEngine;
 
-/// <summary>
-/// The special offers (packages sold for real money): which of them may be offered now, their shop items, and what
-/// a bought package gives (a box opened at once). Bought packages are kept: in the game's saved record
-/// (IsPackBoughtCloud) and as the shop's purchases on this device (IsPackBoughtShop).
-/// </summary>
 public class ShopPackages : Singleton<ShopPackages>
 {
     // The product ids of the packages in the shop's catalogue.
@@ -28,11 +23,8 @@ public class ShopPackages : Singleton<ShopPackages>
     {
         public Packages Package;
         public IAPItem Prefab;
-        // The GSTutorialBoxConfig row with what the package gives.
         public string ContentBox;
-        // Offered once the player has reached this level.
         public int MinLevelReached;
-        // Offered from this day of the year to that one (the range may run over the new year).
         public int StartMonth = 1;
         public int StartDay = 1;
         public int EndMonth = 12;
@@ -84,9 +76,6 @@ public class ShopPackages : Singleton<ShopPackages>
         return GetList(BoughtShopKey).Contains(packageId);
     }
 
-    /// <summary>
-    /// The package is one of the offers, the player has reached its level and today lies in its days.
-    /// </summary>
     public bool OfferCanBeShown(string packageId)
     {
         PackageSetup setup = GetSetup(packageId);
@@ -102,9 +91,6 @@ public class ShopPackages : Singleton<ShopPackages>
         return start <= end ? today >= start && today <= end : today >= start || today <= end;
     }
 
-    /// <summary>
-    /// A package to offer in a popup now (None when none may be offered, or one was offered a short while ago).
-    /// </summary>
     public Packages GetRandomValidOffer()
     {
         DateTime lastOffer;

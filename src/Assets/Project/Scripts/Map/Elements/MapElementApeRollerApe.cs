@@ -4,8 +4,6 @@ using UnityEngine;
 
 namespace _WildCity.Map
 {
-    // A monkey standing beside the aperoller's path: it blocks its tile and plays its push and receive animations
-    // when the aperoller leaves it or arrives at it.
     public class MapElementApeRollerApe : MapElement, IPrefabSpawnable
     {
         GameObject _prefab;
@@ -57,7 +55,6 @@ namespace _WildCity.Map
             _prefab = prefab;
         }
 
-        // The ape's rotation in the world (degrees around y), section rotation included.
         public void SetRotationOffsetAbsolute(int rotation)
         {
             _rotation = rotation;

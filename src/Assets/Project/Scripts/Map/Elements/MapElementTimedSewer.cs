@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace _WildCity.Map
 {
-    // A sewer lid that shakes, opens for a while and closes again; a player on the open sewer falls in.
     public class MapElementTimedSewer : MapElementPlayerKillTimed
     {
         public MapElementTimedSewer(GameObject openSewerPrefab,

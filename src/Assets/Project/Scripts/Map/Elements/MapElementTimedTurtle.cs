@@ -3,8 +3,6 @@ using UnityEngine;
 
 namespace _WildCity.Map
 {
-    // A turtle in the water that carries the player while it is up and dives (after shaking) for a while; a player
-    // on it when it dives drowns.
     public class MapElementTimedTurtle : MapElementPlayerKillTimed
     {
         public MapElementTimedTurtle(GameObject divedTurtlePrefab,

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace _WildCity.Procedual.GraphicsSections
 {
-	// One biome's setup: its kind, street width and the graphics its sections use.
 	public class BiomeHolder : ScriptableObject
 	{
 		[SerializeField]

@@ -7,12 +7,8 @@ namespace _WildCity.Procedual.GraphicsSections
 {
 	public static class EnviormentGraphicsPlacer
 	{
-		// How far across the street environment graphics reach (section x).
 		public static readonly RangeInt EnviGRaphicsRange = new RangeInt(LevelGenerator.TotalLevelWidth.min, LevelGenerator.TotalLevelWidth.max);
 
-		// Puts the graphics section's elements into the layout from logicalPosition on, along the curve. notMirrored
-		// false mirrors them across the street (left and right swapped); includeStreetArea false leaves out the
-		// elements standing on the street itself. Elements outside EnviGRaphicsRange are left out.
 		public static void PlaceGraphics(GraphicsSection graphicsSection,
 			int logicalPosition,
 			Curve curve,
@@ -63,7 +59,6 @@ namespace _WildCity.Procedual.GraphicsSections
 			}
 		}
 
-		// The tile x across the street at the curve's logical position, as Section.GetWorldPosition places it.
 		private static Point GetWorldPosition(Curve curve, int logicalPosition, int x)
 		{
 			Point worldPosition = new Point(curve.GetWorldPosition(logicalPosition));

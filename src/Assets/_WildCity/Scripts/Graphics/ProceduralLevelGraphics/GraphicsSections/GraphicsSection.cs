@@ -5,8 +5,6 @@ using UnityEngine;
 
 namespace _WildCity.Procedual.GraphicsSections
 {
-	// A strip of environment graphics Length rows long. Each element sits at Position: X across the street as in a
-	// section (the street spans -width/2 .. width/2 - 1), Y the row from the strip's start.
 	[Serializable]
 	public class GraphicsSection
 	{
@@ -21,8 +19,6 @@ namespace _WildCity.Procedual.GraphicsSections
 		public List<GraphicsSectionElement> Elements { get { return _elements; } }
 	}
 
-	// A mesh or a prefab of a graphics section; Rotation and PlacementOffset (x across, z along the street) are
-	// relative to the street direction.
 	[Serializable]
 	public class GraphicsSectionElement
 	{

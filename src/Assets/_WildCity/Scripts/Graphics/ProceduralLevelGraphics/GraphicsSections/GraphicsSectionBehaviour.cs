@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace _WildCity.Procedual.GraphicsSections
 {
-	// The prefab a graphics section is authored on.
 	public class GraphicsSectionBehaviour : MonoBehaviour
 	{
 		[SerializeField]

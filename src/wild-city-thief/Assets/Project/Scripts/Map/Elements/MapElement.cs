@@ -3,10 +3,6 @@ using System.Collections.Generic;
 
 namespace _WildCity.Map
 {
-    /// <summary>
-    /// One element on a tile of the GameplayLayout. Elements put on the same tile form a stack on the first one
-    /// (TopMost decides walkability); the first one keeps the tile's collision objects and modifiers.
-    /// </summary>
     public abstract class MapElement
     {
         protected Point _worldPosition;
@@ -21,9 +17,6 @@ namespace _WildCity.Map
             get { return true; }
         }
 
-        /// <summary>
-        /// Between the camera's top and bottom edge (set by Activate / Deactivate).
-        /// </summary>
         public bool IsActive { get; private set; }
 
         public MapElement TopMost
@@ -56,18 +49,11 @@ namespace _WildCity.Map
             _logicalPositionAbsolute = logicalPos;
         }
 
-        /// <summary>
-        /// Whether the element has something to do when its row comes into view and leaves it. Plain tiles have not,
-        /// and the layout keeps its camera-edge calls sorted, so thousands of them would only slow it down.
-        /// </summary>
         protected virtual bool ActivatesInView
         {
             get { return true; }
         }
 
-        /// <summary>
-        /// Registers what the element does when the camera's top edge reaches its row and when the bottom edge has passed it.
-        /// </summary>
         public virtual void AddDistanceFunctionCalls(Action<int, Action, Edge> addFunction,
             bool addStartDistanceFunction,
             bool addStopDistanceFunction)
@@ -103,10 +89,6 @@ namespace _WildCity.Map
             TopMost._onTop = element;
         }
 
-        /// <summary>
-        /// Takes element out of the stack that starts with this element and returns the stack's first element
-        /// afterwards (null when the stack is gone). A new first element takes over collision objects and modifiers.
-        /// </summary>
         public MapElement RemoveFromStack(MapElement element)
         {
             if (element == this)
@@ -165,10 +147,6 @@ namespace _WildCity.Map
 
         #region Collisions on this tile
 
-        /// <summary>
-        /// collisionObject enters the tile: each object already on it is told first; collisionObject is told about
-        /// that object in turn unless the object returned false (it has dealt with the meeting itself).
-        /// </summary>
         public void CollisionObjectEnter(ICollisionObject collisionObject)
         {
             if (_collisionObjectsOnMe.Contains(collisionObject))
@@ -200,9 +178,6 @@ namespace _WildCity.Map
             }
         }
 
-        /// <summary>
-        /// collisionObject leaves the tile: it and each object still on it are told. False if it was not on the tile.
-        /// </summary>
         public bool CollisionObjectLeave(ICollisionObject collisionObject)
         {
             if (!_collisionObjectsOnMe.Remove(collisionObject))
@@ -220,9 +195,6 @@ namespace _WildCity.Map
             return true;
         }
 
-        /// <summary>
-        /// collisionObject is about to leave the tile (e.g. the player starts a jump): the others on it are told.
-        /// </summary>
         public void CollisionObjectTryLeave(ICollisionObject collisionObject)
         {
             var others = _collisionObjectsOnMe.ToArray();
@@ -235,9 +207,6 @@ namespace _WildCity.Map
             }
         }
 
-        /// <summary>
-        /// collisionObject has reached the middle of the tile: the others on it are told.
-        /// </summary>
         public void CollisionObjectReachCenter(ICollisionObject collisionObject)
         {
             var others = _collisionObjectsOnMe.ToArray();

@@ -1,8 +1,5 @@
 namespace _WildCity.Map
 {
-    /// <summary>
-    /// Plain ground (street, sidewalk, a bridge or a stepping stone over water).
-    /// </summary>
     public class MapElementWalkable : MapElement
     {
         public override bool IsWalkable

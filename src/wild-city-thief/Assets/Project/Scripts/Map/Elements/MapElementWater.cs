@@ -1,9 +1,5 @@
 namespace _WildCity.Map
 {
-    /// <summary>
-    /// Water tile; it is also the collision object of its tile. The player drowns when landing on it, unless
-    /// something walkable lies on the water there (a stepping stone, a turtle) or a moving platform carries him.
-    /// </summary>
     public class MapElementWater : MapElement, ICollisionObject
     {
         public override bool IsWalkable

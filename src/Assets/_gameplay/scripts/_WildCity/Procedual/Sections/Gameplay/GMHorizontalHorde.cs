@@ -8,7 +8,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 	using ProceduralToolkit;
 	using UnityEngine;
 
-	// Hordes of animals crossing the street: each horde runs over several neighbouring rows at once.
 	[System.Serializable]
 	public class GMHorizontalHorde : GameplayModule<GMHorizontalHorde.ParametersHorde>
 	{

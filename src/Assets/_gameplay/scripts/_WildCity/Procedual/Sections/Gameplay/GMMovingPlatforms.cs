@@ -5,8 +5,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 	using _WildCity.Enemies.Spawn;
 	using _WildCity.Map;
 
-	// A lane of moving platforms (logs, crocodiles, ...) on every water row that has no timed turtles; the platforms
-	// surface where they enter the water and dive where they leave it.
 	[System.Serializable]
 	public class GMMovingPlatforms : GMHorizontalEnemies
 	{

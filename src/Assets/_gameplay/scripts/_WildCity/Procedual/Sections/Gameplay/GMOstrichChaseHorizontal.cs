@@ -6,8 +6,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 	using ProceduralToolkit;
 	using UnityEngine;
 
-	// Ostriches chasing each other across the street: neighbouring lanes that all run the same way, each lane
-	// starting a little later than the one before, at one common speed.
 	[System.Serializable]
 	public class GMOstrichChaseHorizontal : GMHorizontalEnemies
 	{

@@ -5,7 +5,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 	using THUtils;
 	using UnityEngine;
 
-	// Open sewer holes in the street lanes, off the free player path: jumping into one drowns the player.
 	[System.Serializable]
 	public class GMSewers : GameplayModule<Parameters>
 	{

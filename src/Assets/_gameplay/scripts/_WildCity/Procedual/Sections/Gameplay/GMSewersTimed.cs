@@ -6,7 +6,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 	using THUtils;
 	using UnityEngine;
 
-	// Sewer lids in the street lanes that open for a while (after shaking) and swallow a player standing on them.
 	[System.Serializable]
 	public class GMSewersTimed : GameplayModule<GMSewersTimed.ParametersSewersTimed>
 	{

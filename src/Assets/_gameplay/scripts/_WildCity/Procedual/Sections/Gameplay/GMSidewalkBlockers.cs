@@ -4,7 +4,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 	using _WildCity.Map;
 	using THUtils;
 
-	// Blockers on the sidewalk tiles only, off the free player path.
 	[System.Serializable]
 	public class GMSidewalkBlockers : GMBlockers
 	{

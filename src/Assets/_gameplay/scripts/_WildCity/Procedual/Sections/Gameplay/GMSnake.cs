@@ -9,7 +9,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 	using THUtils;
 	using UnityEngine;
 
-	// Snakes sliding out from a street border along their row and back, each on a row of its own.
 	[System.Serializable]
 	public class GMSnake : GameplayModule<GMSnake.ParametersSnake>
 	{

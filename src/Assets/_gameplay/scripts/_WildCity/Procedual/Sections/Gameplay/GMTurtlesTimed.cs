@@ -6,9 +6,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 	using THUtils;
 	using UnityEngine;
 
-	// Diving turtles on the free player path across the water: the player can stand on a turtle while it is up and
-	// drowns when it dives. With moving platforms in the same section only some rows get turtles (the platforms
-	// cross the others); alone, every row does.
 	[System.Serializable]
 	public class GMTurtlesTimed : GameplayModule<GMTurtlesTimed.ParametersTurtlesTimed>
 	{

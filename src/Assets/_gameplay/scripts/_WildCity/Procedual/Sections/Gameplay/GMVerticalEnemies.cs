@@ -9,8 +9,6 @@ namespace _WildCity.Procedual.GameplayModules
 	using THUtils;
 	using UnityEngine;
 
-	// Enemies running along the street's columns: from the far end of the section towards the player (Top) or from
-	// behind the player forward (Bottom); after a curve the bottom end is the curve's first row.
 	[System.Serializable]
 	public abstract class GMVerticalEnemies : GameplayModule<GMVerticalEnemies.ParametersVerticalEnemies>
 	{
@@ -103,7 +101,6 @@ namespace _WildCity.Procedual.GameplayModules
 
 		protected abstract void AddSpawn(Point point, SpawnFromVertical spawnFrom, ISectionPlacement sectionPlacement);
 
-		// The columns (section x) enemies may run along: the street lanes, and the sidewalks if SpawnAlsoOnSidewalk.
 		protected virtual List<int> GetPossibleXPositions(ISectionPlacement sectionPlacement)
 		{
 			List<int> positions = new List<int>();

@@ -56,7 +56,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 			return DifficultyManager.GetValue(easy, hard, _difficultyCurve);
 		}
 
-		// True when no tile of the point's row (across the street width) is occupied.
 		protected bool LineIsFree(Point point, ISectionPlacement sectionPlacement)
 		{
 			for (int x = -_streetLayout.StreetWidth / 2; x < _streetLayout.StreetWidth / 2; x++)

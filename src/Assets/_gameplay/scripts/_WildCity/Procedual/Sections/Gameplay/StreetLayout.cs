@@ -3,7 +3,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 	using System.Collections.Generic;
 	using _WildCity.Map;
 
-	// The street tiles of a section as a module sees them: x from -StreetWidth/2 to StreetWidth/2 - 1, y = row.
 	public class StreetLayout
 	{
 		private readonly int _streetWidth;
@@ -48,7 +47,6 @@ namespace _WildCity.Procedual.Sections.Gameplay
 			}
 		}
 
-		// Takes the tiles of the free player path out of the layout, so nothing is placed on them.
 		public void ClearFreePath(List<Point> freePath)
 		{
 			_allTiles.RemoveAll(freePath.Contains);
