@@ -3,8 +3,8 @@ using UnityEngine;
 [RequireComponent(typeof(RectTransform))]
 public class MenuTab : MonoBehaviour
 {
-    public RectTransform RectTransform
-    {
-        get { return (RectTransform)transform; }
-    }
+	public RectTransform RectTransform
+	{
+		get { return (RectTransform)transform; }
+	}
 }

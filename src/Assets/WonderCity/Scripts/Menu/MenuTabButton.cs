@@ -3,8 +3,8 @@ using UnityEngine.UI;
 
 public class MenuTabButton : MonoBehaviour
 {
-    public Image Icon;
-    public RectTransform IconRectTransform;
-    public Text Text;
-    public Toggle Toggle;
+	public Image Icon;
+	public RectTransform IconRectTransform;
+	public Text Text;
+	public Toggle Toggle;
 }
