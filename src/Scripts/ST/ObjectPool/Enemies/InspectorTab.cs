@@ -1,8 +1,8 @@
 namespace _WildCity.Enemies
 {
-    public enum InspectorTab
-    {
-        Generic,
-        Collision
-    }
+	public enum InspectorTab
+	{
+		Generic,
+		Collision
+	}
 }
