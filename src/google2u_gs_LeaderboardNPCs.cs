@@ -4,99 +4,27 @@ namespace Google2u
     using System.Collections.Generic;
     using UnityEngine;
     using System.Globalization;
-    /// <summary>
-    /// Leaderboard NPCs: name and score (a distance, as the players' highscores);
-    /// one avatar each in FacebookHandler's _npcSprites, by row index
-    /// </summary>
     [Serializable]
-    public class GSLeaderboardNPCsRow : IGoogle2uRow
+    public class GSLeaderboardNPCsRow
     {
         public string _Name;
         public int _Score;
-        public GSLeaderboardNPCsRow(string __ID,string __Name,string __Score)
+        public GSLeaderboardNPCsRow(string __ID, string __Name, string __Score)
         {
-            //__Name
             _Name = __Name.Trim();
-            //__Score check
+            int result;
+            if (int.TryParse(__Score, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
             {
-                int result;
-                if (int.TryParse(__Score, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
-                {
-                    _Score = result;
-                }
-                else
-                {
-                    Debug.LogError("Failed To Convert _Score string: " + __Score + " to int");
-                }
+                _Score = result;
             }
-        }
-
-        public int Length {
-            get { 
-                return 2;
+            else
+            {
+                Debug.LogError("Failed To Convert _Score string: " + __Score + " to int");
             }
-        }
-
-
-        public string this [int i] {
-            get {
-                return GetStringDataByIndex(i);
-            }
-        }
-
-        public string GetStringDataByIndex(int index) {
-            string l_string = string.Empty;
-            switch (index) {
-                case 0:
-                    l_string = _Name.ToString();
-                    break;
-                case 1:
-                    l_string = _Score.ToString();
-                    break;
-            }
-            return l_string;
-        }
-
-        public string GetStringData(string colID) {
-            string l_string = string.Empty;
-            switch (colID) {
-                case "Name":
-                    l_string = _Name.ToString();
-                    break;
-                case "Score":
-                    l_string = _Score.ToString();
-                    break;
-            }
-            return l_string;
-        }
-
-        public override string ToString() {
-            string l_theString = string.Empty;
-            l_theString += "{Name : " + _Name.ToString() + "} ";
-            l_theString += "{Score : " + _Score.ToString() + "} ";
-            return l_theString;
         }
     }
-    /// <summary>
-    /// Leaderboard NPCs: name and score (a distance, as the players' highscores);
-    /// one avatar each in FacebookHandler's _npcSprites, by row index
-    /// </summary>
-    public sealed class GSLeaderboardNPCs : IGoogle2uDB
+    public sealed class GSLeaderboardNPCs
     {
-        public string[] rowNames = new string[] {
-            "NPC1",
-            "NPC2",
-            "NPC3",
-            "NPC4",
-            "NPC5"};
-        public enum rowIds
-        {
-            NPC1,
-            NPC2,
-            NPC3,
-            NPC4,
-            NPC5
-        }
         public List<Google2u.GSLeaderboardNPCsRow> Rows = new List<Google2u.GSLeaderboardNPCsRow>();
         GSLeaderboardNPCs()
         {
@@ -114,66 +42,6 @@ namespace Google2u
         class NestedGSLeaderboardNPCs
         {
             internal static readonly Google2u.GSLeaderboardNPCs instance = new Google2u.GSLeaderboardNPCs();
-        }
-        public IGoogle2uRow GetGenRow(string in_RowString)
-        {
-            IGoogle2uRow l_theRow = null;
-            try
-            {
-                l_theRow = this.Rows[(int)System.Enum.Parse(typeof(GSLeaderboardNPCs.rowIds),in_RowString)];
-            }
-            catch (System.ArgumentException)
-            {
-                Debug.LogError(in_RowString + " is not a member of the rowIds enumeration.");
-            }
-            
-            return l_theRow;
-        }
-        /// <summary>
-        /// Think this is the preferred version to use as an enumeration member saves
-        /// the users from typing the name wrong
-        /// </summary>
-        public IGoogle2uRow GetGenRow(GSLeaderboardNPCs.rowIds in_RowID)
-        {
-            IGoogle2uRow l_theRow = null;
-            try
-            {
-                l_theRow = this.Rows[(int)in_RowID];
-            }
-            catch (KeyNotFoundException e)
-            {
-                Debug.LogError(in_RowID + " not found: " + e.Message);
-            }
-            
-            return l_theRow;
-        }
-        public Google2u.GSLeaderboardNPCsRow GetRow(rowIds in_RowID)
-        {
-            Google2u.GSLeaderboardNPCsRow l_theRow = null;
-            try
-            {
-                l_theRow = this.Rows[(int)in_RowID];
-            }
-            catch (KeyNotFoundException e)
-            {
-                Debug.LogError(in_RowID + " not found: " + e.Message);
-            }
-            
-            return l_theRow;
-        }
-        public Google2u.GSLeaderboardNPCsRow GetRow(string in_RowString)
-        {
-            Google2u.GSLeaderboardNPCsRow l_theRow = null;
-            try
-            {
-                l_theRow = this.Rows[(int)System.Enum.Parse(typeof(GSLeaderboardNPCs.rowIds),in_RowString)];
-            }
-            catch (System.ArgumentException)
-            {
-                Debug.LogError(in_RowString + " is not a member of the rowIds enumeration.");
-            }
-            
-            return l_theRow;
         }
     }
 }

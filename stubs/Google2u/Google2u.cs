@@ -3,7 +3,6 @@ namespace Google2u
 {
     public interface IGoogle2uRow
     {
-        string GetStringData(string colID);
     }
 
     public interface IGoogle2uDB
