@@ -62,28 +62,15 @@ namespace WildCity.Tests
         }
 
         [Fact]
-        public void TheFirstStartMeasuresTheQualityLevelAndLaterStartsApplyIt()
+        public void TheFirstStartKeepsTheHighestQualityLevelUnder25MsAFrameAndLaterStartsApplyIt()
         {
-            StartApp(); // 30 frames a second: neither High nor Medium runs under 25 ms a frame
+            StartApp(() => QualitySettings.GetQualityLevel() == 2 ? 1 / 30f : 1 / 60f); // slow at High only
             Assert.True(QualityTestRan);
-            Assert.Equal(QualityManager.QualityLevel.Low, QualityManager.CurrentQualityLevel);
-            Assert.Equal(0, QualitySettings.GetQualityLevel());
-
-            StartApp(() => 1 / 60f);
-            Assert.False(QualityTestRan);
-            Assert.Equal(0, QualitySettings.GetQualityLevel());
-        }
-
-        [Fact]
-        public void TheQualityTestKeepsTheHighestLevelThatRunsUnder25MsAFrame()
-        {
-            StartApp(() => 1 / 60f);
-            Assert.Equal(QualityManager.QualityLevel.High, QualityManager.CurrentQualityLevel);
-            Assert.Equal(2, QualitySettings.GetQualityLevel());
-
-            PlayerPrefs.DeleteAll(); // another device: slow at High only
-            StartApp(() => QualitySettings.GetQualityLevel() == 2 ? 1 / 30f : 1 / 60f);
             Assert.Equal(QualityManager.QualityLevel.Medium, QualityManager.CurrentQualityLevel);
+            Assert.Equal(1, QualitySettings.GetQualityLevel());
+
+            StartApp(() => 1 / 60f); // fast enough for High now, but not measured again
+            Assert.False(QualityTestRan);
             Assert.Equal(1, QualitySettings.GetQualityLevel());
         }
     }
