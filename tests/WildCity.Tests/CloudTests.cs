@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using CloudOnce;
 using GameAnalyticsSDK;
 using SIS;
@@ -11,21 +13,32 @@ namespace WildCity.Tests
     public class CloudTests : GameTest
     {
         [Fact]
-        public void ASignedInPlayerIsConnectedAtStartAndTheGameIsSavedToTheCloudVariables()
+        public void ASignedInPlayerIsConnectedAtStartEachStartAndReturnIsCountedAndTheGameIsSaved()
         {
             Social.SignInForTest("g-1", "Player One");
             CloudVariables.LevelReached = 3;
             DBManager.SetFunds("coins", 1200);
             DBManager.SetFunds("lifes", 4);
             StartApp();
-
             Assert.True(Cloud.IsSignedIn);
             Assert.True(CloudManager.Instance.GetCloudLoginStatus());
             EngineLoop.RunFor(1.5f); // CloudManager saves a second after the start
             Assert.Equal(1200, CloudVariables.Coins);
             Assert.Equal(4, CloudVariables.Lifes);
             Assert.Equal(1, CloudVariables.GameStartCount);
-            Assert.False(string.IsNullOrEmpty(CloudVariables.UniqueID));
+            string id = CloudVariables.UniqueID;
+            Assert.False(string.IsNullOrEmpty(id));
+            Assert.Equal(id, GameAnalytics.CustomId);
+
+            GameAnalytics.ResetForTest();
+            StartApp();
+            Assert.Equal(id, CloudVariables.UniqueID);
+            Assert.Equal(id, GameAnalytics.CustomId);
+            Assert.Equal(2, CloudVariables.GameStartCount);
+
+            EngineLoop.SendApplicationPause(true);
+            EngineLoop.SendApplicationPause(false);
+            Assert.Equal(3, CloudVariables.GameStartCount);
         }
 
         [Fact]
@@ -42,22 +55,16 @@ namespace WildCity.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("HasAbortedLogin"));
         }
 
-        [Fact]
-        public void EveryStartAndReturnIsCountedAndTheUniqueIdIsMadeOnce()
+        // The time the game was last written to disk.
+        static DateTime Written { get { return DateTime.Parse(PlayerPrefs.GetString("CloudOnceDevString"), null, DateTimeStyles.RoundtripKind); } }
+
+        // Runs the action, asserts that it wrote the game to disk, and returns the time of that write.
+        static DateTime WrittenBy(Action action)
         {
-            StartApp();
-            string id = CloudVariables.UniqueID;
-            Assert.Equal(id, GameAnalytics.CustomId);
-
-            GameAnalytics.ResetForTest();
-            StartApp();
-            Assert.Equal(id, CloudVariables.UniqueID);
-            Assert.Equal(id, GameAnalytics.CustomId);
-            Assert.Equal(2, CloudVariables.GameStartCount);
-
-            EngineLoop.SendApplicationPause(true);
-            EngineLoop.SendApplicationPause(false);
-            Assert.Equal(3, CloudVariables.GameStartCount);
+            var before = DateTime.UtcNow;
+            action();
+            Assert.InRange(Written, before, DateTime.UtcNow);
+            return Written;
         }
 
         [Fact]
@@ -65,28 +72,23 @@ namespace WildCity.Tests
         {
             CloudVariables.LevelReached = 0;
             _WildCity.QualityManager.CurrentQualityLevel = _WildCity.QualityManager.QualityLevel.Low;
-            StartApp();
-            string written = PlayerPrefs.GetString("CloudOnceDevString"); // a fresh install is written at once
-            Assert.NotEqual("", written);
+            var written = WrittenBy(() => StartApp()); // a fresh install is written at once
             EngineLoop.RunFor(0.8f);
-            Assert.Equal(written, PlayerPrefs.GetString("CloudOnceDevString"));
-            EngineLoop.RunFor(1f); // the save asked for a second after the start is written a second later
-            Assert.NotEqual(written, written = PlayerPrefs.GetString("CloudOnceDevString"));
+            Assert.Equal(written, Written);
+            written = WrittenBy(() => EngineLoop.RunFor(1f)); // the save asked for a second after the start is written a second later
 
             DBManager.SetFunds("coins", 300);
             CloudManager.Instance.Save();
             Assert.Equal(300, CloudVariables.Coins);
             EngineLoop.RunFor(2f);
-            Assert.Equal(written, PlayerPrefs.GetString("CloudOnceDevString"));
-            EngineLoop.SendApplicationPause(true);
-            Assert.NotEqual(written, written = PlayerPrefs.GetString("CloudOnceDevString"));
+            Assert.Equal(written, Written);
+            written = WrittenBy(() => EngineLoop.SendApplicationPause(true));
 
             CloudManager.Instance.Save();
             EngineLoop.SendApplicationPause(false);
             EngineLoop.RunFor(1f);
-            Assert.Equal(written, PlayerPrefs.GetString("CloudOnceDevString"));
-            EngineLoop.RunFor(8f); // the ten seconds are over
-            Assert.NotEqual(written, PlayerPrefs.GetString("CloudOnceDevString"));
+            Assert.Equal(written, Written);
+            WrittenBy(() => EngineLoop.RunFor(8f)); // the ten seconds are over
         }
     }
 }
