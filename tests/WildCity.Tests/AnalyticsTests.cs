@@ -1,9 +1,10 @@
 using System.Linq;
-using _WildCity.Data;
 using CloudOnce;
 using com.adjust.sdk;
+using Facebook.Unity;
 using GameAnalyticsSDK;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
@@ -46,18 +47,20 @@ namespace WildCity.Tests
         {
             CloudVariables.LevelReached = 1;
             _WildCity.QualityManager.CurrentQualityLevel = _WildCity.QualityManager.QualityLevel.Low;
-            StartApp();
+            FB.SignInForTest("me1", "Me Player");
+            OpenMenu();
             GameAnalytics.ResetForTest();
             Adjust.ResetForTest();
 
-            PlayerInventory.AddCoins(250, "Shop", "coinpack_small");
-            PlayerInventory.AddCoins(0, "Shop", "coinpack_small");
-            PlayerInventory.AddAnimal(AnimalType.Panda, 2);
+            OpenSettings();
+            Assert.True(EventSystem.Click("FacebookToggle")); // connected: 1000 coins
+            EngineLoop.RunFor(2f);
             var design = Events("design");
-            Assert.Equal(new[] { "currency:coins:Shop:coinpack_small=250" }, design.Where(e => e.StartsWith("currency")));
-            Assert.Contains("animal:Panda=2", design);
-            Assert.Equal(new[] { "Source:Coins:Shop:coinpack_small=250" }, Events("resource"));
-            Assert.Empty(AdjustTokens());
+            Assert.Contains("ui:open:settings=", design);
+            Assert.Contains("service:success:facebook=", design);
+            Assert.Contains("currency:coins:FBConnect:=1000", design);
+            Assert.Equal(new[] { "Source:Coins:FBConnect:=1000" }, Events("resource"));
+            Assert.Equal(new[] { "svfbk1" }, AdjustTokens());
         }
     }
 }
