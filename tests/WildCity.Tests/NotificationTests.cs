@@ -27,12 +27,13 @@ namespace WildCity.Tests
             OpenSettings();
             Assert.True(EventSystem.Click("Notifications"));
 
+            var before = DateTime.Now;
             EngineLoop.SendApplicationPause(true);
             var reminder = Manager.Instance.ScheduledNotifications.Single();
             Assert.Equal(7, reminder.Id);
             Assert.Equal("Wild City Rush", reminder.Title);
             Assert.Equal("Only 2 more levels to the next area chest!", reminder.Text);
-            Assert.InRange((reminder.TriggerAt - DateTime.Now).TotalHours, 23.9, 24);
+            Assert.InRange(reminder.TriggerAt, before.AddHours(24), DateTime.Now.AddHours(24));
 
             EngineLoop.SendApplicationPause(false);
             Assert.True(EventSystem.Click("Notifications"));
@@ -52,12 +53,14 @@ namespace WildCity.Tests
             PlayerInventory.SelectedAnimalInfo.StaminaCooldownFinishTime = DateTime.Now.AddMinutes(30); // tired
             RewardBoxesInventory.Instance.AddBoxToInventory(RewardBoxFactory.CreateGenericRewardBox("Normal"));
 
+            var before = DateTime.Now;
             EngineLoop.SendApplicationPause(true);
+            var after = DateTime.Now;
             Assert.Equal(new[] { 2, 5, 6, 7 }, Scheduled());
             var byId = Manager.Instance.ScheduledNotifications.ToDictionary(n => n.Id);
-            Assert.InRange((byId[2].TriggerAt - DateTime.Now).TotalMinutes, 14.9, 15);
+            Assert.InRange(byId[2].TriggerAt, before.AddMinutes(15), after.AddMinutes(15));
             Assert.Equal(PlayerInventory.SelectedAnimalInfo.StaminaCooldownFinishTime, byId[5].TriggerAt);
-            Assert.InRange((byId[6].TriggerAt - DateTime.Now).TotalMinutes, 179.9, 180);
+            Assert.InRange(byId[6].TriggerAt, before.AddMinutes(180), after.AddMinutes(180));
 
             EngineLoop.SendApplicationPause(false);
             Assert.True(PlayerInventory.UseCoins(500, null)); // too few coins for the upgrade now
