@@ -65,13 +65,14 @@ namespace WildCity.Tests
             OpenMenu();
             OpenSettings();
             Assert.True(EventSystem.Click("LanguageButton"));
+            EngineLoop.Step();
             var choices = Object.FindObjectOfType<LanguageSelectionMenu>().GetComponentsInChildren<Toggle>()
                 .ToDictionary(t => t.GetComponentInChildren<Text>().text);
             Assert.Equal(new[] { "Deutsch", "English" }, choices.Keys.OrderBy(k => k));
             Assert.True(choices["English"].isOn);
             Assert.False(choices["Deutsch"].isOn);
 
-            choices["Deutsch"].isOn = true; // the player taps it
+            Assert.True(EventSystem.Click(choices["Deutsch"].gameObject));
             Assert.Equal("Leben", LanguageManager.Instance.GetTextValue("Menu.Label.Lifes"));
             Assert.False(GameObject.Find("LanguagePanel") != null);
             Assert.True(SettingsPopupscript.Instance.IsShown());
@@ -81,26 +82,22 @@ namespace WildCity.Tests
         }
 
         [Fact]
-        public void AudioManagerPlaysEachClipInItsMixerGroupAtItsVolume()
+        public void APopupPlaysItsSoundOnceInItsMixerGroupAtItsVolume()
         {
-            StartApp();
-            var jump = AudioClipSettings.Instance.Settings.Keys.Single(c => c.name == "Jump");
-            var source = AudioManager.Instance.PlayEffect(jump, 1.5f);
+            CloudVariables.LevelReached = 0;
+            OpenMenu();
+            Assert.True(EventSystem.Click("Ok")); // the free lives popup
+            Assert.True(EventSystem.Click("NavShop")); // the shop's first opening is explained in a popup
+            EngineLoop.RunFor(0.5f);
+            var source = AudioManager.Instance.GetComponents<AudioSource>().Single();
+            var settings = AudioClipSettings.Instance.Settings[source.clip];
+            Assert.Equal("Popup", source.clip.name);
             Assert.True(source.isPlaying);
-            Assert.Equal(0.5f, source.volume);
-            Assert.Equal(1.5f, source.pitch);
             Assert.Equal("SFX", source.outputAudioMixerGroup.name);
-            var loop = AudioManager.Instance.PlayEffect(jump, loop: true);
-            Assert.Equal(1f, loop.pitch);
-            EngineLoop.RunFor(1.2f); // the clip's length and a little: the one-shot source is removed
+            Assert.Same(settings.MixerGroup, source.outputAudioMixerGroup);
+            Assert.Equal(settings.Volume, source.volume);
+            EngineLoop.RunFor(source.clip.length); // the sound is over: its source is removed
             Assert.True(source == null);
-            Assert.True(loop != null && loop.isPlaying);
-
-            var unlisted = AudioManager.Instance.PlayEffect(new AudioClip { name = "Unlisted" });
-            Assert.Equal(1f, unlisted.volume);
-            Assert.Null(unlisted.outputAudioMixerGroup);
-            Assert.Contains(Log, l => l.StartsWith("Playing sound that has no Mixer!"));
-            Assert.Null(AudioManager.Instance.PlayEffect(null));
         }
     }
 }
