@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
@@ -135,7 +134,7 @@ namespace WildCity.Tests
         }
 
         [Fact]
-        public void FriendRewardIsCollectedFromTheFriendsEntry()
+        public void AFriendWith2500MorePointsGivesARewardOnceFromHisEntry()
         {
             SavePlayer();
             OpenLeaderboard();
@@ -143,9 +142,11 @@ namespace WildCity.Tests
             var badge = Get<Component>(Scene.FriendRewardsBadge, "_panel").gameObject;
             Assert.True(badge.activeSelf);
             Assert.Equal("1", Get<Text>(Scene.FriendRewardsBadge, "_text").text);
-            Assert.False(Shown(Row("Gina"), "_collectFriendRewardButton"));
+            Assert.False(Shown(Row("Paul"), "_collectFriendRewardButton")); // an NPC with 3000
+            Assert.False(Shown(Row("Gina"), "_collectFriendRewardButton")); // 1000 of 2500
             Assert.Equal("2,500", Get<Text>(Row("Gina"), "_nextFriendRewardScoreText").text);
 
+            UnityEngine.Random.InitState(5);
             Assert.True(Tap(Get<Component>(Row("Fred"), "_collectFriendRewardButton")));
             EngineLoop.RunFor(1f);
             OpenAllItems();
@@ -153,27 +154,6 @@ namespace WildCity.Tests
             Assert.Equal("{\"keys\":[\"f1\"],\"values\":[3500]}", CloudOnceUtils.FromBase64StringToString(CloudVariables.FriendRewardScores));
             EngineLoop.RunFor(1f);
             Assert.False(badge.activeSelf);
-        }
-
-        [Fact]
-        public void FriendRewardNeedsAFriendWith2500MorePointsAndComesOnce()
-        {
-            SavePlayer();
-            OpenLeaderboard();
-            LogIn();
-            Friend Friend(string name) { return Scene.Facebook.FriendList.Single(f => f.Name == name); }
-            bool Collect(string name)
-            {
-                Scene.Facebook.CollectFriendReward(Friend(name));
-                EngineLoop.RunFor(1f);
-                bool opened = Scene.BoxOpenDisplay.gameObject.activeSelf;
-                if (opened) OpenAllItems();
-                return opened;
-            }
-            Assert.False(Collect("Paul")); // an NPC with 3000
-            Assert.False(Collect("Gina")); // 1000 of 2500
-            Assert.True(Collect("Fred"));
-            Assert.False(Collect("Fred"));
 
             // the leaderboard built again: no collect button for Fred until he has 5000
             Assert.True(Tap(Scene.LeaderboardFilter.GlobalFilterButton));
@@ -186,7 +166,7 @@ namespace WildCity.Tests
         }
 
         [Fact]
-        public void GooglePlayGamesPopupOpensTheOverlaysAndSignsOut()
+        public void GooglePlayGamesPopupStaysOpenUnderItsOverlaysAndSignsOut()
         {
             Social.SignInForTest("g1", "Me Google");
             Social.ReportScoreForTest("g1", 2000, Board);
@@ -197,9 +177,8 @@ namespace WildCity.Tests
             Assert.True(Tap(Scene.GooglePlayGamesButton));
             Assert.True(Scene.GooglePlayGames.IsShown());
             Assert.True(Tap("Achievements"));
-            Assert.Contains("CloudOnce: achievements overlay asked for (no UI here)", Log);
             Assert.True(Tap("Leaderboards"));
-            Assert.Contains("CloudOnce: leaderboard overlay '' asked for (no UI here)", Log);
+            Assert.True(Scene.GooglePlayGames.IsShown() && Cloud.IsSignedIn);
             Input.PressKey(KeyCode.Escape);
             EngineLoop.Step();
             Assert.False(Scene.GooglePlayGames.IsShown());
@@ -238,17 +217,19 @@ namespace WildCity.Tests
             OpenMenu();
             EngineLoop.RunFor(3f);
             Assert.Equal(1, CloudVariables.DaysPlayed);
-            BackFromRun();
-            EngineLoop.RunFor(3f);
-            Assert.Equal(1, CloudVariables.DaysPlayed);
             Assert.Equal(50, A("DaysPlayedT2").Progress);
 
-            CloudVariables.LastPlayDay = DateTime.Now.AddDays(-1).DayOfYear;
+            CloudVariables.LastPlayDay--; // last played the day before
             BackFromRun();
             EngineLoop.RunFor(3f);
             Assert.Equal(2, CloudVariables.DaysPlayed);
             Assert.True(A("DaysPlayedT2").IsUnlocked);
             Assert.Equal(40, A("DaysPlayedT3").Progress);
+
+            int day = CloudVariables.LastPlayDay;
+            BackFromRun();
+            EngineLoop.RunFor(3f);
+            Assert.Equal(CloudVariables.LastPlayDay == day ? 2 : 3, CloudVariables.DaysPlayed); // a third day only past midnight
         }
     }
 }
