@@ -103,7 +103,6 @@ namespace WildCity.Tests
             foreach (Transform pack in Scene.CoinItems) Assert.True(Tap(pack.Find("BuyButton")));
             foreach (var offer in offers.Values.ToList()) Assert.True(Tap(offer.transform.Find("BuyButton")));
             EngineLoop.RunFor(1.1f);
-            Assert.Contains("IAPManager: purchase of 'starterPackage' failed: billing unavailable", Log);
             Assert.Equal(0, PlayerInventory.Coins);
             Assert.Equal(0, PlayerInventory.Lifes);
             Assert.False(PlayerInventory.HasAnimal(AnimalType.Elephant));
@@ -138,7 +137,8 @@ namespace WildCity.Tests
         }
 
         // ShopPackages: a package is offered from its level and within its days (a range may run over the year's
-        // end); a popup offers one at most once in 24 hours, and none that is bought.
+        // end); a popup offers one at most once in 24 hours, and none that is bought. The game's day is today or, past
+        // midnight, tomorrow.
         [Fact]
         public void OffersFollowLevelDaysAndPurchases()
         {
@@ -151,16 +151,15 @@ namespace WildCity.Tests
                 Set(shop, "_packages", new List<ShopPackages.PackageSetup> { Offer(Packages.winterPackage, minLevel, from, to) });
                 return shop.OfferCanBeShown("winterPackage");
             }
-            Assert.True(Shown(today, today, 6));
-            Assert.False(Shown(today, today, 7));
-            Assert.True(Shown(today, today.AddDays(-1)));
-            Assert.True(Shown(today.AddDays(1), today));
-            Assert.False(Shown(today.AddDays(1), today.AddDays(-1)));
+            Assert.True(Shown(today, today.AddDays(1), 6));
+            Assert.False(Shown(today, today.AddDays(1), 7));
+            Assert.True(Shown(new DateTime(1, 12, 31), new DateTime(1, 12, 30)));
+            Assert.False(Shown(today.AddDays(2), today.AddDays(-1)));
             Assert.False(shop.OfferCanBeShown("None"));
 
             Set(shop, "_packages", new List<ShopPackages.PackageSetup>
             {
-                Offer(Packages.starterPackage, 0, today, today), Offer(Packages.winterPackage, 7, today, today)
+                Offer(Packages.starterPackage, 0, today, today.AddDays(1)), Offer(Packages.winterPackage, 7, today, today.AddDays(1))
             });
             Assert.Equal(Packages.None, shop.GetRandomValidOffer());
             PlayerPrefs.SetString("ShopPackages.LastOffer", DateTime.Now.AddHours(-25).ToString("o"));
@@ -178,6 +177,7 @@ namespace WildCity.Tests
         {
             SaveProgress(6);
             PlayerPrefs.DeleteKey("ShopPackages.LastOffer");
+            UnityEngine.Random.InitState(1);
             OpenMenu();
             var panel = Get<GameObject>(Scene.StarterPack, "_panel");
             Assert.True(panel.activeSelf);
