@@ -51,10 +51,16 @@ namespace WildCity.Tests
             Assert.False(Tap("NavShop"));
             Assert.False(Tap(Scene.Slots[1]));
 
+            // open now, tapped before the hand moves on, asks for coins: that popup, in front of the locked button,
+            // still takes its tap
             Assert.True(Tap(Scene.Slots[0]));
             Assert.True(Scene.RewardBoxPopup.IsShown());
+            Assert.True(Tap("OpenNow"));
             EngineLoop.RunFor(0.5f);
             Assert.Equal("StartUnlock", Hand.parent.name);
+            Assert.Same(Hand.parent.gameObject, Locked);
+            Assert.True(Tap(Get<Button>(Scene.NoFunds, "_closeButton")));
+            Assert.False(Scene.NoFunds.IsShown());
             Assert.Same(Hand.parent.gameObject, Locked);
             Assert.False(Tap(Get<Button>(Scene.RewardBoxPopup, "_closeButton")));
             Assert.True(Tap("StartUnlock"));
@@ -124,22 +130,6 @@ namespace WildCity.Tests
             EngineLoop.RunFor(1f);
             Assert.False(Scene.PopupWindow.IsShown());
             Assert.True(new[] { TutorialType.ShopFirstOpen, TutorialType.CollectionFirstOpen, TutorialType.LeaderboardFirstOpen }.All(Saved));
-        }
-
-        [Fact]
-        public void APopupInFrontOfTheLockedButtonStillTakesItsTap()
-        {
-            SaveProgress(1, 0, 1, RewardBoxFactory.CreateGenericRewardBox("Small"));
-            SaveTutorials(t => t != TutorialType.LockedBoxUnlock);
-            OpenMenu();
-            Assert.True(Tap("Ok"));
-            EngineLoop.RunFor(0.5f);
-            Assert.Same(Scene.Slots[0].gameObject, Locked);
-            Scene.PlayAnyway.Show("in front", null, "");
-            Assert.True(Tap(Get<Button>(Scene.PlayAnyway, "_closeButton")));
-            Assert.False(Scene.PlayAnyway.IsShown());
-            Assert.Same(Scene.Slots[0].gameObject, Locked);
-            Assert.False(Tap("NavShop"));
         }
     }
 }
