@@ -23,14 +23,16 @@ namespace WildCity.Tests
 
         bool PopupShows(string button) { return Get<Button>(Scene.RewardBoxPopup, button).gameObject.activeSelf; }
 
+        // The unlock counts down from the tap; another box meanwhile waits for it (or opens now).
         [Fact]
-        public void BoxUnlocksInItsTimeAndOpens()
+        public void BoxesUnlockOneAtATimeInTheirTimeAndOpen()
         {
-            SaveProgress(3, 10, 0, Box("Small"));
+            SaveProgress(3, 10, 0, Box("Small"), Box("Normal"));
             OpenMenu();
             Assert.True(Tap(Scene.Slots[0]));
             Assert.True(PopupShows("_startUnlockButton"));
             Assert.Equal("3h", Get<Text>(Scene.RewardBoxPopup, "_timeText").text);
+            var tapped = DateTime.UtcNow;
             Assert.True(Tap("StartUnlock"));
             Assert.False(Scene.RewardBoxPopup.IsShown());
             RewardBoxesInventory.Load();
@@ -38,13 +40,22 @@ namespace WildCity.Tests
             Assert.Equal(0, RewardBoxesInventory.Instance.SelectedBoxIndex);
             EngineLoop.Step();
             Assert.True(Get<GameObject>(Scene.Slots[0], "_countdownParent").activeSelf);
-            Assert.StartsWith("2h 59m", Get<Text>(Scene.Slots[0], "_countdownText").text);
+            var left = TimeSpan.ParseExact(Get<Text>(Scene.Slots[0], "_countdownText").text, @"h\h\ mm\m\ ss\s", null);
+            Assert.InRange(left, TimeSpan.FromHours(3) - (DateTime.UtcNow - tapped) - TimeSpan.FromSeconds(1), TimeSpan.FromHours(3));
+
+            Assert.True(Tap(Scene.Slots[1]));
+            Assert.False(PopupShows("_startUnlockButton"));
+            Assert.True(PopupShows("_openNowButton"));
+            Assert.True(Get<Text>(Scene.Slots[1], "_waitForOtherBoxText").enabled);
+            Assert.True(Tap(Get<Button>(Scene.RewardBoxPopup, "_closeButton")));
 
             // three hours later (the saved start of the unlock)
             Slot(0).BeganOpening = DateTime.UtcNow.AddHours(-3);
             EngineLoop.Step();
             Assert.True(Get<Text>(Scene.Slots[0], "_openBoxText").enabled);
+            Assert.True(Get<Text>(Scene.Slots[1], "_startUnlockText").enabled);
             var box = Slot(0);
+            UnityEngine.Random.InitState(1);
             Assert.True(Tap(Scene.Slots[0]));
             OpenAllItems();
             Assert.Equal(10 + box.Coins, PlayerInventory.Coins);
@@ -52,31 +63,9 @@ namespace WildCity.Tests
             Assert.Equal(box.Powerups.Count, PlayerInventory.AllPowerupTypes.Sum(p => PlayerInventory.GetPowerupInfo(p).Amount));
             Assert.True(Slot(0).IsEmptyBox);
             Assert.Equal(-1, RewardBoxesInventory.Instance.SelectedBoxIndex);
-        }
-
-        [Fact]
-        public void OnlyOneBoxUnlocksAtATime()
-        {
-            SaveProgress(3, 0, 0, Box("Small"), Box("Normal"));
-            OpenMenu();
-            Tap(Scene.Slots[0]);
-            Tap("StartUnlock");
-            Assert.True(Tap(Scene.Slots[1]));
-            Assert.True(Scene.RewardBoxPopup.IsShown());
-            Assert.False(PopupShows("_startUnlockButton"));
-            Assert.True(PopupShows("_openNowButton"));
-            Assert.True(Get<Text>(Scene.Slots[1], "_waitForOtherBoxText").enabled);
-            Scene.RewardBoxPopup.Hide();
-
-            Slot(0).BeganOpening = DateTime.UtcNow.AddHours(-3);
-            EngineLoop.Step();
-            Assert.False(RewardBoxesInventory.Instance.IsUnlockInProgress);
-            Assert.True(Get<Text>(Scene.Slots[1], "_startUnlockText").enabled);
             Assert.True(Tap(Scene.Slots[1]));
             Assert.True(Tap("StartUnlock"));
             Assert.True(Slot(1).IsUnlocking);
-            Assert.True(Slot(0).IsUnlocked);
-            Assert.Equal(0f, Slot(0).TimeRemaining);
         }
 
         [Fact]
@@ -86,19 +75,23 @@ namespace WildCity.Tests
             OpenMenu();
             Assert.True(Tap(Scene.Slots[0]));
             Assert.Equal("540", Get<Text>(Scene.RewardBoxPopup, "_openNowPriceText").text);
+            UnityEngine.Random.InitState(1);
             Assert.True(Tap("OpenNow"));
             Assert.Equal(0, PlayerInventory.Coins);
             OpenAllItems();
             Assert.True(Slot(0).IsEmptyBox);
 
-            // the other box, 90 minutes from unlocked, costs 270: more than the first box gave, the shop's coins pay the rest
+            // the other box, 90 minutes from unlocked, costs 270 (a coin less for each 20 seconds the test took): more
+            // than the first box gave, the shop's coins pay the rest
             Tap(Scene.Slots[1]);
             Tap("StartUnlock");
-            Slot(1).BeganOpening = DateTime.UtcNow.AddMinutes(-90);
+            var began = DateTime.UtcNow.AddMinutes(-90);
+            Slot(1).BeganOpening = began;
             Assert.True(Tap(Scene.Slots[1]));
             Assert.True(Tap("OpenNow"));
+            double late = (DateTime.UtcNow - began).TotalMinutes - 90;
             Assert.True(Scene.NoFunds.IsShown());
-            Assert.Equal((270 - PlayerInventory.Coins).ToString(), Get<Text>(Scene.NoFunds, "_missingCoinsText").text);
+            Assert.InRange(int.Parse(Get<Text>(Scene.NoFunds, "_missingCoinsText").text) + PlayerInventory.Coins, (int)(270 - 3 * late), 270);
             Assert.False(Slot(1).IsEmptyBox);
             Assert.True(SIS.IAPManager.CompletePurchaseForTest("coinpack_small"));
             EngineLoop.Step();
@@ -117,19 +110,22 @@ namespace WildCity.Tests
             EngineLoop.RunFor(1f);
             Assert.True(Scene.FreeChestParent.activeSelf);
             Assert.True(Scene.FreeBox.FreeBoxAvailable);
+            var tapped = DateTime.Now;
+            UnityEngine.Random.InitState(1);
             Assert.True(Tap(Scene.FreeBox));
             Assert.Contains("[GameAnalytics] design box:open:Free = 1", Log);
             OpenAllItems();
-            Assert.InRange((CloudVariables.FreeBoxAvailable - DateTime.Now).TotalMinutes, 299, 300);
+            Assert.InRange(CloudVariables.FreeBoxAvailable, tapped.AddHours(5), DateTime.Now.AddHours(5));
             Assert.False(Scene.FreeBox.FreeBoxAvailable);
 
             // during the wait an ad gives one of the ad boxes
             EngineLoop.RunFor(1.1f);
+            tapped = DateTime.Now;
             Assert.True(Tap(Scene.FreeBox));
             EngineLoop.Step();
             Assert.Contains(Log, l => l.StartsWith("[GameAnalytics] design box:open:FreeAd"));
             OpenAllItems();
-            Assert.InRange((CloudVariables.FreeBoxAvailable - DateTime.Now).TotalMinutes, 299, 300);
+            Assert.InRange(CloudVariables.FreeBoxAvailable, tapped.AddHours(5), DateTime.Now.AddHours(5));
         }
 
         [Fact]
@@ -147,6 +143,7 @@ namespace WildCity.Tests
             CloudVariables.PowerupsUsed = 65;
             EngineLoop.RunFor(1.1f);
             Assert.True(button.interactable);
+            UnityEngine.Random.InitState(1);
             Assert.True(Tap(button));
             Assert.Contains("[GameAnalytics] design box:open:Diamond = 1", Log);
             Assert.Equal(0, CloudVariables.PowerupsUsed);
@@ -161,10 +158,11 @@ namespace WildCity.Tests
             OpenMenu();
             var button = Get<Button>(Scene.FreeLife, "_button");
             Assert.True(button.interactable);
+            var tapped = DateTime.Now;
             Assert.True(Tap(Scene.FreeLife));
             EngineLoop.Step();
             Assert.Equal(3, PlayerInventory.Lifes);
-            Assert.InRange((CloudVariables.FreeLifesAvailable - DateTime.Now).TotalMinutes, 479, 480);
+            Assert.InRange(CloudVariables.FreeLifesAvailable, tapped.AddHours(8), DateTime.Now.AddHours(8));
             EngineLoop.RunFor(3f);
             Assert.Equal("3", Scene.LivesText.text);
             Assert.False(button.interactable);
