@@ -31,49 +31,35 @@ namespace WildCity.Tests
             Assert.True(Scene.SlotMachine.gameObject.activeSelf);
         }
 
-        // A paid spin until the reels stop: what it paid.
+        // A paid spin until the reels stop: what it paid, shown as the win and as that many equal pictures on the reels,
+        // highlighted when more than one.
         int Spin()
         {
             int coins = PlayerInventory.Coins;
             Assert.True(Tap("Spin"));
-            Assert.True(EngineLoop.RunUntil(() => !Spinning, 600));
-            return PlayerInventory.Coins - coins + 50;
-        }
-
-        [Fact]
-        public void SlotMachineSpinsForCoinsAndPays()
-        {
-            OpenSlotMachine(100);
-            Assert.Equal("50", Get<Text>(Scene.SlotMachine, "_spinCostText").text);
-            Assert.True(Tap("Spin"));
-            Assert.Equal(50, PlayerInventory.Coins);
+            Assert.Equal(coins - 50, PlayerInventory.Coins);
             Assert.True(Spinning);
             Assert.False(Control("_spinButton").interactable);
             Assert.True(EngineLoop.RunUntil(() => !Spinning, 600));
-            int paid = PlayerInventory.Coins - 50;
-            Assert.Contains(paid, Payouts);
+            int paid = PlayerInventory.Coins - coins + 50;
             Assert.Equal("+" + paid.ToStringWithThousandSeperator(), Get<Text>(Scene.SlotMachine, "_winGoldText").text);
             Assert.True(Control("_spinButton").interactable);
             Assert.False(Control("_getPrizeButton").gameObject.activeSelf);
-
-            // the reels show as many equal pictures as the win counts, highlighted when more than one
             int same = System.Array.IndexOf(Payouts, paid) + 1;
             var shown = Get<RectTransform[]>(Scene.SlotMachine, "_slotParents")
                 .Select(r => r.GetComponentsInChildren<SlotImage>().Single(i => Mathf.Abs(((RectTransform)i.transform).anchoredPosition.y) < 1f).Image.sprite.name);
-            Assert.Equal(same, shown.GroupBy(s => s).Max(g => g.Count()));
+            Assert.Equal(same, shown.GroupBy(n => n).Max(g => g.Count()));
             Assert.Equal(same > 1 ? same : 0, Get<Image[]>(Scene.SlotMachine, "_highlights").Count(h => h.enabled));
-
-            Assert.True(Tap("SlotBack"));
-            EngineLoop.RunFor(1f);
-            Assert.False(Scene.SlotMachine.gameObject.activeSelf);
+            return paid;
         }
 
         // The win is drawn from GSSlotmachineConfig's probabilities: a seed that falls in each range pays that range's
         // win. One of the second to fourth spins is a staged win of four.
         [Fact]
-        public void SlotMachinePaysByItsProbabilities()
+        public void SlotMachineSpinsForCoinsAndPaysByItsProbabilities()
         {
             OpenSlotMachine(200000);
+            Assert.Equal("50", Get<Text>(Scene.SlotMachine, "_spinCostText").text);
             EngineLoop.FrameTime = 0.1f;
             Random.InitState(1);
             var paid = new List<int>();
@@ -95,6 +81,10 @@ namespace WildCity.Tests
                 Random.InitState(seed);
                 Assert.Equal(Payouts[same - 1], Spin());
             }
+
+            Assert.True(Tap("SlotBack"));
+            EngineLoop.RunFor(1f);
+            Assert.False(Scene.SlotMachine.gameObject.activeSelf);
         }
 
         // An ad (AdManager) gives a free spin: the menu takes no touches while it plays; the next ad spin comes after
@@ -105,6 +95,7 @@ namespace WildCity.Tests
             OpenSlotMachine(0);
             var ad = Control("_spinButtonAd");
             Assert.True(ad.gameObject.activeSelf && ad.interactable);
+            Random.InitState(1);
             Assert.True(EventSystem.Click(ad.gameObject));
             Assert.False(Scene.Input.gameObject.activeSelf);
             Assert.Equal(LanguageManager.Instance.GetTextValue("Ad.Slotmachine"), Get<Text>(AdManager.Instance, "_text").text);
