@@ -29,12 +29,15 @@ namespace WildCity.Tests
             EngineLoop.RunFor(1f);
         }
 
+        // A level-up wakes the sleeping animal with the new level's stamina; only the chosen animal sleeps, another runs.
         [Fact]
         public void AnimalIsLevelledUpAndChosenForTheRun()
         {
             SaveProgress(5, 600);
             OpenMenu();
             PlayerInventory.AddAnimal(AnimalType.Panda, 5);
+            Sleep(AnimalType.Panda);
+            Sleep(AnimalType.Tiger);
             OpenCollection();
             Assert.True(AnimalButton(AnimalType.Panda).Find("levelUpAvailable").gameObject.activeSelf);
             Assert.True(Tap(AnimalButton(AnimalType.Panda)));
@@ -46,6 +49,8 @@ namespace WildCity.Tests
             Assert.Equal(2, Animal(AnimalType.Panda).Level);
             Assert.Equal(0, Animal(AnimalType.Panda).Amount);
             Assert.Equal(100, PlayerInventory.Coins);
+            Assert.True(Animal(AnimalType.Panda).StaminaCooldownFinishTime <= DateTime.Now);
+            Assert.Equal(310, Animal(AnimalType.Panda).Stamina);
             Assert.Equal("Level 2", PopupText("_levelText"));
             Assert.Equal("Level 2", AnimalButton(AnimalType.Panda).Find("levelText").GetComponent<Text>().text);
             Assert.False(Shown(Scene.AnimalInfo, "_levelUpButton"));
@@ -58,6 +63,11 @@ namespace WildCity.Tests
             EngineLoop.Step();
             var model = Assert.Single(PlayerAnimalMenuModelLoader.Instance.transform.Cast<Transform>());
             Assert.StartsWith("Panda", model.name);
+            EngineLoop.RunFor(1f);
+            Assert.True(Tap(Scene.StartButton));
+            Assert.False(Scene.SleepingPopup.IsShown());
+            EngineLoop.Step();
+            Assert.NotNull(StartedLevel);
         }
 
         // PlayerInventory.DoAnimalLevelUp and the popup: cards first (the button is there only with enough of them),
@@ -224,33 +234,6 @@ namespace WildCity.Tests
         {
             Animal(type).Stamina = 0;
             Animal(type).StaminaCooldownFinishTime = DateTime.Now.AddMinutes(5);
-        }
-
-        // A level-up wakes the sleeping animal with the new level's stamina; only the chosen animal sleeps, another runs.
-        [Fact]
-        public void ALevelUpWakesTheSleepingAnimalAndAnotherRuns()
-        {
-            SaveProgress(5, 500);
-            OpenMenu();
-            PlayerInventory.AddAnimal(AnimalType.Panda);
-            PlayerInventory.AddAnimal(AnimalType.Tiger, 4);
-            Sleep(AnimalType.Tiger);
-            OpenCollection();
-            Assert.True(Tap(AnimalButton(AnimalType.Tiger)));
-            Assert.True(Tap("LevelUp"));
-            Assert.Equal(2, Animal(AnimalType.Tiger).Level);
-            Assert.True(Animal(AnimalType.Tiger).StaminaCooldownFinishTime <= DateTime.Now);
-            Assert.Equal(310, Animal(AnimalType.Tiger).Stamina);
-
-            Sleep(AnimalType.Tiger);
-            Scene.AnimalInfo.Hide();
-            Assert.True(Tap(AnimalButton(AnimalType.Panda)));
-            Assert.True(Tap("Run"));
-            EngineLoop.RunFor(1f);
-            Assert.True(Tap(Scene.StartButton));
-            Assert.False(Scene.SleepingPopup.IsShown());
-            EngineLoop.Step();
-            Assert.NotNull(StartedLevel);
         }
     }
 }
