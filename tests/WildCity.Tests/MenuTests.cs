@@ -57,7 +57,7 @@ namespace WildCity.Tests
         public void BackButtonClosesWhatIsOpenFirst()
         {
             SaveProgress(3);
-            SaveTutorials(t => t != TutorialType.FreeBoxPointer);
+            SaveTutorials(t => t != TutorialType.FreeBoxPointer && t != TutorialType.ShopFirstOpen);
             CloudVariables.FreeBoxAvailable = DateTime.Now.AddMinutes(-1);
             OpenMenu();
             Assert.True(Tap(Scene.SettingsButton));
@@ -74,7 +74,11 @@ namespace WildCity.Tests
             Assert.False(Scene.Tutorial.IsHandActive());
             Assert.True(Scene.Tutorial.IsDone(TutorialType.FreeBoxPointer));
 
-            Scene.PopupWindow.DoPopupWindow("tutorial text");
+            // the shop's first opening explains it: back to the run tab, and the explanation goes
+            Assert.True(Tap("NavShop"));
+            EngineLoop.RunFor(1f);
+            Assert.True(Scene.PopupWindow.IsShown());
+            Escape();
             Escape();
             Assert.False(Scene.PopupWindow.IsShown());
             Assert.False(Scene.QuitApp.IsShown());
@@ -95,7 +99,7 @@ namespace WildCity.Tests
             Assert.Equal(MENU_TAB_RUN, Tab);
             Swipe(1000, 950);
             Assert.Equal(MENU_TAB_RUN, Tab);
-            Scene.PlayAnyway.Show("text", null, "");
+            Assert.True(Tap(Scene.SettingsButton));
             Swipe(1000, 600);
             Assert.Equal(MENU_TAB_RUN, Tab);
         }
@@ -223,6 +227,7 @@ namespace WildCity.Tests
             Assert.Same(areaBox, RewardBoxesInventory.Instance.AutoOpenRewardBoxInMenu);
             LevelSelectionMenu.WonLastLevel = true;
 
+            UnityEngine.Random.InitState(1);
             BackFromRun();
             Assert.Equal(MENU_TAB_MAP, Tab);
             Assert.False(Get<GameObject>(Scene.Loading, "_panel").activeSelf);
@@ -304,12 +309,13 @@ namespace WildCity.Tests
         {
             SaveProgress(3);
             OpenMenu();
-            PlayerInventory.SelectedAnimalInfo.StaminaCooldownFinishTime = DateTime.Now.AddMinutes(5);
+            var sleepsUntil = DateTime.Now.AddMinutes(5);
+            PlayerInventory.SelectedAnimalInfo.StaminaCooldownFinishTime = sleepsUntil;
             Assert.True(Tap(Scene.StartButton));
             Assert.True(Tap("FullRefresh"));
             Assert.False(Scene.SleepingPopup.IsShown());
             Assert.Equal(MENU_TAB_SHOP, Tab);
-            Assert.True(PlayerInventory.SelectedAnimalInfo.StaminaCooldownFinishTime > DateTime.Now);
+            Assert.Equal(sleepsUntil, PlayerInventory.SelectedAnimalInfo.StaminaCooldownFinishTime);
             Assert.Null(StartedLevel);
         }
 
