@@ -171,12 +171,6 @@ namespace WildCity.Tests
             Assert.Empty(Tiles<MapElementPowerup>());
         }
 
-        // The tiles whose topmost element is a T.
-        static List<Point> Tiles<T>()
-        {
-            return Map.GameplayLayout.GetElements().Where(e => e.Value.TopMost is T).Select(e => e.Key).ToList();
-        }
-
         // Every tile with what lies on it, the sections in order: equal for equal levels.
         static string Describe()
         {

@@ -395,10 +395,5 @@ namespace WildCity.Tests
         {
             return Object.FindObjectsOfType<PowershopEnemyBase>().Where(r => !r.Destroyed).ToList();
         }
-
-        static List<Point> Tiles<T>()
-        {
-            return Map.GameplayLayout.GetElements().Where(e => e.Value.TopMost is T).Select(e => e.Key).ToList();
-        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using _WildCity;
 using _WildCity.Enemies;
 using _WildCity.Map;
@@ -51,6 +52,12 @@ namespace WildCity.Tests.Support
             foreach (var section in Map.SectionMap.Sections)
                 foreach (var point in section.GetFreePlayerPath()) path.Add(section.GetWorldPosition(point));
             return path;
+        }
+
+        // The tiles whose topmost element is a T.
+        protected static List<Point> Tiles<T>()
+        {
+            return Map.GameplayLayout.GetElements().Where(e => e.Value.TopMost is T).Select(e => e.Key).ToList();
         }
 
         protected static void Tap()
