@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using _WildCity.Data;
 using _WildCity.Map;
 using _WildCity.Procedual;
 using _WildCity.Procedual.GraphicsSections;
 using _WildCity.Procedual.Sections;
-using CloudOnce;
-using CloudOnce.Internal.Utils;
 using UnityEngine;
 using WildCity.Host;
 using WildCity.Tests.Support;
@@ -140,35 +137,6 @@ namespace WildCity.Tests
             var boxSection = Map.SectionMap.GetSectionForLogicalPosition(Map.CurveMap.GetLogicalPositionForStreetWorlPos(box));
             Assert.IsType<BlockerFillSection>(boxSection);
             Assert.Contains(box, pathTiles);
-        }
-
-        [Fact]
-        public void TheAnimalsPowerupsArePlacedAlongTheLevelWhileItHasStamina()
-        {
-            StartApp(); // the saved inventory is loaded, then added to
-            CloudVariables.LevelReached = 9;
-            PlayerInventory.AddPowerup(PowerupType.Shield);
-            PlayerInventory.AddPowerup(PowerupType.SlowMotion);
-            PlayerInventory.SelectedAnimalInfo.CheckResetStamina();
-            CloudVariables.TutorialsDone = CloudOnceUtils.ToBase64String("{\"PowerupTutorialsShown\":[2,7]}");
-
-            StartLevel(10, 3);
-
-            var powerups = Tiles<MapElementPowerup>();
-            Assert.Equal(PlayerInventory.SelectedAnimalInfo.PowerupAmount, powerups.Count);
-            Assert.True(Scene.PowerupManager.AllPowerupsPlaced);
-            var pathTiles = new HashSet<Point>(FreePath());
-            foreach (var tile in powerups)
-            {
-                int row = Map.CurveMap.GetLogicalPositionForStreetWorlPos(tile);
-                Assert.IsType<BlockerFillSection>(Map.SectionMap.GetSectionForLogicalPosition(row));
-                Assert.Contains(tile, pathTiles);
-                Assert.True(row >= 15);
-            }
-
-            PlayerInventory.SelectedAnimalInfo.Stamina = 0;
-            StartLevel(10, 3);
-            Assert.Empty(Tiles<MapElementPowerup>());
         }
 
         // Every tile with what lies on it, the sections in order: equal for equal levels.

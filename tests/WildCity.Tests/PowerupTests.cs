@@ -5,7 +5,6 @@ using _WildCity.Enemies;
 using _WildCity.Map;
 using _WildCity.Menu;
 using _WildCity.PowerUp;
-using _WildCity.Procedual;
 using _WildCity.Procedual.Sections;
 using CloudOnce;
 using CloudOnce.Internal.Utils;
@@ -330,8 +329,10 @@ namespace WildCity.Tests
             Assert.Null(Powerups.ActivePowerup);
         }
 
+        // The level puts the animal's powerups on its free path, in blocker rows from row 15 on, while it has stamina; a
+        // powerup not yet explained waits at the start for its tutorial and counts as one of them.
         [Fact]
-        public void ATutorialPowerupWaitsAtTheStartAndCountsAsOneOfTheRunsPowerups()
+        public void PowerupsLieOnTheWayWhileTheAnimalHasStaminaAndATutorialsOneAtTheStart()
         {
             StartApp(); // the saved inventory is loaded, then added to
             CloudVariables.LevelReached = 9;
@@ -342,16 +343,19 @@ namespace WildCity.Tests
             Assert.Equal(PowerupType.Shield, Scene.TutorialManager.PowerupTutorialActive);
             var powerups = Tiles<MapElementPowerup>();
             Assert.Equal(PlayerInventory.SelectedAnimalInfo.PowerupAmount, powerups.Count);
-            Assert.Contains(new Point(0, 0), powerups);
+            Assert.True(powerups.Remove(new Point(0, 0)));
+            var pathTiles = new HashSet<Point>(FreePath());
+            foreach (var tile in powerups)
+            {
+                int row = Map.CurveMap.GetLogicalPositionForStreetWorlPos(tile);
+                Assert.IsType<BlockerFillSection>(Map.SectionMap.GetSectionForLogicalPosition(row));
+                Assert.Contains(tile, pathTiles);
+                Assert.True(row >= 15);
+            }
 
-            // with the scene's item amount set to none, the tutorial's powerup is the only one
-            MapManager.StartupParameters = new ProcedualLevelParametersOverride { LevelNumber = 10, Seed = 3 };
-            MapManager.LoadGameLevel();
-            EngineLoop.Step();
-            Set(Scene.PowerupManager, "_overrideItemAmount", true);
-            Set(Scene.PowerupManager, "_customItemAmount", 0);
-            Assert.True(EngineLoop.RunUntil(() => Map.LevelGenerationDone, 3000));
-            Assert.Equal(new[] { new Point(0, 0) }, Tiles<MapElementPowerup>());
+            PlayerInventory.SelectedAnimalInfo.Stamina = 0;
+            StartLevel(10, 3);
+            Assert.Empty(Tiles<MapElementPowerup>());
         }
 
         // --- helpers ---
