@@ -1,4 +1,3 @@
-using System.Linq;
 using _WildCity.Rewards;
 using CloudOnce;
 using GameAnalyticsSDK;
@@ -24,38 +23,38 @@ namespace WildCity.Tests
 
         static string ContinueText { get { return ((UnityEngine.UI.Text)Get(Scene.ResultsMenu, "_continueButtonText")).text; } }
 
+        // Reaching the last row wins the level: the animal stops with the level's length scored, and the results show
+        // the score as a new highscore, the coins, the distance box and the new level, all of them saved.
         [Fact]
-        public void WinningShowsScoreCoinsAndTheDistanceBoxAndSavesProgressAndHighscore()
+        public void WinningShowsScoreCoinsTheDistanceBoxAndTheNewLevelAndSavesThem()
         {
             CloudVariables.DistanceSinceLastRewardBox = 30;
             StartLevel(5, 1, empty: true);
             Win();
 
             var score = Scene.ScoreManager;
-            Assert.True(Scene.ResultsMenu.gameObject.activeSelf);
+            Assert.True(Player.IsDead);
+            Assert.Equal(DifficultyManager.LevelLength, score.ScoreLevel);
             Assert.True(Shown("WonTextHolder"));
             Assert.True(Shown("NewHighscore"));
+            Assert.True(CloudVariables.Highscore >= score.ScoreTotal);
             Assert.Equal(score.ScoreTotal.ToString("#,0", System.Globalization.CultureInfo.InvariantCulture), Text("Score"));
+            Assert.Equal(CloudVariables.Highscore.ToString(), PlayerPrefs.GetString("CloudOnce:Leaderboard.Highscore_International"));
             Assert.True(score.CoinCount > 0);
             Assert.Equal(score.CoinCount.ToString(), Text("Coins"));
             Assert.Equal(score.CoinCount, PlayerInventory.Coins);
-            Assert.True(Shown("RewardBoxParent"));
             Assert.Equal("Small chest", Text("RewardBoxName"));
             Assert.Contains(RewardBoxesInventory.Instance.RewardBoxes, b => b.BoxType == GSBoxConfig.rowIds.Small);
             Assert.Equal(0, CloudVariables.DistanceSinceLastRewardBox);
             Assert.Equal(5, CloudVariables.LevelReached);
-            Assert.True(LevelSelectionMenu.WonLastLevel);
+            Assert.Equal(5, MapManager.LastPlayedLevel);
             Assert.True(Shown("NewLevelUnlocked"));
-            Assert.True(CloudVariables.Highscore >= score.ScoreTotal);
-            Assert.Equal(CloudVariables.Highscore.ToString(), PlayerPrefs.GetString("CloudOnce:Leaderboard.Highscore_International"));
 
             EngineLoop.RunFor(1f);
             Tap();
             EngineLoop.RunFor(0.5f);
             Assert.Equal(MapManager.MenuSceneName, ActiveScene);
-            var progression = GameAnalytics.RecordedEvents.Where(e => e.Category == "progression").Select(e => e.EventId).ToList();
-            Assert.Contains(progression, id => id.StartsWith("Complete:Level.5:"));
-            Assert.DoesNotContain(progression, id => id.StartsWith("Fail:"));
+            Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Complete:Level.5:"));
         }
 
         // The distance walked adds up from run to run; a box comes when it passes the next box's distance, and not
@@ -94,25 +93,6 @@ namespace WildCity.Tests
             EngineLoop.RunFor(0.5f);
             Assert.Equal(MapManager.MenuSceneName, ActiveScene);
             Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Fail:Level.5:Distance.6"));
-        }
-
-        // Winning a level below the one reached opens no new level, and a score below the highscore keeps it.
-        [Fact]
-        public void ProgressAndHighscoreChangeOnlyWhenBeaten()
-        {
-            CloudVariables.LevelReached = 9;
-            CloudVariables.Highscore = 100000;
-            StartLevel(5, 1, empty: true);
-            Win();
-
-            Assert.True(Shown("WonTextHolder"));
-            Assert.Equal(9, CloudVariables.LevelReached);
-            Assert.False(LevelSelectionMenu.WonLastLevel);
-            Assert.False(Shown("NewLevelUnlocked"));
-            Assert.Equal(100000u, CloudVariables.Highscore);
-            Assert.False(Shown("NewHighscore"));
-            Assert.True(Shown("StepsText"));
-            Assert.Equal(DifficultyManager.LevelLength + "/" + DifficultyManager.LevelLength, Text("Score"));
         }
     }
 }

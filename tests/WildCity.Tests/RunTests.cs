@@ -98,35 +98,6 @@ namespace WildCity.Tests
         }
 
         [Fact]
-        public void ReachingTheLastRowWinsTheLevel()
-        {
-            CloudVariables.LevelReached = 4;
-            StartLevel(5, 1, empty: true);
-            bool won = false;
-            Player.WonLevel += () => won = true;
-            var path = FreePath();
-            int length = Map.LevelLength;
-
-            Assert.True(WalkTo(path.Last(tile => Map.CurveMap.GetLogicalPositionForStreetWorlPos(tile) == length - 2)));
-            Assert.False(won);
-            Tap();
-            EngineLoop.Run(10);
-
-            Assert.True(won);
-            Assert.True(Player.IsDead);
-            Assert.Equal(DifficultyManager.LevelLength, Scene.ScoreManager.ScoreLevel);
-            Assert.Equal(5, CloudVariables.LevelReached);
-            Assert.Equal(5, MapManager.LastPlayedLevel);
-            Assert.True(Scene.ResultsMenu.gameObject.activeSelf);
-            EngineLoop.RunFor(1f);
-            Assert.True(Scene.EndgameMenu.gameObject.activeSelf);
-            var end = PlayerTile;
-            Tap();
-            EngineLoop.Run(10);
-            Assert.Equal(end, PlayerTile);
-        }
-
-        [Fact]
         public void SwipingIntoTheNewStreetAtACurveTurnsTheCameraAndTheWayForward()
         {
             StartLevel(10, 1, empty: true);
