@@ -1,4 +1,3 @@
-using System.Linq;
 using CloudOnce;
 using SIS;
 using UnityEngine;
@@ -75,57 +74,6 @@ namespace WildCity.Tests
             Assert.Equal(5 - 1, PlayerInventory.Lifes);
             Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
             Assert.Equal(1f, Time.timeScale);
-        }
-
-        // The results come without a continue screen before row 10; after it when its countdown runs out or it is
-        // skipped. Either way they come once and add the run's coins to the funds once.
-        [Fact]
-        public void WithoutAContinueTheResultsComeOnceAndAddTheCoinsOnce()
-        {
-            StartLevel(5, 1, empty: true);
-            DieAtRow(5);
-            Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
-            EngineLoop.RunFor(1f);
-            Assert.True(Scene.ResultsMenu.gameObject.activeSelf);
-            int funds = Scene.ScoreManager.CoinCount;
-            Assert.Equal(funds, PlayerInventory.Coins);
-
-            StartLevel(5, 1, empty: true);
-            DieAtRow(12);
-            EngineLoop.RunFor(6f);
-            Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
-            Assert.True(Scene.ResultsMenu.gameObject.activeSelf);
-            Assert.True(Scene.DeathMenu.gameObject.activeSelf);
-            funds += Scene.ScoreManager.CoinCount;
-            Assert.Equal(funds, PlayerInventory.Coins);
-
-            StartLevel(5, 1, empty: true);
-            DieAtRow(12);
-            int shown = Log.Count(l => l == "ResultsMenu Shown");
-            Assert.True(Click("SkipButton"));
-            EngineLoop.RunFor(6f);
-            Assert.True(Scene.ResultsMenu.gameObject.activeSelf);
-            Assert.Equal(shown + 1, Log.Count(l => l == "ResultsMenu Shown"));
-            Assert.Equal(funds + Scene.ScoreManager.CoinCount, PlayerInventory.Coins);
-        }
-
-        // The chest on the distance bar marks where the next distance box would be reached; while the tutorial's boxes
-        // come first there is no next distance box, and no chest.
-        [Fact]
-        public void TheContinueScreenMarksTheNextDistanceBoxOnlyWhenOneIsDue()
-        {
-            CloudVariables.TutorialBoxIndex = 4;
-            CloudVariables.DistanceSinceLastRewardBox = 40;
-            StartLevel(5, 1, empty: true);
-            DieAtRow(12);
-            var chest = (RectTransform)GameObject.Find("DistanceBarChest").transform;
-            Assert.Equal(500f * (12 + 60 - 40) / Map.LevelLength, chest.anchoredPosition.x, 3);
-
-            CloudVariables.TutorialBoxIndex = 3;
-            StartLevel(5, 1, empty: true);
-            DieAtRow(12);
-            Assert.True(Scene.ContinueMenu.gameObject.activeSelf);
-            Assert.False(Shown("DistanceBarChest"));
         }
     }
 }

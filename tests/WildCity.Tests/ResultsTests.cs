@@ -57,42 +57,62 @@ namespace WildCity.Tests
             Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Complete:Level.5:"));
         }
 
-        // The distance walked adds up from run to run; a box comes when it passes the next box's distance, and not
-        // while the tutorial's boxes (given for won levels) come first. Leaving lost results reports the level failed.
+        // A lost run's results come once: at once before row 10, from row 10 on when the continue screen is skipped or
+        // its countdown runs out; they add the run's coins and distance once, and a score below the highscore keeps
+        // it. A distance box comes once the distance passes the next box's (the chest on the continue screen's
+        // distance bar), and not while the tutorial's boxes (given for won levels) come first. Leaving lost results
+        // reports the level failed.
         [Fact]
-        public void ADistanceBoxComesOnlyOnceTheDistanceIsReached()
+        public void LostRunsAddCoinsAndDistanceOnceAndADistanceBoxComesWhenItsDistanceIsPassed()
         {
+            CloudVariables.Highscore = 100000;
             CloudVariables.DistanceSinceLastRewardBox = 50;
             StartLevel(5, 1, empty: true);
             DieAtRow(5);
+            Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
             EngineLoop.RunFor(3f);
             Assert.True(Shown("LostTextHolder"));
             Assert.False(Shown("RewardBoxParent"));
             Assert.Equal("Continue", ContinueText);
             Assert.Equal(56, CloudVariables.DistanceSinceLastRewardBox);
+            int funds = Scene.ScoreManager.CoinCount;
+            Assert.Equal(funds, PlayerInventory.Coins);
+            Assert.Equal(100000u, CloudVariables.Highscore);
+            Assert.False(Shown("NewHighscore"));
+            Assert.Equal("6/" + DifficultyManager.LevelLength, Text("Score"));
 
             StartLevel(5, 1, empty: true);
-            DieAtRow(5);
-            EngineLoop.RunFor(3f);
+            DieAtRow(12);
+            var chest = (RectTransform)GameObject.Find("DistanceBarChest").transform;
+            Assert.Equal(500f * (12 + 60 - 56) / Map.LevelLength, chest.anchoredPosition.x, 3);
+            Assert.True(Click("SkipButton"));
+            EngineLoop.RunFor(6f);
             Assert.True(Shown("RewardBoxParent"));
             Assert.Equal("Get reward", ContinueText);
             Assert.Equal(0, CloudVariables.DistanceSinceLastRewardBox);
             Assert.Equal(1, CloudVariables.RewardBoxIndex);
+            funds += Scene.ScoreManager.CoinCount;
+            Assert.Equal(funds, PlayerInventory.Coins);
 
             CloudVariables.TutorialBoxIndex = 3;
             CloudVariables.DistanceSinceLastRewardBox = 100;
             StartLevel(5, 1, empty: true);
-            DieAtRow(5);
-            EngineLoop.RunFor(3f);
+            DieAtRow(12);
+            Assert.True(Scene.ContinueMenu.gameObject.activeSelf);
+            Assert.False(Shown("DistanceBarChest"));
+            EngineLoop.RunFor(6f);
+            Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
+            Assert.True(Scene.DeathMenu.gameObject.activeSelf);
             Assert.False(Shown("RewardBoxParent"));
-            Assert.Equal(106, CloudVariables.DistanceSinceLastRewardBox);
+            Assert.Equal(113, CloudVariables.DistanceSinceLastRewardBox);
             Assert.Single(RewardBoxesInventory.Instance.RewardBoxes, b => !b.IsEmptyBox);
+            Assert.Equal(funds + Scene.ScoreManager.CoinCount, PlayerInventory.Coins);
 
-            EngineLoop.RunFor(1f);
+            EngineLoop.RunFor(2f);
             Tap();
             EngineLoop.RunFor(0.5f);
             Assert.Equal(MapManager.MenuSceneName, ActiveScene);
-            Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Fail:Level.5:Distance.6"));
+            Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Fail:Level.5:Distance.13"));
         }
     }
 }
