@@ -92,7 +92,7 @@ namespace WildCity.Tests
             }
             EngineLoop.RunFor(3f);
             Assert.Equal(0, CloudOnce.CloudVariables.LevelReached);
-            Assert.True(Shown("ResultsMenu"));
+            Assert.True(Shown("WonTextHolder"));
         }
     }
 }

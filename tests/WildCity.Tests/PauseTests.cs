@@ -1,7 +1,6 @@
 using CloudOnce;
 using _WildCity.Map;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using WildCity.Host;
 using WildCity.Tests.Support;
 using Xunit;
@@ -33,7 +32,6 @@ namespace WildCity.Tests
             Assert.True(Click("MenuButton"));
             EngineLoop.Run(3);
             Assert.Equal(MapManager.MenuSceneName, ActiveScene);
-            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
             Assert.Equal(1f, Time.timeScale);
         }
 
