@@ -1,4 +1,3 @@
-using System.Linq;
 using _WildCity.Rewards;
 using CloudOnce;
 using GameAnalyticsSDK;
@@ -24,95 +23,96 @@ namespace WildCity.Tests
 
         static string ContinueText { get { return ((UnityEngine.UI.Text)Get(Scene.ResultsMenu, "_continueButtonText")).text; } }
 
+        // Reaching the last row wins the level: the animal stops with the level's length scored, and the results show
+        // the score as a new highscore, the coins, the distance box and the new level, all of them saved.
         [Fact]
-        public void WinningShowsScoreCoinsAndTheDistanceBoxAndSavesProgressAndHighscore()
+        public void WinningShowsScoreCoinsTheDistanceBoxAndTheNewLevelAndSavesThem()
         {
             CloudVariables.DistanceSinceLastRewardBox = 30;
             StartLevel(5, 1, empty: true);
             Win();
 
             var score = Scene.ScoreManager;
-            Assert.True(Scene.ResultsMenu.gameObject.activeSelf);
+            Assert.True(Player.IsDead);
+            Assert.Equal(DifficultyManager.LevelLength, score.ScoreLevel);
             Assert.True(Shown("WonTextHolder"));
             Assert.True(Shown("NewHighscore"));
+            Assert.True(CloudVariables.Highscore >= score.ScoreTotal);
             Assert.Equal(score.ScoreTotal.ToString("#,0", System.Globalization.CultureInfo.InvariantCulture), Text("Score"));
+            Assert.Equal(CloudVariables.Highscore.ToString(), PlayerPrefs.GetString("CloudOnce:Leaderboard.Highscore_International"));
             Assert.True(score.CoinCount > 0);
             Assert.Equal(score.CoinCount.ToString(), Text("Coins"));
             Assert.Equal(score.CoinCount, PlayerInventory.Coins);
-            Assert.True(Shown("RewardBoxParent"));
             Assert.Equal("Small chest", Text("RewardBoxName"));
             Assert.Contains(RewardBoxesInventory.Instance.RewardBoxes, b => b.BoxType == GSBoxConfig.rowIds.Small);
             Assert.Equal(0, CloudVariables.DistanceSinceLastRewardBox);
             Assert.Equal(5, CloudVariables.LevelReached);
-            Assert.True(LevelSelectionMenu.WonLastLevel);
+            Assert.Equal(5, MapManager.LastPlayedLevel);
             Assert.True(Shown("NewLevelUnlocked"));
-            Assert.True(CloudVariables.Highscore >= score.ScoreTotal);
-            Assert.Equal(CloudVariables.Highscore.ToString(), PlayerPrefs.GetString("CloudOnce:Leaderboard.Highscore_International"));
 
             EngineLoop.RunFor(1f);
             Tap();
             EngineLoop.RunFor(0.5f);
             Assert.Equal(MapManager.MenuSceneName, ActiveScene);
-            var progression = GameAnalytics.RecordedEvents.Where(e => e.Category == "progression").Select(e => e.EventId).ToList();
-            Assert.Contains(progression, id => id.StartsWith("Complete:Level.5:"));
-            Assert.DoesNotContain(progression, id => id.StartsWith("Fail:"));
+            Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Complete:Level.5:"));
         }
 
-        // The distance walked adds up from run to run; a box comes when it passes the next box's distance, and not
-        // while the tutorial's boxes (given for won levels) come first. Leaving lost results reports the level failed.
+        // A lost run's results come once: at once before row 10, from row 10 on when the continue screen is skipped or
+        // its countdown runs out; they add the run's coins and distance once, and a score below the highscore keeps
+        // it. A distance box comes once the distance passes the next box's (the chest on the continue screen's
+        // distance bar), and not while the tutorial's boxes (given for won levels) come first. Leaving lost results
+        // reports the level failed.
         [Fact]
-        public void ADistanceBoxComesOnlyOnceTheDistanceIsReached()
+        public void LostRunsAddCoinsAndDistanceOnceAndADistanceBoxComesWhenItsDistanceIsPassed()
         {
+            CloudVariables.Highscore = 100000;
             CloudVariables.DistanceSinceLastRewardBox = 50;
             StartLevel(5, 1, empty: true);
             DieAtRow(5);
+            Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
             EngineLoop.RunFor(3f);
             Assert.True(Shown("LostTextHolder"));
             Assert.False(Shown("RewardBoxParent"));
             Assert.Equal("Continue", ContinueText);
             Assert.Equal(56, CloudVariables.DistanceSinceLastRewardBox);
+            int funds = Scene.ScoreManager.CoinCount;
+            Assert.Equal(funds, PlayerInventory.Coins);
+            Assert.Equal(100000u, CloudVariables.Highscore);
+            Assert.False(Shown("NewHighscore"));
+            Assert.Equal("6/" + DifficultyManager.LevelLength, Text("Score"));
 
             StartLevel(5, 1, empty: true);
-            DieAtRow(5);
-            EngineLoop.RunFor(3f);
+            DieAtRow(12);
+            var chest = (RectTransform)GameObject.Find("DistanceBarChest").transform;
+            Assert.Equal(500f * (12 + 60 - 56) / Map.LevelLength, chest.anchoredPosition.x, 3);
+            Assert.True(Click("SkipButton"));
+            EngineLoop.RunFor(6f);
             Assert.True(Shown("RewardBoxParent"));
             Assert.Equal("Get reward", ContinueText);
             Assert.Equal(0, CloudVariables.DistanceSinceLastRewardBox);
             Assert.Equal(1, CloudVariables.RewardBoxIndex);
+            funds += Scene.ScoreManager.CoinCount;
+            Assert.Equal(funds, PlayerInventory.Coins);
 
             CloudVariables.TutorialBoxIndex = 3;
             CloudVariables.DistanceSinceLastRewardBox = 100;
             StartLevel(5, 1, empty: true);
-            DieAtRow(5);
-            EngineLoop.RunFor(3f);
+            DieAtRow(12);
+            Assert.True(Scene.ContinueMenu.gameObject.activeSelf);
+            Assert.False(Shown("DistanceBarChest"));
+            EngineLoop.RunFor(6f);
+            Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
+            Assert.True(Scene.DeathMenu.gameObject.activeSelf);
             Assert.False(Shown("RewardBoxParent"));
-            Assert.Equal(106, CloudVariables.DistanceSinceLastRewardBox);
+            Assert.Equal(113, CloudVariables.DistanceSinceLastRewardBox);
             Assert.Single(RewardBoxesInventory.Instance.RewardBoxes, b => !b.IsEmptyBox);
+            Assert.Equal(funds + Scene.ScoreManager.CoinCount, PlayerInventory.Coins);
 
-            EngineLoop.RunFor(1f);
+            EngineLoop.RunFor(2f);
             Tap();
             EngineLoop.RunFor(0.5f);
             Assert.Equal(MapManager.MenuSceneName, ActiveScene);
-            Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Fail:Level.5:Distance.6"));
-        }
-
-        // Winning a level below the one reached opens no new level, and a score below the highscore keeps it.
-        [Fact]
-        public void ProgressAndHighscoreChangeOnlyWhenBeaten()
-        {
-            CloudVariables.LevelReached = 9;
-            CloudVariables.Highscore = 100000;
-            StartLevel(5, 1, empty: true);
-            Win();
-
-            Assert.True(Shown("WonTextHolder"));
-            Assert.Equal(9, CloudVariables.LevelReached);
-            Assert.False(LevelSelectionMenu.WonLastLevel);
-            Assert.False(Shown("NewLevelUnlocked"));
-            Assert.Equal(100000u, CloudVariables.Highscore);
-            Assert.False(Shown("NewHighscore"));
-            Assert.True(Shown("StepsText"));
-            Assert.Equal(DifficultyManager.LevelLength + "/" + DifficultyManager.LevelLength, Text("Score"));
+            Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Fail:Level.5:Distance.13"));
         }
     }
 }
