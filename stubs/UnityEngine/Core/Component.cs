@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Component, Behaviour, MonoBehaviour and ScriptableObject (Unity cannot be had here):
-// script messages found by name as Unity does, enabling, coroutines and Invoke.
+// script messages found by name as Unity does, enabling and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,11 +14,9 @@ namespace UnityEngine
         public GameObject gameObject { get { return _gameObject; } }
         public Transform transform { get { return _gameObject.transform; } }
         public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
-        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 
         public bool CompareTag(string t) { return _gameObject.tag == t; }
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
@@ -121,42 +119,8 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) EngineLoop.StopCoroutines(this, c => c == routine); }
-        public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutines(this, c => c._root == routine); }
         public void StopCoroutine(string methodName) { EngineLoop.StopCoroutines(this, c => c._methodName == methodName); }
         public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, c => true); }
-
-        public void Invoke(string methodName, float time)
-        {
-            StartInvoke(methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            StartInvoke(methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke() { EngineLoop.StopCoroutines(this, c => c._invoke != null); }
-        public void CancelInvoke(string methodName) { EngineLoop.StopCoroutines(this, c => c._invoke == methodName); }
-        public bool IsInvoking(string methodName) { return EngineLoop.HasCoroutine(this, c => c._invoke == methodName); }
-
-        void StartInvoke(string methodName, float time, float repeatRate)
-        {
-            var c = StartCoroutine(InvokeRoutine(methodName, time, repeatRate));
-            if (c != null) c._invoke = methodName;
-        }
-
-        IEnumerator InvokeRoutine(string methodName, float time, float repeatRate)
-        {
-            yield return time > 0 ? new WaitForSeconds(time) : null;
-            while (true)
-            {
-                Messages.Call(this, methodName);
-                if (repeatRate < 0) yield break;
-                yield return new WaitForSeconds(repeatRate);
-            }
-        }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -203,8 +167,6 @@ namespace UnityEngine
                 return _cache[key] = m;
             }
         }
-
-        public static bool Has(object target, string name) { return Find(target.GetType(), name, 0) != null; }
 
         public static void Call(object target, string name) { Invoke(target, name); }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop (Unity cannot be had here). One call to Step runs one frame as Unity orders it:
-// Start, FixedUpdate at fixed steps, Update, coroutines, LateUpdate, end-of-frame coroutines, deferred destroys,
+// Start, FixedUpdate at fixed steps, Update, coroutines, LateUpdate, deferred destroys,
 // then a scene load that was asked for. The host and the tests drive it; time is simulated.
 using System;
 using System.Collections;
@@ -73,7 +73,6 @@ namespace UnityEngine
                         || c._wait is Coroutine && ((Coroutine)c._wait)._done
                         || c._wait is AsyncOperation && ((AsyncOperation)c._wait).isDone);
             Call("LateUpdate");
-            Resume(c => c._wait is WaitForEndOfFrame);
 
             var due = _destroyQueue.Where(p => p.Value <= Time.time).ToList();
             foreach (var p in due) _destroyQueue.Remove(p);
@@ -111,7 +110,7 @@ namespace UnityEngine
         // --- Coroutines ---
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
         {
-            var c = new Coroutine { _owner = owner, _root = routine, _methodName = name };
+            var c = new Coroutine { _owner = owner, _methodName = name };
             c._stack.Push(routine);
             _coroutines.Add(c);
             Advance(c);
@@ -121,11 +120,6 @@ namespace UnityEngine
         internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> match)
         {
             foreach (var c in _coroutines.Where(c => c._owner == (object)owner && match(c)).ToList()) Finish(c);
-        }
-
-        internal static bool HasCoroutine(MonoBehaviour owner, Func<Coroutine, bool> match)
-        {
-            return _coroutines.Any(c => c._owner == (object)owner && !c._done && match(c));
         }
 
         static void Resume(Func<Coroutine, bool> ready)
@@ -252,13 +246,12 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour _owner;
-        internal IEnumerator _root;
         internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         internal YieldInstruction _wait;
         internal int _frame;
         internal float _until;
         internal bool _done;
-        internal string _methodName, _invoke;
+        internal string _methodName;
     }
 
     public sealed class WaitForSeconds : YieldInstruction
@@ -268,8 +261,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -289,8 +280,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         internal void Complete() { isDone = true; }
     }
 }

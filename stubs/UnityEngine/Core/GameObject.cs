@@ -17,8 +17,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
 
         public GameObject(string name, params Type[] components) : this(name, true, components) { }
@@ -49,8 +47,6 @@ namespace UnityEngine
         {
             get { return _active && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); }
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {

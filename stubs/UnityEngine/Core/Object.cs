@@ -42,18 +42,11 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
         // --- Instantiate ---
-        public static Object Instantiate(Object original) { return Clone(original, null, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, false, position, rotation); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, false, position, rotation); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays, null, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, false, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, false, position, rotation); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, null); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation); }
 
-        static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var component = original as Component;
@@ -71,7 +64,7 @@ namespace UnityEngine
             var clone = GameObject.CopyHierarchy(go, map);
             clone.name = go.name + "(Clone)";
             var t = clone.transform;
-            if (parent != null) t.SetParent(parent, worldPositionStays);
+            if (parent != null) t.SetParent(parent, false);
             if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
             clone.AttachToScene();
             return component != null ? map[component] : clone;
@@ -85,8 +78,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             EngineLoop.ScheduleDestroy(obj, t);
         }
-
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
 
         internal virtual void DestroyNow() { _destroyed = true; }
 
@@ -103,8 +94,6 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) { return FindAll(type).FirstOrDefault(); }
 
         public static T[] FindObjectsOfType<T>() where T : Object { return FindAll(typeof(T)).Cast<T>().ToArray(); }
-
-        public static Object[] FindObjectsOfType(Type type) { return FindAll(type).ToArray(); }
 
         static IEnumerable<Object> FindAll(Type type)
         {

@@ -7,8 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         [SerializeField] Vector3 _localPosition;
@@ -34,11 +32,8 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
+        public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 
@@ -52,29 +47,13 @@ namespace UnityEngine
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
+        // In the transform's own space (Unity's default, Space.Self).
+        public void Translate(Vector3 translation) { position += TransformDirection(translation); }
 
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
+        public void Rotate(float x, float y, float z) { _localRotation = _localRotation * Quaternion.Euler(x, y, z); }
 
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) _localRotation = _localRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? TransformDirection(axis) : axis);
-            rotation = q * rotation;
-        }
+        public void Rotate(Vector3 axis, float angle) { rotation = Quaternion.AngleAxis(angle, TransformDirection(axis)) * rotation; }
 
         // --- Hierarchy ---
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
@@ -113,8 +92,6 @@ namespace UnityEngine
             else go.ActivateSubtree();
         }
 
-        public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (_parent == null) return;
@@ -122,7 +99,6 @@ namespace UnityEngine
             _parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
         }
 
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         public Transform Find(string path)
@@ -164,8 +140,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-
         [SerializeField] Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 _sizeDelta = new Vector2(100f, 100f);
@@ -199,15 +173,6 @@ namespace UnityEngine
                 var size = _sizeDelta + (p == null ? Vector2.zero : Vector2.Scale(p.rect.size, _anchorMax - _anchorMin));
                 return new Rect(-_pivot.x * size.x, -_pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var p = parent as RectTransform;
-            var parentSize = p == null ? Vector2.zero : Vector2.Scale(p.rect.size, _anchorMax - _anchorMin);
-            var s = _sizeDelta;
-            if (axis == Axis.Horizontal) s.x = size - parentSize.x; else s.y = size - parentSize.y;
-            _sizeDelta = s;
         }
 
         public void GetWorldCorners(Vector3[] corners)
