@@ -13,19 +13,11 @@ namespace UnityEngine
         public float a;
 
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 
         public static Color red => new Color(1f, 0f, 0f, 1f);
         public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
 
         public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
-
-        public static bool operator ==(Color x, Color y)
-        {
-            float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
-            return dr * dr + dg * dg + db * db + da * da < 1e-5f * 1e-5f;
-        }
-        public static bool operator !=(Color x, Color y) => !(x == y);
 
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
 
@@ -50,7 +42,5 @@ namespace UnityEngine
         public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
 
         static byte ToByte(float f) => (byte)MathF.Round(Mathf.Clamp01(f) * 255f);
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
     }
 }

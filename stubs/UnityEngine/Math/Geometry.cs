@@ -10,22 +10,15 @@ namespace UnityEngine
         public float height;
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
-        public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
-        public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
-        public Vector2 center
-        {
-            get => new Vector2(x + width / 2f, y + height / 2f);
-            set { x = value.x - width / 2f; y = value.y - height / 2f; }
-        }
-        public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
-        public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
+        public Vector2 size { get => new Vector2(width, height); }
+        public Vector2 min { get => new Vector2(xMin, yMin); }
+        public Vector2 max { get => new Vector2(xMax, yMax); }
 
-        public float xMin { get => x; set { float old = xMax; x = value; width = old - x; } }
-        public float yMin { get => y; set { float old = yMax; y = value; height = old - y; } }
-        public float xMax { get => x + width; set => width = value - x; }
-        public float yMax { get => y + height; set => height = value - y; }
+        public float xMin { get => x; }
+        public float yMin { get => y; }
+        public float xMax { get => x + width; }
+        public float yMax { get => y + height; }
     }
 
     public struct Plane
@@ -70,7 +63,7 @@ namespace UnityEngine
         }
 
         public Vector3 origin { get; set; }
-        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
+        public Vector3 direction { get => m_Direction; }
 
         public Vector3 GetPoint(float distance) => origin + m_Direction * distance;
     }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's Quaternion (Unity cannot be had here).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -57,7 +56,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap360(ax), Wrap360(ay), Wrap360(az));
             }
-            set { this = Euler(value); }
         }
 
         static float Wrap360(double radians)
@@ -76,8 +74,6 @@ namespace UnityEngine
             double s = Math.Sin(h) / m;
             return new Quaternion((float)(axis.x * s), (float)(axis.y * s), (float)(axis.z * s), (float)Math.Cos(h));
         }
-
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
@@ -206,12 +202,5 @@ namespace UnityEngine
 
         public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 1f - 1e-6f;
         public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
-        public override bool Equals(object other) =>
-            other is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
-        public override int GetHashCode() =>
-            x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
     }
 }

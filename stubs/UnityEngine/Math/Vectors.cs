@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Vector2/3/4 (Unity cannot be had here).
+// Stand-in for UnityEngine's Vector2/3 (Unity cannot be had here).
 using System;
 using System.Globalization;
 
@@ -18,7 +18,6 @@ namespace UnityEngine
         public static Vector2 right => new Vector2(1f, 0f);
 
         public float sqrMagnitude => x * x + y * y;
-        public float magnitude => MathF.Sqrt(sqrMagnitude);
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
@@ -26,15 +25,11 @@ namespace UnityEngine
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
 
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-
         public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-5f * 1e-5f;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
@@ -42,9 +37,7 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
-        public override bool Equals(object other) => other is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
     }
 
     [System.Serializable]
@@ -116,31 +109,5 @@ namespace UnityEngine
         public override bool Equals(object other) => other is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
-    }
-
-    [System.Serializable]
-    public struct Vector4
-    {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
-
-        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-
-        public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-        public static bool operator ==(Vector4 a, Vector4 b)
-        {
-            Vector4 d = a - b;
-            return d.x * d.x + d.y * d.y + d.z * d.z + d.w * d.w < 1e-5f * 1e-5f;
-        }
-        public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
-
-        public override bool Equals(object other) =>
-            other is Vector4 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z) && w.Equals(v.w);
-        public override int GetHashCode() =>
-            x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
     }
 }
