@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator, RuntimeAnimatorController and Experimental.Director.DirectorPlayer (Unity cannot be had here): parameters, triggers and the state played are kept; nothing animates.
+// Stand-in for UnityEngine.Animator, RuntimeAnimatorController and Experimental.Director.DirectorPlayer (Unity cannot be had here): parameters and triggers are kept; nothing animates.
 using System.Collections.Generic;
 using UnityEngine.Experimental.Director;
 
@@ -6,9 +6,7 @@ namespace UnityEngine.Experimental.Director
 {
     public class DirectorPlayer : Behaviour
     {
-        public void Stop() { StopPlayback(); }
-
-        internal virtual void StopPlayback() { }
+        public void Stop() { }
     }
 }
 
@@ -23,9 +21,6 @@ namespace UnityEngine
         readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
         readonly Dictionary<string, int> _integers = new Dictionary<string, int>();
 
-        // The state last asked for with Play (null after Stop or a new controller).
-        public string LastPlayed { get; private set; }
-
         // A new controller starts over, with its parameters at their defaults.
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -37,7 +32,6 @@ namespace UnityEngine
                 _triggers.Clear();
                 _bools.Clear();
                 _integers.Clear();
-                LastPlayed = null;
             }
         }
 
@@ -51,8 +45,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) { _integers[name] = value; }
         public int GetInteger(string name) { int value; return _integers.TryGetValue(name, out value) ? value : 0; }
 
-        public void Play(string stateName) { LastPlayed = stateName; }
-
-        internal override void StopPlayback() { LastPlayed = null; }
+        public void Play(string stateName) { }
     }
 }

@@ -21,8 +21,6 @@ namespace UnityEngine
             }
         }
 
-        public float fieldOfView { get { return _fieldOfView; } set { _fieldOfView = value; } }
-        public float nearClipPlane { get { return _nearClipPlane; } set { _nearClipPlane = value; } }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         // Half the view's height at distance 1 in front of the camera.
@@ -35,11 +33,6 @@ namespace UnityEngine
             float vx = 0.5f + 0.5f * p.x / (p.z * t * aspect);
             float vy = 0.5f + 0.5f * p.y / (p.z * t);
             return new Vector3(vx * Screen.width, vy * Screen.height, p.z);
-        }
-
-        public Ray ScreenPointToRay(Vector3 position)
-        {
-            return ViewportPointToRay(new Vector3(position.x / Screen.width, position.y / Screen.height, 0f));
         }
 
         // The ray starts on the near plane and goes through the viewport point (0..1 from the bottom left).

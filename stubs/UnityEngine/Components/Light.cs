@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Light and LightShadows (Unity cannot be had here): keeps the shadow setting; nothing is lit.
 namespace UnityEngine
 {
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None, Hard }
 
     public class Light : Behaviour
     {

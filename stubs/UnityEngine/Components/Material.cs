@@ -1,10 +1,8 @@
-// Stand-in for UnityEngine.Material and Shader (Unity cannot be had here): a material keeps the float properties set on it; nothing is shaded.
+// Stand-in for UnityEngine.Material (Unity cannot be had here): a material keeps the float properties set on it; nothing is shaded.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Shader : Object { }
-
     public class Material : Object
     {
         [SerializeField] private List<string> _floatNames = new List<string>();

@@ -9,8 +9,8 @@ namespace UnityEngine
         [SerializeField] private Color32[] _colors32 = new Color32[0];
 
         public int vertexCount { get { return _vertices == null ? 0 : _vertices.Length; } }
-        public Vector3[] vertices { get { return Copy(_vertices); } set { _vertices = Copy(value); } }
-        public Vector3[] normals { get { return Copy(_normals); } set { if (Fits(value, "normals")) _normals = Copy(value); } }
+        public Vector3[] vertices { get { return Copy(_vertices); } }
+        public Vector3[] normals { get { return Copy(_normals); } }
         public Vector2[] uv { get { return Copy(_uv); } set { if (Fits(value, "uv")) _uv = Copy(value); } }
         public Color32[] colors32 { get { return Copy(_colors32); } set { if (Fits(value, "colors")) _colors32 = Copy(value); } }
 

@@ -26,17 +26,6 @@ namespace UnityEngine
             return _pixels[Index(x, y)];
         }
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (_width <= 0 || _height <= 0) return;
-            if (_pixels == null || _pixels.Length != _width * _height)
-            {
-                _pixels = new Color[_width * _height];
-                for (int i = 0; i < _pixels.Length; i++) _pixels[i] = new Color(1f, 1f, 1f, 1f);
-            }
-            _pixels[Index(x, y)] = color;
-        }
-
         int Index(int x, int y)
         {
             x %= _width;
@@ -49,18 +38,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        [SerializeField] private Texture2D _texture;
-        [SerializeField] private Rect _rect;
-        [SerializeField] private Vector2 _pivot;
-
-        public Texture2D texture { get { return _texture; } }
-        public Rect rect { get { return _rect; } }
-        public Vector2 pivot { get { return _pivot; } }
-
-        // pivot is given relative to the rect (0..1) and kept in pixels, as Unity reports it.
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { _texture = texture, _rect = rect, _pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
-        }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(); }
     }
 }
