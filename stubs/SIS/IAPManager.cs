@@ -5,7 +5,6 @@
 // purchaseSucceededEvent(product id) and purchaseFailedEvent(error).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -59,9 +58,8 @@ namespace SIS
             }
             _instance = this;
             DontDestroyOnLoad(gameObject);
-            var products = IAPs.SelectMany(g => g.items).Where(o => o.type == IAPType.Real).Select(o => new Product(
-                new ProductDefinition(o.id, ProductType.Consumable),
-                new ProductMetadata(o.realPrice, o.id, "", "EUR", ParsePrice(o.realPrice))));
+            var products = IAPs.SelectMany(g => g.items).Where(o => o.type == IAPType.Real)
+                .Select(o => new Product(new ProductDefinition(o.id), new ProductMetadata(o.realPrice)));
             _store = new StoreController(new ProductCollection(products.ToArray()));
         }
 
@@ -120,13 +118,6 @@ namespace SIS
         {
             var handler = purchaseFailedEvent;
             if (handler != null) handler(error);
-        }
-
-        static decimal ParsePrice(string price)
-        {
-            decimal value;
-            var number = new string((price ?? "").Where(c => char.IsDigit(c) || c == '.').ToArray());
-            return decimal.TryParse(number, NumberStyles.Number, CultureInfo.InvariantCulture, out value) ? value : 0m;
         }
 
         sealed class StoreController : IStoreController

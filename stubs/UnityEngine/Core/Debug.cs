@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static partial class Application
     {

@@ -5,7 +5,7 @@ namespace UnityEngine.Advertisements
 {
     public enum ShowResult { Failed, Skipped, Finished }
 
-    public enum PlacementState { Ready, NotAvailable, Disabled, Waiting, NoFill }
+    public enum PlacementState { Ready, NotAvailable }
 
     public class ShowOptions
     {

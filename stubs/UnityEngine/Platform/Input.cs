@@ -3,28 +3,24 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
 
     // Unity's numbers, since a KeyCode may be serialized in an asset.
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { Return = 13, Escape = 27 }
 
-    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+    public enum DeviceOrientation { Portrait, LandscapeLeft }
 
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
     {
         static readonly List<Touch> _touches = new List<Touch>();
         static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>();
-        static readonly Dictionary<int, Vector2> _fingers = new Dictionary<int, Vector2>();
-        static Vector3 _mousePosition;
 
         static Input()
         {
@@ -39,8 +35,6 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key); }
 
-        public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
-
         // A touch counts as the mouse button a phone simulates: down when it begins, held until it ends.
         public static bool anyKeyDown { get { return _keys.Count > 0 || _touches.Exists(t => t.phase == TouchPhase.Began); } }
 
@@ -49,26 +43,18 @@ namespace UnityEngine
             get { return _keys.Count > 0 || _touches.Exists(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled); }
         }
 
-        // Follows the latest touch, as the simulated mouse of a phone does.
-        public static Vector3 mousePosition { get { return _mousePosition; } }
-
-        // The device is held the way the screen is shaped (see Screen.SetSize).
+        // The device is held the way the screen is shaped.
         public static DeviceOrientation deviceOrientation
         {
             get { return Screen.height >= Screen.width ? DeviceOrientation.Portrait : DeviceOrientation.LandscapeLeft; }
         }
 
-        // For the host and the tests: a touch seen during the current (or next) frame. deltaPosition is measured from
-        // the finger's previous touch; one touch per finger and frame (a later one replaces an earlier one).
+        // For the host and the tests: a touch seen during the current (or next) frame; one touch per finger and frame
+        // (a later one replaces an earlier one).
         public static void AddTouch(int fingerId, Vector2 position, TouchPhase phase)
         {
-            Vector2 last;
-            var delta = phase != TouchPhase.Began && _fingers.TryGetValue(fingerId, out last) ? position - last : Vector2.zero;
-            if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) _fingers.Remove(fingerId);
-            else _fingers[fingerId] = position;
             _touches.RemoveAll(t => t.fingerId == fingerId);
-            _touches.Add(new Touch { fingerId = fingerId, position = position, deltaPosition = delta, phase = phase, tapCount = 1 });
-            _mousePosition = new Vector3(position.x, position.y, 0f);
+            _touches.Add(new Touch { fingerId = fingerId, position = position, phase = phase });
         }
 
         // For the host and the tests: a key pressed during the current (or next) frame (down and held for that frame).

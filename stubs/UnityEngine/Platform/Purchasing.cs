@@ -3,36 +3,18 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type)
-        {
-            this.id = id;
-            this.type = type;
-        }
+        public ProductDefinition(string id) { this.id = id; }
 
         public string id { get; private set; }
-        public ProductType type { get; private set; }
     }
 
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
-        {
-            localizedPriceString = priceString;
-            localizedTitle = title;
-            localizedDescription = description;
-            isoCurrencyCode = currencyCode;
-            this.localizedPrice = localizedPrice;
-        }
+        public ProductMetadata(string priceString) { localizedPriceString = priceString; }
 
         public string localizedPriceString { get; private set; }
-        public string localizedTitle { get; private set; }
-        public string localizedDescription { get; private set; }
-        public string isoCurrencyCode { get; private set; }
-        public decimal localizedPrice { get; private set; }
     }
 
     public class Product
@@ -52,8 +34,6 @@ namespace UnityEngine.Purchasing
         readonly Product[] _all;
 
         public ProductCollection(Product[] products) { _all = products ?? new Product[0]; }
-
-        public Product[] all { get { return (Product[])_all.Clone(); } }
 
         // null when the store has no product with that id.
         public Product WithID(string id) { return _all.FirstOrDefault(p => p.definition.id == id); }

@@ -73,7 +73,6 @@ namespace UnityEngine.SocialPlatforms
 
     public interface IScore
     {
-        string leaderboardID { get; }
         long value { get; }
         string userID { get; }
         int rank { get; }
@@ -85,7 +84,6 @@ namespace UnityEngine.SocialPlatforms
         UserScope userScope { get; set; }
         TimeScope timeScope { get; set; }
         Range range { get; set; }
-        bool loading { get; }
         IScore localUserScore { get; }
         IScore[] scores { get; }
         void LoadScores(Action<bool> callback);
@@ -246,18 +244,9 @@ namespace UnityEngine.SocialPlatforms
         public UserScope userScope { get; set; } = UserScope.Global;
         public TimeScope timeScope { get; set; } = TimeScope.AllTime;
         public Range range { get; set; } = new Range(1, 10);
-        public bool loading { get; private set; }
         public IScore localUserScore { get; internal set; }
         public IScore[] scores { get; internal set; } = new IScore[0];
 
-        public void LoadScores(Action<bool> callback)
-        {
-            loading = true;
-            Local.LoadScores(this, result =>
-            {
-                loading = false;
-                if (callback != null) callback(result);
-            });
-        }
+        public void LoadScores(Action<bool> callback) { Local.LoadScores(this, callback); }
     }
 }
