@@ -38,12 +38,6 @@ namespace UnityEngine
             return target;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null) throw new ArgumentNullException("objectToOverwrite");
-            if (!string.IsNullOrWhiteSpace(json)) Read(json, objectToOverwrite);
-        }
-
         static void Read(string json, object target)
         {
             using (var doc = SerializedReader.Parse(json))

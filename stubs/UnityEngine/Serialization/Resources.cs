@@ -45,29 +45,16 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        static string _root;
         static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
         static readonly Dictionary<string, Object> _placeholders = new Dictionary<string, Object>();
         static readonly Dictionary<Object, string> _paths = new Dictionary<Object, string>(ReferenceEqualityComparer.Instance);
         static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
         static bool _assembliesLoaded;
 
-        // Where the asset files are (default: Resources/ beside the program); setting it empties the cache.
-        public static string RootPath
-        {
-            get { return _root ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
-            set
-            {
-                _root = value;
-                _assets.Clear();
-                _placeholders.Clear();
-                _paths.Clear();
-            }
-        }
+        // Where the asset files are: Resources/ beside the program.
+        public static string RootPath { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static Object Load(string path, Type type) { return Pick(Asset(path), type); }
 

@@ -25,35 +25,19 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        GameObject m_PointerPress;
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { pointerId = -1; }
 
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public int clickCount { get; set; }
-        public float clickTime { get; set; }
         public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
         public GameObject pointerEnter { get; set; }
-        public GameObject lastPress { get; private set; }
         public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-
-        public GameObject pointerPress
-        {
-            get { return m_PointerPress; }
-            set
-            {
-                if (m_PointerPress == value) return;
-                lastPress = m_PointerPress;
-                m_PointerPress = value;
-            }
-        }
+        public GameObject pointerPress { get; set; }
 
         public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
     }
@@ -61,7 +45,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public Vector2 screenPosition;
         public int depth;
         public int sortingOrder;
     }
@@ -129,7 +112,7 @@ namespace UnityEngine.EventSystems
         // The first enabled EventSystem; only it processes input.
         public static EventSystem current { get { return s_EventSystems.Count > 0 ? s_EventSystems[0] : null; } }
 
-        public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
+        public int pixelDragThreshold { get { return m_DragThreshold; } }
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
 
         public BaseInputModule currentInputModule
@@ -212,7 +195,7 @@ namespace UnityEngine.EventSystems
                 if (!graphic.enabled) continue;
                 depth++;
                 if (graphic.raycastTarget && !blocked && !clipped && rt != null && RectTransformUtility.RectangleContainsScreenPoint(rt, point))
-                    hits.Add(new KeyValuePair<int, RaycastResult>(canvasIndex, new RaycastResult { gameObject = go, screenPosition = point, depth = depth, sortingOrder = order }));
+                    hits.Add(new KeyValuePair<int, RaycastResult>(canvasIndex, new RaycastResult { gameObject = go, depth = depth, sortingOrder = order }));
             }
             foreach (Transform child in go.transform)
                 Collect(child.gameObject, point, order, canvasIndex, blocked, clipped, ref depth, hits);

@@ -17,7 +17,6 @@ namespace UnityEngine.EventSystems
     public class StandaloneInputModule : BaseInputModule
     {
         const int ClickPointerId = -100;
-        const float DoubleClickTime = 0.3f;
 
         readonly Dictionary<int, PointerEventData> _pointers = new Dictionary<int, PointerEventData>();
         GameObject _clicked;
@@ -80,18 +79,13 @@ namespace UnityEngine.EventSystems
                 pointerEvent.delta = Vector2.zero;
                 pointerEvent.dragging = false;
                 pointerEvent.pressPosition = pointerEvent.position;
-                pointerEvent.pointerPressRaycast = pointerEvent.pointerCurrentRaycast;
                 DeselectIfSelectionChanged(currentOverGo);
                 pointerEvent.pointerEnter = currentOverGo;
 
                 var newPressed = ExecuteEvents.ExecuteHierarchy(currentOverGo, pointerEvent, ExecuteEvents.pointerDownHandler);
                 if (newPressed == null) newPressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(currentOverGo);
-                float time = Time.unscaledTime;
-                if (newPressed == pointerEvent.lastPress && time - pointerEvent.clickTime < DoubleClickTime) pointerEvent.clickCount++;
-                else pointerEvent.clickCount = 1;
                 pointerEvent.pointerPress = newPressed;
                 pointerEvent.rawPointerPress = currentOverGo;
-                pointerEvent.clickTime = time;
 
                 pointerEvent.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(currentOverGo);
                 if (pointerEvent.pointerDrag != null) ExecuteEvents.Execute(pointerEvent.pointerDrag, pointerEvent, ExecuteEvents.initializePotentialDrag);

@@ -24,22 +24,10 @@ namespace UnityEngine.UI
         bool _dragging, _hasPrev;
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public Vector2 velocity { get { return _velocity; } set { _velocity = value; } }
-
-        public Vector2 normalizedPosition
-        {
-            get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
-            set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
-        }
-
-        public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
-        public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
-
-        public void StopMovement() { _velocity = Vector2.zero; }
+        public bool vertical { get { return m_Vertical; } }
+        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } }
+        public Vector2 normalizedPosition { get { return new Vector2(GetNormalized(0), GetNormalized(1)); } }
 
         RectTransform viewRect { get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; } }
 
@@ -76,20 +64,6 @@ namespace UnityEngine.UI
             float view = Get(viewMax - viewMin, axis), size = Get(contentMax - contentMin, axis);
             if (size <= view || Mathf.Approximately(size, view)) return Get(viewMin, axis) > Get(contentMin, axis) ? 1f : 0f;
             return (Get(viewMin, axis) - Get(contentMin, axis)) / (size - view);
-        }
-
-        void SetNormalized(float value, int axis)
-        {
-            if (m_Content == null) return;
-            Vector2 viewMin, viewMax, contentMin, contentMax;
-            GetBounds(out viewMin, out viewMax, out contentMin, out contentMax);
-            float hidden = Get(contentMax - contentMin, axis) - Get(viewMax - viewMin, axis);
-            float move = Get(viewMin, axis) - value * hidden - Get(contentMin, axis);
-            if (Mathf.Abs(move) <= 0.01f) return;
-            var local = m_Content.localPosition;
-            if (axis == 0) { local.x += move; _velocity.x = 0f; }
-            else { local.y += move; _velocity.y = 0f; }
-            m_Content.localPosition = local;
         }
 
         // How far the content, moved by delta, would have to move back to fill the view on the scrolling axes.

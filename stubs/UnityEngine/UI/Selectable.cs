@@ -65,7 +65,7 @@ namespace UnityEngine.UI
 
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+        public ButtonClickedEvent onClick { get { return m_OnClick; } }
 
         protected override void Awake()
         {
@@ -153,7 +153,7 @@ namespace UnityEngine.UI
         [SerializeField] bool m_AllowSwitchOff;
         readonly List<Toggle> _toggles = new List<Toggle>();
 
-        public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
+        public bool allowSwitchOff { get { return m_AllowSwitchOff; } }
 
         internal void Register(Toggle toggle) { if (!_toggles.Contains(toggle)) _toggles.Add(toggle); }
         internal void Unregister(Toggle toggle) { _toggles.Remove(toggle); }
@@ -178,8 +178,7 @@ namespace UnityEngine.UI
         [SerializeField] float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public float minValue { get { return m_MinValue; } set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); } }
+        public SliderEvent onValueChanged { get { return m_OnValueChanged; } }
         public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); } }
         public float value { get { return m_Value; } set { Set(value); } }
 
