@@ -28,8 +28,7 @@ namespace com.adjust.sdk
                 return;
             }
             _tracked.Add(adjustEvent);
-            Debug.Log("[Adjust] Event '" + adjustEvent.eventToken + "' tracked"
-                      + (adjustEvent.revenue != null ? " (revenue " + adjustEvent.revenue + " " + adjustEvent.currency + ")." : "."));
+            Debug.Log("[Adjust] Event '" + adjustEvent.eventToken + "' tracked.");
         }
 
         // For the tests: no events, tracking enabled.
@@ -44,14 +43,7 @@ namespace com.adjust.sdk
     {
         public string eventToken;
         public double? revenue;
-        public string currency;
 
         public AdjustEvent(string eventToken) { this.eventToken = eventToken; }
-
-        public void setRevenue(double amount, string currency)
-        {
-            revenue = amount;
-            this.currency = currency;
-        }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the AdvancedInspector asset's attributes (the asset is not here): they only drive Unity's inspector,
-// so they keep their arguments and change nothing at run time.
+// so they take their arguments and change nothing at run time.
 using System;
 
 namespace AdvancedInspector
@@ -11,26 +11,23 @@ namespace AdvancedInspector
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
     public class InspectAttribute : Attribute
     {
-        public string MemberName { get; private set; }
         public bool Condition { get; set; } = true;
         public int Priority { get; set; }
 
         public InspectAttribute() { }
-        public InspectAttribute(string memberName) { MemberName = memberName; }
+        public InspectAttribute(string memberName) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
     public class GroupAttribute : Attribute
     {
-        public string Name { get; private set; }
-        public GroupAttribute(string name) { Name = name; }
+        public GroupAttribute(string name) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
     public class TabAttribute : Attribute
     {
-        public object Tab { get; private set; }
-        public TabAttribute(object tab) { Tab = tab; }
+        public TabAttribute(object tab) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
@@ -39,31 +36,25 @@ namespace AdvancedInspector
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class RangeValueAttribute : Attribute
     {
-        public float Min { get; private set; }
-        public float Max { get; private set; }
-        public RangeValueAttribute(float min, float max) { Min = min; Max = max; }
+        public RangeValueAttribute(float min, float max) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class AngleAttribute : Attribute
     {
-        public float Snap { get; private set; }
-        public AngleAttribute(float snap) { Snap = snap; }
+        public AngleAttribute(float snap) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class ExpandableAttribute : Attribute
     {
-        public bool Expandable { get; private set; }
-        public ExpandableAttribute(bool expandable) { Expandable = expandable; }
+        public ExpandableAttribute(bool expandable) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class HelpAttribute : Attribute
     {
-        public HelpType Type { get; private set; }
-        public string Message { get; private set; }
-        public HelpAttribute(HelpType type, string message) { Type = type; Message = message; }
+        public HelpAttribute(HelpType type, string message) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]

@@ -11,7 +11,7 @@ namespace Facebook.Unity
 
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET, POST }
 
     public interface IResult
     {

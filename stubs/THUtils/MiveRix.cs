@@ -32,7 +32,6 @@ namespace MiveRix
     public static class UnityUtils
     {
         public static string ToStringWithThousandSeperator(this int value) { return THUtils.UnityUtils.ToStringWithThousandSeperator(value); }
-        public static string ToStringWithThousandSeperator(this uint value) { return THUtils.UnityUtils.ToStringWithThousandSeperator(value); }
         public static float Map(float value, float fromMin, float fromMax, float toMin, float toMax) { return THUtils.UnityUtils.Map(value, fromMin, fromMax, toMin, toMax); }
         public static Vector3 Map(Vector3 value, float fromMin, float fromMax, float toMin, float toMax) { return THUtils.UnityUtils.Map(value, fromMin, fromMax, toMin, toMax); }
         public static int RandomBetween(this AdvancedInspector.RangeInt range, bool maxInclusive = false) { return THUtils.UnityUtils.RandomBetween(range, maxInclusive); }

@@ -13,8 +13,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+        public RangeAttribute(float min, float max) { }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
@@ -23,8 +22,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+        public TooltipAttribute(string tooltip) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

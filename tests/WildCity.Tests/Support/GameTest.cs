@@ -36,7 +36,6 @@ namespace WildCity.Tests.Support
             GameAnalyticsSDK.GameAnalytics.ResetForTest();
             com.adjust.sdk.Adjust.ResetForTest();
             UTNotifications.Manager.ResetForTest();
-            Galbezo.HapticFeedback.HapticFeedbackPlugin.ResetForTest();
             ForgetGameState();
         }
 
