@@ -5,9 +5,8 @@ using static WildCity.Host.Wiring;
 
 namespace WildCity.Host
 {
-    // The game scene's part for the powerups: the markers the powerups show on the animal (shield, magnet, dash), the
-    // bird that carries it, and the pause menu whose state the powerups' clocks read (made here only when the scene has
-    // none yet).
+    // The game scene's part for the powerups: the markers the powerups show on the animal (shield, magnet, dash) and
+    // the bird that carries it.
     public sealed partial class GameScene
     {
         public ShieldMarker ShieldMarker;
