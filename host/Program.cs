@@ -11,17 +11,19 @@ namespace WildCity.Host
 {
     // The start of the game: does Unity's part. It loads the first scene, runs the frames and takes the player's
     // actions from standard input, one a line ("#" lines are comments):
-    //   click NAME        a tap on the named button
+    //   click NAME [N]    a tap on the named button (the N-th of that name, as screen lists them)
     //   tap               a tap on the game's view
-    //   swipe left|right|up|down
+    //   swipe left|right|up|down   a finger moving in steps from down to up
     //   back              the Android back key
+    //   home              the Android home key: the app goes to the background and comes back
     //   wait SECONDS      runs the frames of that time
     //   screen            prints the scene, its buttons that can be tapped and its texts
     //   quit
     // It ends at quit, at the end of the input or when the game quits. The game's log goes to standard output.
     public static class Program
     {
-        static readonly Vector2 TouchPoint = new Vector2(540f, 400f);
+        static readonly Vector2 TouchPoint = new Vector2(540f, 300f);
+        const int SwipeSteps = 5;
 
         public static int Main(string[] args)
         {
@@ -52,7 +54,7 @@ namespace WildCity.Host
             switch (parts[0])
             {
                 case "click":
-                    if (!EventSystem.Click(argument)) Console.WriteLine("> no button '" + argument + "' to tap");
+                    if (!Click(argument)) Console.WriteLine("> no button '" + argument + "' to tap");
                     EngineLoop.Step();
                     break;
                 case "tap":
@@ -65,6 +67,12 @@ namespace WildCity.Host
                     };
                     if (directions.ContainsKey(argument)) Touch(directions[argument] * 300f);
                     else Console.WriteLine("> swipe left, right, up or down");
+                    break;
+                case "home":
+                    EngineLoop.SendApplicationPause(true);
+                    EngineLoop.Step();
+                    EngineLoop.SendApplicationPause(false);
+                    EngineLoop.Step();
                     break;
                 case "back":
                     Input.PressKey(KeyCode.Escape);
@@ -88,20 +96,45 @@ namespace WildCity.Host
             }
         }
 
-        // A finger down, then up after moving by delta (none: a tap).
+        // A finger down, then up after moving by delta in steps, a frame each (none: a tap).
         static void Touch(Vector2 delta)
         {
             Input.AddTouch(0, TouchPoint, TouchPhase.Began);
             EngineLoop.Step();
+            for (int i = 1; delta != Vector2.zero && i < SwipeSteps; i++)
+            {
+                Input.AddTouch(0, TouchPoint + delta * i / SwipeSteps, TouchPhase.Moved);
+                EngineLoop.Step();
+            }
             Input.AddTouch(0, TouchPoint + delta, TouchPhase.Ended);
             EngineLoop.Step();
+        }
+
+        // "NAME N": the N-th button of that name as screen lists them; otherwise the first of that name.
+        static bool Click(string argument)
+        {
+            int space = argument.LastIndexOf(' '), n;
+            if (space < 0 || !int.TryParse(argument.Substring(space + 1), out n)) return EventSystem.Click(argument);
+            var named = Buttons().Where(b => b.name == argument.Substring(0, space)).ToList();
+            return n >= 1 && n <= named.Count && EventSystem.Click(named[n - 1].gameObject);
+        }
+
+        static List<Selectable> Buttons()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => s.IsActive() && s.IsInteractable() && Reachable(s)).ToList();
         }
 
         static void PrintScreen()
         {
             Console.WriteLine("> scene: " + SceneManager.GetActiveScene().name);
-            var buttons = UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => s.IsActive() && s.IsInteractable() && Reachable(s));
-            Console.WriteLine("> buttons: " + string.Join(", ", buttons.Select(b => b.name).Distinct()));
+            // buttons that share a name are numbered and show their texts
+            var buttons = Buttons();
+            Console.WriteLine("> buttons: " + string.Join(", ", buttons.Select(b => b.name).Distinct().SelectMany(name =>
+            {
+                var named = buttons.Where(b => b.name == name).ToList();
+                return named.Count == 1 ? new[] { name } : named.Select((b, i) => name + " " + (i + 1) + " (" +
+                    string.Join(" ", b.GetComponentsInChildren<Text>().Where(t => t.IsActive()).Select(t => t.text.Replace("\n", " ").Trim())) + ")");
+            })));
             var texts = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.IsActive() && !string.IsNullOrEmpty(t.text) && OnScreen(Centre(t)));
             Console.WriteLine("> texts: " + string.Join(" | ", texts.Select(t => t.text.Replace("\n", " "))));
         }
