@@ -20,10 +20,39 @@ namespace WildCity.Tests
         [Fact]
         public void TheProgramGoesFromTheStartThroughTheMenuIntoALevelAndBack()
         {
+            var screens = RunProgram(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "example.txt")));
+            Assert.DoesNotContain(screens, l => l.StartsWith("> no button"));
+            Assert.Equal(new[] { "Game", "Menu", "Game", "Game", "Menu" }, screens.Where(l => l.StartsWith("> scene: ")).Select(l => l.Substring(9).Trim()));
+            Assert.Contains("ResumeButton", screens[screens.Count - 5]); // paused
+            Assert.Contains("StartButton", screens[screens.Count - 2]);
+            Assert.Equal(0, MapManager.StartupParameters.LevelNumber);
+        }
+
+        // The languages share one name: screen numbers them with the text each shows and click takes the number. A
+        // swipe moves the finger in steps, so the menu follows it to the next tab; the home key sends the app to the
+        // background and back, and the reminder is scheduled.
+        [Fact]
+        public void TheProgramTapsOneOfTheSameNamedButtonsSwipesToTheNextTabAndGoesHome()
+        {
+            QualityManager.CurrentQualityLevel = QualityManager.QualityLevel.Medium;
+            CloudOnce.CloudVariables.LevelReached = 1;
+            var screens = RunProgram("wait 3\nclick Ok\nclick SettingsButton\nclick LanguageButton\nscreen\nclick LanguageTemplate(Clone) 1\n" +
+                "click Notifications\nclick Close\nswipe left\nhome\nscreen\n");
+
+            Assert.DoesNotContain(screens, l => l.StartsWith("> no button"));
+            Assert.Contains("LanguageTemplate(Clone) 1 (Deutsch), LanguageTemplate(Clone) 2 (English)", screens[1]);
+            Assert.Equal("de", SmartLocalization.LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+            Assert.Equal(MainMenuController.MENU_TAB_MAP, MainMenuController.Instance.CurrentTabIndex);
+            Assert.Single(UTNotifications.Manager.Instance.ScheduledNotifications);
+        }
+
+        // Program.Main with that input; the lines it printed for the player.
+        static System.Collections.Generic.List<string> RunProgram(string input)
+        {
             var output = new System.IO.StringWriter();
             var stdin = System.Console.In;
             var stdout = System.Console.Out;
-            System.Console.SetIn(new System.IO.StringReader(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "example.txt"))));
+            System.Console.SetIn(new System.IO.StringReader(input));
             System.Console.SetOut(output);
             try { Program.Main(new[] { "--data", Application.persistentDataPath }); }
             finally
@@ -31,13 +60,7 @@ namespace WildCity.Tests
                 System.Console.SetIn(stdin);
                 System.Console.SetOut(stdout);
             }
-
-            var screens = output.ToString().Split('\n').Where(l => l.StartsWith("> ")).ToList();
-            Assert.DoesNotContain(screens, l => l.StartsWith("> no button"));
-            Assert.Equal(new[] { "Game", "Menu", "Game", "Game", "Menu" }, screens.Where(l => l.StartsWith("> scene: ")).Select(l => l.Substring(9).Trim()));
-            Assert.Contains("ResumeButton", screens[screens.Count - 5]); // paused
-            Assert.Contains("StartButton", screens[screens.Count - 2]);
-            Assert.Equal(0, MapManager.StartupParameters.LevelNumber);
+            return output.ToString().Split('\n').Where(l => l.StartsWith("> ")).ToList();
         }
 
         [Fact]
