@@ -216,7 +216,8 @@ namespace WildCity.Host
             Set(r, "_levelText", Ui<Text>("Level", r.transform));
             Set(r, "_levelWonSound", Clip("LevelWon"));
             Set(r, "_openSound", Clip("BoxOpen"));
-            Set(r, "_doubleCoinsButton", Button("DoubleCoinsButton", r.transform));
+            Set(r, "_doubleCoinsButton", Button("DoubleCoinsButton", Get<GameObject>(r, "_showAdButton").transform));
+            Get<Button>(r, "_doubleCoinsButton").onClick.AddListener(s.AdManager.ShowAd); // the button itself plays the ad
             Set(r, "_doubleCoinsParticles", Ui<ParticleSystem>("DoubleCoinsParticles", r.transform));
             Set(r, "_winParticle", Ui<ParticleSystem>("WinParticles", r.transform));
             Set(r, "_fireworksParticle", Ui<ParticleSystem>("Fireworks", r.transform));

@@ -57,6 +57,24 @@ namespace WildCity.Tests
             Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Complete:Level.5:"));
         }
 
+        // With ten coins or more the results offer to double them: the button plays an ad, which adds the run's coins
+        // once more.
+        [Fact]
+        public void TheDoubleCoinsButtonPlaysAnAdThatAddsTheRunsCoinsOnceMore()
+        {
+            StartLevel(5, 1, empty: true);
+            for (int i = 0; i < 10; i++) Scene.ScoreManager.OnCoinCollected();
+            DieAtRow(5);
+            EngineLoop.RunFor(3f);
+            int coins = Scene.ScoreManager.CoinCount;
+            Assert.Equal(coins, PlayerInventory.Coins);
+
+            Assert.True(Click("DoubleCoinsButton"));
+            EngineLoop.RunFor(1f);
+            Assert.Equal(2 * coins, PlayerInventory.Coins);
+            Assert.Contains("[GameAnalytics] design adwatched:doublecoins:success = 1", Log);
+        }
+
         // A lost run's results come once: at once before row 10, from row 10 on when the continue screen is skipped or
         // its countdown runs out; they add the run's coins and distance once, and a score below the highscore keeps
         // it. A distance box comes once the distance passes the next box's (the chest on the continue screen's
