@@ -179,15 +179,15 @@ namespace WildCity.Host
             Set(c, "_continuePanel", Ui<RectTransform>("ContinuePanel", c.transform).gameObject);
             Set(c, "_useCoinsPanel", Ui<RectTransform>("UseCoinsPanel", c.transform).gameObject);
             Set(c, "_useMoneyPanel", Ui<RectTransform>("UseMoneyPanel", c.transform).gameObject);
-            Set(c, "_buyLifesCoinsButton", Button("BuyLifesCoinsButton", c.transform));
-            Set(c, "_buyLifesMoneyButton", Button("BuyLifesMoneyButton", c.transform));
+            Set(c, "_buyLifesCoinsButton", Button("BuyLifesCoinsButton", Get<GameObject>(c, "_useCoinsPanel").transform));
+            Set(c, "_buyLifesMoneyButton", Button("BuyLifesMoneyButton", Get<GameObject>(c, "_useMoneyPanel").transform));
             Set(c, "_coinsCostText", Ui<Text>("CoinsCost", c.transform));
             Set(c, "_totalCoins", Ui<Text>("TotalCoins", c.transform));
             Set(c, "_coinsAmountBuyText", Ui<Text>("CoinsAmountBuy", c.transform));
             Set(c, "_moneyCostText", Ui<Text>("MoneyCost", c.transform));
             Set(c, "_plusLifesAmount", Ui<Text>("PlusLifes", c.transform));
             Set(c, "_moneyPackImage", Ui<Image>("MoneyPack", c.transform));
-            Set(c, "_closeButton", Button("CloseButton", c.transform));
+            Set(c, "_closeButton", Button("CloseButton", Get<GameObject>(c, "_useCoinsPanel").transform));
             Set(c, "_lifePackTitle", Ui<Text>("LifePackTitle", c.transform));
             Set(c, "_coinPackTitle", Ui<Text>("CoinPackTitle", c.transform));
 

@@ -50,6 +50,7 @@ namespace WildCity.Tests
             StartLevel(5, 1, empty: true);
             DieAtRow(12);
 
+            Assert.False(Shown("BuyLifesCoinsButton"));
             Assert.True(Click("ContinueButton"));
             EngineLoop.Run(3);
             Assert.True(Player.IsDead);
@@ -61,6 +62,7 @@ namespace WildCity.Tests
             Assert.True(Click("BuyLifesCoinsButton"));
             EngineLoop.Run(3);
             Assert.True(Shown("UseMoneyPanel"));
+            Assert.False(Shown("CloseButton"));
             Assert.Equal("0.99 €", Text("MoneyCost"));
             Assert.True(Click("BuyLifesMoneyButton"));
             EngineLoop.RunFor(1f);
