@@ -143,6 +143,7 @@ namespace WildCity.Host
                 s.RescueRingMarker, s.EventSystem, s.Canvas);
             s.DeathMenu.gameObject.SetActive(false);
             s.EndgameMenu.gameObject.SetActive(false);
+            s.SkipCutcenePanel.gameObject.SetActive(s.MapManager.Parameters.LevelNumber == 0);
             BuildPowerups(s);
         }
 

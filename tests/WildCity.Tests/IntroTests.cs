@@ -63,6 +63,14 @@ namespace WildCity.Tests
             Assert.Equal(MapManager.GameSceneName, ActiveScene);
         }
 
+        // The skip button belongs to the intro: later levels have none.
+        [Fact]
+        public void LaterLevelsHaveNoSkipButton()
+        {
+            StartLevel(1, 1, empty: true);
+            Assert.False(Shown("SkipCutscenePanel"));
+        }
+
         // Near the end the tutorial stops the animal, closes the gate in front of it and puts a dash where its next hop
         // lands, to break through.
         [Fact]
