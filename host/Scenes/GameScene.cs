@@ -227,6 +227,7 @@ namespace WildCity.Host
             // the results' lost and won parts register on load and stay hidden until the results show them
             s.DeathMenu = Ui<DeathMenu>("DeathMenu", root);
             Set(s.DeathMenu, "_stepsLeftText", Ui<Text>("StepsLeft", s.DeathMenu.transform));
+            Set(s.DeathMenu.gameObject.AddComponent<ShowHints>(), "_text", Ui<Text>("Hint", s.DeathMenu.transform));
             s.EndgameMenu = Ui<EndgameMenu>("EndgameMenu", root);
             Set(s.EndgameMenu, "_levelText", Ui<Text>("EndLevel", s.EndgameMenu.transform));
             Set(s.EndgameMenu, "_newLevelUnlocked", Ui<Text>("NewLevelUnlocked", s.EndgameMenu.transform).gameObject);

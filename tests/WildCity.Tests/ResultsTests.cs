@@ -1,6 +1,8 @@
 using _WildCity.Rewards;
 using CloudOnce;
 using GameAnalyticsSDK;
+using System.Linq;
+using SmartLocalization;
 using Google2u;
 using _WildCity.Map;
 using UnityEngine;
@@ -76,10 +78,10 @@ namespace WildCity.Tests
         }
 
         // A lost run's results come once: at once before row 10, from row 10 on when the continue screen is skipped or
-        // its countdown runs out; they add the run's coins and distance once, and a score below the highscore keeps
-        // it. A distance box comes once the distance passes the next box's (the chest on the continue screen's
-        // distance bar), and not while the tutorial's boxes (given for won levels) come first. Leaving lost results
-        // reports the level failed.
+        // its countdown runs out, with a hint; they add the run's coins and distance once, and a score below the
+        // highscore keeps it. A distance box comes once the distance passes the next box's (the chest on the continue
+        // screen's distance bar), and not while the tutorial's boxes (given for won levels) come first. Leaving lost
+        // results reports the level failed.
         [Fact]
         public void LostRunsAddCoinsAndDistanceOnceAndADistanceBoxComesWhenItsDistanceIsPassed()
         {
@@ -90,6 +92,7 @@ namespace WildCity.Tests
             Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
             EngineLoop.RunFor(3f);
             Assert.True(Shown("LostTextHolder"));
+            Assert.Contains(Text("Hint"), LanguageManager.Instance.GetKeysWithinCategory("Hint.").Select(LanguageManager.Instance.GetTextValue));
             Assert.False(Shown("RewardBoxParent"));
             Assert.Equal("Continue", ContinueText);
             Assert.Equal(56, CloudVariables.DistanceSinceLastRewardBox);
