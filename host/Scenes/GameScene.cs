@@ -143,6 +143,7 @@ namespace WildCity.Host
                 s.RescueRingMarker, s.EventSystem, s.Canvas);
             s.DeathMenu.gameObject.SetActive(false);
             s.EndgameMenu.gameObject.SetActive(false);
+            s.SkipCutcenePanel.gameObject.SetActive(s.MapManager.Parameters.LevelNumber == 0);
             BuildPowerups(s);
         }
 
@@ -179,15 +180,15 @@ namespace WildCity.Host
             Set(c, "_continuePanel", Ui<RectTransform>("ContinuePanel", c.transform).gameObject);
             Set(c, "_useCoinsPanel", Ui<RectTransform>("UseCoinsPanel", c.transform).gameObject);
             Set(c, "_useMoneyPanel", Ui<RectTransform>("UseMoneyPanel", c.transform).gameObject);
-            Set(c, "_buyLifesCoinsButton", Button("BuyLifesCoinsButton", c.transform));
-            Set(c, "_buyLifesMoneyButton", Button("BuyLifesMoneyButton", c.transform));
+            Set(c, "_buyLifesCoinsButton", Button("BuyLifesCoinsButton", Get<GameObject>(c, "_useCoinsPanel").transform));
+            Set(c, "_buyLifesMoneyButton", Button("BuyLifesMoneyButton", Get<GameObject>(c, "_useMoneyPanel").transform));
             Set(c, "_coinsCostText", Ui<Text>("CoinsCost", c.transform));
             Set(c, "_totalCoins", Ui<Text>("TotalCoins", c.transform));
             Set(c, "_coinsAmountBuyText", Ui<Text>("CoinsAmountBuy", c.transform));
             Set(c, "_moneyCostText", Ui<Text>("MoneyCost", c.transform));
             Set(c, "_plusLifesAmount", Ui<Text>("PlusLifes", c.transform));
             Set(c, "_moneyPackImage", Ui<Image>("MoneyPack", c.transform));
-            Set(c, "_closeButton", Button("CloseButton", c.transform));
+            Set(c, "_closeButton", Button("CloseButton", Get<GameObject>(c, "_useCoinsPanel").transform));
             Set(c, "_lifePackTitle", Ui<Text>("LifePackTitle", c.transform));
             Set(c, "_coinPackTitle", Ui<Text>("CoinPackTitle", c.transform));
 
@@ -216,7 +217,8 @@ namespace WildCity.Host
             Set(r, "_levelText", Ui<Text>("Level", r.transform));
             Set(r, "_levelWonSound", Clip("LevelWon"));
             Set(r, "_openSound", Clip("BoxOpen"));
-            Set(r, "_doubleCoinsButton", Button("DoubleCoinsButton", r.transform));
+            Set(r, "_doubleCoinsButton", Button("DoubleCoinsButton", Get<GameObject>(r, "_showAdButton").transform));
+            Get<Button>(r, "_doubleCoinsButton").onClick.AddListener(s.AdManager.ShowAd); // the button itself plays the ad
             Set(r, "_doubleCoinsParticles", Ui<ParticleSystem>("DoubleCoinsParticles", r.transform));
             Set(r, "_winParticle", Ui<ParticleSystem>("WinParticles", r.transform));
             Set(r, "_fireworksParticle", Ui<ParticleSystem>("Fireworks", r.transform));
@@ -225,6 +227,7 @@ namespace WildCity.Host
             // the results' lost and won parts register on load and stay hidden until the results show them
             s.DeathMenu = Ui<DeathMenu>("DeathMenu", root);
             Set(s.DeathMenu, "_stepsLeftText", Ui<Text>("StepsLeft", s.DeathMenu.transform));
+            Set(s.DeathMenu.gameObject.AddComponent<ShowHints>(), "_text", Ui<Text>("Hint", s.DeathMenu.transform));
             s.EndgameMenu = Ui<EndgameMenu>("EndgameMenu", root);
             Set(s.EndgameMenu, "_levelText", Ui<Text>("EndLevel", s.EndgameMenu.transform));
             Set(s.EndgameMenu, "_newLevelUnlocked", Ui<Text>("NewLevelUnlocked", s.EndgameMenu.transform).gameObject);

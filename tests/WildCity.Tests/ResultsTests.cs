@@ -1,6 +1,8 @@
 using _WildCity.Rewards;
 using CloudOnce;
 using GameAnalyticsSDK;
+using System.Linq;
+using SmartLocalization;
 using Google2u;
 using _WildCity.Map;
 using UnityEngine;
@@ -57,11 +59,29 @@ namespace WildCity.Tests
             Assert.Contains(GameAnalytics.RecordedEvents, e => e.EventId.StartsWith("Complete:Level.5:"));
         }
 
+        // With ten coins or more the results offer to double them: the button plays an ad, which adds the run's coins
+        // once more.
+        [Fact]
+        public void TheDoubleCoinsButtonPlaysAnAdThatAddsTheRunsCoinsOnceMore()
+        {
+            StartLevel(5, 1, empty: true);
+            for (int i = 0; i < 10; i++) Scene.ScoreManager.OnCoinCollected();
+            DieAtRow(5);
+            EngineLoop.RunFor(3f);
+            int coins = Scene.ScoreManager.CoinCount;
+            Assert.Equal(coins, PlayerInventory.Coins);
+
+            Assert.True(Click("DoubleCoinsButton"));
+            EngineLoop.RunFor(1f);
+            Assert.Equal(2 * coins, PlayerInventory.Coins);
+            Assert.Contains("[GameAnalytics] design adwatched:doublecoins:success = 1", Log);
+        }
+
         // A lost run's results come once: at once before row 10, from row 10 on when the continue screen is skipped or
-        // its countdown runs out; they add the run's coins and distance once, and a score below the highscore keeps
-        // it. A distance box comes once the distance passes the next box's (the chest on the continue screen's
-        // distance bar), and not while the tutorial's boxes (given for won levels) come first. Leaving lost results
-        // reports the level failed.
+        // its countdown runs out, with a hint; they add the run's coins and distance once, and a score below the
+        // highscore keeps it. A distance box comes once the distance passes the next box's (the chest on the continue
+        // screen's distance bar), and not while the tutorial's boxes (given for won levels) come first. Leaving lost
+        // results reports the level failed.
         [Fact]
         public void LostRunsAddCoinsAndDistanceOnceAndADistanceBoxComesWhenItsDistanceIsPassed()
         {
@@ -72,6 +92,7 @@ namespace WildCity.Tests
             Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
             EngineLoop.RunFor(3f);
             Assert.True(Shown("LostTextHolder"));
+            Assert.Contains(Text("Hint"), LanguageManager.Instance.GetKeysWithinCategory("Hint.").Select(LanguageManager.Instance.GetTextValue));
             Assert.False(Shown("RewardBoxParent"));
             Assert.Equal("Continue", ContinueText);
             Assert.Equal(56, CloudVariables.DistanceSinceLastRewardBox);
