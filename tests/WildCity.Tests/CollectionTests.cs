@@ -71,8 +71,8 @@ namespace WildCity.Tests
         }
 
         // PlayerInventory.DoAnimalLevelUp and the popup: cards first (the button is there only with enough of them),
-        // then coins, which the no-funds popup asks for and, once they are there, levels up; a locked animal cannot
-        // run, one at the top level has no more level-ups.
+        // then coins, which the no-funds popup in front of it asks for in the shop and, once they are there, levels up;
+        // a locked animal cannot run, one at the top level has no more level-ups.
         [Fact]
         public void AnimalLevelUpNeedsCardsThenCoins()
         {
@@ -93,6 +93,7 @@ namespace WildCity.Tests
             Assert.True(Tap("LevelUp"));
             Assert.True(Scene.NoFunds.IsShown());
             Assert.Equal("100", Get<Text>(Scene.NoFunds, "_missingCoinsText").text);
+            Assert.True(Tap("ToShop"));
             Assert.Equal(1, Animal(AnimalType.Panda).Level);
             PlayerInventory.AddCoins(50, "Test");
             Assert.Equal(1, Animal(AnimalType.Panda).Level);
@@ -103,6 +104,7 @@ namespace WildCity.Tests
             Assert.Equal("Level 2", PopupText("_levelText"));
 
             Scene.AnimalInfo.Hide();
+            OpenCollection();
             Assert.True(Tap(AnimalButton(AnimalType.Penguin)));
             Assert.Equal("", AnimalButton(AnimalType.Penguin).Find("levelText").GetComponent<Text>().text);
             Assert.False(Tap("Run"));

@@ -87,12 +87,14 @@ namespace WildCity.Tests
             Assert.False(Scene.SlotMachine.gameObject.activeSelf);
         }
 
-        // An ad (AdManager) gives a free spin: the menu takes no touches while it plays; the next ad spin comes after
-        // GSTimingConfig's wait.
+        // An ad (AdManager) gives a free spin (a paid one asks for the coins missing, in front of the slot machine): the
+        // menu takes no touches while it plays; the next ad spin comes after GSTimingConfig's wait.
         [Fact]
         public void AnAdGivesAFreeSpin()
         {
             OpenSlotMachine(0);
+            Assert.True(Tap("Spin"));
+            Assert.True(Tap(Get<Button>(Scene.NoFunds, "_closeButton")));
             var ad = Control("_spinButtonAd");
             Assert.True(ad.gameObject.activeSelf && ad.interactable);
             Random.InitState(1);
