@@ -266,6 +266,7 @@ namespace WildCity.Host
             PopupWindow = Add<PopupManager>("PopupWindow", Popups.transform, W, H);
             var passive = Panel(PopupWindow.transform).gameObject;
             panel = Panel(PopupWindow.transform).gameObject;
+            Graphic<Image>("Bg", panel.transform, 0, 0, W, H);
             Fill(Wire(PopupWindow, "_popupWindowObject", panel, "_okButton", Btn(panel.transform, "Ok", 0, -300), "_popupAudio", Clip("Popup"),
                 "_passiveWindowObject", passive, "_passiveWindowText", Label(passive.transform, "Text")), panel.transform);
 

@@ -124,6 +124,7 @@ namespace WildCity.Tests
                 EngineLoop.RunFor(1f);
                 Assert.True(Scene.PopupWindow.IsShown());
                 Assert.Equal(Text("Tutorial." + tab + "Intro"), PopupText);
+                Assert.False(Tap("NavRun"));
                 Assert.True(Tap("Ok"));
             }
             Assert.True(Tap("NavShop"));
