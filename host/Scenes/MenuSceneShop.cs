@@ -45,6 +45,7 @@ namespace WildCity.Host
             var animals = (Transform)Get(scroller, "_animalsHolder");
             Arrange(animals, 0, 350, 1000, 1000);
             AnimalButtons = GridOf("Animals", animals, 0, -40, 1000, 900, 180, 5).transform;
+            Label(AnimalButtons, "Title");
             foreach (var type in PlayerInventory.AllAnimalTypes)
             {
                 var button = Graphic<Image>("Animal" + type, AnimalButtons, 0, 0, 180, 180).gameObject;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using _WildCity.Data;
 using _WildCity.Map;
 using _WildCity.Rewards;
 using CloudOnce;
@@ -110,6 +111,40 @@ namespace WildCity.Tests
             BackFromRun();
             Assert.True(Scene.FreeChestParent.activeSelf && Scene.DiamondChestParent.activeSelf && ShopBoxes());
             Assert.True(Saved(TutorialType.SlotmachineUnlock) && Saved(TutorialType.FreeBoxesUnlock) && Saved(TutorialType.DiamondChestUnlocked));
+        }
+
+        // With the cards and coins for a first level-up, the hand leads from the collection button to the first animal
+        // (the tiger) and its level-up, then to the run; back from it, the same for the powerup, scrolled to above the
+        // navigation bar.
+        [Fact]
+        public void LevelUpTutorialsLeadToTheFirstLevelUps()
+        {
+            SaveProgress(5, 1500);
+            SaveTutorials(t => t != TutorialType.AnimalLevelup && t != TutorialType.PowerupLevelup);
+            PlayerInventory.Load();
+            PlayerInventory.AddAnimal(AnimalType.Tiger, 5);
+            OpenMenu();
+            Assert.True(Tap("NavCollection"));
+            EngineLoop.RunFor(0.5f);
+            Assert.True(Tap(Scene.AnimalButtons.Find("AnimalTiger")));
+            EngineLoop.RunFor(0.5f);
+            Assert.True(Tap("LevelUp"));
+            Assert.Equal(2, PlayerInventory.GetAnimalInfo(AnimalType.Tiger).Level);
+            Assert.True(Saved(TutorialType.AnimalLevelup));
+            EngineLoop.RunFor(0.5f);
+            Assert.True(Tap("Run"));
+            EngineLoop.RunFor(0.5f);
+            Assert.Same(Scene.StartButton.gameObject, Locked);
+
+            PlayerInventory.AddPowerup(PowerupType.Shield, 10);
+            BackFromRun();
+            Assert.True(Tap("NavCollection"));
+            EngineLoop.RunFor(0.5f);
+            Assert.True(Tap(Scene.Tabs[1].GetComponentsInChildren<PowerupInfoDisplay>().Single(d => d.LevelUpAvailable)));
+            EngineLoop.RunFor(0.5f);
+            Assert.True(Tap("LevelUp"));
+            Assert.Equal(2, PlayerInventory.GetPowerupInfo(PowerupType.Shield).Level);
+            Assert.True(Saved(TutorialType.PowerupLevelup));
         }
 
         [Fact]
