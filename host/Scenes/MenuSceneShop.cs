@@ -97,7 +97,7 @@ namespace WildCity.Host
             Wire(ShopPackages, "_packages", new List<ShopPackages.PackageSetup>
             {
                 Offer(ShopPackages.Packages.starterPackage, "Shop/StarterPackage", "StarterPackBox", 1, 1, 12, 31),
-                Offer(ShopPackages.Packages.winterPackage, "Shop/WinterPackage", "WinterPackBox", 12, 1, 2, 28)
+                Offer(ShopPackages.Packages.winterPackage, "Shop/WinterPackage", "WinterPackBox", 12, 1, 2, 29)
             });
             BuyItem = Popups.GetComponentInChildren<BuyItemPopup>(true);
             StarterPack = Popups.GetComponentInChildren<StarterPackPopup>(true);

@@ -137,8 +137,8 @@ namespace WildCity.Tests
         }
 
         // ShopPackages: a package is offered from its level and within its days (a range may run over the year's
-        // end); a popup offers one at most once in 24 hours, and none that is bought. The game's day is today or, past
-        // midnight, tomorrow.
+        // end; the winter offer lasts as long as the winter); a popup offers one at most once in 24 hours, and none that
+        // is bought. The game's day is today or, past midnight, tomorrow.
         [Fact]
         public void OffersFollowLevelDaysAndPurchases()
         {
@@ -146,6 +146,9 @@ namespace WildCity.Tests
             OpenMenu();
             var shop = Scene.ShopPackages;
             var today = DateTime.Today;
+            var winter = Get<List<ShopPackages.PackageSetup>>(shop, "_packages").Single(p => p.Package == Packages.winterPackage);
+            var season = Get<List<SeasonSettings.SeasonSetup>>(SeasonSettings.Instance, "_seasons").Single(p => p.Season == SeasonSettings.Season.Winter);
+            Assert.Equal((season.EndMonth, season.EndDay), (winter.EndMonth, winter.EndDay));
             bool Shown(DateTime from, DateTime to, int minLevel = 0)
             {
                 Set(shop, "_packages", new List<ShopPackages.PackageSetup> { Offer(Packages.winterPackage, minLevel, from, to) });
