@@ -88,6 +88,8 @@ namespace WildCity.Host
             Wire(StartButton, "_mainMenuTab", Tabs[2].gameObject, "_MenuNavigation", _nav, "_playAnywayPopup", Get(PlayAnyway, "_panel"),
                 "_playAnywayReasonText", Get(PlayAnyway, "_text"));
             BuildCollectionShopAndSlotMachine();
+            // the no-funds popup in front of the popups and the slot machine that open it
+            NoFunds.transform.SetAsLastSibling();
 
             Popups.SetActive(true);
             Managers.SetActive(true);
@@ -130,9 +132,11 @@ namespace WildCity.Host
             Fill(Wire(collection.gameObject.AddComponent<CollectionScroller>(), "_scrollRect", collection), collection.content);
         }
 
+        // A tab's scroll view, hanging from the tab's top (its pivot, from which the tutorials scroll to their targets).
         static ScrollRect Scroll(string name, Transform tab)
         {
-            var scroll = Node(name, tab, 0, 0, W, 1720).AddComponent<ScrollRect>();
+            var scroll = Node(name, tab, 0, 860, W, 1720).AddComponent<ScrollRect>();
+            ((RectTransform)scroll.transform).pivot = new Vector2(0.5f, 1f);
             scroll.horizontal = false;
             scroll.content = (RectTransform)Node("Content", scroll.transform, 0, 0, W, 3000).transform;
             return scroll;
@@ -264,6 +268,7 @@ namespace WildCity.Host
             PopupWindow = Add<PopupManager>("PopupWindow", Popups.transform, W, H);
             var passive = Panel(PopupWindow.transform).gameObject;
             panel = Panel(PopupWindow.transform).gameObject;
+            Graphic<Image>("Bg", panel.transform, 0, 0, W, H);
             Fill(Wire(PopupWindow, "_popupWindowObject", panel, "_okButton", Btn(panel.transform, "Ok", 0, -300), "_popupAudio", Clip("Popup"),
                 "_passiveWindowObject", passive, "_passiveWindowText", Label(passive.transform, "Text")), panel.transform);
 
