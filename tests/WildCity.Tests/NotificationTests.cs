@@ -24,6 +24,7 @@ namespace WildCity.Tests
         {
             CloudVariables.LevelReached = 4;
             OpenMenu();
+            Assert.True(EventSystem.Click("Login")); // the Facebook benefits' panel in front (the login is cancelled)
             OpenSettings();
             Assert.True(EventSystem.Click("Notifications"));
 

@@ -81,6 +81,7 @@ namespace WildCity.Tests
             Assert.Equal(1f, filler.fillAmount, 2);
             Assert.True(GameObject.Find("LoadingBar") == null);
             Assert.True(GameObject.Find("Overlay") == null);
+            Assert.True(UnityEngine.EventSystems.EventSystem.Click("Ok")); // the free lives' popup window
             Assert.True(UnityEngine.EventSystems.EventSystem.Click("NavShop"));
         }
 

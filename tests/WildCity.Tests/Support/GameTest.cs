@@ -85,9 +85,10 @@ namespace WildCity.Tests.Support
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("LoadingBar") == null, 300), "the loading bar stayed");
         }
 
-        // The settings popup, opened with its button on the menu's run tab.
+        // The settings popup, opened with its button on the menu's run tab (a tutorial's popup window closed first).
         protected static void OpenSettings()
         {
+            if (MenuScene.Current.PopupWindow.IsShown()) Assert.True(UnityEngine.EventSystems.EventSystem.Click("Ok"));
             Assert.True(UnityEngine.EventSystems.EventSystem.Click("SettingsButton"));
             EngineLoop.Step();
         }
