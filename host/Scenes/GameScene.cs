@@ -195,7 +195,7 @@ namespace WildCity.Host
             var r = s.ResultsMenu = Ui<ResultsMenu>("ResultsMenu", root);
             r.gameObject.AddComponent<CanvasGroup>();
             Set(r, "_coinsText", Ui<Text>("Coins", r.transform));
-            Set(r, "_coinsParent", Ui<RectTransform>("CoinsParent", r.transform).gameObject);
+            Set(r, "_coinsParent", Ui<Animator>("CoinsParent", r.transform).gameObject);
             Set(r, "_wonTextHolder", Ui<RectTransform>("WonTextHolder", r.transform).gameObject);
             Set(r, "_wonText", Ui<Text>("WonText", r.transform));
             Set(r, "_lostTextHolder", Ui<RectTransform>("LostTextHolder", r.transform).gameObject);

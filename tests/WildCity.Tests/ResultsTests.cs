@@ -72,9 +72,13 @@ namespace WildCity.Tests
             Assert.Equal(coins, PlayerInventory.Coins);
 
             Assert.True(Click("DoubleCoinsButton"));
-            EngineLoop.RunFor(1f);
+            EngineLoop.RunFor(2.5f);
             Assert.Equal(2 * coins, PlayerInventory.Coins);
             Assert.Contains("[GameAnalytics] design adwatched:doublecoins:success = 1", Log);
+            Assert.Equal((2 * coins).ToString(), Text("Coins"));
+            Tap();
+            EngineLoop.RunFor(0.5f);
+            Assert.Equal(MapManager.MenuSceneName, ActiveScene);
         }
 
         // A lost run's results come once: at once before row 10, from row 10 on when the continue screen is skipped or

@@ -454,10 +454,10 @@ public class ResultsMenu : _WildCity.Menu.MenuBase<ResultsMenu>
 		TrackingHandler.TrackEvent ("ads","success","doublecoins");
 		PlayerInventory.AddCoins (ScoreManager.Instance.CoinCount, "ingame", "double");
 		_coinLoot += ScoreManager.Instance.CoinCount;
-		this.DelayExec (0.1f, DoDoubleCoinsAnim);
+		this.DelayExec (0.1f, DoDoubleCoinsAnim, true);
 		this.DelayExec (1f, () => {
 			_doubleCoinsActive = false;
-		});
+		}, true);
 	}
 
 	[Inspect]
