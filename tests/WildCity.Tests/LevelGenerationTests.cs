@@ -20,10 +20,11 @@ namespace WildCity.Tests
         [Fact]
         public void TheLevelIsBuiltFromTheAtlasWithAWalkableWayFromStartToEnd()
         {
-            StartLevel(10, 3);
+            StartLevel(10, 0);
 
             var sections = Map.SectionMap.Sections;
             Assert.IsType<StartSection>(sections[0]);
+            Assert.Contains(sections, s => s is CurveSection);
             Assert.IsType<EndSection>(sections.Last());
             for (int i = 1; i < sections.Count; i++)
                 Assert.Equal(sections[i - 1].LogicalStartPosition + sections[i - 1].Length, sections[i].LogicalStartPosition);

@@ -134,7 +134,8 @@ namespace WildCity.Tests
             Assert.True(EngineLoop.RunUntil(() => CarAt(PlayerTile), 150));
             Assert.False(Player.IsDead);
             Hop(PlayerTile + Forward);
-            var blocker = PlayerTile + new Point(-1, 0);
+            Hop(PlayerTile + new Point(1, 0));
+            var blocker = PlayerTile + new Point(1, 0);
             Assert.IsType<MapElementBlocker>(Map.GetMapElementAt(blocker).TopMost);
             Hop(blocker);
             Assert.Equal(blocker, PlayerTile);
@@ -144,9 +145,10 @@ namespace WildCity.Tests
             Assert.Null(Powerups.ActivePowerup);
             Assert.True(animal.gameObject.activeSelf);
             Assert.DoesNotContain(Player.GetComponentsInChildren<Animator>(), a => a.name.StartsWith("Mammoth"));
-            Assert.IsType<MapElementBlocker>(Map.GetMapElementAt(blocker + Forward).TopMost);
             Hop(blocker + Forward);
-            Assert.Equal(blocker, PlayerTile);
+            Assert.IsType<MapElementBlocker>(Map.GetMapElementAt(blocker + Forward + new Point(1, 0)).TopMost);
+            Hop(blocker + Forward + new Point(1, 0));
+            Assert.Equal(blocker + Forward, PlayerTile);
         }
 
         [Fact]

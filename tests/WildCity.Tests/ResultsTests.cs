@@ -29,7 +29,7 @@ namespace WildCity.Tests
         public void WinningShowsScoreCoinsTheDistanceBoxAndTheNewLevelAndSavesThem()
         {
             CloudVariables.DistanceSinceLastRewardBox = 30;
-            StartLevel(5, 1, empty: true);
+            StartLevel(5, 6, empty: true);
             Win();
 
             var score = Scene.ScoreManager;
