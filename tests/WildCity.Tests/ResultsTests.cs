@@ -37,7 +37,7 @@ namespace WildCity.Tests
             Assert.Equal(DifficultyManager.LevelLength, score.ScoreLevel);
             Assert.True(Shown("WonTextHolder"));
             Assert.True(Shown("NewHighscore"));
-            Assert.True(CloudVariables.Highscore >= score.ScoreTotal);
+            Assert.Equal((uint)score.ScoreTotal, CloudVariables.Highscore);
             Assert.Equal(score.ScoreTotal.ToString("#,0", System.Globalization.CultureInfo.InvariantCulture), Text("Score"));
             Assert.Equal(CloudVariables.Highscore.ToString(), PlayerPrefs.GetString("CloudOnce:Leaderboard.Highscore_International"));
             Assert.True(score.CoinCount > 0);

@@ -9,6 +9,8 @@ public class ScoreManager : Singleton<ScoreManager>
 
     private bool _levelFinished;
 
+    private uint _highscoreBefore;
+
     public int ScoreLevel { get; private set; }
 
     public int ScoreTotal
@@ -79,11 +81,13 @@ public class ScoreManager : Singleton<ScoreManager>
     private void OnScoreChanged()
     {
         int scoreTotal = ScoreTotal;
-        if (scoreTotal > CloudVariables.Highscore)
+        if (!NewHighscore)
         {
-            CloudVariables.Highscore = (uint) scoreTotal;
-            NewHighscore = true;
+            _highscoreBefore = CloudVariables.Highscore;
         }
+
+        NewHighscore = scoreTotal > _highscoreBefore;
+        CloudVariables.Highscore = (uint) Math.Max(scoreTotal, _highscoreBefore);
 
         if (ScoreChanged != null)
         {
