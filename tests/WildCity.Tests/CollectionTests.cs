@@ -71,7 +71,7 @@ namespace WildCity.Tests
         }
 
         // PlayerInventory.DoAnimalLevelUp and the popup: cards first (the button is there only with enough of them),
-        // then coins, which the no-funds popup asks for and, once they are there, levels up; a locked animal cannot
+        // then coins, which the no-funds popup asks for and, once a coin pack is bought, levels up; a locked animal cannot
         // run, one at the top level has no more level-ups.
         [Fact]
         public void AnimalLevelUpNeedsCardsThenCoins()
@@ -96,10 +96,10 @@ namespace WildCity.Tests
             Assert.Equal(1, Animal(AnimalType.Panda).Level);
             PlayerInventory.AddCoins(50, "Test");
             Assert.Equal(1, Animal(AnimalType.Panda).Level);
-            PlayerInventory.AddCoins(50, "Test");
+            Assert.True(SIS.IAPManager.CompletePurchaseForTest("coinpack_small"));
             Assert.False(Scene.NoFunds.IsShown());
             Assert.Equal(2, Animal(AnimalType.Panda).Level);
-            Assert.Equal(0, PlayerInventory.Coins);
+            Assert.Equal(7950, PlayerInventory.Coins);
             Assert.Equal("Level 2", PopupText("_levelText"));
 
             Scene.AnimalInfo.Hide();
@@ -162,7 +162,7 @@ namespace WildCity.Tests
             Assert.True(Tap("LevelUp"));
             Assert.True(Scene.NoFunds.IsShown());
             Assert.Equal("5,000", Get<Text>(Scene.NoFunds, "_missingCoinsText").text);
-            PlayerInventory.AddCoins(5000, "Test");
+            Assert.True(SIS.IAPManager.CompletePurchaseForTest("coinpack_small"));
             Assert.Equal(3, PlayerInventory.GetPowerupInfo(PowerupType.Shield).Level);
             Assert.False(badge.gameObject.activeSelf);
         }

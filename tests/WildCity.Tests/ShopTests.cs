@@ -55,7 +55,7 @@ namespace WildCity.Tests
         }
 
         // NoFundsPopup: it tells the coins missing and leads to the coins; once bought there, what was asked is done,
-        // once; closed, it gives up.
+        // once; coins got otherwise buy nothing; closed, it gives up.
         [Fact]
         public void MissingCoinsBoughtInTheShopCompleteThePurchaseOnce()
         {
@@ -70,14 +70,16 @@ namespace WildCity.Tests
             Assert.True(Tap("ToShop"));
             Assert.False(Scene.NoFunds.IsShown());
             Assert.Equal(MainMenuController.MENU_TAB_SHOP, Scene.MainMenu.CurrentTabIndex);
+            PlayerInventory.AddCoins(20000, "Test");
+            Assert.Equal(0, PlayerInventory.Lifes);
 
             // a coin pack the store charges for
             Assert.True(Buy(Scene.CoinItems, "coinpack_small"));
-            Assert.Equal(15000, PlayerInventory.Coins);
+            Assert.Equal(35000, PlayerInventory.Coins);
             Assert.True(IAPManager.CompletePurchaseForTest("coinpack_small"));
             Assert.Equal(25, PlayerInventory.Lifes);
-            Assert.Equal(3000, PlayerInventory.Coins);
-            PlayerInventory.AddCoins(20000, "Test");
+            Assert.Equal(23000, PlayerInventory.Coins);
+            Assert.True(IAPManager.CompletePurchaseForTest("coinpack_small"));
             Assert.Equal(25, PlayerInventory.Lifes);
 
             Assert.True(Buy(Scene.LifeItems, "mediumLifePack"));
@@ -86,7 +88,7 @@ namespace WildCity.Tests
             Assert.False(Scene.NoFunds.IsShown());
             Assert.True(IAPManager.CompletePurchaseForTest("coinpack_medium"));
             Assert.Equal(25, PlayerInventory.Lifes);
-            Assert.Equal(68000, PlayerInventory.Coins);
+            Assert.Equal(76000, PlayerInventory.Coins);
         }
 
         // Coin packs and packages are bought for real money: tapped, the store does not charge and nothing is given.

@@ -1,4 +1,5 @@
 using System;
+using SIS;
 using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,12 +21,12 @@ public class NoFundsPopup : Singleton<NoFundsPopup>
 
         _shopButton.onClick.AddListener(GoToShop);
         _closeButton.onClick.AddListener(Hide);
-        PlayerInventory.CoinsAmountChanged += OnCoinsAmountChanged;
+        IAPManager.purchaseSucceededEvent += OnPurchaseSucceeded;
     }
 
     protected override void OnDestroy()
     {
-        PlayerInventory.CoinsAmountChanged -= OnCoinsAmountChanged;
+        IAPManager.purchaseSucceededEvent -= OnPurchaseSucceeded;
         base.OnDestroy();
     }
 
@@ -68,9 +69,9 @@ public class NoFundsPopup : Singleton<NoFundsPopup>
         Singleton<ShopScroller>.Instance.ScrollToGold();
     }
 
-    private void OnCoinsAmountChanged()
+    private void OnPurchaseSucceeded(string productId)
     {
-        if (_onPurchased == null || PlayerInventory.Coins < _coinsNeeded)
+        if (_onPurchased == null || !productId.StartsWith("coinpack_") || PlayerInventory.Coins < _coinsNeeded)
         {
             return;
         }
