@@ -31,7 +31,7 @@ namespace WildCity.Tests
         public void WinningShowsScoreCoinsTheDistanceBoxAndTheNewLevelAndSavesThem()
         {
             CloudVariables.DistanceSinceLastRewardBox = 30;
-            StartLevel(5, 1, empty: true);
+            StartLevel(5, 6, empty: true);
             Win();
 
             var score = Scene.ScoreManager;
@@ -39,7 +39,7 @@ namespace WildCity.Tests
             Assert.Equal(DifficultyManager.LevelLength, score.ScoreLevel);
             Assert.True(Shown("WonTextHolder"));
             Assert.True(Shown("NewHighscore"));
-            Assert.True(CloudVariables.Highscore >= score.ScoreTotal);
+            Assert.Equal((uint)score.ScoreTotal, CloudVariables.Highscore);
             Assert.Equal(score.ScoreTotal.ToString("#,0", System.Globalization.CultureInfo.InvariantCulture), Text("Score"));
             Assert.Equal(CloudVariables.Highscore.ToString(), PlayerPrefs.GetString("CloudOnce:Leaderboard.Highscore_International"));
             Assert.True(score.CoinCount > 0);
