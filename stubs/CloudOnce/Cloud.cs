@@ -1,8 +1,8 @@
 // Stand-in for CloudOnce.Cloud and CloudRequestResult<T> (the CloudOnce asset is not here).
 // There is no cloud: cloud saving is off (CloudSaveEnabled false; OnCloudLoadComplete and OnNewCloudValues never come,
 // and the game calls its own load-complete path), and the variables live in the local store (DataManager). Sign-in
-// goes through the engine's Social stand-in: nobody is signed in unless a test has signed a user in there
-// (Social.SignInForTest). Initialize answers at once, within the call: with autoSignIn it authenticates
+// goes through the engine's Social stand-in: nobody is signed in unless accounts.json in the data folder has a Google
+// Play user. Initialize answers at once, within the call: with autoSignIn it authenticates
 // Social.localUser and raises OnSignedInChanged(true) or OnSignInFailed, then OnInitializeComplete.
 using UnityEngine;
 using UnityEngine.Events;

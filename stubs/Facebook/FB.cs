@@ -1,6 +1,7 @@
-// Stand-in for Facebook.Unity's FB API (the Facebook SDK cannot be had here): nobody is signed in and a login is cancelled until a test signs in a stand-in user with friends (FB.SignInForTest); then logins succeed and Graph calls answer from that user's data. Callbacks come when the current frame ends, never inside the call.
+// Stand-in for Facebook.Unity's FB API (the Facebook SDK cannot be had here): nobody is signed in and a login is cancelled unless the device has a Facebook account: "facebook" in accounts.json under Application.persistentDataPath, {"id": ..., "name": ..., "friends": [{"id": ..., "name": ...}]}, read at each login (friends are the user's friends who use the app); then the login succeeds and Graph calls answer from that user's data. Callbacks come when the current frame ends, never inside the call.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Facebook.MiniJSON;
 using UnityEngine;
@@ -98,15 +99,6 @@ namespace Facebook.Unity
             }
         }
 
-        // For the tests: the account on this device; the game's next login succeeds as this user. Friends are
-        // the user's friends who use the app.
-        public static void SignInForTest(string userId, string name, params (string id, string name)[] friends)
-        {
-            _account = new GraphUser(userId, name);
-            foreach (var friend in friends) _account.Friends.Add(new GraphUser(friend.id, friend.name));
-            _loggedIn = false;
-        }
-
         // For the tests: not initialized, no account, logged out, no callbacks pending.
         public static void ResetForTest()
         {
@@ -119,7 +111,7 @@ namespace Facebook.Unity
         static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             CheckInitialized();
-            var account = _account;
+            var account = Account();
             var answer = new Dictionary<string, object>();
             if (account != null)
             {
@@ -133,10 +125,27 @@ namespace Facebook.Unity
             var result = new FacebookResult(Json.Serialize(answer), account == null);
             FacebookCallbacks.Post(() =>
             {
-                if (account != null) _loggedIn = true;
+                if (account != null)
+                {
+                    _account = account;
+                    _loggedIn = true;
+                }
                 Debug.Log(account != null ? "[Facebook] Logged in as " + account.Name + "." : "[Facebook] Login cancelled.");
                 if (callback != null) callback(result);
             });
+        }
+
+        // The Facebook account on this device, null when accounts.json has none.
+        static GraphUser Account()
+        {
+            var file = Path.Combine(Application.persistentDataPath, "accounts.json");
+            var accounts = File.Exists(file) ? Json.Deserialize(File.ReadAllText(file)) as Dictionary<string, object> : null;
+            var user = accounts != null && accounts.ContainsKey("facebook") ? (Dictionary<string, object>)accounts["facebook"] : null;
+            if (user == null) return null;
+            var account = new GraphUser((string)user["id"], (string)user["name"]);
+            if (user.ContainsKey("friends"))
+                foreach (Dictionary<string, object> friend in (List<object>)user["friends"]) account.Friends.Add(new GraphUser((string)friend["id"], (string)friend["name"]));
+            return account;
         }
 
         static void CheckInitialized()

@@ -1,5 +1,6 @@
 // Stand-in for GooglePlayGames.PlayGamesPlatform (the Google Play Games plugin is not here): the engine stand-in's local
-// sign-in service under this name (not signed in unless a test signs a user in); Activate makes it Social.Active.
+// sign-in service under this name (not signed in unless accounts.json in the data folder has a Google Play user);
+// Activate makes it Social.Active.
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using CloudOnce;
 using com.adjust.sdk;
-using Facebook.Unity;
 using GameAnalyticsSDK;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -26,7 +25,7 @@ namespace WildCity.Tests
         [Fact]
         public void TheAppStartIsReportedToGameAnalyticsAndAdjust()
         {
-            Social.SignInForTest("g-1", "Player One");
+            SaveAccounts("\"googlePlay\": {\"id\": \"g-1\", \"name\": \"Player One\"}");
             CloudVariables.LevelReached = 0;
             StartApp(() => 1 / 60f);
             EngineLoop.RunFor(1.5f);
@@ -47,7 +46,7 @@ namespace WildCity.Tests
         {
             CloudVariables.LevelReached = 1;
             _WildCity.QualityManager.CurrentQualityLevel = _WildCity.QualityManager.QualityLevel.Low;
-            FB.SignInForTest("me1", "Me Player");
+            SaveAccounts("\"facebook\": {\"id\": \"me1\", \"name\": \"Me Player\"}");
             OpenMenu();
             GameAnalytics.ResetForTest();
             Adjust.ResetForTest();

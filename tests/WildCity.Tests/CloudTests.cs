@@ -12,10 +12,12 @@ namespace WildCity.Tests
 {
     public class CloudTests : GameTest
     {
+        const string GooglePlayer = "\"googlePlay\": {\"id\": \"g-1\", \"name\": \"Player One\"}";
+
         [Fact]
         public void ASignedInPlayerIsConnectedAtStartEachStartAndReturnIsCountedAndTheGameIsSaved()
         {
-            Social.SignInForTest("g-1", "Player One");
+            SaveAccounts(GooglePlayer);
             CloudVariables.LevelReached = 3;
             DBManager.SetFunds("coins", 1200);
             DBManager.SetFunds("lifes", 4);
@@ -49,7 +51,7 @@ namespace WildCity.Tests
             Assert.False(CloudManager.Instance.GetCloudLoginStatus());
             Assert.Equal(1, PlayerPrefs.GetInt("HasAbortedLogin"));
 
-            Social.SignInForTest("g-1", "Player One"); // the account is there now, but the game does not ask
+            SaveAccounts(GooglePlayer); // the account is there now, but the game does not ask
             StartApp();
             Assert.False(Cloud.IsSignedIn);
             Assert.Equal(1, PlayerPrefs.GetInt("HasAbortedLogin"));

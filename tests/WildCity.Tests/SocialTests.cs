@@ -20,6 +20,8 @@ namespace WildCity.Tests
     public class SocialTests : MenuTest
     {
         const string Board = "Highscore_International";
+        const string GooglePlayer = "\"googlePlay\": {\"id\": \"g1\", \"name\": \"Me Google\"}";
+        const string FacebookPlayer = "\"facebook\": {\"id\": \"me1\", \"name\": \"Me Player\", \"friends\": [{\"id\": \"f1\", \"name\": \"Fred\"}, {\"id\": \"f2\", \"name\": \"Gina\"}]}";
 
         // A player of level 3 with 100 coins and a highscore of 2000, whose Facebook friends Fred and Gina play too
         // (their devices saved their highscores, 3500 and 1000, in the highscore table).
@@ -27,7 +29,7 @@ namespace WildCity.Tests
         {
             SaveProgress(3, 100);
             CloudVariables.Highscore = 2000;
-            FB.SignInForTest("me1", "Me Player", ("f1", "Fred"), ("f2", "Gina"));
+            SaveAccounts(FacebookPlayer);
             var table = new DynamoDBContext(null);
             table.SaveAsync(new FacebookHandler.ScoreEntry("f1", 3500));
             table.SaveAsync(new FacebookHandler.ScoreEntry("f2", 1000));
@@ -69,11 +71,11 @@ namespace WildCity.Tests
         [Fact]
         public void FacebookLoginFillsTheLeaderboardWithFriendsNpcsAndGlobalRanks()
         {
-            Social.SignInForTest("g1", "Me Google");
             Social.AddPlayerForTest("g2", "Gus", false);
             Social.ReportScoreForTest("g2", 5000, Board);
             Social.ReportScoreForTest("g1", 2000, Board);
             SavePlayer();
+            SaveAccounts(GooglePlayer, FacebookPlayer);
             OpenLeaderboard();
             LogIn();
 
@@ -108,7 +110,7 @@ namespace WildCity.Tests
             Assert.Equal(new[] { "1. Paul 3,000", "2. Your score 2,000", "3. Lisa 1,500", "4. Max 700", "5. Anna 300", "6. Tom 100" }, Rows);
 
             // the settings' Facebook toggle: in without the benefits panel, out, in again without a second bonus
-            FB.SignInForTest("me1", "Me Player");
+            SaveAccounts("\"facebook\": {\"id\": \"me1\", \"name\": \"Me Player\"}");
             Assert.True(Tap("NavRun"));
             EngineLoop.RunFor(1f);
             Assert.True(Tap(Scene.SettingsButton));
@@ -168,7 +170,7 @@ namespace WildCity.Tests
         [Fact]
         public void GooglePlayGamesPopupStaysOpenUnderItsOverlaysAndSignsOut()
         {
-            Social.SignInForTest("g1", "Me Google");
+            SaveAccounts(GooglePlayer);
             Social.ReportScoreForTest("g1", 2000, Board);
             SaveProgress(3);
             CloudVariables.Highscore = 2000;
@@ -196,7 +198,7 @@ namespace WildCity.Tests
         [Fact]
         public void AchievementsUnlockTierByTierWhenSignedIn()
         {
-            Social.SignInForTest("g1", "Me Google");
+            SaveAccounts(GooglePlayer);
             SaveProgress(3);
             CloudVariables.Highscore = 2000;
             OpenMenu();
@@ -212,7 +214,7 @@ namespace WildCity.Tests
         [Fact]
         public void DaysPlayedCountOncePerDay()
         {
-            Social.SignInForTest("g1", "Me Google");
+            SaveAccounts(GooglePlayer);
             SaveProgress(3);
             OpenMenu();
             EngineLoop.RunFor(3f);

@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms (Unity cannot be had here): a local sign-in and leaderboard service. Nobody is signed in and a login is cancelled until a test signs in a stand-in user; reported scores are kept here and loaded back ranked.
+// Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms (Unity cannot be had here): a local sign-in and leaderboard service. Nobody is signed in and a login is cancelled unless the device has a Google Play account: "googlePlay" in accounts.json under Application.persistentDataPath, {"id": ..., "name": ...}, read when the game authenticates; reported scores are kept here and loaded back ranked.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine.SocialPlatforms;
 
@@ -21,9 +22,6 @@ namespace UnityEngine
         public static ILeaderboard CreateLeaderboard() { return Active.CreateLeaderboard(); }
 
         public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
-
-        // For the tests: the user who signs in when the game asks (Authenticate then answers true).
-        public static void SignInForTest(string id, string userName) { Local.SetAccount(id, userName); }
 
         // For the tests: another player of the service, a friend of the signed-in user or not.
         public static void AddPlayerForTest(string id, string userName, bool friend) { Local.AddPlayer(id, userName, friend); }
@@ -132,6 +130,9 @@ namespace UnityEngine.SocialPlatforms
 
         internal static void Authenticate(Action<bool> callback)
         {
+            var file = Path.Combine(Application.persistentDataPath, "accounts.json");
+            var user = File.Exists(file) ? JsonUtility.FromJson<Accounts>(File.ReadAllText(file)).googlePlay : null;
+            _account = user != null && user.id != "" ? Player(user.id, user.name) : null;
             _authenticated = _account != null;
             if (callback != null) callback(_authenticated);
         }
@@ -159,12 +160,6 @@ namespace UnityEngine.SocialPlatforms
                 board.localUserScore = ranked.FirstOrDefault(s => s.userID == user.id);
             }
             if (callback != null) callback(user != null);
-        }
-
-        internal static void SetAccount(string id, string userName)
-        {
-            _account = Player(id, userName);
-            _authenticated = false;
         }
 
         internal static void AddPlayer(string id, string userName, bool friend)
@@ -195,6 +190,20 @@ namespace UnityEngine.SocialPlatforms
             profile.userName = userName;
             return profile;
         }
+    }
+
+    // The accounts on this device, as accounts.json holds them.
+    [Serializable]
+    class Accounts
+    {
+        public Account googlePlay;
+    }
+
+    [Serializable]
+    class Account
+    {
+        public string id;
+        public string name;
     }
 
     class UserProfile : IUserProfile

@@ -85,6 +85,13 @@ namespace WildCity.Tests.Support
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("LoadingBar") == null, 300), "the loading bar stayed");
         }
 
+        // The player's accounts on this device, in the file the program reads them from (accounts.json in the data
+        // folder): the given members, e.g. "\"googlePlay\": {\"id\": \"g1\", \"name\": \"Me\"}".
+        protected static void SaveAccounts(params string[] accounts)
+        {
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "accounts.json"), "{" + string.Join(", ", accounts) + "}");
+        }
+
         // The settings popup, opened with its button on the menu's run tab.
         protected static void OpenSettings()
         {
