@@ -22,7 +22,7 @@ namespace WildCity.Host
     // It ends at quit, at the end of the input or when the game quits. The game's log goes to standard output.
     public static class Program
     {
-        static readonly Vector2 TouchPoint = new Vector2(540f, 300f);
+        static readonly Vector2 TouchPoint = new Vector2(540f, 400f);
         const int SwipeSteps = 5;
 
         public static int Main(string[] args)

@@ -135,7 +135,7 @@ namespace WildCity.Host
         // A tab's scroll view, hanging from the tab's top (its pivot, from which the tutorials scroll to their targets).
         static ScrollRect Scroll(string name, Transform tab)
         {
-            var scroll = Node(name, tab, 0, 860, W, 1720).AddComponent<ScrollRect>();
+            var scroll = Graphic<Image>(name, tab, 0, 860, W, 1720).gameObject.AddComponent<ScrollRect>();
             ((RectTransform)scroll.transform).pivot = new Vector2(0.5f, 1f);
             scroll.horizontal = false;
             scroll.content = (RectTransform)Node("Content", scroll.transform, 0, 0, W, 3000).transform;
