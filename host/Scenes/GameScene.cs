@@ -162,7 +162,7 @@ namespace WildCity.Host
 
             s.AdManager = Ui<AdManager>("AdManager", root);
             Set(s.AdManager, "_panel", Ui<Image>("AdPanel", s.AdManager.transform).gameObject);
-            Set(s.AdManager, "_text", Ui<Text>("AdText", s.AdManager.transform));
+            Set(s.AdManager, "_text", Ui<Text>("AdText", Get<GameObject>(s.AdManager, "_panel").transform));
             Get<GameObject>(s.AdManager, "_panel").SetActive(false);
 
             var c = s.ContinueMenu = Ui<ContinueMenu>("ContinueMenu", root);
