@@ -1,7 +1,6 @@
 // Stand-in for Facebook.Unity's FB API (the Facebook SDK cannot be had here): nobody is signed in and a login is cancelled unless the device has a Facebook account: "facebook" in accounts.json under Application.persistentDataPath, {"id": ..., "name": ..., "friends": [{"id": ..., "name": ...}]}, read at each login (friends are the user's friends who use the app); then the login succeeds and Graph calls answer from that user's data. Callbacks come when the current frame ends, never inside the call.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Facebook.MiniJSON;
 using UnityEngine;
@@ -138,13 +137,10 @@ namespace Facebook.Unity
         // The Facebook account on this device, null when accounts.json has none.
         static GraphUser Account()
         {
-            var file = Path.Combine(Application.persistentDataPath, "accounts.json");
-            var accounts = File.Exists(file) ? Json.Deserialize(File.ReadAllText(file)) as Dictionary<string, object> : null;
-            var user = accounts != null && accounts.ContainsKey("facebook") ? (Dictionary<string, object>)accounts["facebook"] : null;
-            if (user == null) return null;
-            var account = new GraphUser((string)user["id"], (string)user["name"]);
-            if (user.ContainsKey("friends"))
-                foreach (Dictionary<string, object> friend in (List<object>)user["friends"]) account.Friends.Add(new GraphUser((string)friend["id"], (string)friend["name"]));
+            var user = UnityEngine.SocialPlatforms.Accounts.Load().facebook;
+            if (user == null || string.IsNullOrEmpty(user.id)) return null;
+            var account = new GraphUser(user.id, user.name);
+            if (user.friends != null) foreach (var friend in user.friends) account.Friends.Add(new GraphUser(friend.id, friend.name));
             return account;
         }
 

@@ -130,8 +130,7 @@ namespace UnityEngine.SocialPlatforms
 
         internal static void Authenticate(Action<bool> callback)
         {
-            var file = Path.Combine(Application.persistentDataPath, "accounts.json");
-            var user = File.Exists(file) ? JsonUtility.FromJson<Accounts>(File.ReadAllText(file)).googlePlay : null;
+            var user = Accounts.Load().googlePlay;
             _account = user != null && user.id != "" ? Player(user.id, user.name) : null;
             _authenticated = _account != null;
             if (callback != null) callback(_authenticated);
@@ -192,11 +191,18 @@ namespace UnityEngine.SocialPlatforms
         }
     }
 
-    // The accounts on this device, as accounts.json holds them.
+    // The accounts on this device, as accounts.json in the data folder holds them (Facebook's too).
     [Serializable]
     class Accounts
     {
         public Account googlePlay;
+        public Account facebook;
+
+        internal static Accounts Load()
+        {
+            var file = Path.Combine(Application.persistentDataPath, "accounts.json");
+            return File.Exists(file) ? JsonUtility.FromJson<Accounts>(File.ReadAllText(file)) : new Accounts();
+        }
     }
 
     [Serializable]
@@ -204,6 +210,7 @@ namespace UnityEngine.SocialPlatforms
     {
         public string id;
         public string name;
+        public List<Account> friends;
     }
 
     class UserProfile : IUserProfile
