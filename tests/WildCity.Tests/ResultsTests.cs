@@ -85,7 +85,7 @@ namespace WildCity.Tests
         // its countdown runs out, with a hint; they add the run's coins and distance once, and a score below the
         // highscore keeps it. A distance box comes once the distance passes the next box's (the chest on the continue
         // screen's distance bar), and not while the tutorial's boxes (given for won levels) come first. Leaving lost
-        // results reports the level failed.
+        // results reports the level failed, also when a finger was on the screen as they came.
         [Fact]
         public void LostRunsAddCoinsAndDistanceOnceAndADistanceBoxComesWhenItsDistanceIsPassed()
         {
@@ -125,7 +125,7 @@ namespace WildCity.Tests
             DieAtRow(12);
             Assert.True(Scene.ContinueMenu.gameObject.activeSelf);
             Assert.False(Shown("DistanceBarChest"));
-            EngineLoop.RunFor(6f);
+            Assert.True(EngineLoop.RunUntil(() => { Input.AddTouch(0, TouchPoint, TouchPhase.Moved); return Scene.DeathMenu.gameObject.activeSelf; }, 300));
             Assert.False(Scene.ContinueMenu.gameObject.activeSelf);
             Assert.True(Scene.DeathMenu.gameObject.activeSelf);
             Assert.False(Shown("RewardBoxParent"));

@@ -303,7 +303,6 @@ public class ResultsMenu : _WildCity.Menu.MenuBase<ResultsMenu>
 
 		_resultsBG.SetActive(true);
 		_checkAnyKey = true;
-		StartCoroutine(CheckAnyKey ());
 
 		_sequence = DOTween.Sequence();
 		_sequence.SetUpdate(true);
@@ -396,6 +395,7 @@ public class ResultsMenu : _WildCity.Menu.MenuBase<ResultsMenu>
 			EndgameMenu.Instance.Show();
 
 		_sequence.OnComplete(ShowOnComplete);
+		StartCoroutine(CheckAnyKey ());
 		yield return null;
 	}
 

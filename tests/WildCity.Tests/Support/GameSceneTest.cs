@@ -15,7 +15,7 @@ namespace WildCity.Tests.Support
     // swipes, and a walk that plans its hops around blockers, open water and nearby enemies.
     public abstract class GameSceneTest : GameTest
     {
-        static readonly Vector2 TouchPoint = new Vector2(540f, 400f);
+        protected static readonly Vector2 TouchPoint = new Vector2(540f, 400f);
 
         protected GameSceneTest()
         {
