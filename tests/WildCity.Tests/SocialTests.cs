@@ -96,6 +96,21 @@ namespace WildCity.Tests
             Assert.Equal(8, Rows.Length);
         }
 
+        // The menu's handler takes over the kept one's friends and destroys it before its scripts run again.
+        [Fact]
+        public void BackInTheMenuOnlyItsOwnFacebookHandlerRuns()
+        {
+            SavePlayer();
+            OpenLeaderboard();
+            LogIn();
+            var kept = Scene.Facebook;
+            _WildCity.Map.MapManager.LoadMenuLevel();
+            Assert.True(EngineLoop.RunUntil(() => Scene.Facebook != kept, 300));
+
+            Assert.Equal(new[] { Scene.Facebook }, Object.FindObjectsOfType<FacebookHandler>());
+            Assert.Equal(8, Scene.Facebook.FriendList.Count);
+        }
+
         [Fact]
         public void WithoutAnAccountLoginIsCancelledAndTheBonusIsPaidOnce()
         {

@@ -73,11 +73,7 @@ namespace UnityEngine
                         || c._wait is Coroutine && ((Coroutine)c._wait)._done
                         || c._wait is AsyncOperation && ((AsyncOperation)c._wait).isDone);
             Call("LateUpdate");
-
-            var due = _destroyQueue.Where(p => p.Value <= Time.time).ToList();
-            foreach (var p in due) _destroyQueue.Remove(p);
-            foreach (var p in due) p.Key.DestroyNow();
-            _behaviours.RemoveAll(b => b._destroyed);
+            DestroyDue();
 
             if (_pendingScene != null) LoadNow();
             var ended = FrameEnded;
@@ -167,6 +163,14 @@ namespace UnityEngine
                 _destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
         }
 
+        static void DestroyDue()
+        {
+            var due = _destroyQueue.Where(p => p.Value <= Time.time).ToList();
+            foreach (var p in due) _destroyQueue.Remove(p);
+            foreach (var p in due) p.Key.DestroyNow();
+            _behaviours.RemoveAll(b => b._destroyed);
+        }
+
         internal static AsyncOperation LoadScene(string name)
         {
             _pendingScene = name;
@@ -184,6 +188,8 @@ namespace UnityEngine
             Action build;
             if (_scenes.TryGetValue(name, out build)) build();
             else Debug.LogError("Scene '" + name + "' couldn't be loaded: no builder is registered for it.");
+            // what the new scene's Awake destroyed is gone before the next frame's scripts run
+            DestroyDue();
             operation.Complete();
         }
 
