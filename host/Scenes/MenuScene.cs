@@ -297,7 +297,9 @@ namespace WildCity.Host
             var panel = Graphic<Image>("LanguagePanel", Popups.transform, 0, 0, W, H);
             var languages = Add<LanguageSelectionMenu>("Languages", panel.transform, 1000, 1400);
             languages.gameObject.AddComponent<VerticalLayoutGroup>().spacing = 20f;
-            Label(Btn<Toggle>(languages.transform, "LanguageTemplate", 0, 0).transform, "Label");
+            var template = Btn<Toggle>(languages.transform, "LanguageTemplate", 0, 0);
+            template.group = languages.gameObject.AddComponent<ToggleGroup>();
+            Label(template.transform, "Label");
             var settingsBg = Get<Graphic>(Settings, "_bg");
             Wire(languages, "_bg", panel, "_panel", panel.gameObject, "_settingsBg", settingsBg, "_settingsPanel", settings.gameObject);
             panel.gameObject.SetActive(false);

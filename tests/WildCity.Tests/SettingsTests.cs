@@ -74,6 +74,7 @@ namespace WildCity.Tests
 
             Assert.True(EventSystem.Click(choices["Deutsch"].gameObject));
             Assert.Equal("Leben", LanguageManager.Instance.GetTextValue("Menu.Label.Lifes"));
+            Assert.False(choices["English"].isOn); // one choice: a tap on English switches back
             Assert.False(GameObject.Find("LanguagePanel") != null);
             Assert.True(SettingsPopupscript.Instance.IsShown());
 
