@@ -87,6 +87,18 @@ namespace WildCity.Tests
             Assert.False(Scene.SlotMachine.gameObject.activeSelf);
         }
 
+        // Without the coins for a spin, the no-funds popup's way to the shop closes the slot machine on the shop.
+        [Fact]
+        public void TheMissingCoinsForASpinLeadToTheShop()
+        {
+            OpenSlotMachine(30);
+            Assert.True(Tap("Spin"));
+            Assert.True(Tap("ToShop"));
+            Assert.False(Scene.SlotMachine.gameObject.activeSelf);
+            Assert.Equal(MainMenuController.MENU_TAB_SHOP, Scene.MainMenu.CurrentTabIndex);
+            Assert.Equal(30, PlayerInventory.Coins);
+        }
+
         // An ad (AdManager) gives a free spin (a paid one asks for the coins missing, in front of the slot machine): the
         // menu takes no touches while it plays; the next ad spin comes after GSTimingConfig's wait.
         [Fact]

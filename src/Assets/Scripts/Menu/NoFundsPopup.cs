@@ -65,6 +65,10 @@ public class NoFundsPopup : Singleton<NoFundsPopup>
     private void GoToShop()
     {
         Close();
+        if (Singleton<SlotMachine>.Instance != null)
+        {
+            Singleton<SlotMachine>.Instance.gameObject.SetActive(false);
+        }
         Singleton<MainMenuController>.Instance.GoToTab(MainMenuController.MENU_TAB_SHOP);
         Singleton<ShopScroller>.Instance.ScrollToGold();
     }
