@@ -88,7 +88,8 @@ namespace WildCity.Host
             Wire(StartButton, "_mainMenuTab", Tabs[2].gameObject, "_MenuNavigation", _nav, "_playAnywayPopup", Get(PlayAnyway, "_panel"),
                 "_playAnywayReasonText", Get(PlayAnyway, "_text"));
             BuildCollectionShopAndSlotMachine();
-            // the no-funds popup in front of the popups and the slot machine that open it
+            // the popup window in front of the panels it speaks over; the no-funds popup in front of the popups and the slot machine that open it
+            PopupWindow.transform.SetAsLastSibling();
             NoFunds.transform.SetAsLastSibling();
 
             Popups.SetActive(true);

@@ -24,7 +24,8 @@ namespace WildCity.Tests
         {
             CloudVariables.LevelReached = 4;
             OpenMenu();
-            Assert.True(EventSystem.Click("Login")); // the Facebook benefits' panel in front (the login is cancelled)
+            Assert.True(EventSystem.Click("Ok")); // the popup window in front
+            Assert.True(EventSystem.Click("Login")); // then the Facebook benefits' panel (the login is cancelled)
             OpenSettings();
             Assert.True(EventSystem.Click("Notifications"));
 

@@ -148,10 +148,11 @@ namespace WildCity.Tests
         }
 
         [Fact]
-        public void ShopCollectionAndLeaderboardAreExplainedOnFirstOpen()
+        public void ShopCollectionLeaderboardAndSlotMachineAreExplainedOnFirstOpen()
         {
             SaveProgress(3);
-            SaveTutorials(t => t != TutorialType.ShopFirstOpen && t != TutorialType.CollectionFirstOpen && t != TutorialType.LeaderboardFirstOpen);
+            SaveTutorials(t => t != TutorialType.ShopFirstOpen && t != TutorialType.CollectionFirstOpen && t != TutorialType.LeaderboardFirstOpen
+                && t != TutorialType.SlotmachineFirstOpen);
             OpenMenu();
             foreach (var tab in new[] { "Shop", "Collection", "Leaderboard" })
             {
@@ -162,10 +163,20 @@ namespace WildCity.Tests
                 Assert.False(Tap("NavRun"));
                 Assert.True(Tap("Ok"));
             }
+            Assert.True(Tap("NavRun"));
+            EngineLoop.RunFor(1f);
+            Assert.True(Tap("SlotmachineButton"));
+            EngineLoop.RunFor(1f);
+            Assert.Equal(Text("Tutorial.SlotmachineIntro"), PopupText);
+            Assert.False(Tap("Spin"));
+            Assert.True(Tap("Ok"));
+            Assert.True(Tap("SlotBack"));
+            EngineLoop.RunFor(1f);
             Assert.True(Tap("NavShop"));
             EngineLoop.RunFor(1f);
             Assert.False(Scene.PopupWindow.IsShown());
-            Assert.True(new[] { TutorialType.ShopFirstOpen, TutorialType.CollectionFirstOpen, TutorialType.LeaderboardFirstOpen }.All(Saved));
+            Assert.True(new[] { TutorialType.ShopFirstOpen, TutorialType.CollectionFirstOpen, TutorialType.LeaderboardFirstOpen,
+                TutorialType.SlotmachineFirstOpen }.All(Saved));
         }
     }
 }
