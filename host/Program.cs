@@ -12,7 +12,8 @@ namespace WildCity.Host
     // The start of the game: does Unity's part. It loads the first scene, runs the frames and takes the player's
     // actions from standard input, one a line ("#" lines are comments):
     //   click NAME [N]    a tap on the named button (the N-th of that name, as screen lists them)
-    //   tap               a tap on the game's view
+    //   tap [NAME X]      a tap on the game's view, or on the named object at X of its width (0 its left end, 1 its
+    //                     right end): a slider is set where the finger goes down
     //   swipe left|right|up|down   a finger moving in steps from down to up
     //   back              the Android back key
     //   home              the Android home key: the app goes to the background and comes back
@@ -58,14 +59,15 @@ namespace WildCity.Host
                     EngineLoop.Step();
                     break;
                 case "tap":
-                    Touch(Vector2.zero);
+                    if (argument.Length == 0) Touch(TouchPoint, Vector2.zero);
+                    else if (!TapAt(argument)) Console.WriteLine("> tap, or tap NAME X with X from 0 to 1");
                     break;
                 case "swipe":
                     var directions = new Dictionary<string, Vector2>
                     {
                         { "left", new Vector2(-1f, 0f) }, { "right", new Vector2(1f, 0f) }, { "up", new Vector2(0f, 1f) }, { "down", new Vector2(0f, -1f) }
                     };
-                    if (directions.ContainsKey(argument)) Touch(directions[argument] * 300f);
+                    if (directions.ContainsKey(argument)) Touch(TouchPoint, directions[argument] * 300f);
                     else Console.WriteLine("> swipe left, right, up or down");
                     break;
                 case "home":
@@ -96,18 +98,32 @@ namespace WildCity.Host
             }
         }
 
-        // A finger down, then up after moving by delta in steps, a frame each (none: a tap).
-        static void Touch(Vector2 delta)
+        // A finger down at a point, then up after moving by delta in steps, a frame each (none: a tap).
+        static void Touch(Vector2 point, Vector2 delta)
         {
-            Input.AddTouch(0, TouchPoint, TouchPhase.Began);
+            Input.AddTouch(0, point, TouchPhase.Began);
             EngineLoop.Step();
             for (int i = 1; delta != Vector2.zero && i < SwipeSteps; i++)
             {
-                Input.AddTouch(0, TouchPoint + delta * i / SwipeSteps, TouchPhase.Moved);
+                Input.AddTouch(0, point + delta * i / SwipeSteps, TouchPhase.Moved);
                 EngineLoop.Step();
             }
-            Input.AddTouch(0, TouchPoint + delta, TouchPhase.Ended);
+            Input.AddTouch(0, point + delta, TouchPhase.Ended);
             EngineLoop.Step();
+        }
+
+        // "NAME X": a tap on the named object, at X of its width from its left end and half its height.
+        static bool TapAt(string argument)
+        {
+            int space = argument.LastIndexOf(' ');
+            float x;
+            if (space < 0 || !float.TryParse(argument.Substring(space + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)) return false;
+            var target = GameObject.Find(argument.Substring(0, space));
+            if (target == null || !(target.transform is RectTransform)) return false;
+            var corners = new Vector3[4];
+            ((RectTransform)target.transform).GetWorldCorners(corners);
+            Touch(Vector2.Lerp((corners[0] + corners[1]) * 0.5f, (corners[2] + corners[3]) * 0.5f, x), Vector2.zero);
+            return true;
         }
 
         // "NAME N": the N-th button of that name as screen lists them; otherwise the first of that name.

@@ -41,7 +41,7 @@ namespace WildCity.Tests
             Assert.True(EventSystem.Click("Music"));
             Assert.True(EventSystem.Click("Notifications"));
             Assert.True(EventSystem.Click("Shadows"));
-            EventSystem.Click("VolumeSlider"); // a tap in the middle of the slider (a press: no click)
+            Assert.True(EventSystem.Click("VolumeSlider")); // a tap in the middle of the slider
             Assert.Equal(-80f, Mixer("VolumeSFX"));
             Assert.Equal(-80f, Mixer("VolumeMusic"));
             Assert.True(UTNotifications.Manager.Instance.NotificationsEnabled());

@@ -29,19 +29,20 @@ namespace WildCity.Tests
         }
 
         // The languages share one name: screen numbers them with the text each shows and click takes the number. A
-        // swipe moves the finger in steps, so the menu follows it to the next tab; the home key sends the app to the
-        // background and back, and the reminder is scheduled.
+        // tap on the volume slider sets it where the finger goes down. A swipe moves the finger in steps, so the menu
+        // follows it to the next tab; the home key sends the app to the background and back, and the reminder is scheduled.
         [Fact]
-        public void TheProgramTapsOneOfTheSameNamedButtonsSwipesToTheNextTabAndGoesHome()
+        public void TheProgramTapsOneOfTheSameNamedButtonsSetsTheVolumeSwipesToTheNextTabAndGoesHome()
         {
             QualityManager.CurrentQualityLevel = QualityManager.QualityLevel.Medium;
             CloudOnce.CloudVariables.LevelReached = 1;
             var screens = RunProgram("wait 3\nclick Ok\nclick SettingsButton\nclick LanguageButton\nscreen\nclick LanguageTemplate(Clone) 1\n" +
-                "click Notifications\nclick Close\nswipe left\nhome\nscreen\n");
+                "click VolumeSlider\ntap VolumeSlider 0.2\nclick Notifications\nclick Close\nswipe left\nhome\nscreen\n");
 
             Assert.DoesNotContain(screens, l => l.StartsWith("> no button"));
             Assert.Contains("LanguageTemplate(Clone) 1 (Deutsch), LanguageTemplate(Clone) 2 (English)", screens[1]);
             Assert.Equal("de", SmartLocalization.LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+            Assert.Equal(0.2f, GameSettings.Instance.Volume, 3);
             Assert.Equal(MainMenuController.MENU_TAB_MAP, MainMenuController.Instance.CurrentTabIndex);
             Assert.Single(UTNotifications.Manager.Instance.ScheduledNotifications);
         }

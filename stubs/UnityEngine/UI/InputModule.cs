@@ -156,7 +156,7 @@ namespace UnityEngine.EventSystems
             return _pointers.TryGetValue(pointerId, out last) && last.pointerEnter != null;
         }
 
-        // EventSystem.Click: a press and release at the centre of target, if the raycast there reaches it.
+        // EventSystem.Click: a press and release at the centre of target, if the raycast there reaches it; true if it clicked or set a slider.
         internal bool Click(GameObject target)
         {
             var rt = target.transform as RectTransform;
@@ -173,8 +173,9 @@ namespace UnityEngine.EventSystems
             data.pointerCurrentRaycast = hit;
             _clicked = null;
             ProcessTouchPress(data, true, false);
+            var slider = data.pointerPress == null ? null : data.pointerPress.GetComponent<Slider>();
             ProcessTouchPress(data, false, true);
-            bool clicked = _clicked != null;
+            bool clicked = _clicked != null || slider != null && slider.IsInteractable();
             _clicked = null;
             return clicked && interactable;
         }
