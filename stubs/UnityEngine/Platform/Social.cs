@@ -131,7 +131,7 @@ namespace UnityEngine.SocialPlatforms
         internal static void Authenticate(Action<bool> callback)
         {
             var user = Accounts.Load().googlePlay;
-            _account = user != null && user.id != "" ? Player(user.id, user.name) : null;
+            _account = user != null && !string.IsNullOrEmpty(user.id) ? Player(user.id, user.name) : null;
             _authenticated = _account != null;
             if (callback != null) callback(_authenticated);
         }
