@@ -49,6 +49,11 @@ namespace WildCity.Tests
             Assert.Equal(Mathf.RoundToInt(Map.LevelLength * 0.2f), coins.Count);
             Assert.All(coins, tile => Assert.Contains(tile, pathTiles));
             Assert.NotEmpty((System.Collections.IDictionary)Get(Scene.GraphicsManager, "_spawned"));
+
+            // From level 59 the blocker fills place blockers, and none may close the one tile a curve is entered by.
+            StartLevel(59, 0);
+            end = Map.SectionMap.Sections.Last();
+            Assert.True(Reachable(PlayerTile).Overlaps(end.GetFreePlayerPath().Select(p => end.GetWorldPosition(p))));
         }
 
         [Fact]

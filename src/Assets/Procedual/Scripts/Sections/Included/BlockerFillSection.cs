@@ -73,7 +73,7 @@ namespace _WildCity.Procedual.Sections
         {
             CheckPowerups(out PowerupType? powerupType);
             this._blockers = new GMBlockers();
-            if (powerupType == PowerupType.Dash)
+            if (powerupType == PowerupType.Dash || SectionMap.ContinuousParameters.DistanceToNextCurve <= Length)
             {
                 _blockers.OverrideAmount(new RangeInt(0, 0));
                 return;
