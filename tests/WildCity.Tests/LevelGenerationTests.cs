@@ -74,6 +74,13 @@ namespace WildCity.Tests
             Assert.True(Map.LevelLength > length + 30);
             StartLevel(2, 7);
             Assert.DoesNotContain(Map.SectionMap.Sections, s => s.AppearAtDifficultyPercent > DifficultyManager.DifficultyFactor * 100f);
+
+            // The timed blockers' section asks for 1 to 2 blockers when easy (2 to 3 when hard): at level 14, at most 2.
+            StartLevel(14, 0);
+            var timed = Map.SectionMap.Sections.OfType<TimedBlockerSection>().ToList();
+            Assert.Equal(2, timed.Count);
+            Assert.All(timed, s => Assert.InRange(Tiles<MapElementBlockerTimed>().Count(t =>
+                Map.SectionMap.GetSectionForLogicalPosition(Map.CurveMap.GetLogicalPositionForStreetWorlPos(t)) == s), 1, 2));
         }
 
         [Fact]

@@ -16,6 +16,7 @@ namespace _WildCity.Procedual.Sections.Gameplay
 		[SerializeField]
 		private GameObject _blockerBlockingPrefab;
 
+		[System.Serializable]
 		public class ParametersBlockersTimes : Parameters
 		{
 			[RangeValue(0f,20f)]
