@@ -35,7 +35,7 @@ namespace _WildCity.Procedual {
 					}
 				}
 				sectionPlacement.AddGraphicsElement(new Point(Section.SurroundingWidth.min, i + position.Y), THUtils.ScriptableSingleton<StreetGraphicsManager>.Instance.CarTrailsMesh.GetMesh(20), Direction.D180);
-				sectionPlacement.MarkHorizontalStreetPosition(position.Y);
+				sectionPlacement.MarkHorizontalStreetPosition(position.Y + i);
 				lastYPosition = position.Y + i;
 				SectionMapGenerator.RegisterHorizontalLane(position.Y + i + sectionPlacement.SectionStartPosition, true);
 			}
@@ -215,7 +215,7 @@ namespace _WildCity.Procedual {
 
 		private void PlaceCenterStripes(GenericGraphicsLayout layout, SectionMap map, int startPosition) {
 			int startLogicalPosition = startPosition;
-			while (startLogicalPosition < _logicalEndPosition) {
+			while (startLogicalPosition < _logicalEndPosition - 1) {
 				startLogicalPosition++;
 
 				if (map.HorizontalStreetLanes.Contains(startLogicalPosition)) {
