@@ -227,7 +227,7 @@ namespace _WildCity.Procedual
 				result.x = worldPos.z;
 				result.z = worldPos.x;
 			}
-			result -= Origin.AsVector3;
+			result -= IsRightDirection ? new Point(Origin.Y, Origin.X).AsVector3 : Origin.AsVector3;
 			result.z += LogicalStartPosition;
 
 			return result;
