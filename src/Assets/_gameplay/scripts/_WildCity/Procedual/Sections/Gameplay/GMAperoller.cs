@@ -108,7 +108,7 @@ namespace _WildCity.Procedual.Sections.Gameplay
 					);
 				}
 
-				if (sectionPlacement.CurrentCurve.Biome.BiomeType == BiomeType.Park)
+				if (i == 0 && sectionPlacement.CurrentCurve.Biome.BiomeType == BiomeType.Park)
 				{
 					int startPosition = sectionPlacement.SectionStartPosition;
 					SectionMapGenerator.RegisterHorizontalLane(startPosition, false);
@@ -132,6 +132,7 @@ namespace _WildCity.Procedual.Sections.Gameplay
 			aperoller.PointReached -= AperollerOnPointReached;
 			aperoller.StartMovement -= AperollerOnStartMovement;
 			aperoller.Deactivated -= AperollerOnDeactivated;
+			_apeHolders.Remove(aperoller);
 		}
 
 		private void AperollerOnStartMovement(Aperoller aperoller, bool fromStart)
