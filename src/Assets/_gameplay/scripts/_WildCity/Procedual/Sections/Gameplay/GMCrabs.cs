@@ -73,7 +73,8 @@ namespace _WildCity.Procedual.Sections.Gameplay
 				}
 
 				int pauseIndex = DGetRandom(_easy.PathLength, _hard.PathLength) - 1;	
-				while (pauseIndex == _lastLength)
+				RangeInt pathLength = DGetRange(_easy.PathLength, _hard.PathLength);
+				while (pauseIndex == _lastLength && pathLength.min != pathLength.max)
 				{
 					pauseIndex = DGetRandom(_easy.PathLength, _hard.PathLength) - 1;
 				}
