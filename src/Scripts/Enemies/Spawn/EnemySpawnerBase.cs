@@ -103,6 +103,9 @@ namespace _WildCity.Enemies.Spawn {
 			if (SingletonAutoInstance<UnityUpdateHelper>.Instance != null) {
 				SingletonAutoInstance<UnityUpdateHelper>.Instance.OnFixedUpdate -= FixedUpdate;
 			}
+			if (MapManager.Instance != null) {
+				MapManager.Instance.Destroyed -= InstanceOnDestroyed;
+			}
 		}
 		
 		private void FixedUpdate() {

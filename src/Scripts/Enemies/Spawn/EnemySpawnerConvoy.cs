@@ -99,6 +99,9 @@ namespace _WildCity.Enemies.Spawn {
 			if (SingletonAutoInstance<UnityUpdateHelper>.Instance != null) {
 				SingletonAutoInstance<UnityUpdateHelper>.Instance.OnUpdate -= Update;
 			}
+			if (MapManager.Instance != null) {
+				MapManager.Instance.Destroyed -= InstanceOnDestroyed;
+			}
 		}
 		
 		private void Update() {
@@ -107,6 +110,10 @@ namespace _WildCity.Enemies.Spawn {
 			}
 
 			this._spawnTimeRemaining -= Time.deltaTime;
+			if (_preSpawnEventTime > 0f && !this._preSpawnTriggered && this._spawnTimeRemaining <= this._preSpawnEventTime) {
+				this._preSpawnTriggered = true;
+				this.OnPreSpawn();
+			}
 			if (this._spawnTimeRemaining <= 0f) {
 				this.CheckSpawn(out this._spawnTimeRemaining);
 			}
@@ -125,8 +132,7 @@ namespace _WildCity.Enemies.Spawn {
 				foreach (MovingEnemyBase movingEnemyBase in spawned) {
 					movingEnemyBase.SimulateTime(nextTime);
 				}
-				this.OnSpawned(spawnedEnemy);
-			} while (spawned[0].TimeToDespawnPoint > nextTime);
+			} while (_active && spawned[0].TimeToDespawnPoint > nextTime);
 		}
 
 		private MovingEnemyBase CheckSpawn(out float timeTilNextSpawn) {
