@@ -106,7 +106,9 @@ namespace _WildCity.Enemies.Spawn {
 
 				}
 			}
-			SpawnAudio(this._audioPrefab);
+			if (this._audioPrefab != null) {
+				SpawnAudio(this._audioPrefab);
+			}
 			return spawned;
 		}
 

@@ -182,6 +182,7 @@ namespace _WildCity.Enemies
 		{
 			_jumpTime = 0;
 			_upOnly = false;
+			_stopOnNextTile = false;
 
 			_destroyed = false;
 			
