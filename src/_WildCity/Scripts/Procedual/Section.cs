@@ -304,7 +304,7 @@ namespace _WildCity.Procedual
                 _freePlayerPath = new List<Point>();
 
                 var previousX = 0;
-                var halfStreetWidth = Mathf.Min(StreetWidth,CurrentCurve.Biome.DefaultLevelWidth/2);
+                var halfStreetWidth = Mathf.Min(StreetWidth/2,CurrentCurve.Biome.DefaultLevelWidth/2);
                 for (int y = 0; y < Length; y++)
                 {
                     if (y == 0)
@@ -695,7 +695,7 @@ namespace _WildCity.Procedual
                                        bool castShadow = true)
         {
             Point worldPosition = GetWorldPosition(point);
-            int rotationResult = SectionDirection == SectionDirection.Left ? -90 : (int) rotation;
+            int rotationResult = (SectionDirection == SectionDirection.Left ? -90 : 0) + (int) rotation;
             _genericGraphicsLayout.AddPrefab(worldPosition,CurrentCurve, transform, Point.One, Vector3.one, Vector3.zero,
                                    rotationResult, castShadow);
         }
