@@ -113,6 +113,9 @@ namespace _WildCity.Map
         void Deactivate()
         {
             UnityUpdateHelper.Instance.OnUpdate -= Update;
+            MapManager.Instance.Destroyed -= Deactivate;
+            PoolManager.Pools["Objects"].Despawn(_dangerousObject.transform);
+            PoolManager.Pools["Objects"].Despawn(_safeObject.transform);
         }
 
         void Activate()
