@@ -309,8 +309,6 @@ public class CoinSpawner : THUtils.Singleton<CoinSpawner>
                 continue;
             }
 
-            lastLogicPos = logicalPos;
-
             var curve = MapManager.Instance.CurveMap.GetCurveForLogicalPosition(logicalPos);
 
             var existing = gameplayLayout.GetElementAt(worldPos);
@@ -325,6 +323,7 @@ public class CoinSpawner : THUtils.Singleton<CoinSpawner>
                 gameplayLayout.AddElement(o, worldPos, section.LogicalStartPosition + sectionPos.Y);
                 existing.CollisionObjectEnter(o);
 
+                lastLogicPos = logicalPos;
                 spawnedCount++;
                 loopProtection = 0;
             }
