@@ -15,6 +15,7 @@ public class Bird : Singleton<Bird>
 
     private bool _fixToPlayer;
     private Tweener _endTween;
+    private Tweener _startTween;
 
     private AudioSource _loop;
 
@@ -30,7 +31,7 @@ public class Bird : Singleton<Bird>
 
         this.DelayExec(0f, () =>
         {
-            transform.DOMove(Player.Instance.transform.position, 10f).SetSpeedBased().SetEase(Ease.Linear).OnComplete(() =>
+            _startTween = transform.DOMove(Player.Instance.transform.position, 10f).SetSpeedBased().SetEase(Ease.Linear).OnComplete(() =>
                {
                    _fixToPlayer = true;
                    Singleton<AudioManager>.Instance.PlayEffect(_pickupSound);
@@ -50,6 +51,11 @@ public class Bird : Singleton<Bird>
 
     public void EndFlight()
     {
+        if (_startTween != null && _startTween.IsActive())
+        {
+            _startTween.Complete();
+        }
+
         if (_fixToPlayer)
         {
             _loop.Stop();
