@@ -52,7 +52,7 @@ public class AudioManager : Singleton<AudioManager>
         source.Play();
         if (!loop)
         {
-            Destroy(source, clip.length + 0.1f);
+            Destroy(source, clip.length / Mathf.Abs(source.pitch) + 0.1f);
         }
 
         return source;
