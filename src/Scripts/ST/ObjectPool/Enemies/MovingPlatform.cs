@@ -229,6 +229,10 @@ namespace _WildCity.Enemies
 
 			if (_lastPlayerOnMe != _playerOnMe)
 			{
+				if (_sequence != null)
+				{
+					_sequence.Kill();
+				}
 				_sequence = DOTween.Sequence();
 				if (_playerOnMe)
 				{
