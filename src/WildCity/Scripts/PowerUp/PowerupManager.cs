@@ -238,6 +238,11 @@ namespace _WildCity.PowerUp
 
 				if (sectionsToPrefer.Count == 0)
 				{
+					if (!CurrentPowerupMap.EasyPowerupsToUse.Contains(nextPowerup))
+					{
+						nextPowerup = RandomE.GetRandom(CurrentPowerupMap.EasyPowerupsToUse);
+					}
+					_registeredPowerups.Add(new Tuple2<Point, PowerupType>(point, nextPowerup));
 					return;
 				}
 				
@@ -368,9 +373,11 @@ namespace _WildCity.PowerUp
 
 				if (powerupAmount <= 0 || typesThatCanBeplaced.Count == 0)
 				{
+					SpawnedPowerupAmount = 0;
 					return;
 				}
 				
+				SpawnedPowerupAmount = powerupAmount;
 				for (int i = 0; i < powerupAmount; i++)
 				{
 					powerupsToPlace.Add(bucket.Next);
