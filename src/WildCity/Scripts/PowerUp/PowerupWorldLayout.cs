@@ -178,7 +178,7 @@ namespace _WildCity.PowerUp
             var currentSection = fillSection;
             while (rightOffset < _distanceBetweenSlowmotionAndRiver)
             {
-                if (currentSection.NextSection == null)
+                if (currentSection == null)
                 {
                     return true;
                 }
