@@ -752,6 +752,11 @@ namespace _WildCity
                     }
 
                 }
+                else if (touch.phase == TouchPhase.Canceled && touch.fingerId == _currentTouchId)
+                {
+                    _animator.ResetTrigger("PreJump");
+                    _currentTouchId = -1;
+                }
             }
         }
 
