@@ -77,6 +77,20 @@ namespace DG.Tweening
             _tweens.RemoveAll(t => !t._active);
         }
 
+        // DOKill: the tweens of that target are killed, completed first if asked; returns how many.
+        internal static int Kill(UnityEngine.Object target, bool complete)
+        {
+            int killed = 0;
+            foreach (var t in _tweens.ToArray())
+            {
+                var tweener = t as Tweener;
+                if (tweener == null || !t._active || !ReferenceEquals(tweener._target, target)) continue;
+                t.Kill(complete);
+                killed++;
+            }
+            return killed;
+        }
+
         // The driver went away (EngineLoop.Reset destroys it): its tweens go with it, without callbacks.
         internal static void DriverDestroyed(DOTweenComponent driver)
         {

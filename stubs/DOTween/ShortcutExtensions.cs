@@ -107,6 +107,11 @@ namespace DG.Tweening
             }, v => target.localRotation = startRotation * Quaternion.Euler(v), endValue, duration, target);
         }
 
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return DOTween.Kill(target, complete);
+        }
+
         public static Tweener DOFloat(this Material target, float endValue, string property, float duration)
         {
             return Plugins.Float(() => target.GetFloat(property), v => target.SetFloat(property, v), endValue, duration, target);

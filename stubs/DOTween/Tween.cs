@@ -61,7 +61,7 @@ namespace DG.Tweening
         internal int _completedLoops;
         internal LoopType _loopType;
         internal bool _relative, _speedBased, _started;
-        readonly UnityEngine.Object _target;
+        internal readonly UnityEngine.Object _target;
 
         internal Tweener(float duration, UnityEngine.Object target)
         {

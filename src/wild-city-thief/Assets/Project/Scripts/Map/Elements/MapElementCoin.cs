@@ -44,6 +44,7 @@ namespace _WildCity.Map
         {
             if (_spawned != null)
             {
+                _spawned.transform.DOKill(true);
                 PoolManager.Pools["Objects"].Despawn(_spawned.transform);
                 _spawned = null;
             }
@@ -91,6 +92,7 @@ namespace _WildCity.Map
             {
                 MapManager.Instance.CollisionManualLeave(this, _worldPosition);
                 MapManager.Instance.RemoveElement(this, _worldPosition);
+                _spawned.transform.DOKill(true);
                 _spawned = null;
             }
 
