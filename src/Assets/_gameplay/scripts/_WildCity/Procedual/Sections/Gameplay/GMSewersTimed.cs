@@ -42,7 +42,7 @@ namespace _WildCity.Procedual.Sections.Gameplay
 			int amount = DGetRandom(_easy.Amount, _hard.Amount);
 
 			_streetLayout.ClearFreePath(sectionPlacement.GetFreePlayerPath());
-			List<Point> streetPoints = _streetLayout.AllTiles.FindAll(tile => !sectionPlacement.IsLocalXPositionSidewalk(tile.X));
+			List<Point> streetPoints = _streetLayout.AllTiles.FindAll(tile => !sectionPlacement.IsLocalXPositionSidewalk(tile.X) && sectionPlacement.IsWalkable(tile));
 			List<Point> sewerPoints = streetPoints.GetRandomAmount(amount);
 
 			for (int i = 0; i < sewerPoints.Count; i++)
