@@ -159,6 +159,7 @@ public class LevelSelectionButton : MonoBehaviour
 			if (image == null)
 			{
 				Debug.LogError("EMPTY!!!!!", this);
+				continue;
 			}
 			image.gameObject.SetActive(false);
 		}
@@ -172,6 +173,11 @@ public class LevelSelectionButton : MonoBehaviour
 		}
 		if (this._facebookFriendIndex >= this._facebookFriends.Length)
 		{
+			return;
+		}
+		if (this._facebookFriends[this._facebookFriendIndex] == null)
+		{
+			this._facebookFriendIndex++;
 			return;
 		}
 		this._facebookFriends[this._facebookFriendIndex].sprite = avatar;
