@@ -117,6 +117,8 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 
 	private Dictionary<int, List<Sprite>> _levelFriendPictures = new Dictionary<int, List<Sprite>>();
 
+	private int _friendScoresReceived;
+
 	private ScrollRect _scrollView;
 
 	private Sequence _sequence;
@@ -350,6 +352,7 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 
 	private void FacebookHandlerOnOnScoresReceived()
 	{
+		int received = ++_friendScoresReceived;
 		_levelFriendPictures.Clear();
 		foreach (RectTransform button in _buttons)
 		{
@@ -383,7 +386,7 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 					{
 						item.AvatarUpdated += delegate(Sprite a)
 						{
-							AddFriendSprite(0, a);
+							AddLateFriendSprite(received, 0, a);
 						};
 					}
 					else
@@ -398,7 +401,7 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 					{
 						item.AvatarUpdated += delegate(Sprite a)
 						{
-							AddFriendSprite(levelNumber + 1, a);
+							AddLateFriendSprite(received, levelNumber + 1, a);
 						};
 					}
 					else
@@ -420,6 +423,23 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 			_levelFriendPictures.Add(level, new List<Sprite>());
 		}
 		_levelFriendPictures[level].Add(sprite);
+	}
+
+	private void AddLateFriendSprite(int received, int level, Sprite sprite)
+	{
+		if (received != _friendScoresReceived)
+		{
+			return;
+		}
+		AddFriendSprite(level, sprite);
+		foreach (RectTransform button in _buttons)
+		{
+			LevelSelectionButton component = button.GetComponent<LevelSelectionButton>();
+			if (component.LevelNumber == level)
+			{
+				component.AddFriend(sprite);
+			}
+		}
 	}
 
 	private void UpdateFriendSpriteButtons()
