@@ -79,7 +79,7 @@ public class NotificationsManager : Singleton<NotificationsManager>
             anim.SetBool("show", false);
             this.DelayExec(_hideAnimLength, () =>
             {
-                if (_activeAnimator == null || _activeAnimator.GetInteger("index") == currentIndex)
+                if (_activeAnimator != null && _activeAnimator.GetInteger("index") == currentIndex)
                 {
                     _activeAnimator = null;
                     PoolManager.Pools["ObjectsMenu"].Despawn(notif);
