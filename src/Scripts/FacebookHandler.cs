@@ -321,12 +321,12 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 	{
 		Dictionary<String, object> resultDictionary = result.ResultDictionary as Dictionary<String, object>;
 
-		if(resultDictionary.ContainsKey("name"))
+		if(resultDictionary != null && resultDictionary.ContainsKey("name"))
 		{
 			_myName = resultDictionary["name"].ToString();
 		}
 
-		if(resultDictionary.ContainsKey("id"))
+		if(resultDictionary != null && resultDictionary.ContainsKey("id"))
 		{
 			_myFbId = resultDictionary["id"].ToString();
 		}
@@ -466,6 +466,8 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 			yield return null;
 		}
 
+		yield return StartCoroutine(RetrieveFriendScores(NewFriendList, null));
+
 		// Get SocialPlatfrom scores
 		if(CloudOnce.Cloud.IsSignedIn && Social.localUser.authenticated)
 		{
@@ -504,8 +506,6 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 				GetGlobalLeadeboard
 				));
 		}
-
-		yield return StartCoroutine(RetrieveFriendScores(NewFriendList, null));
 		
 		// NPCs
 		for(Int32 i = GSLeaderboardNPCs.Instance.Rows.Count; i-->0;)
@@ -688,7 +688,7 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 	}
 
 	/// <summary>
-	/// Thins out a sorted copy of the global scores until at most 50 of them remain
+	/// Thins out the global scores until at most 50 of them remain
 	/// </summary>
 	void FilterGlobalScores(Dictionary<String, IScore> GlobalScoreList)
 	{
@@ -710,6 +710,14 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 			}
 
 			Filter *= 2;
+		}
+
+		foreach(IScore ScoreEntry in GlobalScoreList.Values.ToList())
+		{
+			if(!ScoreList.Contains(ScoreEntry))
+			{
+				GlobalScoreList.Remove(ScoreEntry.userID);
+			}
 		}
 	}
 
