@@ -116,10 +116,10 @@ namespace Google2u
                     l_string = _Lifes.ToString();
                     break;
                 case 4:
-                    l_string = _Powerups.ToString();
+                    l_string = string.Join("|", _Powerups.ToArray());
                     break;
                 case 5:
-                    l_string = _Animals.ToString();
+                    l_string = string.Join("|", _Animals.ToArray());
                     break;
             }
             return l_string;
@@ -141,10 +141,10 @@ namespace Google2u
                     l_string = _Lifes.ToString();
                     break;
                 case "Powerups":
-                    l_string = _Powerups.ToString();
+                    l_string = string.Join("|", _Powerups.ToArray());
                     break;
                 case "Animals":
-                    l_string = _Animals.ToString();
+                    l_string = string.Join("|", _Animals.ToArray());
                     break;
             }
             return l_string;
@@ -156,8 +156,8 @@ namespace Google2u
             l_theString += "{OpenTimeSeconds : " + _OpenTimeSeconds.ToString() + "} ";
             l_theString += "{Coins : " + _Coins.ToString() + "} ";
             l_theString += "{Lifes : " + _Lifes.ToString() + "} ";
-            l_theString += "{Powerups : " + _Powerups.ToString() + "} ";
-            l_theString += "{Animals : " + _Animals.ToString() + "} ";
+            l_theString += "{Powerups : " + string.Join("|", _Powerups.ToArray()) + "} ";
+            l_theString += "{Animals : " + string.Join("|", _Animals.ToArray()) + "} ";
             return l_theString;
         }
     }
