@@ -59,6 +59,7 @@ public class IAPItemVirtualCurrency : SIS.IAPItem
 
 	private void UpdatePriceColor()
 	{
+		PlayerInventory.Loaded -= UpdatePriceColor;
 		if (this == null)
 		{
 			PlayerInventory.CoinsAmountChanged -= UpdatePriceColor;

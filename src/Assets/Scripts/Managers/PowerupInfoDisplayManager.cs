@@ -30,6 +30,7 @@ public class PowerupInfoDisplayManager : MonoBehaviour {
     }
 
     public void OnDestroy() {
+        PlayerInventory.Loaded -= UpdateButtons;
         PlayerInventory.PowerupLevelUp -= OnPowerupLevelUp;
         RewardBoxesInventory.BoxContentApplied -= RewardBoxesInventoryOnBoxContentApplied;
     }

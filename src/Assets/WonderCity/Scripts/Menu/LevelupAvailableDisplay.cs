@@ -28,6 +28,7 @@ public class LevelupAvailableDisplay : MonoBehaviour
 
 	public void OnDestroy()
 	{
+		PlayerInventory.Loaded -= DoUpdate;
 		PlayerInventory.AnimalLevelUp -= PlayerInventoryOnAnimalLevelUp;
 		PlayerInventory.PowerupLevelUp -= PlayerInventoryOnPowerupLevelUp;
 		PlayerInventory.AnimalItemsAdded -= DoUpdate;

@@ -16,6 +16,7 @@ public class LifeDisplay : MonoBehaviour
 
 	public void OnDisable()
 	{
+		PlayerInventory.Loaded -= OnEnable;
 		PlayerInventory.LifeAmountChanged -= OnLifesAmountChanged;
 	}
 
