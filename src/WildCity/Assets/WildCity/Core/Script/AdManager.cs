@@ -106,6 +106,10 @@ public class AdManager : THUtils.Singleton<AdManager>
             ShowOptions options = new ShowOptions { resultCallback = HandleShowResult };
             Advertisement.Show(_zoneID, options);
         }
+        else
+        {
+            HandleShowResult(ShowResult.Failed);
+        }
     }
 
     private void HandleShowResult(ShowResult result)
