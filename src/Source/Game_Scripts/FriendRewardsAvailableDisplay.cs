@@ -11,7 +11,7 @@ public class FriendRewardsAvailableDisplay : MonoBehaviour
 	[SerializeField] private Text _text;
 	[SerializeField] private RectTransform _panel;
 
-	void Start ()
+	void OnEnable ()
 	{
 		StartCoroutine(DoUpdate());
 	}
