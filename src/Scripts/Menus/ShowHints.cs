@@ -30,7 +30,11 @@ public class ShowHints : MonoBehaviour
 				_text.text = "Too bad. You just died..";
 				return;
 			}else
+			{
 				_availableHints = _usedHints;
+				_usedHints = new List<string> ();
+				SetText();
+			}
 		}
 		else
 		{
