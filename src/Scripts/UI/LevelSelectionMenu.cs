@@ -386,7 +386,10 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 					{
 						item.AvatarUpdated += delegate(Sprite a)
 						{
-							AddLateFriendSprite(received, 0, a);
+							if (received == _friendScoresReceived)
+							{
+								AddFriendSprite(0, a);
+							}
 						};
 					}
 					else
@@ -401,7 +404,10 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 					{
 						item.AvatarUpdated += delegate(Sprite a)
 						{
-							AddLateFriendSprite(received, levelNumber + 1, a);
+							if (received == _friendScoresReceived)
+							{
+								AddFriendSprite(levelNumber + 1, a);
+							}
 						};
 					}
 					else
@@ -423,23 +429,6 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 			_levelFriendPictures.Add(level, new List<Sprite>());
 		}
 		_levelFriendPictures[level].Add(sprite);
-	}
-
-	private void AddLateFriendSprite(int received, int level, Sprite sprite)
-	{
-		if (received != _friendScoresReceived)
-		{
-			return;
-		}
-		AddFriendSprite(level, sprite);
-		foreach (RectTransform button in _buttons)
-		{
-			LevelSelectionButton component = button.GetComponent<LevelSelectionButton>();
-			if (component.LevelNumber == level)
-			{
-				component.AddFriend(sprite);
-			}
-		}
 	}
 
 	private void UpdateFriendSpriteButtons()
