@@ -370,6 +370,7 @@ public class TutorialManager : Singleton<TutorialManager>
     public void OnDisable()
     {
         _loaded = false;
+        PlayerInventory.Loaded -= PlayerInventoryOnLoaded;
     }
 
     private void Start()
@@ -414,7 +415,7 @@ public class TutorialManager : Singleton<TutorialManager>
         // Check for slot unlock animation
         if (!IsDone(TutorialType.AnimalsUnlockComplete) && lastLevelNumber == _unlockAnimalsAfterLevel)
         {
-            SetDone(TutorialType.AnimalsUnlockStarted);
+            SetDone(TutorialType.AnimalsUnlockStarted, false);
             CheckTutorialProgress();
         }
 
@@ -675,22 +676,22 @@ public class TutorialManager : Singleton<TutorialManager>
                 var rateAppPending = false;
                 if (!IsDone(TutorialType.FreeBoxesUnlock) && levelReached >= _freeChestAfterLevel)
                 {
-                    SetDone(TutorialType.FreeBoxesUnlock);
+                    SetDone(TutorialType.FreeBoxesUnlock, false);
                 }
 
                 if (!IsDone(TutorialType.DiamondChestUnlocked) && lastLevelNumber >= _unlockDiamondChestAfterLevel)
                 {
-                    SetDone(TutorialType.DiamondChestUnlocked);
+                    SetDone(TutorialType.DiamondChestUnlocked, false);
                 }
 
                 if (!IsDone(TutorialType.SlotmachineUnlock) && levelReached >= _slotmachineIntroAfterLevel)
                 {
-                    SetDone(TutorialType.SlotmachineUnlock);
+                    SetDone(TutorialType.SlotmachineUnlock, false);
                 }
 
                 if (!IsDone(TutorialType.SecondAnimal) && lastLevelNumber == _secondAnimalTutorialAfterLevel)
                 {
-                    SetDone(TutorialType.SecondAnimal);
+                    SetDone(TutorialType.SecondAnimal, false);
                 }
 
                 if (IsDone(TutorialType.AnimalsUnlockStarted) && levelReached >= _unlockAnimalsAfterLevel &&
@@ -719,7 +720,7 @@ public class TutorialManager : Singleton<TutorialManager>
                 {
                     PopupManager.Instance.DoPopupWindow(LanguageManager.Instance.GetTextValue("Tutorial.StaminaIntro"),
                         null);
-                    SetDone(TutorialType.StaminaIntro);
+                    SetDone(TutorialType.StaminaIntro, false);
                     rateAppPending = true;
                 }
 
@@ -754,7 +755,7 @@ public class TutorialManager : Singleton<TutorialManager>
                         FacebookHandler.Instance.Login(true);
                     }
 
-                    SetDone(TutorialType.FBBenefits);
+                    SetDone(TutorialType.FBBenefits, false);
                     rateAppPending = true;
                 }
 
@@ -894,8 +895,11 @@ public class TutorialManager : Singleton<TutorialManager>
             {
                 HandButtonOnClick(finishedAction, asButton, null);
             });
-            _activeShowHandButtonCallbacks.Add(asButton, l);
-            asButton.onClick.AddListener(l);
+            if (!_activeShowHandButtonCallbacks.ContainsKey(asButton))
+            {
+                _activeShowHandButtonCallbacks.Add(asButton, l);
+                asButton.onClick.AddListener(l);
+            }
         }
 
         var asToggle = button as Toggle;
@@ -911,9 +915,8 @@ public class TutorialManager : Singleton<TutorialManager>
             if (!_activeShowHandToggleCallbacks.ContainsKey(asToggle))
             {
                 _activeShowHandToggleCallbacks.Add(asToggle, l);
+                asToggle.onValueChanged.AddListener(l);
             }
-
-            asToggle.onValueChanged.AddListener(l);
         }
     }
 
