@@ -99,6 +99,10 @@ namespace WildCity.Tests
             Assert.Equal(MENU_TAB_RUN, Tab);
             Swipe(1000, 950);
             Assert.Equal(MENU_TAB_RUN, Tab);
+            Swipe(100, 500);
+            Assert.Equal(MENU_TAB_COLLECTION, Tab);
+            Assert.Single(GameAnalyticsSDK.GameAnalytics.RecordedEvents, e => e.EventId == "ui:open:inventory" && e.Value.HasValue);
+            Swipe(1000, 600);
             Assert.True(Tap(Scene.SettingsButton));
             Swipe(1000, 600);
             Assert.Equal(MENU_TAB_RUN, Tab);

@@ -71,6 +71,7 @@ public class MainMenuController : Singleton<MainMenuController>
 	private float _menuStartPos;
 	private bool _animalTouch;
 	private float _animalRotateDist;
+	private bool _settingTabToggle;
 
 	private List<LayoutElement> _tabLayoutElements = new List<LayoutElement>();
 
@@ -170,7 +171,7 @@ public class MainMenuController : Singleton<MainMenuController>
             int buttonTabIndex = i;
             menuTabButton.Toggle.onValueChanged.AddListener(isOn =>
             {
-                if (isOn)
+                if (isOn && !_settingTabToggle)
                 {
                     GoToTab(buttonTabIndex);
                 }
@@ -183,6 +184,20 @@ public class MainMenuController : Singleton<MainMenuController>
 		
         DeviceChange.OnOrientationChange += DeviceChangeOnOnOrientationChange;
 		DeviceChange.OnResolutionChange += DeviceChangeOnOnResolutionChange;
+	}
+
+	protected override void OnDestroy()
+	{
+		if (CustomTouchInputModule.Instance != null)
+		{
+			CustomTouchInputModule.Instance.Move -= InstanceOnMove;
+			CustomTouchInputModule.Instance.PointerDown -= InstanceOnPointerDown;
+			CustomTouchInputModule.Instance.PointerUp -= InstanceOnPointerUp;
+		}
+
+		DeviceChange.OnOrientationChange -= DeviceChangeOnOnOrientationChange;
+		DeviceChange.OnResolutionChange -= DeviceChangeOnOnResolutionChange;
+		base.OnDestroy();
 	}
 
     public void OnEnable()
@@ -531,7 +546,7 @@ public class MainMenuController : Singleton<MainMenuController>
 
     private void ScaleMenuBar(int target)
     {
-        DOTween.To(() => _childTransform.sizeDelta.y, x => _childTransform.sizeDelta = new Vector2(0, 195 + x), target, 0.2f);
+        DOTween.To(() => _childTransform.sizeDelta.y - 195, x => _childTransform.sizeDelta = _childTransform.sizeDelta.WithY(195 + x), target, 0.2f);
     }
 
     private void FocusTabNavigation()
@@ -550,7 +565,9 @@ public class MainMenuController : Singleton<MainMenuController>
 
         var newMenuTabButton = _menuTabButton[newTabIndex];
         var oldMenuTabButton = _menuTabButton[CurrentTabIndex];
+        _settingTabToggle = true;
         newMenuTabButton.Toggle.isOn = true;
+        _settingTabToggle = false;
 
         newMenuTabButton.IconRectTransform.DOAnchorPosY(26, time);
         oldMenuTabButton.IconRectTransform.DOAnchorPosY(0, time);
