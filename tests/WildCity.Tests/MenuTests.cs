@@ -194,12 +194,14 @@ namespace WildCity.Tests
             Assert.False(Tap(LevelButton(5)));
             Assert.Equal(2, LevelSelectionMenu.LevelNumber);
 
-            // scrolling up brings the next levels, locked
+            // scrolling up brings the next levels, locked; the decorations scrolled away are kept for them
             Assert.True(Tap("NavMap"));
             EngineLoop.RunFor(1f);
+            var decorations = UnityEngine.Object.FindObjectsOfType<LevelSelectionBackgroundChunk>().Where(c => c.transform.childCount > 0).Select(c => c.transform.GetChild(0)).ToList();
             Scene.MapScroll.content.anchoredPosition -= new Vector2(0, 900);
             EngineLoop.Run(3);
             Assert.False(LevelButton(9).IsEnabled);
+            Assert.DoesNotContain(decorations, d => d == null);
         }
 
         [Fact]

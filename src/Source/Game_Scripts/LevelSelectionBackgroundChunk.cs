@@ -21,7 +21,7 @@ public class LevelSelectionBackgroundChunk : MonoBehaviour
 	public void Clear()
 	{
 		if (decorationPiece != null)
-			Destroy(decorationPiece.gameObject);
+			_pool.Despawn(decorationPiece);
 	}
 
 	public void UpdateDisplay()
