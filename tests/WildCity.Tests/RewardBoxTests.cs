@@ -58,6 +58,7 @@ namespace WildCity.Tests
             UnityEngine.Random.InitState(1);
             Assert.True(Tap(Scene.Slots[0]));
             OpenAllItems();
+            Assert.Single(GameAnalyticsSDK.GameAnalytics.RecordedEvents, e => e.EventId == "box:open:Small" && e.Value.HasValue);
             Assert.Equal(10 + box.Coins, PlayerInventory.Coins);
             Assert.InRange(box.Coins, 100, 200);
             Assert.Equal(box.Powerups.Count, PlayerInventory.AllPowerupTypes.Sum(p => PlayerInventory.GetPowerupInfo(p).Amount));

@@ -105,8 +105,6 @@ namespace _WildCity.Rewards
         {
             var box = RewardBoxes[slotId];
             OpenBox(box, forceOpen, slotId, null);
-            GameAnalyticsSDK.GameAnalytics.NewDesignEvent("box:open:" + box.BoxType, 1f);
-            TrackingHandler.TrackEvent("box", "open", "" + box.BoxType);
         }
 
         public void OpenBox(RewardBox box, bool forceOpen = true, int slotId = -1, Action onFinishedOpening = null)
