@@ -33,7 +33,7 @@ namespace _WildCity.Rewards
                 openTime = overrideUnlockTime;
             }
 
-            var type = (GSBoxConfig.rowIds)Enum.Parse(typeof(GSBoxConfig.rowIds), boxType);
+            var type = (GSBoxConfig.rowIds)GSBoxConfig.Instance.Rows.IndexOf(cfg);
 
             var box = new RewardBox()
             {
@@ -421,7 +421,7 @@ namespace _WildCity.Rewards
             {
                 var relevantItems = _items[rareness]
                     .Where(s => !alreadySelectedItems.Contains(s, ItemHolder.AnimalPowerupComparer));
-                if (_maxNewItems == 0)
+                if (_maxNewItems <= 0)
                 {
                     // if the new item cap is already reached -> strict new item selection
                     relevantItems = relevantItems.Where(PlayerInventory.IsUnlockedItem);
@@ -433,7 +433,7 @@ namespace _WildCity.Rewards
                 {
                     // no item available, fallback
                     relevantItems = _allItems.Where(s => !alreadySelectedItems.Contains(s, ItemHolder.AnimalPowerupComparer));
-                    if (_maxNewItems == 0)
+                    if (_maxNewItems <= 0)
                     {
                         relevantItems = relevantItems.Where(PlayerInventory.IsUnlockedItem);
                     }
