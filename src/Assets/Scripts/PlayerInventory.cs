@@ -663,7 +663,7 @@ public static class PlayerInventory
 
 	public static int UnlockedPowerupCount
 	{
-		get { return _items.Powerups.Count; }
+		get { return UnlockedPowerupTypes().Count; }
 	}
 
 
