@@ -158,6 +158,7 @@ public class CloudManager : Singleton<CloudManager>
         base.OnDestroy();
 
         CloudOnce.Cloud.OnCloudLoadComplete -= CloudOnOnCloudLoadComplete;
+        CloudOnce.Cloud.OnNewCloudValues -= CloudOnOnNewCloudValues;
         CloudOnce.Cloud.OnSignedInChanged -= CloudOnSignedIn;
         CloudOnce.Cloud.OnSignedInChanged -= CloudOnSignedInChanged;
         CloudOnce.Cloud.OnSignInFailed -= CloudOnOnSignInFailed;
@@ -238,7 +239,7 @@ public class CloudManager : Singleton<CloudManager>
         yield return null;
 
         bool autoSignIn = GetCloudLoginStatus();
-        autoSignIn &= IsPlayServicesAvailable();
+        autoSignIn &= Application.platform != RuntimePlatform.Android || IsPlayServicesAvailable();
         CloudOnce.Cloud.Initialize(true, autoSignIn, true);
 
         yield return null;
