@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 
-public class ShowNextFriend : MonoBehaviour
+public class NextFriendScore : MonoBehaviour
 {
     [SerializeField]
     private Image _avatar;
