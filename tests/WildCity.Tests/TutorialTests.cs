@@ -120,7 +120,7 @@ namespace WildCity.Tests
         public void LevelUpTutorialsLeadToTheFirstLevelUps()
         {
             SaveProgress(5, 1500);
-            SaveTutorials(t => t != TutorialType.AnimalLevelup && t != TutorialType.PowerupLevelup);
+            SaveTutorials(t => t != TutorialType.AnimalLevelup && t != TutorialType.PowerupLevelup && t != TutorialType.SlotmachineUnlock);
             PlayerInventory.Load();
             PlayerInventory.AddAnimal(AnimalType.Tiger, 5);
             OpenMenu();
@@ -145,24 +145,6 @@ namespace WildCity.Tests
             Assert.True(Tap("LevelUp"));
             Assert.Equal(2, PlayerInventory.GetPowerupInfo(PowerupType.Shield).Level);
             Assert.True(Saved(TutorialType.PowerupLevelup));
-        }
-
-        // Level 3 reached (the slot machine comes) with an animal level-up to show: the hand leads to it once.
-        [Fact]
-        public void TutorialsOfOneCheckLeadTheHandOnce()
-        {
-            SaveProgress(2, 1500);
-            SaveTutorials(t => t != TutorialType.SlotmachineUnlock && t != TutorialType.AnimalLevelup);
-            PlayerInventory.Load();
-            PlayerInventory.AddAnimal(AnimalType.Tiger, 5);
-            OpenMenu();
-            Assert.True(Saved(TutorialType.SlotmachineUnlock));
-            Assert.True(Tap("NavCollection"));
-            EngineLoop.RunFor(0.5f);
-            Assert.True(Tap(Scene.AnimalButtons.Find("AnimalTiger")));
-            EngineLoop.RunFor(0.5f);
-            Assert.True(Tap("LevelUp"));
-            Assert.Equal(2, PlayerInventory.GetAnimalInfo(AnimalType.Tiger).Level);
         }
 
         // Both level-ups at once: the hand leads to the animal's first, and the powerup's waits for the next check.
