@@ -1,6 +1,6 @@
 using System;
 using AdvancedInspector;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using RangeInt = AdvancedInspector.RangeInt;
 

@@ -1,6 +1,6 @@
 using System;
 using AdvancedInspector;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using RangeInt = AdvancedInspector.RangeInt;

@@ -1,6 +1,6 @@
 using System;
 using CinemaDirector;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

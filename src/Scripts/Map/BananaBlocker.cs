@@ -1,7 +1,7 @@
 using System;
 using _WildCity.Enemies;
 using _WildCity.Procedual.GraphicsSections;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.Map

@@ -5,7 +5,7 @@ using _WildCity.Map;
 using _WildCity.Procedual.Sections;
 using AdvancedInspector;
 using ProceduralToolkit;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;

@@ -17,11 +17,11 @@ namespace _WildCity.Procedual
 
         public SectionMap(ProcedualLevelParameters levelParameters)
         {
-            PowerupMap = MiveRix.Singleton<PowerupManager>.Instance.CurrentPowerupMap;
+            PowerupMap = THUtils.Singleton<PowerupManager>.Instance.CurrentPowerupMap;
             Unitilities.Tuples.Tuple2<int, _WildCity.Data.PowerupType> nextPowerup = PowerupMap.GetNextPowerup();
             ContinuousParameters = new ContinuousParameters(levelParameters)
             {
-                StreetWidth = MiveRix.ScriptableSingleton<BiomeGenerator>.Instance.CurrentBiomeMap
+                StreetWidth = THUtils.ScriptableSingleton<BiomeGenerator>.Instance.CurrentBiomeMap
                     .GetForPosition(0).DefaultLevelWidth,
                 EmptyLevel = levelParameters.EmptyLevel,
                 Direction = levelParameters.StartDirection

@@ -30,7 +30,7 @@ namespace _WildCity.Procedual
             StartSection start = UnityEngine.Object.Instantiate(SectionAtlas.GetCodeSectionByType<StartSection>());
 
             //Power up tut section, empty
-            Section powerupTutorialSection = MiveRix.Singleton<TutorialManager>.Instance.GetPowerupTutorialSectionAndActivate(start.Length);
+            Section powerupTutorialSection = THUtils.Singleton<TutorialManager>.Instance.GetPowerupTutorialSectionAndActivate(start.Length);
             
             ContinuousParameters continuous = SectionMap.ContinuousParameters;
             //Shift start section position when we have a power tutorial
@@ -99,7 +99,7 @@ namespace _WildCity.Procedual
 
         private static void CheckPowerupSpawning()
         {
-            if (MiveRix.Singleton<PowerupManager>.Instance.AllPowerupsPlaced == false)
+            if (THUtils.Singleton<PowerupManager>.Instance.AllPowerupsPlaced == false)
             {
                 Section lastSection = _sectionMap.Sections[_sectionMap.Sections.Count - 1];
             }
@@ -117,7 +117,7 @@ namespace _WildCity.Procedual
 
         private static void CheckSwitchBiome(SectionMap map)
         {
-            BiomeHolder currentBiome = MiveRix.ScriptableSingleton<BiomeGenerator>.Instance.CurrentBiomeMap.GetForPosition(SectionMap.ContinuousParameters.LogicalPosition);
+            BiomeHolder currentBiome = THUtils.ScriptableSingleton<BiomeGenerator>.Instance.CurrentBiomeMap.GetForPosition(SectionMap.ContinuousParameters.LogicalPosition);
             BiomeHolder lastBiome = CurveMap.Instance.GetLastCurve().Biome;
             if (lastBiome != currentBiome)
             {

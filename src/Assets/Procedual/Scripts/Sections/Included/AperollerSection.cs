@@ -18,7 +18,7 @@ namespace _WildCity.Procedual.Sections
 
 		public override bool IsCompatible(ContinuousParameters parameters)
         {
-            if (parameters.DistanceToClosestCurve < 8 && MiveRix.ScriptableSingleton<BiomeGenerator>.Instance.CurrentBiomeMap.GetForPosition(parameters.LogicalPosition).BiomeType == BiomeType.Park)
+            if (parameters.DistanceToClosestCurve < 8 && THUtils.ScriptableSingleton<BiomeGenerator>.Instance.CurrentBiomeMap.GetForPosition(parameters.LogicalPosition).BiomeType == BiomeType.Park)
             {
                 return false;
             }

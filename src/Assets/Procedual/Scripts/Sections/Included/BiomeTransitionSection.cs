@@ -28,7 +28,7 @@ namespace _WildCity.Procedual.Sections
             SectionMap.ContinuousParameters.StreetWidth = _biome.DefaultLevelWidth;
             
             SectionMap.ContinuousParameters.StreetWidth = _biome.DefaultLevelWidth;
-            MiveRix.Singleton<FriendScoreSpawner>.Instance.RegisterBridgePosition(LogicalStartPosition);
+            THUtils.Singleton<FriendScoreSpawner>.Instance.RegisterBridgePosition(LogicalStartPosition);
 
         }
 

@@ -48,7 +48,7 @@ namespace _WildCity.Procedual.Sections
                     playerPathPoint.X = Mathf.Min(1, Mathf.Max(-2, playerPathPoint.X));
                 }
 
-                MiveRix.Singleton<PowerupManager>.Instance.RegisterPowerupSpawn(this.GetWorldPosition(playerPathPoint),
+                THUtils.Singleton<PowerupManager>.Instance.RegisterPowerupSpawn(this.GetWorldPosition(playerPathPoint),
                     continuous.NextPowerup, true);
 
                 Tuple2<int, PowerupType> next = MapManager.Instance.SectionMap.PowerupMap.GetNextPowerup();
