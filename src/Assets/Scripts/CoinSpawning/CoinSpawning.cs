@@ -197,7 +197,7 @@ public class CoinSpawner : THUtils.Singleton<CoinSpawner>
             onlyBlockerFill: true);
     }
 
-    public void SpawnCoin(Vector3 transformWhere, int overwriteAmount = -1)
+    public void SpawnCoin(Vector3 position, int overwriteAmount = -1)
     {
         int spawnCount = UnityEngine.Random.Range(2, 5);
         if (overwriteAmount >= 0)
@@ -209,7 +209,7 @@ public class CoinSpawner : THUtils.Singleton<CoinSpawner>
             return;
 
         int loopProtection = 0;
-        Point currentPos = MapManager.GetMapPos(transformWhere);
+        Point currentPos = MapManager.GetMapPos(position);
         int currentLogicalPos = MapManager.Instance.CurveMap.GetLogicalPositionForStreetWorlPos(currentPos);
 
         List<Tuple2<Point, SectionDirection>> availablePoints = new List<Tuple2<Point, SectionDirection>>();
@@ -261,11 +261,11 @@ public class CoinSpawner : THUtils.Singleton<CoinSpawner>
             else
             {
                 diamondSpawned = true;
-                MapElementDiamond coin = new MapElementDiamond();
-                coin.SetPrefab(s.DiamondPrefab, s.DiamondCollectSound, random.second);
-                coin.AnimateFrom(currentPos);
-                MapManager.Instance.AddElement(coin, random.first, CurveMap.Instance.GetLogicalPositionForStreetWorlPos(random.first));
-                MapManager.Instance.CollisionManualEnter(coin, random.first);
+                MapElementDiamond diamond = new MapElementDiamond();
+                diamond.SetPrefab(s.DiamondPrefab, s.DiamondCollectSound, random.second);
+                diamond.AnimateFrom(currentPos);
+                MapManager.Instance.AddElement(diamond, random.first, CurveMap.Instance.GetLogicalPositionForStreetWorlPos(random.first));
+                MapManager.Instance.CollisionManualEnter(diamond, random.first);
             }
 
 

@@ -351,17 +351,17 @@ namespace _WildCity.Procedual
 
         public virtual void InitializeSection(Section prev)
         {
-            var sectionMap = SectionMap.ContinuousParameters;
+            var continuousParameters = SectionMap.ContinuousParameters;
 
             PreviousSection = prev;
             if (prev != null)
             {
                 PreviousSection.RegisterNextSection(this);
             }
-            StartPosition = sectionMap.WorldPosition;
-            LogicalStartPosition = sectionMap.LogicalPosition;
-            SectionDirection = sectionMap.Direction;
-            _streetWidth = sectionMap.StreetWidth;
+            StartPosition = continuousParameters.WorldPosition;
+            LogicalStartPosition = continuousParameters.LogicalPosition;
+            SectionDirection = continuousParameters.Direction;
+            _streetWidth = continuousParameters.StreetWidth;
 
             // create new curve if necessary
             if (!(this is CurveSection) && !(this is BiomeTransitionSection))
@@ -389,22 +389,22 @@ namespace _WildCity.Procedual
 
             if (!(this is CurveSection) && !(this is BiomeTransitionSection))
             {
-                sectionMap.WorldPosition = GetWorldPosition(new Point(0, Length));
+                continuousParameters.WorldPosition = GetWorldPosition(new Point(0, Length));
             }
-            sectionMap.LastPlayerPathPosition = LastFreePlayerPathPoint.X;
-            sectionMap.LogicalPosition += Length;
+            continuousParameters.LastPlayerPathPosition = LastFreePlayerPathPoint.X;
+            continuousParameters.LogicalPosition += Length;
 
             if (Requirements.IsHorizontal)
             {
-                sectionMap.NextHorizontalSectionPosition = LogicalStartPosition + Length + CurrentCurve.Biome.MinHorizontalSectionDistance;
+                continuousParameters.NextHorizontalSectionPosition = LogicalStartPosition + Length + CurrentCurve.Biome.MinHorizontalSectionDistance;
             }
 
-            if (sectionMap.DistanceToNextCurve < Requirements.MinDistanceToCurve)
+            if (continuousParameters.DistanceToNextCurve < Requirements.MinDistanceToCurve)
             {
                 if (Requirements.MinDistanceToCurve > 0)
                 {
-                    sectionMap.DistanceToNextCurve = Length + Requirements.MinDistanceToCurve;
-                    sectionMap.NoMoreHorizontalLanes = true;
+                    continuousParameters.DistanceToNextCurve = Length + Requirements.MinDistanceToCurve;
+                    continuousParameters.NoMoreHorizontalLanes = true;
                 }
             }
         }
@@ -425,12 +425,12 @@ namespace _WildCity.Procedual
         {
             if (_streetTilesCached == null)
             {
-                var halfWidth = StreetWidth;
-                _streetTilesCached = new List<StreetTileInformation>(Length*halfWidth);
+                var streetWidth = StreetWidth;
+                _streetTilesCached = new List<StreetTileInformation>(Length*streetWidth);
 
                 for (int y = 0; y < Length; y++)
                 {
-                    for (int x = -halfWidth/2; x < halfWidth/2; x++)
+                    for (int x = -streetWidth/2; x < streetWidth/2; x++)
                     {
                         var tileInformation = new StreetTileInformation(IsLocalXPositionSidewalk(x), new Point(x,y));
 

@@ -121,9 +121,9 @@ namespace _WildCity.Procedual
             BiomeHolder lastBiome = CurveMap.Instance.GetLastCurve().Biome;
             if (lastBiome != currentBiome)
             {
-                BiomeTransitionSection codeSectionByType = SectionAtlas.GetCodeSectionByType<BiomeTransitionSection>();
-                BiomeTransitionSection transitionSection = UnityEngine.Object.Instantiate(codeSectionByType);
-                transitionSection.OriginalSectionAsset = codeSectionByType;
+                BiomeTransitionSection transitionSectionAsset = SectionAtlas.GetCodeSectionByType<BiomeTransitionSection>();
+                BiomeTransitionSection transitionSection = UnityEngine.Object.Instantiate(transitionSectionAsset);
+                transitionSection.OriginalSectionAsset = transitionSectionAsset;
                 transitionSection.SetBiome(currentBiome);
                 map.AddSection(UnityEngine.Object.Instantiate(SectionAtlas.GetCodeSectionByType(typeof(ShortEmptySection))));
                 map.AddSection(transitionSection);

@@ -24,8 +24,8 @@ public class BlockerSectionFirst : Section
         base.FillGameplayLayout();
 
         var freePath = GetFreePlayerPath();
-        var firstCoin = freePath[0];
-        var element = new MapElementBlocker(CurrentCurve.Biome.BiomeType, IsLocalXPositionSidewalk(firstCoin.X), true, _blockerPrefab);
-        AddGameplayElement(firstCoin, element, true, true);
+        var firstPathPoint = freePath[0];
+        var element = new MapElementBlocker(CurrentCurve.Biome.BiomeType, IsLocalXPositionSidewalk(firstPathPoint.X), true, _blockerPrefab);
+        AddGameplayElement(firstPathPoint, element, true, true);
     }
 }

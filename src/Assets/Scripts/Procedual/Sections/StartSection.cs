@@ -45,24 +45,24 @@ namespace _WildCity.Procedual.Sections
 				_freePlayerPath = new List<Point>();
 
 				var halfWidth = StreetWidth/2;
-				var actualX = 0;
-				var point = new Point(0, actualX);
+				var currentY = 0;
+				var point = new Point(0, currentY);
 				for (int i = 0; i < Length; i++)
 				{
-					_freePlayerPath.Add(new Point(point.X, actualX));
+					_freePlayerPath.Add(new Point(point.X, currentY));
 					if (StraightPlayerPath == false)
 					{
-						var newPosition = Random.Range(point.X == -halfWidth ? 0 : -1, point.X == halfWidth - 1 ? 1 : 2);
-						if (newPosition != 0)
+						var xStep = Random.Range(point.X == -halfWidth ? 0 : -1, point.X == halfWidth - 1 ? 1 : 2);
+						if (xStep != 0)
 						{
 							if (Random.Range(0, 100) < DifficultyManager.PlayerPathCurvinessPercent)
 							{
-								_freePlayerPath.Add(new Point(point.X + newPosition, actualX));
-								point.X += newPosition;
+								_freePlayerPath.Add(new Point(point.X + xStep, currentY));
+								point.X += xStep;
 							}
 						}
 					}
-					actualX++;
+					currentY++;
 				}
 			}
 

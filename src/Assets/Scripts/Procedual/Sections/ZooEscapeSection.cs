@@ -15,8 +15,8 @@ namespace _WildCity.Procedual.Sections {
 		protected override void CreateSpecialVisuals() {
 			GraphicsSectionBehaviour levelEndSection = CurrentCurve.Biome.LevelendSection;
 			if (levelEndSection != null) {
-				GraphicsSection gatheredSection = levelEndSection.GraphicsSection;
-				EnviormentGraphicsPlacer.PlaceGraphics(gatheredSection, SectionStartPosition, CurrentCurve, true, _genericGraphicsLayout, false);
+				GraphicsSection graphicsSection = levelEndSection.GraphicsSection;
+				EnviormentGraphicsPlacer.PlaceGraphics(graphicsSection, SectionStartPosition, CurrentCurve, true, _genericGraphicsLayout, false);
 			}
 
 			for (int i = 0; i < Length + 10; i++) {

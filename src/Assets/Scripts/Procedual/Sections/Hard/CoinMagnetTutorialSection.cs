@@ -29,10 +29,10 @@ public class CoinMagnetTutorialSection : Section
 
 		var coinController = Singleton<CoinSpawner>.Instance;
 		var randoCoins = GetStreetTiles().GetRandomAmount(_amount);
-		var randomOffset = new Point(0, -2);
+		var coinOffset = new Point(0, -2);
 		for (int i = 0; i < randoCoins.Count; i++)
 		{
-			var point = GetWorldPosition(randoCoins[i].Position + randomOffset);
+			var point = GetWorldPosition(randoCoins[i].Position + coinOffset);
 			var mainPlayerPoint = MapManager.GetMapPos(Singleton<Player>.Instance.transform);
 
 			if (point == mainPlayerPoint)

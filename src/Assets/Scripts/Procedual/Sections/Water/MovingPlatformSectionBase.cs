@@ -38,13 +38,13 @@ namespace _WildCity.Procedual.Sections
 		protected override void FillGameplayLayout()
 		{
 
-			var streetWidth = CustomStreetWidth / 2;
+			var halfStreetWidth = CustomStreetWidth / 2;
 			for (int i = 0; i < Length; i++)
 			{
-				for (int j = -streetWidth - 1; j < streetWidth + 1; j++)
+				for (int j = -halfStreetWidth - 1; j < halfStreetWidth + 1; j++)
 				{
 					var position = new Point(j, i);
-					if (j == -streetWidth - 1 || j == streetWidth)
+					if (j == -halfStreetWidth - 1 || j == halfStreetWidth)
 					{
 						AddGameplayElement(position, new MapElementWalkable(), true, true);
 

@@ -29,9 +29,9 @@ namespace _WildCity.Procedual.Sections.Gameplay
 			_overrideAmount = amount;
 		}
 
-		public void SetCustomBlockerPrefab(BlockerPrefab _blockerPrefab)
+		public void SetCustomBlockerPrefab(BlockerPrefab customBlockerPrefab)
 		{
-			_custtomBlockerPrefab = _blockerPrefab;
+			_custtomBlockerPrefab = customBlockerPrefab;
 		}
 
 		public override void Generate(ISectionPlacement sectionPlacement)

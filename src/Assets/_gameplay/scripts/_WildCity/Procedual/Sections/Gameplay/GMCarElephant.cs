@@ -72,7 +72,7 @@ public class GMCarElephant : GameplayModule<GMHorizontalEnemies.ParametersHorizo
 				
 				dir = sectionPlacement.ConvertRelativeToAbsoluteDirection(dir);
 				
-				float speedMultiplayer = DGetRandom(_easy.SpeedMultiplier, _hard.SpeedMultiplier);
+				float speedMultiplier = DGetRandom(_easy.SpeedMultiplier, _hard.SpeedMultiplier);
 				RangeFloat spawnTime = DGetRange(_easy.SpawnTime, _hard.SpawnTime);
 	
 				//spawn elephant car
@@ -85,7 +85,7 @@ public class GMCarElephant : GameplayModule<GMHorizontalEnemies.ParametersHorizo
 					_streetLayout.StreetWidth + _spawnDistanceFromStreet * 2,
 					DGetRandom(_easy.InitialSpawnDelay, _hard.InitialSpawnDelay),
 					false,
-					speedMultiplayer,
+					speedMultiplier,
 					_spawnDistance,
 					false,
 					DGetValue(_easy.PreSpawnTriggerTime, _hard.PreSpawnTriggerTime)

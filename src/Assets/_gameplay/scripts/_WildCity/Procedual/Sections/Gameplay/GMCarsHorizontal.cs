@@ -75,8 +75,8 @@ namespace _WildCity.Procedual.Sections.Gameplay
 			lines = lineNumbers.GetRandomAmount(enemyCount);
 			lines.Sort();
 
-			int sameDirectionEnemyCount = 0;
-			int lastDirectionEnemyCount = 0;
+			int leftLanesInARow = 0;
+			int rightLanesInARow = 0;
 			float speedMultiplierLastLane = 0;
 			
 			for (int i = 0; i < lines.Count; i++)
@@ -96,24 +96,24 @@ namespace _WildCity.Procedual.Sections.Gameplay
 					
 					if (i >= 1 && lines[i] - lines[i - 1] == 1) //in a row
 					{
-						if(sameDirectionEnemyCount == 1 && spawnFrom == SpawnFrom.Left || 
-						   lastDirectionEnemyCount == 1 && spawnFrom == SpawnFrom.Right)
+						if(leftLanesInARow == 1 && spawnFrom == SpawnFrom.Left || 
+						   rightLanesInARow == 1 && spawnFrom == SpawnFrom.Right)
 						{
 							sameDirectionLane = true;
 						}
-						else if(sameDirectionEnemyCount == 2)
+						else if(leftLanesInARow == 2)
 						{
 							spawnFrom = SpawnFrom.Right;
 						}
-						else if(lastDirectionEnemyCount == 2)
+						else if(rightLanesInARow == 2)
 						{
 							spawnFrom = SpawnFrom.Left;
 						}
 					}
 					else
 					{
-						sameDirectionEnemyCount = 0;
-						lastDirectionEnemyCount = 0;
+						leftLanesInARow = 0;
+						rightLanesInARow = 0;
 					}
 				}
 
@@ -123,25 +123,25 @@ namespace _WildCity.Procedual.Sections.Gameplay
 					case SpawnFrom.Left:
 						point = spawnPointLeft;
 						dir = 180;
-						lastDirectionEnemyCount = 0;
-						sameDirectionEnemyCount += 1;
+						rightLanesInARow = 0;
+						leftLanesInARow += 1;
 						break;
 					case SpawnFrom.Right:
 						point = spawnPointRight;
 						dir = 0;
 
-						sameDirectionEnemyCount = 0;
-						lastDirectionEnemyCount += 1;
+						leftLanesInARow = 0;
+						rightLanesInARow += 1;
 						break;
 				}
 
 				_spawnPoints.Add(point);
 				dir = sectionPlacement.ConvertRelativeToAbsoluteDirection(dir);
-				float speedMultiplayer = DGetRandom(_easy.SpeedMultiplier, _hard.SpeedMultiplier);
+				float speedMultiplier = DGetRandom(_easy.SpeedMultiplier, _hard.SpeedMultiplier);
 				RangeFloat spawnTime = DGetRange(_easy.SpawnTime, _hard.SpawnTime);
 				if (sameDirectionLane)
 				{
-					speedMultiplayer = speedMultiplierLastLane + DGetValue(_easy.SameDirectionLaneSpeedBoost, _hard.SameDirectionLaneSpeedBoost);
+					speedMultiplier = speedMultiplierLastLane + DGetValue(_easy.SameDirectionLaneSpeedBoost, _hard.SameDirectionLaneSpeedBoost);
 					float spawnTimeMultiplicator = DGetValue(_easy.SameDirectionLaneSpawnTimeMultiplicator, _hard.SameDirectionLaneSpawnTimeMultiplicator);
 					spawnTime = new RangeFloat(spawnTime.min * spawnTimeMultiplicator, spawnTime.max * spawnTimeMultiplicator);
 				}
@@ -157,7 +157,7 @@ namespace _WildCity.Procedual.Sections.Gameplay
 						_streetLayout.StreetWidth + _spawnDistanceFromStreet * 2,
 						DGetRandom(_easy.InitialSpawnDelay, _hard.InitialSpawnDelay),
 						false,
-						speedMultiplayer,
+						speedMultiplier,
 						_spawnDistance,
 						false,
 						DGetValue(_easy.PreSpawnTriggerTime, _hard.PreSpawnTriggerTime)
@@ -180,7 +180,7 @@ namespace _WildCity.Procedual.Sections.Gameplay
 						DGetValue(_easy.GapLength, _hard.GapLength),
 						DGetRandom(_easy.InitialSpawnDelay, _hard.InitialSpawnDelay),
 						false,
-						speedMultiplayer,
+						speedMultiplier,
 						_spawnDistance,
 						false,
 						DGetValue(_easy.PreSpawnTriggerTime, _hard.PreSpawnTriggerTime)
@@ -209,7 +209,7 @@ namespace _WildCity.Procedual.Sections.Gameplay
 					
 					dir = sectionPlacement.ConvertRelativeToAbsoluteDirection(dir);
 			
-					speedMultiplayer = DGetValue(_easy.ElephantSpeed, _hard.ElephantSpeed);
+					speedMultiplier = DGetValue(_easy.ElephantSpeed, _hard.ElephantSpeed);
 					//spawn elephant car
 					EnemySpawnerSingle spawner = new EnemySpawnerSingle();
 					spawner.Group = _spawnGroupElephant ;
@@ -220,7 +220,7 @@ namespace _WildCity.Procedual.Sections.Gameplay
 						_streetLayout.StreetWidth + _spawnDistanceFromStreet * 2,
 						DGetRandom(_easy.ElephantInitialSpawnDelay, _hard.ElephantInitialSpawnDelay),
 						false,
-						speedMultiplayer,
+						speedMultiplier,
 						_spawnDistance,
 						false,
 						0
@@ -229,7 +229,7 @@ namespace _WildCity.Procedual.Sections.Gameplay
 					sectionPlacement.AddGameplayElement(point, spawner);
 				}
 
-				speedMultiplierLastLane = speedMultiplayer;
+				speedMultiplierLastLane = speedMultiplier;
 			}
 		}
 
