@@ -216,9 +216,7 @@ public static class DifficultyManager
     public static float GetValue(float min, float max, AnimationCurve sectionCurve)
     {
         float lerp = GetLerp(sectionCurve);
-        float lowerRange = Mathf.Lerp(min, max, lerp);
-
-        return lowerRange;
+        return Mathf.Lerp(min, max, lerp);
     }
 
     public static float GetValue(float min, float max)

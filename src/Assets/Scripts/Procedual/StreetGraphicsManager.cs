@@ -323,7 +323,7 @@ namespace _WildCity.Procedual {
 			if (logicalPosition >= _logicalEndPosition || _laneInfoInfos[logicalPosition] == null) {
 				return 0;
 			}
-			int length = 6;
+			int length = MaxSegmentLength;
 			if (length + logicalPosition > _logicalEndPosition) {
 				length = _logicalEndPosition - logicalPosition;
 			}

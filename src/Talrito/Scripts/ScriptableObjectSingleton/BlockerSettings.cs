@@ -71,8 +71,7 @@ public class BlockerSettings : ScriptableSingleton<BlockerSettings>
 
         public BlockerPrefab GetRandom(SpawnPool _pool)
         {
-            BlockerPrefab prefab = _pool.Spawn(_prefabs.GetRandom()).GetComponent<BlockerPrefab>();
-            return prefab;
+            return _pool.Spawn(_prefabs.GetRandom()).GetComponent<BlockerPrefab>();
         }
     }
 }

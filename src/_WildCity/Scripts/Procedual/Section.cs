@@ -173,7 +173,6 @@ namespace _WildCity.Procedual
                 {
                     appearAt =
                         DifficultySettings.Instance.GlobalDifficultyCurve.Evaluate((float) _appearAtLevel /
-                                                                                   (float)
                                                                                        DifficultySettings.Instance
                                                                                            .MaxDifficultyInLevel);
                     hasLevelSettings = true;
@@ -183,7 +182,6 @@ namespace _WildCity.Procedual
                 {
                     disappearAt =
                         DifficultySettings.Instance.GlobalDifficultyCurve.Evaluate((float) (_disappearAtLevel - 1) /
-                                                                                   (float)
                                                                                        DifficultySettings.Instance
                                                                                            .MaxDifficultyInLevel);
                     hasLevelSettings = true;
@@ -345,8 +343,7 @@ namespace _WildCity.Procedual
         public MapElement GetElementAtPoint(Point point)
         {
             Point worldPosition = GetWorldPosition(point);
-            MapElement elementAt = _gameplayLayout.GetElementAt(worldPosition);
-            return elementAt;
+            return _gameplayLayout.GetElementAt(worldPosition);
         }
 
         public virtual void InitializeSection(Section prev)
@@ -717,8 +714,7 @@ namespace _WildCity.Procedual
             modules.Sort((a, b) => a.Priority.CompareTo(b.Priority));
             for (int i = 0; i < modules.Count; i++)
             {
-                IGameplayModule module = modules[i];
-                module.Generate(sectionPlacement);
+                modules[i].Generate(sectionPlacement);
             }
         }
 

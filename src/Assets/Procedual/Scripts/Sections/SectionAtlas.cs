@@ -44,8 +44,7 @@ namespace _WildCity.Procedual
             }
 
             bool _;
-            Section randomSection = GetPlacableSectionFromList(_spawnableHolders, out _);
-            return randomSection;
+            return GetPlacableSectionFromList(_spawnableHolders, out _);
         }
 
         public static Section GetPlacableSectionFromList(List<Section> sections, out bool foundSection)

@@ -256,8 +256,7 @@ namespace _WildCity.Procedual
 
         private static Section GetRandomSection()
         {
-            Section section = SectionAtlas.GetSection();
-            return section;
+            return SectionAtlas.GetSection();
         }
     }
 }

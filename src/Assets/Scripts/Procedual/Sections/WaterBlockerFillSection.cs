@@ -21,8 +21,7 @@ namespace _WildCity.Procedual.Sections {
 						allPossiblePoints.Add(tile);
 					}
 				}
-				List<Point> randomSubList = allPossiblePoints.GetRandomAmount(amount);
-				return randomSubList.Where(p => p.X != 2 && p.X != -3).ToList();
+				return allPossiblePoints.GetRandomAmount(amount).Where(p => p.X != 2 && p.X != -3).ToList();
 			}
 		}
 

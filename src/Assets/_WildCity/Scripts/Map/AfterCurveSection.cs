@@ -73,8 +73,7 @@ namespace _WildCity.Procedual
 
 		public override bool IsCompatible(ContinuousParameters parameters)
 		{
-			bool compatible = base.IsCompatible(parameters);
-			if (!compatible)
+			if (!base.IsCompatible(parameters))
 				return false;
 			if ((GetBiome(parameters.LogicalPosition).BiomeType == BiomeType.Park) ^ (GetBiome(parameters.LogicalPosition + LengthRange.min).BiomeType == BiomeType.Park))
 				return false;

@@ -63,8 +63,7 @@ namespace _WildCity.Procedual
 
 		private static void SpawnCurve(SectionMap map)
 		{
-			CurveSection curveSection = ScriptableObject.CreateInstance<CurveSection>();
-			map.AddSection(curveSection);
+			map.AddSection(ScriptableObject.CreateInstance<CurveSection>());
 			SectionMap.ContinuousParameters.LastSectionWasCurve = true;
 			SectionMap.ContinuousParameters.NoMoreHorizontalLanes = false;
 		}
@@ -78,8 +77,7 @@ namespace _WildCity.Procedual
 		{
 			ContinuousParameters parameters = SectionMap.ContinuousParameters;
 			UnityEngine.Random.seed = _levalParameters.Seed + parameters.LogicalPosition;
-			AdvancedInspector.RangeInt curveDistance = DifficultyManager.CurveDistance;
-			int newDistance = curveDistance.RandomBetween();
+			int newDistance = DifficultyManager.CurveDistance.RandomBetween();
 
 			if (parameters.LogicalPosition + newDistance > DifficultyManager.LevelLength)
 				return BigNumber;

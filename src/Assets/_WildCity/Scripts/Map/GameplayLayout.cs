@@ -67,8 +67,7 @@ namespace _WildCity.Map
 
 		public void AddElement(MapElement element, int x, int y, int absoluteLogicalPosition)
 		{
-			Point point = new Point(x, y);
-			AddElement(element, point, absoluteLogicalPosition, true, true);
+			AddElement(element, new Point(x, y), absoluteLogicalPosition, true, true);
 		}
 
 		public void AddElementDistanceFunctionsOnly(MapElement element, Point point, int absoluteLogicalPosition, bool addStartDistanceFunction = true, bool addStopDistanceFunction = true)
@@ -129,8 +128,7 @@ namespace _WildCity.Map
 
 		public bool IsEmpty(int x, int y)
 		{
-			Point point = new Point(x, y);
-			return !_map.ContainsKey(point);
+			return !_map.ContainsKey(new Point(x, y));
 		}
 	}
 }

@@ -20,7 +20,7 @@ public class BirdCallPowerupTutorialSection : Section
     public override void Fill(GameplayLayout gameplayLayout, GenericGraphicsLayout genericGraphicsLayout)
     {
         base.Fill(gameplayLayout, genericGraphicsLayout);
-        SpecialVisuals.SpawnCrossingStreet(new Point(0, 0), this, this.Length);
+        SpecialVisuals.SpawnCrossingStreet(Point.Zero, this, this.Length);
 
         for (int i = 0; i < Length; i++)
         {

@@ -67,8 +67,7 @@ namespace _WildCity.Procedual.Sections.Gameplay
 			List<Point> freePoints =  sectionPlacement.GetFreePlayerPath();
 			_streetLayout.ClearFreePath(freePoints);
 			allPossiblePoints = _streetLayout.AllTiles;
-			List<Point> randomAmount = _streetLayout.AllTiles.GetRandomAmount(amount);
-			return randomAmount;
+			return _streetLayout.AllTiles.GetRandomAmount(amount);
 		}
 	}
 }

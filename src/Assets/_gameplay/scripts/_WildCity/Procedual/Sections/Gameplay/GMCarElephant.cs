@@ -40,8 +40,7 @@ public class GMCarElephant : GameplayModule<GMHorizontalEnemies.ParametersHorizo
 		GMCarsHorizontal carsModule = null;
 		for (int i = 0; i < usedModules.Count; i++)
 		{
-			IGameplayModule module = usedModules[i];
-			carsModule = (module as GMCarsHorizontal);
+			carsModule = usedModules[i] as GMCarsHorizontal;
 			if (carsModule != null)
 			{
 				break;
