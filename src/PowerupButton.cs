@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class PowerupButton : MiveRix.Singleton<PowerupButton>
+public class PowerupButton : THUtils.Singleton<PowerupButton>
 {
     [SerializeField] private Image _icon;
     [SerializeField] private Image _countdownImage;

@@ -53,10 +53,3 @@ namespace MiveRix
         public static float DotsPerCentimeter { get { return THUtils.DisplayDevice.DotsPerCentimeter; } }
     }
 }
-
-namespace MiveRix.Scripts
-{
-    // A type of its own (a namespace cannot alias a class): reached first through this name, its object also serves
-    // the THUtils name; otherwise each name keeps its own helper object, and each raises its own listeners once a frame.
-    public class UnityUpdateHelper : THUtils.Scripts.UnityUpdateHelper { }
-}

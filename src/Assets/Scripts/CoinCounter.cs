@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MiveRix;
+using THUtils;
 
 public class CoinCounter : MonoBehaviour {
 

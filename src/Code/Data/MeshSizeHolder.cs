@@ -1,7 +1,7 @@
 using System;
 using _WildCity.Map;
 using AdvancedInspector;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.Data

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AdvancedInspector;
 using _WildCity.Map;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.Serialization;
 using DG.Tweening;

@@ -10,7 +10,7 @@ namespace _WildCity.Scripts
 
         public static void PrebakeVertexColor(Mesh sharedMesh, bool doGradient, bool meshUsesSnow)
         {
-            var masterTexture = MiveRix.ScriptableSingleton<MaterialSettings>.Instance.MasterTexture;
+            var masterTexture = THUtils.ScriptableSingleton<MaterialSettings>.Instance.MasterTexture;
             var pixelColors = new Color32[sharedMesh.uv.Length];
             if (_colorCash == null)
             {

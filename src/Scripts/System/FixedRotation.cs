@@ -1,5 +1,5 @@
 using UnityEngine;
-using MiveRix;
+using THUtils;
 
 public class FixedRotation : MonoBehaviour
 {

@@ -1,5 +1,5 @@
 using _WildCity.Map;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 public class IngameParticleManager : Singleton<IngameParticleManager>

@@ -12,7 +12,7 @@ using CloudOnce;
 using GameAnalyticsSDK;
 using Google2u;
 using SIS;
-using MiveRix;
+using THUtils;
 
 public class ContinueMenu : MenuBase<ContinueMenu> {
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using AdvancedInspector;
 using DG.Tweening;
 using Galbezo.HapticFeedback;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;

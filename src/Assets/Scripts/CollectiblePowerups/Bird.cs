@@ -1,7 +1,7 @@
 using _WildCity;
 using DG.Tweening;
 using PathologicalGames;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 

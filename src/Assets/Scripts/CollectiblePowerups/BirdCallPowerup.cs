@@ -6,7 +6,7 @@ using _WildCity.Map;
 using _WildCity.Procedual;
 using _WildCity.Procedual.Sections;
 using AdvancedInspector;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using Moves = _WildCity.PowerUp.BirdCallMoves;
 

@@ -4,8 +4,8 @@ using _WildCity.Data;
 using _WildCity.Map;
 using AdvancedInspector;
 using PathologicalGames;
-using MiveRix;
-using MiveRix.Scripts;
+using THUtils;
+using THUtils.Scripts;
 using Unitilities.Tuples;
 using UnityEngine;
 

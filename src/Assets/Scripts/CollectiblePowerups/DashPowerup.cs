@@ -2,7 +2,7 @@ using System;
 using _WildCity.Data;
 using AdvancedInspector;
 using PathologicalGames;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.PowerUp

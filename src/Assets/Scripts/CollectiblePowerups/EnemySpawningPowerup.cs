@@ -6,7 +6,7 @@ using _WildCity.Enemies.Spawn;
 using _WildCity.Map;
 using _WildCity.Procedual;
 using AdvancedInspector;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.PowerUp

@@ -3,7 +3,7 @@ using _WildCity.Data;
 using _WildCity.Enemies;
 using AdvancedInspector;
 using PathologicalGames;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.PowerUp

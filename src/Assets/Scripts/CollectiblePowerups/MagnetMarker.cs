@@ -1,5 +1,5 @@
 using PathologicalGames;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.PowerUp

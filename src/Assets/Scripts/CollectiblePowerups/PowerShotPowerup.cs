@@ -4,7 +4,7 @@ using _WildCity.Map;
 using _WildCity.Procedual;
 using AdvancedInspector;
 using PathologicalGames;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.PowerUp

@@ -1,7 +1,7 @@
 using System;
 using _WildCity.Data;
 using DG.Tweening;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.PowerUp

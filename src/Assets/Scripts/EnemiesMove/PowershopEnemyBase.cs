@@ -4,7 +4,7 @@ using _WildCity.Enemies.Crab;
 using static _WildCity.Enemies.Snake;
 using _WildCity.Map;
 using PathologicalGames;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 public class PowershopEnemyBase : MovingEnemyBase

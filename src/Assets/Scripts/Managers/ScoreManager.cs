@@ -1,6 +1,6 @@
 using System;
 using CloudOnce;
-using MiveRix;
+using THUtils;
 
 public class ScoreManager : Singleton<ScoreManager>
 {

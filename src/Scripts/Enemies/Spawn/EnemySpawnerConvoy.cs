@@ -3,8 +3,8 @@ using AdvancedInspector;
 using _WildCity.Map;
 using _WildCity.Procedual;
 using PathologicalGames;
-using MiveRix;
-using MiveRix.Scripts;
+using THUtils;
+using THUtils.Scripts;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using AdvancedInspector;
 using _WildCity.Map;
 using _WildCity.Procedual;
-using MiveRix;
-using MiveRix.Scripts;
+using THUtils;
+using THUtils.Scripts;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

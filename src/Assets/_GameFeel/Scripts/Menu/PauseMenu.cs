@@ -1,5 +1,5 @@
 using _WildCity.Map;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.Menu

@@ -1,4 +1,4 @@
-using MiveRix;
+using THUtils;
 
 namespace _WildCity.UI
 {

@@ -1,5 +1,5 @@
 using System;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -58,7 +58,7 @@ namespace _WildCity.UI
                 anim.SetTrigger("show");
             }
 
-            MiveRix.Singleton<AudioManager>.Instance.PlayEffect(_popupAudio);
+            THUtils.Singleton<AudioManager>.Instance.PlayEffect(_popupAudio);
 
             _popupText.text = text;
             for (int i = 0; i < _icons.Length; i++)

@@ -5,7 +5,7 @@ using System.Linq;
 using AdvancedInspector;
 using DG.Tweening;
 using PathologicalGames;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using _WildCity.Procedual;
 using Random = UnityEngine.Random;

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

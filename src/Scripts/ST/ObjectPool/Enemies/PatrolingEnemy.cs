@@ -1,5 +1,5 @@
 using AdvancedInspector;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.Enemies

@@ -1,6 +1,6 @@
 using System;
 using PathologicalGames;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 // ReSharper disable once CheckNamespace
