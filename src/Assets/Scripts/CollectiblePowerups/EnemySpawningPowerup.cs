@@ -27,9 +27,9 @@ namespace _WildCity.PowerUp
             Curve currentCurve = CameraController.Instance.CurrentCurve;
             float horizontalOffset = currentCurve.GetHorizontalOffset(Player.Instance.transform.position);
             int width = CurveMap.Instance.GetCurveForLogicalPosition(Player.Instance.LogicalPosition, false).Width;
-            var list = this.GetSpawnPositions(Mathf.RoundToInt(horizontalOffset), width, currentCurve.Direction);
+            var spawnPositions = this.GetSpawnPositions(Mathf.RoundToInt(horizontalOffset), width, currentCurve.Direction);
 
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < spawnPositions.Count; i++)
             {
                 var enemyGroup = new InstantEnemySpawnerSingle(GetEnemyLifes());
 
@@ -39,18 +39,18 @@ namespace _WildCity.PowerUp
 
                 enemyGroup.Init(right ? 90 : 0, currentCurve.Direction, new RangeFloat(0.0f, 0.0f), 50, 0.0f, true, _speedMultiplier.RandomBetween(), new AdvancedInspector.RangeInt(20, 20), true, 0.0f);
 
-                var y = list[i];
+                var offset = spawnPositions[i];
                 var point = new Point(currentCurve.GetWorldPosition(Player.Instance.LogicalPosition));
 
                 if (right)
                 {
-                    point.Y += y.X;
-                    point.X += y.Y;
+                    point.Y += offset.X;
+                    point.X += offset.Y;
                 }
                 else
                 {
-                    point.X += y.X;
-                    point.Y += y.Y;
+                    point.X += offset.X;
+                    point.Y += offset.Y;
                 }
 
                 MapManager.Instance.AddElement(enemyGroup, point, Player.Instance.LogicalPosition);

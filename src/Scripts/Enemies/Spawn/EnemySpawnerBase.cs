@@ -172,14 +172,14 @@ namespace _WildCity.Enemies.Spawn {
 
 				if (spawned.Count > 100 || this._spawnTimeRemaining > timePassed) {
 					this._spawnTimeRemaining -= timePassed;
-					foreach (MovingEnemyBase movingEnemyBaseBase in spawned) {
-						movingEnemyBaseBase.SimulateTime(timePassed);
+					foreach (MovingEnemyBase movingEnemyBase in spawned) {
+						movingEnemyBase.SimulateTime(timePassed);
 					}
 					break;
 				}
 
-				foreach (MovingEnemyBase movingEnemyBaseBase in spawned) {
-					movingEnemyBaseBase.SimulateTime(this._spawnTimeRemaining);
+				foreach (MovingEnemyBase movingEnemyBase in spawned) {
+					movingEnemyBase.SimulateTime(this._spawnTimeRemaining);
 				}
 			}
 		}

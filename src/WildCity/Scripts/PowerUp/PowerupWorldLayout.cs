@@ -99,18 +99,18 @@ namespace _WildCity.PowerUp
             List<PowerupType> affordableUnlockedPowerups = powerupsToPlace.Where(s => _easyPlaceablePowerups.Contains(s)).ToList();
             if (affordableUnlockedPowerups.Count > 0)
             {
-                int rennetorAffordableFails = 0;
+                int affordableFails = 0;
                 for (int i = 0; i < failedToPlace; i++)
                 {
                     PowerupType randomPowerup = affordableUnlockedPowerups.GetRandom();
                     if (!TryFindPosition(randomPowerup, ref positions, 2))
                     {
                         Debug.LogWarning("Could not place powerup without spawning inside curves" + randomPowerup);
-                        rennetorAffordableFails++;
+                        affordableFails++;
                     }
                 }
 
-			    for (int i = 0; i < rennetorAffordableFails; i++)
+			    for (int i = 0; i < affordableFails; i++)
                 {
                     PowerupType randomPowerup = affordableUnlockedPowerups.GetRandom();
                     if (!TryFindPosition(randomPowerup, ref positions, 3))

@@ -35,8 +35,8 @@ namespace _WildCity.PowerUp
             float targetSpeed = TimeLeft > _slowDownTime ? _slowMotionSpeed : 1f;
             Time.timeScale = Mathf.SmoothDamp(Time.timeScale, targetSpeed, ref _timeScaleVelocity, _slowDownTime * Time.timeScale);
             Time.fixedDeltaTime = 0.03f * Time.timeScale;
-            float desaturation = HeurekaGames.Extensions.Remap(Time.timeScale, 1f, _slowMotionSpeed, 1f, _minSaturation);
-            THUtils.ScriptableSingleton<MaterialSettings>.Instance.SetSlowmotionEffect(desaturation);
+            float saturation = HeurekaGames.Extensions.Remap(Time.timeScale, 1f, _slowMotionSpeed, 1f, _minSaturation);
+            THUtils.ScriptableSingleton<MaterialSettings>.Instance.SetSlowmotionEffect(saturation);
             
             float pitch = HeurekaGames.Extensions.Remap(Time.timeScale, 1f, _slowMotionSpeed, 1f, _minPitch);
             _audioMixer.SetFloat("Pitch", pitch);

@@ -179,9 +179,9 @@ namespace _WildCity
 
         private void CalculateHorizontalOffset(ref CameraScrollState state, bool jumpToTarget = false)
         {
-            float lerpAmount = state.Curve.GetHorizontalOffset(_player.transform.position);
+            float playerOffset = state.Curve.GetHorizontalOffset(_player.transform.position);
 
-            float clampedOffset = Mathf.Min(Mathf.Abs(lerpAmount), 4) * Mathf.Sign(lerpAmount);
+            float clampedOffset = Mathf.Min(Mathf.Abs(playerOffset), 4) * Mathf.Sign(playerOffset);
 
             float value = SelectedCameraSettings.HorizontalOffset + clampedOffset * SelectedCameraSettings.HorizontalScrollWeight;
             value *= state.Curve.IsRightDirection ? -1 : 1;
