@@ -35,8 +35,7 @@ namespace _WildCity.Scripts
                     value = GetGradientFactor(sharedMesh.vertices[i]);
                 }
 
-                var color32 = (Color32)((Color)_colorCash[pos] * value);
-                pixelColors[i] = color32;
+                pixelColors[i] = (Color32)(_colorCash[pos] * value);
             }
 
             BakeSnowIntoUv(sharedMesh, meshUsesSnow);

@@ -232,7 +232,7 @@ public class ResultsMenu : _WildCity.Menu.MenuBase<ResultsMenu>
     {
 		if (ScoreManager.Instance.NewHighscore)
 		{
-			Leaderboards.Highscore_International.SubmitScore((long)CloudVariables.Highscore, 
+			Leaderboards.Highscore_International.SubmitScore(CloudVariables.Highscore, 
 				(CloudRequestResult<bool> done) => {
 				Debug.Log("ScoreManager: Leaderboard updated: " + done.Error + ", " + done.Result);
 			});
@@ -344,7 +344,7 @@ public class ResultsMenu : _WildCity.Menu.MenuBase<ResultsMenu>
 
 			_sequence.Append(DOTween.To(()=>levelScore, value => {
 				levelScore = value;
-				float barAmount = ((float)levelScore)/((float)maxLevelScore);
+				float barAmount = ((float)levelScore)/maxLevelScore;
 				_scoreText.text = levelScore + "/" + maxLevelScore;
 				_scoreBarSteps.fillAmount = barAmount;
 				

@@ -9,7 +9,7 @@ public class IngameParticleManager : Singleton<IngameParticleManager>
 
     public void SpawnDiamondParticle(Point worldPosition)
     {
-        _diamondCollectParticle.transform.position = (Vector3)worldPosition;
+        _diamondCollectParticle.transform.position = worldPosition;
         _diamondCollectParticle.Play();
     }
 }

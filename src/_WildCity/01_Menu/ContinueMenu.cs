@@ -226,7 +226,7 @@ public class ContinueMenu : MenuBase<ContinueMenu> {
         float playerPos = _distanceBarParent.preferredWidth * fillAmount;
         _distanceBarPlayer.anchoredPosition = new Vector2(playerPos, 0);
         int distance = PerDistanceBoxes.DistanceToNextBox();
-        float factor = (Player.Instance.LogicalPosition + (float)distance) / (float)MapManager.Instance.LevelLength;
+        float factor = (Player.Instance.LogicalPosition + (float)distance) / MapManager.Instance.LevelLength;
         if (factor <= 1) {
             _distanceBarChest.gameObject.SetActive(true);
             float chestPos = _distanceBarParent.preferredWidth * factor;

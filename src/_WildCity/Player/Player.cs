@@ -512,7 +512,7 @@ namespace _WildCity
                     y++;
                 }
 
-                transform.position = (Vector3)currentSection.GetWorldPosition(targetPoint);
+                transform.position = currentSection.GetWorldPosition(targetPoint);
             }
             else
             {
@@ -525,7 +525,7 @@ namespace _WildCity
                     teleportTarget = MapManager.Instance.SectionMap.GetNextSection(teleportTarget);
                 }
 
-                transform.position = (Vector3)teleportTarget.GetWorldPosition(teleportTarget.GetFreePlayerPath()[0]);
+                transform.position = teleportTarget.GetWorldPosition(teleportTarget.GetFreePlayerPath()[0]);
             }
 
             CameraController.Instance.StopUntilPlayerMoves();
@@ -788,9 +788,8 @@ namespace _WildCity
 
         private Vector2 GetCurrentDirection()
         {
-            Vector2 dir = new Vector2(Mathf.Sin(NormalizedDirection * Mathf.Deg2Rad),
+            return new Vector2(Mathf.Sin(NormalizedDirection * Mathf.Deg2Rad),
                                                 Mathf.Cos(NormalizedDirection * Mathf.Deg2Rad));
-            return dir;
         }
 
         private void SwipeDetetced(SwipeDirection swipeDirection)

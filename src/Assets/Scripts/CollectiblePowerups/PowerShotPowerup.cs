@@ -32,7 +32,7 @@ namespace _WildCity.PowerUp
 
         protected override float GetDuration()
         {
-            return ((float)this.GetValueForPowerupLevel() - 0.5f) * this._pauseBetweenShots;
+            return (this.GetValueForPowerupLevel() - 0.5f) * this._pauseBetweenShots;
         }
 
         protected override void OnUpdate()

@@ -36,7 +36,7 @@ namespace _WildCity.UI
 
         public void DoFadeIn(PowerupType type)
         {
-            if (type == global::_WildCity.Data.PowerupType.Dash || type == global::_WildCity.Data.PowerupType.HordeCall)
+            if (type == PowerupType.Dash || type == PowerupType.HordeCall)
             {
                 return;
             }

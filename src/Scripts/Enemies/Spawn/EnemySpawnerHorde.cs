@@ -54,7 +54,7 @@ namespace _WildCity.Enemies.Spawn {
 		protected override List<MovingEnemyBase> Spawn() {
 			List<MovingEnemyBase> spawned = new List<MovingEnemyBase>();
 
-			Vector3 trans = (Vector3)_worldPosition;
+			Vector3 trans = _worldPosition;
 			
 			int length = UnityUtils.RandomBetween(this._hordeLength, false);
 			for (int i = 0; i < this._lanes; i++) {

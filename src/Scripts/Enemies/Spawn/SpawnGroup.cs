@@ -23,7 +23,6 @@ namespace _WildCity.Enemies.Spawn {
 			// Pick random enemy
 			float rand = Random.Range(0f, pSum);
 			float probUpTo = 0f;
-			SpawnProbabilityHolder result;
 			for (int i = 0; i < this._possibleEnemies.Length; i++) {
 				SpawnProbabilityHolder h = this._possibleEnemies[i];
 				if(h.NoDoubleSpawn && this._possibleEnemies.Length > 1 && h.EnemyPrefab.gameObject == lastItem) {
@@ -31,8 +30,7 @@ namespace _WildCity.Enemies.Spawn {
 				}
 				probUpTo += h.Probability;
 				if (rand <= probUpTo && h.EnemyPrefab != null) {
-					result = h;
-					return result.EnemyPrefab.gameObject;
+					return h.EnemyPrefab.gameObject;
 				}
 			}
 			return null;

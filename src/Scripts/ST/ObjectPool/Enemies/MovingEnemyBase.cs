@@ -223,8 +223,7 @@ namespace _WildCity.Enemies
 
 			for (int i = 0; i < _collisionPlaceHelpers.Count; i++)
 			{
-				var helper = _collisionPlaceHelpers[i];
-				helper.OnDisable();	
+				_collisionPlaceHelpers[i].OnDisable();	
 			}
 			
 			if (isActiveAndEnabled)
@@ -365,9 +364,7 @@ namespace _WildCity.Enemies
 			var y = Mathf.Cos(Mathf.Deg2Rad*(_tempDirection ?? Direction));
 
 			var useX = Mathf.Abs(x) > Mathf.Abs(y);
-			float value = useX ? transform.position.x : transform.position.z;
-			
-			return value;		
+			return useX ? transform.position.x : transform.position.z;
 		}
 		#endregion
 

@@ -9,10 +9,10 @@ namespace _WildCity.Enemies.Spawn
     {
         public MonoBehaviour EnemyPrefab;
 
-        [TooltipAttribute("This prevents the same Enemy spawning two times right behind each other")]
+        [Tooltip("This prevents the same Enemy spawning two times right behind each other")]
         public bool NoDoubleSpawn;
 
-        [RangeValueAttribute(0, 1000)]
+        [RangeValue(0, 1000)]
         public float Probability = 500;
 
         public override string ToString()
