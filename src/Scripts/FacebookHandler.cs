@@ -29,7 +29,7 @@ using Google2u;
 /// <summary>
 /// Singleton class to manage facebook SDK calls.
 /// </summary>
-public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
+public class FacebookHandler : THUtils.Singleton<FacebookHandler>
 {
 	#region Editor fields
 	public LeaderboardFilter		Filter;
@@ -127,7 +127,7 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 
 		_facebookBenefitsLoginButton.onClick.AddListener(LoginInternal);
 
-		MiveRix.MonoBehaviourExtensions.DelayExec(this, 0, () =>
+		THUtils.MonoBehaviourExtensions.DelayExec(this, 0, () =>
 		{
 			if(!FB.IsInitialized)
 			{
@@ -260,7 +260,7 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 	void Cloud_OnSignedInChanged(Boolean isLoggedIn)
 	{
 		Debug.Log("Cloud SignIn changed, updating Leaderboard Scores");
-		MiveRix.MonoBehaviourExtensions.DelayExec(this, 1.0f, () => { UpdateLeaderboardScores(); });
+		THUtils.MonoBehaviourExtensions.DelayExec(this, 1.0f, () => { UpdateLeaderboardScores(); });
 	}
 
 	void Initialize()
@@ -302,7 +302,7 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 
 			if(_myFbId == null)
 			{
-				MiveRix.MonoBehaviourExtensions.DelayExec(this, 0.0f, () => { FB.API("/me?fields=name,id", HttpMethod.GET, OnGetName); });
+				THUtils.MonoBehaviourExtensions.DelayExec(this, 0.0f, () => { FB.API("/me?fields=name,id", HttpMethod.GET, OnGetName); });
 			}
 			else
 			{
@@ -365,7 +365,7 @@ public class FacebookHandler : MiveRix.Singleton<FacebookHandler>
 				PlayerInventory.MenuCountCoins = 1000;
 				PlayerInventory.AddCoins(1000, "FBConnect", String.Empty);
 				CloudOnce.CloudVariables.FacebookConnectDone = true;
-				MiveRix.Singleton<CloudManager>.Instance.Save();
+				THUtils.Singleton<CloudManager>.Instance.Save();
 
 				_facebookParticleEffect.SetActive(true);
 				_facebookParticleEffect.GetComponent<ParticleSystem>().Play();

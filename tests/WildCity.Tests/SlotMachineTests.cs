@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Google2u;
-using MiveRix;
+using THUtils;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.EventSystems;

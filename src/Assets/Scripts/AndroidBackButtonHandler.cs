@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using MiveRix;
+using THUtils;
 
 public class AndroidBackButtonHandler : MonoBehaviour {
 

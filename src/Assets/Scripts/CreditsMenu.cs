@@ -2,7 +2,7 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using MiveRix;
+using THUtils;
 
 public class CreditsMenu : Singleton<CreditsMenu> {
 

@@ -4,7 +4,7 @@ using System.Linq;
 using CloudOnce;
 using Google2u;
 using SIS;
-using MiveRix;
+using THUtils;
 using _WildCity;
 using _WildCity.Data;
 using _WildCity.PowerUp;

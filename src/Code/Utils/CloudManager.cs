@@ -4,7 +4,7 @@ using SIS;
 using _WildCity;
 using _WildCity.Rewards;
 using GameAnalyticsSDK;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;

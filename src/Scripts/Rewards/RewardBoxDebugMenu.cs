@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using AdvancedInspector;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.Rewards

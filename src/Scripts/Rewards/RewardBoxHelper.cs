@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using _WildCity.Data;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 
 namespace _WildCity.Rewards

@@ -1,5 +1,5 @@
 using UnityEngine.Audio;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UTNotifications;
 

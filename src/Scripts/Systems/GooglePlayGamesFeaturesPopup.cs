@@ -1,6 +1,6 @@
 using UnityEngine;
 using CloudOnce;
-using MiveRix;
+using THUtils;
 using UnityEngine.UI;
 using _WildCity;
 

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using GameAnalyticsSDK;
 using SmartLocalization;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

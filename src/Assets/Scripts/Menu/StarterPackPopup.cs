@@ -1,9 +1,9 @@
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
-public class StarterPackPopup : MiveRix.Singleton<StarterPackPopup>
+public class StarterPackPopup : THUtils.Singleton<StarterPackPopup>
 {
     [SerializeField] private GameObject _panel;
     [SerializeField] private Graphic _bg;

@@ -1,6 +1,6 @@
 using SmartLocalization;
 using System;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UTNotifications;
 using _WildCity.Rewards;

@@ -12,7 +12,7 @@ namespace _WildCity.Rewards
 			if (!RewardBoxesInventory.Instance.IsFull)
 			{
 				CloudVariables.DistanceSinceLastRewardBox += newDistance;
-				MiveRix.Singleton<CloudManager>.Instance.Save();
+				THUtils.Singleton<CloudManager>.Instance.Save();
 			}
 
 			RewardBox box = null;
@@ -63,7 +63,7 @@ namespace _WildCity.Rewards
 						GameAnalytics.NewDesignEvent("box:stored:" + box.BoxType, 1f);
 						TrackingHandler.TrackEvent("box","add", box.BoxType.ToString());
 						CloudVariables.AccountValue++;
-						MiveRix.Singleton<CloudManager>.Instance.Save();
+						THUtils.Singleton<CloudManager>.Instance.Save();
 					}
 				}
 			}
@@ -84,7 +84,7 @@ namespace _WildCity.Rewards
 				}
 				CloudVariables.DistanceSinceLastRewardBox = 0;
 				CloudVariables.AccountValue++;
-				MiveRix.Singleton<CloudManager>.Instance.Save();
+				THUtils.Singleton<CloudManager>.Instance.Save();
 				return box;
 			}
 			
@@ -112,7 +112,7 @@ namespace _WildCity.Rewards
 				var tutorialBox = RewardBoxFactory.CreateTutorialBox(GSTutorialBoxConfig.Instance.rowNames[CloudVariables.TutorialBoxIndex]);
 				CloudVariables.TutorialBoxIndex++;
 				CloudVariables.DistanceSinceLastRewardBox = 0;
-				MiveRix.Singleton<CloudManager>.Instance.Save();
+				THUtils.Singleton<CloudManager>.Instance.Save();
 				return tutorialBox;
 			}
 

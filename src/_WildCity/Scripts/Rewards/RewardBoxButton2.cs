@@ -1,5 +1,5 @@
 using System;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -118,10 +118,10 @@ namespace _WildCity.Rewards
 			switch (_state)
 			{
 				case RewardButtonState.Empty:
-					MiveRix.Singleton<TooltipManager>.Instance.Show("Tooltip.EmptyBox", _tooltipPosition.position, new Vector2(0.5f, 0f));
+					THUtils.Singleton<TooltipManager>.Instance.Show("Tooltip.EmptyBox", _tooltipPosition.position, new Vector2(0.5f, 0f));
 					break;
 				case RewardButtonState.Closed_Unlockable:
-					MiveRix.Singleton<RewardBoxPopup>.Instance.Show(box, _index, null, true, true);
+					THUtils.Singleton<RewardBoxPopup>.Instance.Show(box, _index, null, true, true);
 					break;
 				case RewardButtonState.Closed_OtherUnlocking:
 				case RewardButtonState.DuringUnlock:
@@ -129,7 +129,7 @@ namespace _WildCity.Rewards
 					{
 						return;
 					}
-					MiveRix.Singleton<RewardBoxPopup>.Instance.Show(box, _index, null, true, false);
+					THUtils.Singleton<RewardBoxPopup>.Instance.Show(box, _index, null, true, false);
 					break;
 				case RewardButtonState.Unlocked:
 					RewardBoxesInventory.Instance.OpenBox(false, _index);
@@ -239,7 +239,7 @@ namespace _WildCity.Rewards
 				{
 					if (_state != RewardButtonState.Unlocked)
 					{
-						MiveRix.Singleton<TutorialManager>.Instance.OnBoxOpenReady();
+						THUtils.Singleton<TutorialManager>.Instance.OnBoxOpenReady();
 					}
 					newState = RewardButtonState.Unlocked;
 					_imageAnimator.SetBool("ready", true);

@@ -6,7 +6,7 @@ using AdvancedInspector;
 using CloudOnce;
 using ProceduralToolkit;
 using SmartLocalization;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;

@@ -21,8 +21,8 @@ public class HighscoreFilter : MonoBehaviour
         FriendFilterButton.GetComponent<Image>().color = _nonInteractableColor;
         GlobalFilterButton.interactable = true;
         GlobalFilterButton.GetComponent<Image>().color = _interactableColor;
-        MiveRix.Singleton<FacebookHandler>.Instance.Filter = FacebookHandler.LeaderboardFilter.Friends;
-        MiveRix.Singleton<FacebookHandler>.Instance.UpdateLeaderboardUI();
+        THUtils.Singleton<FacebookHandler>.Instance.Filter = FacebookHandler.LeaderboardFilter.Friends;
+        THUtils.Singleton<FacebookHandler>.Instance.UpdateLeaderboardUI();
     }
 
     public void UserActionActivateGlobalFilter()
@@ -31,7 +31,7 @@ public class HighscoreFilter : MonoBehaviour
         FriendFilterButton.GetComponent<Image>().color = _interactableColor;
         GlobalFilterButton.interactable = false;
         GlobalFilterButton.GetComponent<Image>().color = _nonInteractableColor;
-        MiveRix.Singleton<FacebookHandler>.Instance.Filter = FacebookHandler.LeaderboardFilter.Global;
-        MiveRix.Singleton<FacebookHandler>.Instance.UpdateLeaderboardUI();
+        THUtils.Singleton<FacebookHandler>.Instance.Filter = FacebookHandler.LeaderboardFilter.Global;
+        THUtils.Singleton<FacebookHandler>.Instance.UpdateLeaderboardUI();
     }
 }

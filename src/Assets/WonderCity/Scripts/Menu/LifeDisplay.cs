@@ -1,5 +1,5 @@
 using DG.Tweening;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using _WildCity.Data;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Experimental.Director;

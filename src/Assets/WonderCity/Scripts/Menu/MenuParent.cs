@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class MenuParent : MiveRix.Singleton<MenuParent>
+public class MenuParent : THUtils.Singleton<MenuParent>
 {
 	
 	[SerializeField]

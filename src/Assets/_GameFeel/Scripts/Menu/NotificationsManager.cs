@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using SmartLocalization;
 using PathologicalGames;
-using MiveRix;
+using THUtils;
 
 public class NotificationsManager : Singleton<NotificationsManager>
 {

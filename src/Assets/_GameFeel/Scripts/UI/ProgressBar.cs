@@ -1,5 +1,5 @@
 using System.Collections;
-using MiveRix;
+using THUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -6,10 +6,10 @@ using UnityEngine.UI;
 using SmartLocalization;
 using UnityEngine.EventSystems;
 using UnityQuery;
-using MiveRix;
+using THUtils;
 using _WildCity.Data;
 
-public class RewardBoxOpenDisplay : MiveRix.Singleton<RewardBoxOpenDisplay>
+public class RewardBoxOpenDisplay : THUtils.Singleton<RewardBoxOpenDisplay>
 {
 	#region FIELDS
 
