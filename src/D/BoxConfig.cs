@@ -57,46 +57,46 @@ namespace Google2u
 
 		public IGoogle2uRow GetGenRow (string in_RowString)
 		{
-			IGoogle2uRow foo = null;
+			IGoogle2uRow row = null;
 			try {
-				foo = Rows [(int)Enum.Parse (typeof(rowIds), in_RowString)];
-			} catch (ArgumentException i) {
+				row = Rows [(int)Enum.Parse (typeof(rowIds), in_RowString)];
+			} catch (ArgumentException) {
 				UnityEngine.Debug.LogError (in_RowString + " is not a member of the rowIds enumeration.");
 			}
-			return foo;
+			return row;
 		}
 
 		public IGoogle2uRow GetGenRow (rowIds in_RowID)
 		{
-			IGoogle2uRow foo = null;
+			IGoogle2uRow row = null;
 			try {
-				foo = Rows [(int)in_RowID];
-			} catch (KeyNotFoundException i) {
-				UnityEngine.Debug.LogError (in_RowID + " not found: " + i.Message);
+				row = Rows [(int)in_RowID];
+			} catch (KeyNotFoundException e) {
+				UnityEngine.Debug.LogError (in_RowID + " not found: " + e.Message);
 			}
-			return foo;
+			return row;
 		}
 
 		public GSBoxConfigRow GetRow (rowIds in_RowID)
 		{
-			GSBoxConfigRow foo = null;
+			GSBoxConfigRow row = null;
 			try {
-				foo = Rows [(int)in_RowID];
-			} catch (KeyNotFoundException i) {
-				UnityEngine.Debug.LogError (in_RowID + " not found: " + i.Message);
+				row = Rows [(int)in_RowID];
+			} catch (KeyNotFoundException e) {
+				UnityEngine.Debug.LogError (in_RowID + " not found: " + e.Message);
 			}
-			return foo;
+			return row;
 		}
 
 		public GSBoxConfigRow GetRow (string in_RowString)
 		{
-			GSBoxConfigRow foo = null;
+			GSBoxConfigRow row = null;
 			try {
-				foo = Rows [(int)Enum.Parse (typeof(rowIds), in_RowString)];
-			} catch (ArgumentException i) {
+				row = Rows [(int)Enum.Parse (typeof(rowIds), in_RowString)];
+			} catch (ArgumentException) {
 				UnityEngine.Debug.LogError (in_RowString + " is not a member of the rowIds enumeration.");
 			}
-			return foo;
+			return row;
 		}
 
 		class NestedGSBoxConfig

@@ -61,10 +61,10 @@ public class Friend
         Pic.sprite = _avatar;
     }
 
-    protected virtual void OnAvatarUpdated(Sprite obj)
+    protected virtual void OnAvatarUpdated(Sprite avatar)
     {
         var handler = AvatarUpdated;
-        if (handler != null) handler(obj);
+        if (handler != null) handler(avatar);
     }
 
     public enum Type

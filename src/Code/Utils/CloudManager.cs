@@ -91,11 +91,11 @@ public class CloudManager : Singleton<CloudManager>
         yield return null;
     }
 
-	private void CloudOnOnNewCloudValues(string[] arg0)
+	private void CloudOnOnNewCloudValues(string[] changedKeys)
     {
-        Log("CloudManager:CloudOnOnNewCloudValues:keys changed:" + (arg0?.Length ?? 0));
+        Log("CloudManager:CloudOnOnNewCloudValues:keys changed:" + (changedKeys?.Length ?? 0));
 
-        if (arg0 != null && arg0.Length > 0)
+        if (changedKeys != null && changedKeys.Length > 0)
         {
             Instance.StartCoroutine(RunReloadAfterCloudChange()); 
         }

@@ -7,9 +7,9 @@ public class DebugLevelupAll : MonoBehaviour
 		var activePlayerLevelUpsPool = PlayerInventory.AllAnimalTypes;
 		foreach (var animalType in activePlayerLevelUpsPool)
 		{
-			var at = PlayerInventory.GetAnimalInfo (animalType);
-			if (at.Level >= 0 && at.Level < 10) 
-				at.Level += 1;
+			var animalInfo = PlayerInventory.GetAnimalInfo (animalType);
+			if (animalInfo.Level >= 0 && animalInfo.Level < 10) 
+				animalInfo.Level += 1;
 		}
 
         CloudManager.Instance.Save();
@@ -21,9 +21,9 @@ public class DebugLevelupAll : MonoBehaviour
 		var activePlayerLevelUpsPool = PlayerInventory.AllPowerupTypes;
 		foreach (var powerupType in activePlayerLevelUpsPool)
 		{
-			var it = PlayerInventory.GetPowerupInfo (powerupType);
-			if (it.Level >= 0 && it.Level < 5) 
-				it.Level += 1;
+			var powerupInfo = PlayerInventory.GetPowerupInfo (powerupType);
+			if (powerupInfo.Level >= 0 && powerupInfo.Level < 5) 
+				powerupInfo.Level += 1;
 		}
 
         CloudManager.Instance.Save();

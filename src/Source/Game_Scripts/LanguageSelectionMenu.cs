@@ -24,8 +24,8 @@ public class LanguageSelectionMenu : MonoBehaviour
             newT.GetComponentInChildren<Text>().text = UppercaseFirst(language.nativeName);
 			Toggle toggle = newT.GetComponent<Toggle> ();
 			toggle.isOn = (LanguageManager.Instance.CurrentlyLoadedCulture == language);
-			toggle.onValueChanged.AddListener ((o) => {
-				if(o)
+			toggle.onValueChanged.AddListener ((isOn) => {
+				if(isOn)
 				{
 					LanguageSelect(language);
 					this.Hide();

@@ -124,8 +124,8 @@ public class LevelSelectionButton : MonoBehaviour
 	{
 		if (LevelSelectionButton._highlightedButton == this)
 		{
-			int num = (this.HorizontalOrientation != LevelSelectionMenu.HorizontalOrientation.Right) ? 0 : 1;
-			this._highlight[num].GetComponent<Image>().sprite = THUtils.ScriptableSingleton<AnimalPrefabSettings>.Instance.GetMapIconSprite(PlayerInventory.SelectedAnimalType);
+			int highlightIndex = (this.HorizontalOrientation != LevelSelectionMenu.HorizontalOrientation.Right) ? 0 : 1;
+			this._highlight[highlightIndex].GetComponent<Image>().sprite = THUtils.ScriptableSingleton<AnimalPrefabSettings>.Instance.GetMapIconSprite(PlayerInventory.SelectedAnimalType);
 		}
 	}
 
@@ -207,7 +207,7 @@ public class LevelSelectionButton : MonoBehaviour
 
 	public void SetHighlight(bool enable, bool emphasized = false)
 	{
-		int num = (this.HorizontalOrientation != LevelSelectionMenu.HorizontalOrientation.Right) ? 0 : 1;
+		int highlightIndex = (this.HorizontalOrientation != LevelSelectionMenu.HorizontalOrientation.Right) ? 0 : 1;
 		if (enable)
 		{
 			if (LevelSelectionButton._highlightedButton != null)
@@ -217,10 +217,10 @@ public class LevelSelectionButton : MonoBehaviour
 				LevelSelectionButton._highlightedButton.SetHighlight(false, false);
 			}
 			LevelSelectionButton._highlightedButton = this;
-			this._highlight[num].GetComponent<Image>().sprite = THUtils.ScriptableSingleton<AnimalPrefabSettings>.Instance.GetMapIconSprite(PlayerInventory.SelectedAnimalType);
+			this._highlight[highlightIndex].GetComponent<Image>().sprite = THUtils.ScriptableSingleton<AnimalPrefabSettings>.Instance.GetMapIconSprite(PlayerInventory.SelectedAnimalType);
 		}
-		this._highlight[num].SetActive(enable);
-		this._highlight[(num + 1) % 2].SetActive(false);
+		this._highlight[highlightIndex].SetActive(enable);
+		this._highlight[(highlightIndex + 1) % 2].SetActive(false);
 		string stateName;
 		if (enable)
 		{
@@ -249,12 +249,12 @@ public class LevelSelectionButton : MonoBehaviour
 		DifficultyManager.ClearCachedValues();
 		this._LevelNumberText.text = (this.LevelNumber + 1).ToString();
 		this._LevelLengthText.text = this._length.ToString();
-		int num = this.LevelNumber % (GSAreaBoxConfig.Instance.Rows[GSAreaBoxConfig.Instance.Rows.Count - 1]._UnlockAfterLevel + 1);
+		int levelInCycle = this.LevelNumber % (GSAreaBoxConfig.Instance.Rows[GSAreaBoxConfig.Instance.Rows.Count - 1]._UnlockAfterLevel + 1);
 		this._chest.SetActive(false);
 		for (int i = 0; i < GSAreaBoxConfig.Instance.Rows.Count; i++)
 		{
 			GSAreaBoxConfigRow row = GSAreaBoxConfig.Instance.Rows[i];
-			if (row._UnlockAfterLevel == num)
+			if (row._UnlockAfterLevel == levelInCycle)
 			{
 				this._chest.GetComponentInChildren<Image>(true).sprite = THUtils.ScriptableSingleton<RewardBoxSettings>.Instance.GetRewardBoxSprite((GSBoxConfig.rowIds)Enum.Parse(typeof(GSBoxConfig.rowIds), row._BoxType));
 				this._chest.SetActive(true);

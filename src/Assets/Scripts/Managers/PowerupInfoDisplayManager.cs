@@ -25,7 +25,7 @@ public class PowerupInfoDisplayManager : MonoBehaviour {
         UpdateButtons();
     }
 
-    private void OnPowerupLevelUp(PowerupType powerupType, int i) {
+    private void OnPowerupLevelUp(PowerupType powerupType, int level) {
         UpdateButtons();
     }
 
@@ -46,8 +46,8 @@ public class PowerupInfoDisplayManager : MonoBehaviour {
         builds = builds.Cast<PowerupType>().OrderBy(o => Google2u.GSPowerupConfig.Instance.GetRow(o.ToString())._MinLevelReached).ToList();
 
         for (int a = 0; a < builds.Count; a++) {
-            var animal = builds[a];
-            var info = PlayerInventory.GetPowerupInfo(animal);
+            var powerup = builds[a];
+            var info = PlayerInventory.GetPowerupInfo(powerup);
             GameObject newPowerupButton;
             if (a + 1 < transform.childCount) {
                 newPowerupButton = transform.GetChild(a + 1).gameObject;
@@ -59,7 +59,7 @@ public class PowerupInfoDisplayManager : MonoBehaviour {
                 newPowerupButton.transform.localPosition = Vector3.zero;
                 newPowerupButton.transform.localScale = Vector3.one;
             }
-            newPowerupButton.GetComponent<PowerupInfoDisplay>().ShowInfo(animal, info);
+            newPowerupButton.GetComponent<PowerupInfoDisplay>().ShowInfo(powerup, info);
         }
 
         for (int a = builds.Count; a < transform.childCount - 1; a++) {

@@ -42,10 +42,10 @@ public class PowerupInfoDisplay : MonoBehaviour {
         PlayerInventory.PowerupLevelUp += PlayerInventoryOnPowerupLevelUp;
     }
 
-    private void PlayerInventoryOnPowerupLevelUp(PowerupType powerupType, int i) {
+    private void PlayerInventoryOnPowerupLevelUp(PowerupType powerupType, int level) {
         if (powerupType == _powerup) {
-            for (int i1 = 0; i1 < _upgradeAvailable.Length; i1++) {
-                _upgradeAvailable[i1].SetActive(PlayerInventory.CheckPowerupLevelUpAmountOnly(_powerup));
+            for (int i = 0; i < _upgradeAvailable.Length; i++) {
+                _upgradeAvailable[i].SetActive(PlayerInventory.CheckPowerupLevelUpAmountOnly(_powerup));
             }
         }
     }

@@ -43,7 +43,7 @@ public class LocalNotificationsManager : Singleton<LocalNotificationsManager>{
         SheduleNotification(time, "FreeChestNotOpened", 4);
     }
 
-    public void ApplicationQuitAnimalPowerupColdownFinished(DateTime time)
+    public void ApplicationQuitAnimalStaminaCooldownFinished(DateTime time)
     {
         SheduleNotification(time, "AnimalStaminaCooldownFinished", 5);
     }
@@ -138,7 +138,7 @@ public class LocalNotificationsManager : Singleton<LocalNotificationsManager>{
         var coolDown = PlayerInventory.GetAnimalsCooldownFirstFinished();
         if (coolDown.HasValue && coolDown.Value > DateTime.Now)
         {
-            ApplicationQuitAnimalPowerupColdownFinished(coolDown.Value);
+            ApplicationQuitAnimalStaminaCooldownFinished(coolDown.Value);
         }
 
         if (!RewardBoxesInventory.Instance.IsUnlockInProgress && !RewardBoxesInventory.Instance.IsEmpty)

@@ -285,8 +285,8 @@ namespace _WildCity.Rewards
                             continue;
                         }
 
-                        PowerupType e = (PowerupType) Enum.Parse(typeof (PowerupType), type);
-                        PlayerInventory.ItemLevelInfo info = PlayerInventory.GetPowerupInfo(e);
+                        PowerupType powerupType = (PowerupType) Enum.Parse(typeof (PowerupType), type);
+                        PlayerInventory.ItemLevelInfo info = PlayerInventory.GetPowerupInfo(powerupType);
                         if (info.Level == 5)
                         {
                             continue;
@@ -299,7 +299,7 @@ namespace _WildCity.Rewards
 
                         bool addedToAll = true;
 
-                        var holder = new ItemHolder(e);
+                        var holder = new ItemHolder(powerupType);
                         switch (rarity)
                         {
                             case "Normal":
@@ -353,8 +353,8 @@ namespace _WildCity.Rewards
                             continue;
                         }
 
-                        AnimalType e = (AnimalType) Enum.Parse(typeof (AnimalType), type);
-                        PlayerInventory.ItemLevelInfo info = PlayerInventory.GetAnimalInfo(e);
+                        AnimalType animalType = (AnimalType) Enum.Parse(typeof (AnimalType), type);
+                        PlayerInventory.ItemLevelInfo info = PlayerInventory.GetAnimalInfo(animalType);
                         if (info.Level == 10)
                         {
                             continue;
@@ -367,7 +367,7 @@ namespace _WildCity.Rewards
 
                         bool addedToAll = true;
 
-                        var holder = new ItemHolder(e);
+                        var holder = new ItemHolder(animalType);
                         switch (rarity)
                         {
                             case "Normal":

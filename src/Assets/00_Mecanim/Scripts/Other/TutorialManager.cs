@@ -1073,21 +1073,21 @@ public class TutorialManager : Singleton<TutorialManager>
             return false;
         }
 
-        List<PowerupType> intersect = new List<PowerupType>();
+        List<PowerupType> powerupsWithoutTutorial = new List<PowerupType>();
         foreach (PowerupType powerup in unlockedPowerups)
         {
             if (!Instance.IsPowerupTutorialDone(powerup))
             {
-                intersect.Add(powerup);
+                powerupsWithoutTutorial.Add(powerup);
             }
         }
 
-        if (intersect.Count == 0)
+        if (powerupsWithoutTutorial.Count == 0)
         {
             return false;
         }
 
-        powerupType = intersect.GetRandom();
+        powerupType = powerupsWithoutTutorial.GetRandom();
         return true;
     }
 

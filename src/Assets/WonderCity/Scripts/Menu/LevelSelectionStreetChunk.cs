@@ -41,8 +41,8 @@ public class LevelSelectionStreetChunk : MonoBehaviour
 		streetPiece.SetParent(RectTransform);
 		streetPiece.localPosition = Vector3.zero;
 
-		float rotationAngle = HorizontalOrientation == LevelSelectionMenu.HorizontalOrientation.Right ? 1.0f : -1.0f;
-		streetPiece.localScale = new Vector3(rotationAngle, 1.0f,1.0f);
+		float xScale = HorizontalOrientation == LevelSelectionMenu.HorizontalOrientation.Right ? 1.0f : -1.0f;
+		streetPiece.localScale = new Vector3(xScale, 1.0f,1.0f);
 
 		if (_pool == null)
 		{

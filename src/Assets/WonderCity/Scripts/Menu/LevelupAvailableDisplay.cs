@@ -35,12 +35,12 @@ public class LevelupAvailableDisplay : MonoBehaviour
 		PlayerInventory.PowerupItemsAdded -= DoUpdate;
 	}
 
-	private void PlayerInventoryOnPowerupLevelUp(PowerupType powerupType, int i)
+	private void PlayerInventoryOnPowerupLevelUp(PowerupType powerupType, int level)
 	{
 		DoUpdate();
 	}
 
-	private void PlayerInventoryOnAnimalLevelUp(AnimalType animalType, int i)
+	private void PlayerInventoryOnAnimalLevelUp(AnimalType animalType, int level)
 	{
 		DoUpdate();
 	}

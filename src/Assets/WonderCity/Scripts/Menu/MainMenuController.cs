@@ -62,12 +62,12 @@ public class MainMenuController : Singleton<MainMenuController>
 
 	private bool _couldBeSwipe;
 
-	private Vector2 _worlLastPos;
+	private Vector2 _lastLocalPoint;
 	private Vector2 _touchStartPos;
 	private float _swipeStartTime;
 	private RectTransform _canvasRect;
 	private float _width;
-	private float[] _tabWidths;
+	private float[] _tabPositions;
 	private float _menuStartPos;
 	private bool _animalTouch;
 	private float _animalRotateDist;
@@ -318,7 +318,7 @@ public class MainMenuController : Singleton<MainMenuController>
 			menuTab.RectTransform.anchoredPosition = menuTab.RectTransform.anchoredPosition.WithX((i - MENU_TAB_RUN) * _width);
 		}
 
-		_tabWidths = new float[]
+		_tabPositions = new float[]
 		{
 			_width * 2,
 			_width,
@@ -328,7 +328,7 @@ public class MainMenuController : Singleton<MainMenuController>
 		};
 	}
 
-	private void DeviceChangeOnOnResolutionChange(Vector2 vector2)
+	private void DeviceChangeOnOnResolutionChange(Vector2 resolution)
 	{
 		ResizeMenuTabs();
 	}
@@ -352,7 +352,7 @@ public class MainMenuController : Singleton<MainMenuController>
 			if (SwipeInProgress)
 			{
 				int newTabIndex;
-				_targetX = CheckNewPosition(_tabWidths, _menuStartPos, _targetX, out newTabIndex);
+				_targetX = CheckNewPosition(_tabPositions, _menuStartPos, _targetX, out newTabIndex);
 
 				if (newTabIndex != CurrentTabIndex)
 				{
@@ -406,12 +406,12 @@ public class MainMenuController : Singleton<MainMenuController>
         }
     }
 
-    private float CheckNewPosition(float[] tabWidths, float menuStartPos, float targetX, out int newTabIndex)
+    private float CheckNewPosition(float[] tabPositions, float menuStartPos, float targetX, out int newTabIndex)
 	{
 		newTabIndex = CurrentTabIndex;
 		if (Mathf.Abs(menuStartPos - targetX) > 100)
 		{
-			if (targetX < menuStartPos && CurrentTabIndex < tabWidths.Length - 1)
+			if (targetX < menuStartPos && CurrentTabIndex < tabPositions.Length - 1)
 			{
 				newTabIndex = CurrentTabIndex + 1;
 			}
@@ -421,7 +421,7 @@ public class MainMenuController : Singleton<MainMenuController>
 			}
 		}
 
-		return tabWidths[newTabIndex];
+		return tabPositions[newTabIndex];
 	}
 
 	private void InstanceOnPointerDown(PointerEventData pointerEventData)
@@ -486,7 +486,7 @@ public class MainMenuController : Singleton<MainMenuController>
 					{
 						Vector2 localPoint;
 						RectTransformUtility.ScreenPointToLocalPointInRectangle(_canvasRect, pointerEventData.position, Camera.main, out localPoint);
-						_worlLastPos = localPoint;
+						_lastLocalPoint = localPoint;
 						_swipeInProgress = true;
 
 						pointerEventData.Use();
@@ -504,13 +504,13 @@ public class MainMenuController : Singleton<MainMenuController>
 
 				RectTransformUtility.ScreenPointToLocalPointInRectangle(_canvasRect, pointerEventData.position, Camera.main, out localPoint);
 
-				_targetX += localPoint.x - _worlLastPos.x;
+				_targetX += localPoint.x - _lastLocalPoint.x;
 
 				// add third to limit swipe target if overswipe
 				var limitSwipe = _width * 2 + _width / 3;
 				_targetX = Mathf.Clamp(_targetX, -limitSwipe, limitSwipe);
 
-				_worlLastPos = localPoint;
+				_lastLocalPoint = localPoint;
 			}
 		}
 	}

@@ -59,9 +59,9 @@ public class NotificationsManager : Singleton<NotificationsManager>
         notif.localPosition = Vector3.zero;
         var anim = notif.GetComponent<Animator>();
 
-        var key2 = LanguageManager.Instance.GetTextValue(key);
-        anim.GetComponentInChildren<Text>().text = key2;
-        var time = key2.Length * 0.1f + _showAnimLength;
+        var text = LanguageManager.Instance.GetTextValue(key);
+        anim.GetComponentInChildren<Text>().text = text;
+        var time = text.Length * 0.1f + _showAnimLength;
 
         anim.SetBool("show", true);
         _activeAnimator = anim;

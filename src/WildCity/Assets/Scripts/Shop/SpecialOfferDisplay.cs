@@ -73,9 +73,9 @@ public class SpecialOfferDisplay : Singleton<SpecialOfferDisplay>
         for(int i = 0; i < toRemove.Count; i++)
         {
             string id = toRemove[i];
-            IAPItem obj = IAPItems[id];
+            IAPItem item = IAPItems[id];
             IAPItems.Remove(id);
-            Destroy(obj.gameObject);
+            Destroy(item.gameObject);
         }
     }
 
@@ -104,9 +104,9 @@ public class SpecialOfferDisplay : Singleton<SpecialOfferDisplay>
             for (int i = 0; i < removeItems.Count; i++)
             {
                 var id = removeItems[i];
-                var iapObject = IAPItems[id];
+                var item = IAPItems[id];
                 IAPItems.Remove(id);
-                Destroy(iapObject.gameObject);
+                Destroy(item.gameObject);
             }
             _specialOfferContainer.SetActive(IAPItems.Count > 0);
         }
