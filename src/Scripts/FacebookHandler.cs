@@ -484,7 +484,7 @@ public class FacebookHandler : THUtils.Singleton<FacebookHandler>
 					{
 						if(FbFriend.FriendType == Friend.Type.FACEBOOK_FRIEND)
 						{
-							FBSCores.Add((Int64)FbFriend.Score);
+							FBSCores.Add(FbFriend.Score);
 						}
 					}
 					foreach(IScore ScoreEntry in SocialFriendScoreEntries.Values.ToList())
@@ -906,7 +906,7 @@ public class FacebookHandler : THUtils.Singleton<FacebookHandler>
 			BatchGet<ScoreEntry> DBGet = DB.CreateBatchGet<ScoreEntry>();
 			for(Int32 iFriend = 0; iFriend < BatchSize; iFriend++)
 			{
-				Int32 Index = (iScoreBatch * 50) + iFriend;
+				Int32 Index = (iScoreBatch * BatchSize) + iFriend;
 				if(Index < NewFriendList.Count)
 				{
 					Friend friend = NewFriendList[Index];
@@ -1017,7 +1017,7 @@ public class FacebookHandler : THUtils.Singleton<FacebookHandler>
 					UInt32 CurrentRewardScore;
 					FriendRewardScores.TryGetValue(currentUser.ID, out CurrentRewardScore);
 
-					NextFriendRewardScore = (UInt32)(CalculateNextFriendRewardScore(currentUser.Score));
+					NextFriendRewardScore = CalculateNextFriendRewardScore(currentUser.Score);
 					RewardPercentage = Mathf.Clamp( (Single) (currentUser.Score - CurrentRewardScore) / (Single)FRIENDREWARD_SCORE_REQUIRED, 0, 1);
 					if(RewardPercentage >= 1)
 					{
@@ -1159,9 +1159,7 @@ public class FacebookHandler : THUtils.Singleton<FacebookHandler>
 		AmazonDynamoDBClient client = new AmazonDynamoDBClient(credentials, RegionEndpoint.USEast1);
 
 		// Create Context
-		DynamoDBContext DB = new DynamoDBContext(client);
-
-		return DB;
+		return new DynamoDBContext(client);
 	}
 
 	#endregion

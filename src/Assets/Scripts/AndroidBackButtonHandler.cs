@@ -51,8 +51,8 @@ public class AndroidBackButtonHandler : MonoBehaviour {
                     else if (Singleton<QuitAppPopup>.Instance.IsShown()) {
                         Singleton<QuitAppPopup>.Instance.Close();
                     }
-                    else if (Singleton<MainMenuController>.Instance.CurrentTabIndex != 2) {
-                        Singleton<MainMenuController>.Instance.GoToTab(2, false);
+                    else if (Singleton<MainMenuController>.Instance.CurrentTabIndex != MainMenuController.MENU_TAB_RUN) {
+                        Singleton<MainMenuController>.Instance.GoToTab(MainMenuController.MENU_TAB_RUN, false);
                     }
                     else if (_WildCity.UI.PopupManager.Instance.IsShown()) {
                         _WildCity.UI.PopupManager.Instance.Close();

@@ -50,8 +50,7 @@ public static class PlayerInventory
 
 	public static void UseLifes(int amount = 1)
 	{
-		int result = DBManager.GetFunds("lifes") - amount;
-		DBManager.SetFunds("lifes", result);
+		DBManager.SetFunds("lifes", DBManager.GetFunds("lifes") - amount);
 
 		CloudVariables.LifesUsed += (uint) amount;
 		AchievementsManager.Update(AchievementsManager.LifesUsed, (int) CloudVariables.LifesUsed);
@@ -69,8 +68,7 @@ public static class PlayerInventory
 			return false;
 		}
 
-		int result = funds - amount;
-		DBManager.SetFunds("coins", result);
+		DBManager.SetFunds("coins", funds - amount);
 
 		CloudVariables.AccountValue += amount;
 
@@ -188,7 +186,7 @@ public static class PlayerInventory
 
 		public virtual bool IsMaxLevel
 		{
-			get { return Level == 5; }
+			get { return Level == PowerupsMaxLevel; }
 		}
 	}
 

@@ -100,14 +100,13 @@ namespace _WildCity.Rewards
 			}
 			var row = Google2u.GSBoxConfig.Instance.GetRow(boxType);
 			
-			var possibleContent = new PossibleContent
+			return new PossibleContent
 			{
 				Coins = row._CoinsMin.ToStringWithThousandSeperator() + (row._CoinsMin != row._CoinsMax ? "-" + row._CoinsMax.ToStringWithThousandSeperator() : String.Empty),
 				Lifes = Mathf.Max(row._LifesMin, 0) + (row._LifesMin != row._LifesMax ? "-" + row._LifesMax : String.Empty),
 				Items = row._ItemTotalCount.ToString(),
 				Rarity = row._ForceRarity
 			};
-			return possibleContent;
 		}
 
 		#region Object

@@ -4,11 +4,10 @@ public class DebugLevelupAll : MonoBehaviour
 {
 	public void ForceAnimalLevelUp()
 	{
-		var activePlayerLevelUpsPool = PlayerInventory.AllAnimalTypes;
-		foreach (var animalType in activePlayerLevelUpsPool)
+		foreach (var animalType in PlayerInventory.AllAnimalTypes)
 		{
 			var animalInfo = PlayerInventory.GetAnimalInfo (animalType);
-			if (animalInfo.Level >= 0 && animalInfo.Level < 10) 
+			if (animalInfo.Level >= 0 && animalInfo.Level < PlayerInventory.AnimalsMaxLevel) 
 				animalInfo.Level += 1;
 		}
 
@@ -18,11 +17,10 @@ public class DebugLevelupAll : MonoBehaviour
 	public void ForcePowerupLevelUp()
 	{
 
-		var activePlayerLevelUpsPool = PlayerInventory.AllPowerupTypes;
-		foreach (var powerupType in activePlayerLevelUpsPool)
+		foreach (var powerupType in PlayerInventory.AllPowerupTypes)
 		{
 			var powerupInfo = PlayerInventory.GetPowerupInfo (powerupType);
-			if (powerupInfo.Level >= 0 && powerupInfo.Level < 5) 
+			if (powerupInfo.Level >= 0 && powerupInfo.Level < PlayerInventory.PowerupsMaxLevel) 
 				powerupInfo.Level += 1;
 		}
 

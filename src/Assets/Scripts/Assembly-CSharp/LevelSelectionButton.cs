@@ -243,7 +243,7 @@ public class LevelSelectionButton : MonoBehaviour
 	private void InitLevelStuff()
 	{
 		DifficultyManager.ClearCachedValues();
-		DifficultyManager.DifficultyFactorEditorOverride = new float?((float)this.LevelNumber / (float)THUtils.ScriptableSingleton<DifficultySettings>.Instance.MaxDifficultyInLevel);
+		DifficultyManager.DifficultyFactorEditorOverride = (float)this.LevelNumber / THUtils.ScriptableSingleton<DifficultySettings>.Instance.MaxDifficultyInLevel;
 		this._length = DifficultyManager.GetLevelLengthForLevel(this.LevelNumber);
 		DifficultyManager.DifficultyFactorEditorOverride = null;
 		DifficultyManager.ClearCachedValues();
@@ -273,7 +273,7 @@ public class LevelSelectionButton : MonoBehaviour
 	{
 		LevelSelectionMenu.LevelNumber = this.LevelNumber;
 		this.SetHighlight(true, false);
-		THUtils.Singleton<MainMenuController>.Instance.GoToTab(2, false);
+		THUtils.Singleton<MainMenuController>.Instance.GoToTab(MainMenuController.MENU_TAB_RUN, false);
 	}
 
 	private void SetColor(Color c)

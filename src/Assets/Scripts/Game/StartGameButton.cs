@@ -64,7 +64,7 @@ public class StartGameButton : Singleton<StartGameButton>
                 PlayAnywayPopup.Instance.Show(LanguageManager.Instance.GetTextValue("Menu.Popup.PlayAnyway.UpgradeAnimalPossible"),
                     () =>
                     {
-                        MainMenuController.Instance.GoToTab(1, false);
+                        MainMenuController.Instance.GoToTab(MainMenuController.MENU_TAB_COLLECTION, false);
 
                         this.DelayExec(0.1f, () => CollectionScroller.Instance.ScrollToAnimals());
                     }, LanguageManager.Instance.GetTextValue("Menu.Button.Navi.Animals"));
@@ -77,7 +77,7 @@ public class StartGameButton : Singleton<StartGameButton>
                 PlayAnywayPopup.Instance.Show(LanguageManager.Instance.GetTextValue("Menu.Popup.PlayAnyway.UpgradePowerupPossible"),
                     () =>
                     {
-                        MainMenuController.Instance.GoToTab(1, false);
+                        MainMenuController.Instance.GoToTab(MainMenuController.MENU_TAB_COLLECTION, false);
 
                         this.DelayExec(0.1f, () => CollectionScroller.Instance.ScrollToPowerups());
                     }, LanguageManager.Instance.GetTextValue("Menu.Button.Navi.Animals"));

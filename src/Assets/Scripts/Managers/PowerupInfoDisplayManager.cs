@@ -43,7 +43,7 @@ public class PowerupInfoDisplayManager : MonoBehaviour {
         List<PowerupType> locked = all.Except(unlocked).ToList();
 
         List<PowerupType> builds = _lockedOnly ? locked : unlocked;
-        builds = builds.Cast<PowerupType>().OrderBy(o => Google2u.GSPowerupConfig.Instance.GetRow(o.ToString())._MinLevelReached).ToList();
+        builds = builds.OrderBy(o => Google2u.GSPowerupConfig.Instance.GetRow(o.ToString())._MinLevelReached).ToList();
 
         for (int a = 0; a < builds.Count; a++) {
             var powerup = builds[a];

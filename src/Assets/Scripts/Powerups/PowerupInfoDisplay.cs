@@ -84,12 +84,12 @@ public class PowerupInfoDisplay : MonoBehaviour {
                 _upgradeAvailable[i].SetActive(false);
             }
 
-            if (_powerupInfo.Level < 5) {
+            if (_powerupInfo.Level < PlayerInventory.PowerupsMaxLevel) {
                 _upgradeBarContainer.gameObject.SetActive(true);
                 _maxLevelText.gameObject.SetActive(false);
                 int requiredLevelUpCards = PlayerInventory.LevelUpCardsRequiredPowerups[_powerupInfo.Level];
                 _levelUpCardAmount.text = (_powerupInfo.Amount + "/" + requiredLevelUpCards);
-                _levelUpBar.fillAmount = Mathf.Clamp01((float) _powerupInfo.Amount/(float) requiredLevelUpCards);
+                _levelUpBar.fillAmount = Mathf.Clamp01((float) _powerupInfo.Amount/requiredLevelUpCards);
 
                 var unlockAvailable = PlayerInventory.CheckPowerupLevelUpAmountOnly(_powerup);
                 if (unlockAvailable) {

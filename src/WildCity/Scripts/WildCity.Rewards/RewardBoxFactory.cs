@@ -35,7 +35,7 @@ namespace _WildCity.Rewards
 
             var type = (GSBoxConfig.rowIds)GSBoxConfig.Instance.Rows.IndexOf(cfg);
 
-            var box = new RewardBox()
+            return new RewardBox()
             {
                 IsEmptyBox = false,
                 Coins = coins,
@@ -47,8 +47,6 @@ namespace _WildCity.Rewards
                 NameKey = cfg._NameKey,
                 ObeyLevelRestrictions = obeyLevelRestrictions
             };
-
-            return box;
         }
 
         public static RewardBox CreateTutorialBox(string boxName)
@@ -85,7 +83,7 @@ namespace _WildCity.Rewards
                 }
             }
 
-            var box = new RewardBox()
+            return new RewardBox()
             {
                 IsEmptyBox = false,
                 Lives = lifes,
@@ -96,8 +94,6 @@ namespace _WildCity.Rewards
                 BoxType = GSBoxConfig.rowIds.Tutorial,
                 NameKey = GSBoxConfig.Instance.GetRow("Tutorial")._NameKey
             };
-
-            return box;
         }
 
         #region Item System
@@ -267,7 +263,7 @@ namespace _WildCity.Rewards
                 _allItems = new List<ItemHolder>();
 
                 // build random database of power ups
-                if (PlayerInventory.AllPowerupTypes.Select(t => PlayerInventory.GetPowerupInfo(t).Level).Any(l => l < 5))
+                if (PlayerInventory.AllPowerupTypes.Select(t => PlayerInventory.GetPowerupInfo(t).Level).Any(l => l < PlayerInventory.PowerupsMaxLevel))
                 {
                     for (int i = 0; i < GSPowerupConfig.Instance.Rows.Count; i++)
                     {
@@ -287,7 +283,7 @@ namespace _WildCity.Rewards
 
                         PowerupType powerupType = (PowerupType) Enum.Parse(typeof (PowerupType), type);
                         PlayerInventory.ItemLevelInfo info = PlayerInventory.GetPowerupInfo(powerupType);
-                        if (info.Level == 5)
+                        if (info.Level == PlayerInventory.PowerupsMaxLevel)
                         {
                             continue;
                         }
@@ -335,7 +331,7 @@ namespace _WildCity.Rewards
                 }
 
                 // build random database of animals
-                if (PlayerInventory.AllAnimalTypes.Select(t => PlayerInventory.GetAnimalInfo(t).Level).Any(l => l < 10))
+                if (PlayerInventory.AllAnimalTypes.Select(t => PlayerInventory.GetAnimalInfo(t).Level).Any(l => l < PlayerInventory.AnimalsMaxLevel))
                 {
                     for (int i = 0; i < GSAnimalConfig.Instance.Rows.Count; i++)
                     {
@@ -355,7 +351,7 @@ namespace _WildCity.Rewards
 
                         AnimalType animalType = (AnimalType) Enum.Parse(typeof (AnimalType), type);
                         PlayerInventory.ItemLevelInfo info = PlayerInventory.GetAnimalInfo(animalType);
-                        if (info.Level == 10)
+                        if (info.Level == PlayerInventory.AnimalsMaxLevel)
                         {
                             continue;
                         }

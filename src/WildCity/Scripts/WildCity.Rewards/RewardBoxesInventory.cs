@@ -74,8 +74,7 @@ namespace _WildCity.Rewards
         {
             if (CloudOnce.CloudVariables.LevelReached >= 0)
             {
-                string json = CloudOnce.Internal.Utils.CloudOnceUtils.ToBase64String(JsonUtility.ToJson(this));
-                CloudOnce.CloudVariables.RewardBoxInventory = json;
+                CloudOnce.CloudVariables.RewardBoxInventory = CloudOnce.Internal.Utils.CloudOnceUtils.ToBase64String(JsonUtility.ToJson(this));
                 
                 CloudOnce.CloudVariables.AccountValue++;
                 Singleton<CloudManager>.Instance.Save();
@@ -103,8 +102,7 @@ namespace _WildCity.Rewards
 
         public void OpenBox(bool forceOpen, int slotId)
         {
-            var box = RewardBoxes[slotId];
-            OpenBox(box, forceOpen, slotId, null);
+            OpenBox(RewardBoxes[slotId], forceOpen, slotId, null);
         }
 
         public void OpenBox(RewardBox box, bool forceOpen = true, int slotId = -1, Action onFinishedOpening = null)
@@ -227,8 +225,7 @@ namespace _WildCity.Rewards
         {
             if (!string.IsNullOrEmpty(CloudOnce.CloudVariables.RewardBoxInventory))
             {
-                string str = CloudOnce.Internal.Utils.CloudOnceUtils.FromBase64StringToString(CloudOnce.CloudVariables.RewardBoxInventory);
-                _instance = JsonUtility.FromJson<RewardBoxesInventory>(str);
+                _instance = JsonUtility.FromJson<RewardBoxesInventory>(CloudOnce.Internal.Utils.CloudOnceUtils.FromBase64StringToString(CloudOnce.CloudVariables.RewardBoxInventory));
             }
             if (_instance == null || _instance.RewardBoxes == null || _instance.RewardBoxes.Any(s => s == null))
             {

@@ -99,8 +99,7 @@ namespace _WildCity.Rewards
 			}
 			
 			var distanceBoxRow = GSDistanceConfig.Instance.Rows[CloudVariables.RewardBoxIndex];
-			int distanceUntilNextBox = distanceBoxRow._UnlockAfterDistance - CloudVariables.DistanceSinceLastRewardBox;
-			return distanceUntilNextBox;
+			return distanceBoxRow._UnlockAfterDistance - CloudVariables.DistanceSinceLastRewardBox;
 		}
 
 		static RewardBox CheckTutorialRewardBox(int levelIndex)

@@ -125,7 +125,7 @@ namespace _WildCity.Rewards
 					break;
 				case RewardButtonState.Closed_OtherUnlocking:
 				case RewardButtonState.DuringUnlock:
-					if (box.BoxType == 0)
+					if (box.BoxType == Google2u.GSBoxConfig.rowIds.Tutorial)
 					{
 						return;
 					}
@@ -179,7 +179,7 @@ namespace _WildCity.Rewards
 					_slotEmptyText.enabled = false;
 					_countdownParent.SetActive(false);
 					_totalOpenTimeText.enabled = true;
-					_totalOpenTimeText.text = ((TimeSpan)TimeSpan.FromSeconds(box.TotalOpenTime)).ToReadable(false, false);
+					_totalOpenTimeText.text = TimeSpan.FromSeconds(box.TotalOpenTime).ToReadable(false, false);
 					break;
 				case RewardButtonState.Closed_Unlockable:
 					_image_boxSprite.enabled = true;
@@ -191,7 +191,7 @@ namespace _WildCity.Rewards
 					_slotEmptyText.enabled = false;
 					_countdownParent.SetActive(false);
 					_totalOpenTimeText.enabled = true;
-					_totalOpenTimeText.text = ((TimeSpan)TimeSpan.FromSeconds(box.TotalOpenTime)).ToReadable(false, false);
+					_totalOpenTimeText.text = TimeSpan.FromSeconds(box.TotalOpenTime).ToReadable(false, false);
 					break;
 				case RewardButtonState.DuringUnlock:
 					_image_boxSprite.enabled = true;

@@ -1208,8 +1208,7 @@ public class TutorialManager : Singleton<TutorialManager>
             return null;
         }
 
-        var section = _powerupSectionMapping[_powerupTutorialActive.Value];
-        return section;
+        return _powerupSectionMapping[_powerupTutorialActive.Value];
     }
 
     private IEnumerator DoPowerupTutorial(PowerupType powerup)

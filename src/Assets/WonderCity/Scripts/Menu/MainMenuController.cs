@@ -5,7 +5,6 @@ using System.Linq;
 using THUtils;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Experimental.Director;
 using UnityEngine.UI;
 using UnityQuery;
 
@@ -100,7 +99,7 @@ public class MainMenuController : Singleton<MainMenuController>
 					{
 						if (animators[i] != null)
 						{
-							((DirectorPlayer)animators[i]).Stop();
+							animators[i].Stop();
 							animators[i].enabled = false;
 						}
 					}

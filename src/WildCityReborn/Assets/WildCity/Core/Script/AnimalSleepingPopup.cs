@@ -71,7 +71,7 @@ public class AnimalSleepingPopup : THUtils.Singleton<AnimalSleepingPopup>
         else
         {
             Close();
-            THUtils.Singleton<MainMenuController>.Instance.GoToTab(0, false);
+            THUtils.Singleton<MainMenuController>.Instance.GoToTab(MainMenuController.MENU_TAB_SHOP, false);
             THUtils.Singleton<ShopScroller>.Instance.ScrollToLifes();
         }
     }
