@@ -6,7 +6,6 @@ using Facebook.Unity;
 using PathologicalGames;
 using THUtils;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityQuery;
@@ -172,36 +171,36 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 		base.Awake();
 		FacebookHandler.OnScoresReceived += FacebookHandlerOnOnScoresReceived;
 		_scrollView = GetComponentInParent<ScrollRect>();
-		((UnityEvent<Vector2>)_scrollView.onValueChanged).AddListener((UnityAction<Vector2>)OnScroll);
+		_scrollView.onValueChanged.AddListener(OnScroll);
 		_spawnPool = PoolManager.Pools["ObjectsMenu"];
-		_spawnPool.CreatePrefabPool(new PrefabPool(((Component)_buttonPrefab).transform));
+		_spawnPool.CreatePrefabPool(new PrefabPool(_buttonPrefab.transform));
 		_spawnPool.CreatePrefabPool(new PrefabPool(_footstepsPrefab));
-		_spawnPool.CreatePrefabPool(new PrefabPool(((Component)_backgroundChunkPrefab).transform));
-		_spawnPool.CreatePrefabPool(new PrefabPool(((Component)_streetChunkPrefab).transform));
+		_spawnPool.CreatePrefabPool(new PrefabPool(_backgroundChunkPrefab.transform));
+		_spawnPool.CreatePrefabPool(new PrefabPool(_streetChunkPrefab.transform));
 		for (int i = 0; i < _prespawnedButtons.Length; i++)
 		{
 			Transform t = _prespawnedButtons[i];
-			_spawnPool.Add(t, ((Object)_buttonPrefab).name);
+			_spawnPool.Add(t, _buttonPrefab.name);
 		}
 		for (int j = 0; j < _prespawnedFootsteps.Length; j++)
 		{
 			Transform t2 = _prespawnedFootsteps[j];
-			_spawnPool.Add(t2, ((Object)_footstepsPrefab).name);
+			_spawnPool.Add(t2, _footstepsPrefab.name);
 		}
 		for (int k = 0; k < _backGroundChunkPoolSize; k++)
 		{
 			LevelSelectionBackgroundChunk levelSelectionBackgroundChunk = Object.Instantiate(_backgroundChunkPrefab);
-			_spawnPool.Add(((Component)levelSelectionBackgroundChunk).transform, ((Object)_backgroundChunkPrefab).name);
+			_spawnPool.Add(levelSelectionBackgroundChunk.transform, _backgroundChunkPrefab.name);
 		}
 		for (int l = 0; l < _streetChunkPoolSize; l++)
 		{
 			LevelSelectionStreetChunk levelSelectionStreetChunk = Object.Instantiate(_streetChunkPrefab);
-			_spawnPool.Add(((Component)levelSelectionStreetChunk).transform, ((Object)_streetChunkPrefab).name);
+			_spawnPool.Add(levelSelectionStreetChunk.transform, _streetChunkPrefab.name);
 		}
 		for (int m = 0; m < environmentSettingParts.Length; m++)
 		{
-			EnvironmentSettingParts environmentSettingParts = this.environmentSettingParts[m];
-			settingPartsMap[environmentSettingParts.biomeType] = environmentSettingParts;
+			EnvironmentSettingParts parts = this.environmentSettingParts[m];
+			settingPartsMap[parts.biomeType] = parts;
 		}
 	}
 
@@ -210,17 +209,17 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 		if (!(_lastPos == pos))
 		{
 			_lastPos = pos;
-			float num = 0f - _scrollView.content.anchoredPosition.y;
-			float num2 = 0f - _scrollView.content.anchoredPosition.y + ((RectTransform)((Transform)_scrollView.content).parent).rect.height;
-			int num3 = 0;
-			bool flag;
+			float visibleMinY = 0f - _scrollView.content.anchoredPosition.y;
+			float visibleMaxY = 0f - _scrollView.content.anchoredPosition.y + ((RectTransform)_scrollView.content.parent).rect.height;
+			int passes = 0;
+			bool changed;
 			do
 			{
-				num3++;
-				flag = false;
-				if (_buttons.First.Value.anchoredPosition.y - (float)backgroundChunkHeight * 2f > num2)
+				passes++;
+				changed = false;
+				if (_buttons.First.Value.anchoredPosition.y - backgroundChunkHeight * 2f > visibleMaxY)
 				{
-					((Component)_buttons.First.Value).GetComponent<LevelSelectionButton>().Footsteps = null;
+					_buttons.First.Value.GetComponent<LevelSelectionButton>().Footsteps = null;
 					_spawnPool.Despawn(_buttons.First.Value);
 					_buttons.RemoveFirst();
 					_spawnPool.Despawn(_backgroundChunks.First.Value);
@@ -229,11 +228,11 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 					_streetChunks.RemoveFirst();
 					_spawnPool.Despawn(_footsteps.First.Value);
 					_footsteps.RemoveFirst();
-					flag = true;
+					changed = true;
 				}
-				if (_buttons.Last.Value.anchoredPosition.y + HalfBackgroundChunkHeight < num)
+				if (_buttons.Last.Value.anchoredPosition.y + HalfBackgroundChunkHeight < visibleMinY)
 				{
-					((Component)_buttons.Last.Value).GetComponent<LevelSelectionButton>().Footsteps = null;
+					_buttons.Last.Value.GetComponent<LevelSelectionButton>().Footsteps = null;
 					_spawnPool.Despawn(_buttons.Last.Value);
 					_buttons.RemoveLast();
 					_spawnPool.Despawn(_backgroundChunks.Last.Value);
@@ -242,111 +241,111 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 					_streetChunks.RemoveLast();
 					_spawnPool.Despawn(_footsteps.Last.Value);
 					_footsteps.RemoveLast();
-					flag = true;
+					changed = true;
 				}
-				if (_buttons.First.Value.anchoredPosition.y - (float)backgroundChunkHeight < num2)
+				if (_buttons.First.Value.anchoredPosition.y - backgroundChunkHeight < visibleMaxY)
 				{
-					float num4 = 0f - _buttons.First.Value.anchoredPosition.x;
-					float y = _buttons.First.Value.anchoredPosition.y + (float)backgroundChunkHeight;
-					LevelSelectionButton component = ((Component)_spawnPool.Spawn(((Component)_buttonPrefab).transform)).GetComponent<LevelSelectionButton>();
-					((Transform)component.RectTransfrom).SetParent(_buttonContainer);
-					component.RectTransfrom.anchoredPosition = new Vector2(num4, y);
-					((Transform)component.RectTransfrom).localScale = Vector3.one;
-					((Transform)component.RectTransfrom).localPosition = ((Transform)component.RectTransfrom).localPosition.SetZ(0f);
-					component.LevelNumber = ((Component)_buttons.First.Value).GetComponent<LevelSelectionButton>().LevelNumber + 1;
-					component.SetPosition((num4 > 0f) ? HorizontalOrientation.Right : HorizontalOrientation.Left);
-					component.ClearFriends();
-					if (_levelFriendPictures.ContainsKey(component.LevelNumber))
+					float x = 0f - _buttons.First.Value.anchoredPosition.x;
+					float y = _buttons.First.Value.anchoredPosition.y + backgroundChunkHeight;
+					LevelSelectionButton newButton = _spawnPool.Spawn(_buttonPrefab.transform).GetComponent<LevelSelectionButton>();
+					newButton.RectTransfrom.SetParent(_buttonContainer);
+					newButton.RectTransfrom.anchoredPosition = new Vector2(x, y);
+					newButton.RectTransfrom.localScale = Vector3.one;
+					newButton.RectTransfrom.localPosition = newButton.RectTransfrom.localPosition.SetZ(0f);
+					newButton.LevelNumber = _buttons.First.Value.GetComponent<LevelSelectionButton>().LevelNumber + 1;
+					newButton.SetPosition((x > 0f) ? HorizontalOrientation.Right : HorizontalOrientation.Left);
+					newButton.ClearFriends();
+					if (_levelFriendPictures.ContainsKey(newButton.LevelNumber))
 					{
-						for (int i = 0; i < _levelFriendPictures[component.LevelNumber].Count; i++)
+						for (int i = 0; i < _levelFriendPictures[newButton.LevelNumber].Count; i++)
 						{
-							Sprite sprite = _levelFriendPictures[component.LevelNumber][i];
-							component.AddFriend(sprite);
+							Sprite sprite = _levelFriendPictures[newButton.LevelNumber][i];
+							newButton.AddFriend(sprite);
 						}
 					}
-					if (component.LevelNumber > CloudVariables.LevelReached + 1)
+					if (newButton.LevelNumber > CloudVariables.LevelReached + 1)
 					{
-						component.Disable();
+						newButton.Disable();
 					}
 					else
 					{
-						component.Enable();
+						newButton.Enable();
 					}
-					bool flag2 = _levelNumber == component.LevelNumber;
-					if (flag2)
+					bool isSelectedLevel = _levelNumber == newButton.LevelNumber;
+					if (isSelectedLevel)
 					{
-						int progress = (int)(CloudVariables.Highscore - _totalLevelLengths[component.LevelNumber - 1]);
-						float levelLengthForLevel = DifficultyManager.GetLevelLengthForLevel(component.LevelNumber);
-						component.SetProgress((float)progress / levelLengthForLevel);
+						int progress = (int)(CloudVariables.Highscore - _totalLevelLengths[newButton.LevelNumber - 1]);
+						float levelLengthForLevel = DifficultyManager.GetLevelLengthForLevel(newButton.LevelNumber);
+						newButton.SetProgress(progress / levelLengthForLevel);
 					}
-					component.SetHighlight(flag2);
-					_buttons.AddFirst(component.RectTransfrom);
-					component.Footsteps = CreateFootsteps(component);
-					_footsteps.AddFirst(component.Footsteps);
-					((Component)component.Footsteps).gameObject.SetActive(component.IsEnabled);
-					LevelSelectionBackgroundChunk levelSelectionBackgroundChunk = CreateBackgroundChunk(component);
+					newButton.SetHighlight(isSelectedLevel);
+					_buttons.AddFirst(newButton.RectTransfrom);
+					newButton.Footsteps = CreateFootsteps(newButton);
+					_footsteps.AddFirst(newButton.Footsteps);
+					newButton.Footsteps.gameObject.SetActive(newButton.IsEnabled);
+					LevelSelectionBackgroundChunk levelSelectionBackgroundChunk = CreateBackgroundChunk(newButton);
 					_backgroundChunks.AddFirst(levelSelectionBackgroundChunk.RectTransform);
-					LevelSelectionStreetChunk levelSelectionStreetChunk = CreateStreetChunk(component);
+					LevelSelectionStreetChunk levelSelectionStreetChunk = CreateStreetChunk(newButton);
 					_streetChunks.AddFirst(levelSelectionStreetChunk.RectTransform);
-					flag = true;
+					changed = true;
 				}
-				if (!(_buttons.Last.Value.anchoredPosition.y - HalfBackgroundChunkHeight > num))
+				if (!(_buttons.Last.Value.anchoredPosition.y - HalfBackgroundChunkHeight > visibleMinY))
 				{
 					continue;
 				}
-				LevelSelectionButton component2 = ((Component)_buttons.Last.Value).GetComponent<LevelSelectionButton>();
-				if (component2.LevelNumber != 0)
+				LevelSelectionButton lastButton = _buttons.Last.Value.GetComponent<LevelSelectionButton>();
+				if (lastButton.LevelNumber != 0)
 				{
-					float num5 = 0f - _buttons.Last.Value.anchoredPosition.x;
-					float y2 = _buttons.Last.Value.anchoredPosition.y - (float)backgroundChunkHeight;
-					LevelSelectionButton component3 = ((Component)_spawnPool.Spawn(((Component)_buttonPrefab).transform)).GetComponent<LevelSelectionButton>();
-					((Transform)component3.RectTransfrom).SetParent(_buttonContainer);
-					component3.RectTransfrom.anchoredPosition = new Vector2(num5, y2);
-					((Transform)component3.RectTransfrom).localScale = Vector3.one;
-					((Transform)component3.RectTransfrom).localPosition = ((Transform)component3.RectTransfrom).localPosition.SetZ(0f);
-					component3.LevelNumber = component2.LevelNumber - 1;
-					component3.SetPosition((num5 > 0f) ? HorizontalOrientation.Right : HorizontalOrientation.Left);
-					component3.ClearFriends();
-					if (_levelFriendPictures.ContainsKey(component3.LevelNumber))
+					float x = 0f - _buttons.Last.Value.anchoredPosition.x;
+					float y = _buttons.Last.Value.anchoredPosition.y - backgroundChunkHeight;
+					LevelSelectionButton newButton = _spawnPool.Spawn(_buttonPrefab.transform).GetComponent<LevelSelectionButton>();
+					newButton.RectTransfrom.SetParent(_buttonContainer);
+					newButton.RectTransfrom.anchoredPosition = new Vector2(x, y);
+					newButton.RectTransfrom.localScale = Vector3.one;
+					newButton.RectTransfrom.localPosition = newButton.RectTransfrom.localPosition.SetZ(0f);
+					newButton.LevelNumber = lastButton.LevelNumber - 1;
+					newButton.SetPosition((x > 0f) ? HorizontalOrientation.Right : HorizontalOrientation.Left);
+					newButton.ClearFriends();
+					if (_levelFriendPictures.ContainsKey(newButton.LevelNumber))
 					{
-						for (int j = 0; j < _levelFriendPictures[component3.LevelNumber].Count; j++)
+						for (int j = 0; j < _levelFriendPictures[newButton.LevelNumber].Count; j++)
 						{
-							Sprite sprite2 = _levelFriendPictures[component3.LevelNumber][j];
-							component3.AddFriend(sprite2);
+							Sprite sprite = _levelFriendPictures[newButton.LevelNumber][j];
+							newButton.AddFriend(sprite);
 						}
 					}
-					if (component3.LevelNumber > CloudVariables.LevelReached + 1)
+					if (newButton.LevelNumber > CloudVariables.LevelReached + 1)
 					{
-						component3.Disable();
+						newButton.Disable();
 					}
 					else
 					{
-						component3.Enable();
+						newButton.Enable();
 					}
-					bool flag3 = _levelNumber == component3.LevelNumber;
-					if (flag3)
+					bool isSelectedLevel = _levelNumber == newButton.LevelNumber;
+					if (isSelectedLevel)
 					{
-						int progress2 = (int)(CloudVariables.Highscore - ((component3.LevelNumber == 0) ? 0u : _totalLevelLengths[component3.LevelNumber - 1]));
-						float levelLengthForLevel2 = DifficultyManager.GetLevelLengthForLevel(component3.LevelNumber);
-						component3.SetProgress((float)progress2 / levelLengthForLevel2);
+						int progress = (int)(CloudVariables.Highscore - ((newButton.LevelNumber == 0) ? 0u : _totalLevelLengths[newButton.LevelNumber - 1]));
+						float levelLengthForLevel = DifficultyManager.GetLevelLengthForLevel(newButton.LevelNumber);
+						newButton.SetProgress(progress / levelLengthForLevel);
 					}
-					component3.SetHighlight(flag3);
-					_buttons.AddLast(component3.RectTransfrom);
-					component3.Footsteps = CreateFootsteps(component3);
-					_footsteps.AddLast(component3.Footsteps);
-					((Component)component3.Footsteps).gameObject.SetActive(component3.IsEnabled);
-					LevelSelectionBackgroundChunk levelSelectionBackgroundChunk2 = CreateBackgroundChunk(component3);
-					_backgroundChunks.AddLast(levelSelectionBackgroundChunk2.RectTransform);
-					LevelSelectionStreetChunk levelSelectionStreetChunk2 = CreateStreetChunk(component3);
-					_streetChunks.AddLast(levelSelectionStreetChunk2.RectTransform);
-					flag = true;
+					newButton.SetHighlight(isSelectedLevel);
+					_buttons.AddLast(newButton.RectTransfrom);
+					newButton.Footsteps = CreateFootsteps(newButton);
+					_footsteps.AddLast(newButton.Footsteps);
+					newButton.Footsteps.gameObject.SetActive(newButton.IsEnabled);
+					LevelSelectionBackgroundChunk levelSelectionBackgroundChunk = CreateBackgroundChunk(newButton);
+					_backgroundChunks.AddLast(levelSelectionBackgroundChunk.RectTransform);
+					LevelSelectionStreetChunk levelSelectionStreetChunk = CreateStreetChunk(newButton);
+					_streetChunks.AddLast(levelSelectionStreetChunk.RectTransform);
+					changed = true;
 				}
 				else
 				{
 					return;
 				}
 			}
-			while (flag && num3 < 10);
+			while (changed && passes < 10);
 		}
 	}
 
@@ -359,15 +358,15 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 			button.GetComponent<LevelSelectionButton>().ClearFriends();
 		}
 		List<Friend> friendList = Singleton<FacebookHandler>.Instance.FriendList;
-		int num = (int)DifficultyManager.GetLevelLengthForLevel(0);
+		int levelLength = DifficultyManager.GetLevelLengthForLevel(0);
 		if (_totalLevelLengths.Count == 0)
 		{
-			_totalLevelLengths.Add((uint)num);
+			_totalLevelLengths.Add((uint)levelLength);
 		}
-		uint num2 = _totalLevelLengths[_totalLevelLengths.Count - 1];
-		foreach (Friend item in friendList)
+		uint totalLength = _totalLevelLengths[_totalLevelLengths.Count - 1];
+		foreach (Friend friend in friendList)
 		{
-			if (item.IsMe && !FB.IsLoggedIn)
+			if (friend.IsMe && !FB.IsLoggedIn)
 			{
 				continue;
 			}
@@ -376,43 +375,43 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 			{
 				if (levelNumber == _totalLevelLengths.Count - 1)
 				{
-					num = (int)DifficultyManager.GetLevelLengthForLevel(levelNumber + 1);
-					num2 += (uint)num;
-					_totalLevelLengths.Add(num2);
+					levelLength = DifficultyManager.GetLevelLengthForLevel(levelNumber + 1);
+					totalLength += (uint)levelLength;
+					_totalLevelLengths.Add(totalLength);
 				}
-				if (item.Score <= _totalLevelLengths[0])
+				if (friend.Score <= _totalLevelLengths[0])
 				{
-					if (item.Avatar == null)
+					if (friend.Avatar == null)
 					{
-						item.AvatarUpdated += delegate(Sprite a)
+						friend.AvatarUpdated += delegate(Sprite avatar)
 						{
 							if (received == _friendScoresReceived)
 							{
-								AddFriendSprite(0, a);
+								AddFriendSprite(0, avatar);
 							}
 						};
 					}
 					else
 					{
-						AddFriendSprite(0, item.Avatar);
+						AddFriendSprite(0, friend.Avatar);
 					}
 					break;
 				}
-				if (item.Score > _totalLevelLengths[levelNumber] && item.Score <= _totalLevelLengths[levelNumber + 1])
+				if (friend.Score > _totalLevelLengths[levelNumber] && friend.Score <= _totalLevelLengths[levelNumber + 1])
 				{
-					if (item.Avatar == null)
+					if (friend.Avatar == null)
 					{
-						item.AvatarUpdated += delegate(Sprite a)
+						friend.AvatarUpdated += delegate(Sprite avatar)
 						{
 							if (received == _friendScoresReceived)
 							{
-								AddFriendSprite(levelNumber + 1, a);
+								AddFriendSprite(levelNumber + 1, avatar);
 							}
 						};
 					}
 					else
 					{
-						AddFriendSprite(levelNumber + 1, item.Avatar);
+						AddFriendSprite(levelNumber + 1, friend.Avatar);
 					}
 					break;
 				}
@@ -435,17 +434,17 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 	{
 		foreach (RectTransform button in _buttons)
 		{
-			LevelSelectionButton component = button.GetComponent<LevelSelectionButton>();
+			LevelSelectionButton levelButton = button.GetComponent<LevelSelectionButton>();
 			foreach (KeyValuePair<int, List<Sprite>> levelFriendPicture in _levelFriendPictures)
 			{
-				if (component.LevelNumber != levelFriendPicture.Key)
+				if (levelButton.LevelNumber != levelFriendPicture.Key)
 				{
 					continue;
 				}
 				for (int i = 0; i < levelFriendPicture.Value.Count; i++)
 				{
 					Sprite sprite = levelFriendPicture.Value[i];
-					component.AddFriend(sprite);
+					levelButton.AddFriend(sprite);
 				}
 			}
 		}
@@ -491,7 +490,7 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 		}
 	}
 
-	public float HalfBackgroundChunkHeight => (float)backgroundChunkHeight * 0.5f;
+	public float HalfBackgroundChunkHeight => backgroundChunkHeight * 0.5f;
 
 	private void OnEnable()
 	{
@@ -514,20 +513,20 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 		{
 			_totalLevelLengths.Add((uint)DifficultyManager.GetLevelLengthForLevel(0));
 		}
-		uint num = _totalLevelLengths[_totalLevelLengths.Count - 1];
-		while (CloudVariables.Highscore >= num || CloudVariables.LevelReached > _totalLevelLengths.Count)
+		uint totalLength = _totalLevelLengths[_totalLevelLengths.Count - 1];
+		while (CloudVariables.Highscore >= totalLength || CloudVariables.LevelReached > _totalLevelLengths.Count)
 		{
 			int levelLengthForLevel = DifficultyManager.GetLevelLengthForLevel(_totalLevelLengths.Count);
-			num += (uint)levelLengthForLevel;
-			_totalLevelLengths.Add(num);
+			totalLength += (uint)levelLengthForLevel;
+			_totalLevelLengths.Add(totalLength);
 		}
 		int levelLengthForLevel2 = DifficultyManager.GetLevelLengthForLevel(_totalLevelLengths.Count);
-		num += (uint)levelLengthForLevel2;
-		_totalLevelLengths.Add(num);
-		RectTransform component = GetComponent<RectTransform>();
+		totalLength += (uint)levelLengthForLevel2;
+		_totalLevelLengths.Add(totalLength);
+		RectTransform rectTransform = GetComponent<RectTransform>();
 		int x = -300;
-		int num2 = -50 + backgroundChunkHeight * Mathf.Max(CloudVariables.LevelReached, 1);
-		LevelSelectionButton levelSelectionButton = null;
+		int y = -50 + backgroundChunkHeight * Mathf.Max(CloudVariables.LevelReached, 1);
+		LevelSelectionButton highlightButton = null;
 		for (int i = CloudVariables.LevelReached - 1; i <= CloudVariables.LevelReached + 1; i++)
 		{
 			if (i < 0)
@@ -535,67 +534,67 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 				continue;
 			}
 			x = ((i % 2 != 0) ? 300 : (-300));
-			LevelSelectionButton component2 = ((Component)_spawnPool.Spawn(((Component)_buttonPrefab).transform)).GetComponent<LevelSelectionButton>();
-			((Transform)component2.RectTransfrom).SetParent(_buttonContainer);
-			component2.RectTransfrom.anchoredPosition = new Vector2(x, num2);
-			((Transform)component2.RectTransfrom).localScale = Vector3.one;
-			((Transform)component2.RectTransfrom).localPosition = ((Transform)component2.RectTransfrom).localPosition.SetZ(0f);
-			component2.LevelNumber = i;
-			component2.SetPosition((x > 0) ? HorizontalOrientation.Right : HorizontalOrientation.Left);
-			component2.ClearFriends();
-			_buttons.AddFirst(component2.RectTransfrom);
-			component2.Enable();
-			component2.Footsteps = CreateFootsteps(component2);
-			_footsteps.AddFirst(component2.Footsteps);
-			((Component)component2.Footsteps).gameObject.SetActive(component2.IsEnabled);
+			LevelSelectionButton button = _spawnPool.Spawn(_buttonPrefab.transform).GetComponent<LevelSelectionButton>();
+			button.RectTransfrom.SetParent(_buttonContainer);
+			button.RectTransfrom.anchoredPosition = new Vector2(x, y);
+			button.RectTransfrom.localScale = Vector3.one;
+			button.RectTransfrom.localPosition = button.RectTransfrom.localPosition.SetZ(0f);
+			button.LevelNumber = i;
+			button.SetPosition((x > 0) ? HorizontalOrientation.Right : HorizontalOrientation.Left);
+			button.ClearFriends();
+			_buttons.AddFirst(button.RectTransfrom);
+			button.Enable();
+			button.Footsteps = CreateFootsteps(button);
+			_footsteps.AddFirst(button.Footsteps);
+			button.Footsteps.gameObject.SetActive(button.IsEnabled);
 			if (i == CloudVariables.LevelReached + 1 && WonLastLevel)
 			{
-				component2.Disable();
-				_lastUnlockedLevelButton = component2;
-				Image[] componentsInChildren = ((Component)component2.Footsteps).GetComponentsInChildren<Image>();
-				foreach (Image image in componentsInChildren)
+				button.Disable();
+				_lastUnlockedLevelButton = button;
+				Image[] footstepImages = button.Footsteps.GetComponentsInChildren<Image>();
+				foreach (Image image in footstepImages)
 				{
-					_footstepsAlpha = ((Graphic)image).color.a;
-					((Graphic)image).color = Colors.WithAlpha(((Graphic)image).color, 0);
+					_footstepsAlpha = image.color.a;
+					image.color = Colors.WithAlpha(image.color, 0);
 				}
 			}
 			else
 			{
-				levelSelectionButton = component2;
+				highlightButton = button;
 			}
-			num2 += backgroundChunkHeight;
+			y += backgroundChunkHeight;
 		}
-		if (levelSelectionButton != null)
+		if (highlightButton != null)
 		{
 			if (!WonLastLevel)
 			{
-				uint num3 = (uint)((levelSelectionButton.LevelNumber == 0) ? 0 : ((int)_totalLevelLengths[levelSelectionButton.LevelNumber - 1]));
-				int progress = (int)(CloudVariables.Highscore - num3);
-				float levelLengthForLevel3 = DifficultyManager.GetLevelLengthForLevel(levelSelectionButton.LevelNumber);
-				levelSelectionButton.SetProgress((float)progress / levelLengthForLevel3);
+				uint levelStart = (highlightButton.LevelNumber == 0) ? 0u : _totalLevelLengths[highlightButton.LevelNumber - 1];
+				int progress = (int)(CloudVariables.Highscore - levelStart);
+				float levelLengthForLevel3 = DifficultyManager.GetLevelLengthForLevel(highlightButton.LevelNumber);
+				highlightButton.SetProgress(progress / levelLengthForLevel3);
 			}
-			levelSelectionButton.SetHighlight(true);
+			highlightButton.SetHighlight(true);
 		}
 		for (int j = CloudVariables.LevelReached + 2; j <= CloudVariables.LevelReached + 4; j++)
 		{
 			x = ((j % 2 != 0) ? 300 : (-300));
-			LevelSelectionButton component3 = ((Component)_spawnPool.Spawn(((Component)_buttonPrefab).transform)).GetComponent<LevelSelectionButton>();
-			((Transform)component3.RectTransfrom).SetParent(_buttonContainer);
-			component3.RectTransfrom.anchoredPosition = new Vector2(x, num2);
-			((Transform)component3.RectTransfrom).localScale = Vector3.one;
-			((Transform)component3.RectTransfrom).localPosition = ((Transform)component3.RectTransfrom).localPosition.SetZ(0f);
-			num2 += backgroundChunkHeight;
-			component3.LevelNumber = j;
-			component3.SetStars(0);
-			component3.SetPosition((x > 0) ? HorizontalOrientation.Right : HorizontalOrientation.Left);
-			component3.ClearFriends();
-			_buttons.AddFirst(component3.RectTransfrom);
-			component3.Disable();
-			component3.Footsteps = CreateFootsteps(component3);
-			_footsteps.AddFirst(component3.Footsteps);
-			((Component)component3.Footsteps).gameObject.SetActive(component3.IsEnabled);
+			LevelSelectionButton button = _spawnPool.Spawn(_buttonPrefab.transform).GetComponent<LevelSelectionButton>();
+			button.RectTransfrom.SetParent(_buttonContainer);
+			button.RectTransfrom.anchoredPosition = new Vector2(x, y);
+			button.RectTransfrom.localScale = Vector3.one;
+			button.RectTransfrom.localPosition = button.RectTransfrom.localPosition.SetZ(0f);
+			y += backgroundChunkHeight;
+			button.LevelNumber = j;
+			button.SetStars(0);
+			button.SetPosition((x > 0) ? HorizontalOrientation.Right : HorizontalOrientation.Left);
+			button.ClearFriends();
+			_buttons.AddFirst(button.RectTransfrom);
+			button.Disable();
+			button.Footsteps = CreateFootsteps(button);
+			_footsteps.AddFirst(button.Footsteps);
+			button.Footsteps.gameObject.SetActive(button.IsEnabled);
 		}
-		component.sizeDelta = new Vector2(0f, num2 + 22 * backgroundChunkHeight);
+		rectTransform.sizeDelta = new Vector2(0f, y + 22 * backgroundChunkHeight);
 		this.DelayExec(0f, delegate
 		{
 			UnityUtils.ForceScrollTo(_scrollView, LevelSelectionButton.HighlightedButton.RectTransfrom, 300f, 0f);
@@ -609,15 +608,15 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 					CustomTouchInputModule.Instance.enabled = false;
 					this.DelayExec(0f, delegate
 					{
-						Singleton<MainMenuController>.Instance.GoToTab(3, true);
+						Singleton<MainMenuController>.Instance.GoToTab(MainMenuController.MENU_TAB_MAP, true);
 						Singleton<LoadingManager>.Instance.Hide();
 						CustomTouchInputModule.Instance.enabled = false;
 						_sequence = DOTween.Sequence();
 						_sequence.AppendInterval(0.5f);
-						Image[] componentsInChildren2 = ((Component)_lastUnlockedLevelButton.Footsteps).GetComponentsInChildren<Image>();
-						foreach (Image image2 in componentsInChildren2)
+						Image[] footstepImages = _lastUnlockedLevelButton.Footsteps.GetComponentsInChildren<Image>();
+						foreach (Image image in footstepImages)
 						{
-							_sequence.Append(image2.DOFade(_footstepsAlpha, _footstepsAppearenceDelay));
+							_sequence.Append(image.DOFade(_footstepsAlpha, _footstepsAppearenceDelay));
 						}
 						_sequence.AppendCallback(delegate
 						{
@@ -658,7 +657,7 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 							sequence.AppendInterval(_backToMenuNewLevelDelay);
 							sequence.AppendCallback(delegate
 							{
-								Singleton<MainMenuController>.Instance.GoToTab(2, false);
+								Singleton<MainMenuController>.Instance.GoToTab(MainMenuController.MENU_TAB_RUN, false);
 							});
 							sequence.AppendInterval(0.3f);
 							sequence.AppendCallback(delegate
@@ -690,10 +689,10 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 		LinkedListNode<RectTransform> linkedListNode = _buttons.First;
 		while (linkedListNode != null)
 		{
-			LevelSelectionButton component4 = linkedListNode.Value.GetComponent<LevelSelectionButton>();
-			LevelSelectionBackgroundChunk levelSelectionBackgroundChunk = CreateBackgroundChunk(component4);
+			LevelSelectionButton button = linkedListNode.Value.GetComponent<LevelSelectionButton>();
+			LevelSelectionBackgroundChunk levelSelectionBackgroundChunk = CreateBackgroundChunk(button);
 			_backgroundChunks.AddLast(levelSelectionBackgroundChunk.RectTransform);
-			LevelSelectionStreetChunk levelSelectionStreetChunk = CreateStreetChunk(component4);
+			LevelSelectionStreetChunk levelSelectionStreetChunk = CreateStreetChunk(button);
 			_streetChunks.AddLast(levelSelectionStreetChunk.RectTransform);
 			linkedListNode = linkedListNode.Next;
 		}
@@ -706,41 +705,41 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 
 	private RectTransform CreateFootsteps(LevelSelectionButton button)
 	{
-		RectTransform rectTransform = (RectTransform)(object)_spawnPool.Spawn(_footstepsPrefab);
-		((Transform)rectTransform).SetParent(_footstepsContainer);
+		RectTransform rectTransform = (RectTransform)_spawnPool.Spawn(_footstepsPrefab);
+		rectTransform.SetParent(_footstepsContainer);
 		rectTransform.anchoredPosition = new Vector2(0f, button.RectTransfrom.anchoredPosition.y - HalfBackgroundChunkHeight);
-		((Transform)rectTransform).rotation = Quaternion.Euler(0f, 0f, (button.HorizontalOrientation == HorizontalOrientation.Right) ? _footstepsRotation : (180 - _footstepsRotation));
-		((Transform)rectTransform).localScale = Vector3.one;
-		((Transform)rectTransform).localPosition = ((Transform)rectTransform).localPosition.SetZ(0f);
+		rectTransform.rotation = Quaternion.Euler(0f, 0f, (button.HorizontalOrientation == HorizontalOrientation.Right) ? _footstepsRotation : (180 - _footstepsRotation));
+		rectTransform.localScale = Vector3.one;
+		rectTransform.localPosition = rectTransform.localPosition.SetZ(0f);
 		return rectTransform;
 	}
 
 	private LevelSelectionBackgroundChunk CreateBackgroundChunk(LevelSelectionButton button)
 	{
-		RectTransform rectTransform = ((Component)_spawnPool.Spawn(((Component)_backgroundChunkPrefab).transform)).GetComponent<RectTransform>();
-		((Transform)rectTransform).SetParent(_backgroundContainer);
+		RectTransform rectTransform = _spawnPool.Spawn(_backgroundChunkPrefab.transform).GetComponent<RectTransform>();
+		rectTransform.SetParent(_backgroundContainer);
 		rectTransform.anchoredPosition = Vector2.zero;
-		((Transform)rectTransform).localPosition = new Vector3(((Transform)rectTransform).localPosition.x, ((Transform)button.RectTransfrom).localPosition.y - HalfBackgroundChunkHeight, -3f);
-		((Transform)rectTransform).localScale = Vector3.one;
-		LevelSelectionBackgroundChunk component = ((Component)rectTransform).GetComponent<LevelSelectionBackgroundChunk>();
-		component.HorizontalOrientation = button.HorizontalOrientation;
-		component.LevelNumber = button.LevelNumber;
-		component.UpdateDisplay();
-		return component;
+		rectTransform.localPosition = new Vector3(rectTransform.localPosition.x, button.RectTransfrom.localPosition.y - HalfBackgroundChunkHeight, -3f);
+		rectTransform.localScale = Vector3.one;
+		LevelSelectionBackgroundChunk chunk = rectTransform.GetComponent<LevelSelectionBackgroundChunk>();
+		chunk.HorizontalOrientation = button.HorizontalOrientation;
+		chunk.LevelNumber = button.LevelNumber;
+		chunk.UpdateDisplay();
+		return chunk;
 	}
 
 	private LevelSelectionStreetChunk CreateStreetChunk(LevelSelectionButton button)
 	{
-		RectTransform rectTransform = ((Component)_spawnPool.Spawn(((Component)_streetChunkPrefab).transform)).GetComponent<RectTransform>();
-		((Transform)rectTransform).SetParent(_streetContainer);
+		RectTransform rectTransform = _spawnPool.Spawn(_streetChunkPrefab.transform).GetComponent<RectTransform>();
+		rectTransform.SetParent(_streetContainer);
 		rectTransform.anchoredPosition = Vector2.zero;
-		((Transform)rectTransform).localPosition = new Vector3(((Transform)rectTransform).localPosition.x, ((Transform)button.RectTransfrom).localPosition.y - HalfBackgroundChunkHeight, -3f);
-		((Transform)rectTransform).localScale = Vector3.one;
-		LevelSelectionStreetChunk component = ((Component)rectTransform).GetComponent<LevelSelectionStreetChunk>();
-		component.HorizontalOrientation = button.HorizontalOrientation;
-		component.LevelNumber = button.LevelNumber;
-		component.UpdateDisplay();
-		return component;
+		rectTransform.localPosition = new Vector3(rectTransform.localPosition.x, button.RectTransfrom.localPosition.y - HalfBackgroundChunkHeight, -3f);
+		rectTransform.localScale = Vector3.one;
+		LevelSelectionStreetChunk chunk = rectTransform.GetComponent<LevelSelectionStreetChunk>();
+		chunk.HorizontalOrientation = button.HorizontalOrientation;
+		chunk.LevelNumber = button.LevelNumber;
+		chunk.UpdateDisplay();
+		return chunk;
 	}
 
 	private static void OnSelectedLevelChanged()
