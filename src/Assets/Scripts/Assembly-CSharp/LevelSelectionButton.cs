@@ -110,14 +110,14 @@ public class LevelSelectionButton : MonoBehaviour
 	{
 		this._rectTransfrom = base.GetComponent<RectTransform>();
 		this._button = base.GetComponent<Button>();
-		this._button.onClick.AddListener(new UnityEngine.Events.UnityAction(this.ButtonClicked));
+		this._button.onClick.AddListener(this.ButtonClicked);
 		this._animator = base.GetComponent<Animator>();
-		PlayerInventory.SelectedanimalChanged += new System.Action(this.PlayerInventoryOnSelectedanimalChanged);
+		PlayerInventory.SelectedanimalChanged += this.PlayerInventoryOnSelectedanimalChanged;
 	}
 
 	public void OnDestroy()
 	{
-		PlayerInventory.SelectedanimalChanged -= new System.Action(this.PlayerInventoryOnSelectedanimalChanged);
+		PlayerInventory.SelectedanimalChanged -= this.PlayerInventoryOnSelectedanimalChanged;
 	}
 
 	private void PlayerInventoryOnSelectedanimalChanged()
