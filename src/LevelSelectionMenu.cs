@@ -520,8 +520,8 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 			totalLength += (uint)levelLengthForLevel;
 			_totalLevelLengths.Add(totalLength);
 		}
-		int levelLengthForLevel2 = DifficultyManager.GetLevelLengthForLevel(_totalLevelLengths.Count);
-		totalLength += (uint)levelLengthForLevel2;
+		int nextLevelLength = DifficultyManager.GetLevelLengthForLevel(_totalLevelLengths.Count);
+		totalLength += (uint)nextLevelLength;
 		_totalLevelLengths.Add(totalLength);
 		RectTransform rectTransform = GetComponent<RectTransform>();
 		int x = -300;
@@ -570,8 +570,8 @@ public class LevelSelectionMenu : Singleton<LevelSelectionMenu>
 			{
 				uint levelStart = (highlightButton.LevelNumber == 0) ? 0u : _totalLevelLengths[highlightButton.LevelNumber - 1];
 				int progress = (int)(CloudVariables.Highscore - levelStart);
-				float levelLengthForLevel3 = DifficultyManager.GetLevelLengthForLevel(highlightButton.LevelNumber);
-				highlightButton.SetProgress(progress / levelLengthForLevel3);
+				float highlightLevelLength = DifficultyManager.GetLevelLengthForLevel(highlightButton.LevelNumber);
+				highlightButton.SetProgress(progress / highlightLevelLength);
 			}
 			highlightButton.SetHighlight(true);
 		}
